@@ -1,0 +1,6 @@
+/// <summary>
+/// Base type for guns; it declares no members.
+/// </summary>
+public abstract class Gun {
+
+}

@@ -1,0 +1,62 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+
+namespace RenleTra
+{
+    public class ComicsPlayer : MonoBehaviour
+    {
+        public List<ComicsSlide> slides;
+        public string startScene = "StartScene";
+
+        IEnumerator PlaySlides()
+        {
+            yield return new WaitForSeconds(0.0f);
+            foreach (ComicsSlide slide in slides)
+            {
+                // Each slide finishes before the next one starts.
+                yield return StartCoroutine(slide.Play());
+            }
+            // Full playback passes 9 here, while skip passes 10.
+            Singleton<GameSettings>.Instance.OnLeaveScene(9);
+            SceneManager.LoadScene(startScene);
+        }
+
+        public float PlaySound(AudioClip clip)
+        {
+            if ((GetComponent<AudioSource>() != null) && (clip != null))
+            {
+                GetComponent<AudioSource>().PlayClip(clip);
+                // Returns the clip length in seconds, or 0 when there is no AudioSource or clip.
+                return clip.length;
+            }
+            return 0;
+        }
+
+        // Use this for initialization
+        void Start()
+        {
+            StartCoroutine(PlaySlides());
+        }
+
+        void Update()
+        {
+            // Escape and Space count only on the frame they are pressed; the Enter keys count on
+            // every frame they are held.
+            if (Input.GetKeyDown(KeyCode.Escape) ||
+                 Input.GetKeyDown(KeyCode.Space) ||
+                 Input.GetKey(KeyCode.KeypadEnter) ||
+                 Input.GetKey("enter") ||
+                 Input.GetKey(KeyCode.Return)
+                )
+                skip();
+        }
+
+        void skip()
+        {
+            Singleton<GameSettings>.Instance.OnLeaveScene(10);
+            SceneManager.LoadScene("StartScene");
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace RenleTra
+{
+	public class TestGamepadWin : MonoBehaviour {
+
+
+		public Button[] buttons;
+		private Button activeButton;
+
+
+
+		private string _pressedButton;
+
+		public void ButtonClick(int bIndex)
+		{
+			activeButton = buttons [bIndex];
+
+		}
+
+		/// <summary>
+		/// Returns on the first held key whose name contains "Joystick". Non-joystick names may
+		/// stay in _pressedButton, but Update reads it only on true.
+		/// </summary>
+		public bool CheckUseJoystick()
+		{
+			var array = System.Enum.GetValues(typeof(KeyCode));
+			for (int i = 0; i < array.Length; i++) {
+				if (Input.GetKey((KeyCode)array.GetValue(i))) {
+					this._pressedButton = array.GetValue (i).ToString ();
+					if (this._pressedButton.Contains ("Joystick")) {
+						return true;
+					}
+				}
+			}
+			
+			return false;
+		}
+
+		void Update () {
+
+			// Labels the clicked button with the held joystick key.
+			if (activeButton && CheckUseJoystick()) 
+			{
+				var text = activeButton.GetComponentInChildren<Text> ();
+				text.text = this._pressedButton;
+
+			}
+		}
+	}
+
+}

@@ -1,0 +1,681 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using RenleTra;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public class HeroGun : Gun
+{
+	public HeroGun()
+	{
+	}
+}
+
+public class Banks : MonoBehaviour
+{
+	public class BankInfo
+	{
+		public BankInfo(float d, Transform b, int i)
+		{
+			this.dist = d;
+			this.bank = b;
+			this.bankLocationsIndex = i;
+		}
+
+		public float dist;
+
+		public Transform bank;
+
+		public int bankLocationsIndex;
+	}
+	
+	public static void SetActiveArrow(bool active)
+	{
+		if (Arrow != null)
+		{
+			Arrow.SetActive(active);
+			return;
+		}
+		Debug.LogWarning("Arrow not exist!");
+	}
+
+	public float ActiveBankTime
+	{
+		get
+		{
+			return this._activeBankTime;
+		}
+	}
+
+	public string ActiveBankName
+	{
+		get
+		{
+			// Throws if LastGeneratedBankIndex is outside the collected banks, including before
+			// Start has filled the list.
+			return this._banksLocations[Singleton<GameSettings>.Instance.LastGeneratedBankIndex].name;
+		}
+	}
+
+	private void Awake()
+	{
+	}
+
+	public float BankDist(int i)
+	{
+		GlobalMapBank globalMapBank = this._banksLocations[i];
+		return Mathf.Abs(Vector2.Distance(globalMapBank.transform.position, GameManager.instance.hero.transform.position));
+	}
+	
+	private bool NearBank()
+	{
+		StagesDataV2.StageData stageByIndex = StageManager.GetStageByIndex(StageManager.CurrentStageId);
+		return stageByIndex.nearBank;
+	}
+	
+	private void MakeArrow()
+	{
+		Banks.Arrow = global::UnityEngine.Object.Instantiate<GameObject>(Singleton<GameSettings>.Instance.GlobalParams.bankArrowPrefab);
+		Banks.Arrow.name = "Bank Arrow";
+		Banks.Arrow.SetActive(false);
+		Banks.Arrow.transform.SetParent(base.transform);
+	}
+
+	private IEnumerator Start()
+	{
+		this._canUpdate = false;
+		this.MakeArrow();
+		// Waits 2 seconds before looking up the HUD text and collecting banks. Until then
+		// _canUpdate stays false, so LateUpdate does nothing.
+		yield return new WaitForSeconds(2f);
+		Transform tr = GameManager.instance.hud.FindPanel("ToBankDistText");
+		this.toBankDistText = tr.GetComponent<Text>();
+		IEnumerator enumerator = base.transform.GetEnumerator();
+		try
+		{
+			while (enumerator.MoveNext())
+			{
+				object obj = enumerator.Current;
+				Transform b = (Transform)obj;
+				// Only children active at this moment become candidate banks. Children enabled
+				// later are never added.
+				if (b.gameObject.activeSelf)
+				{
+					GlobalMapBank component = b.GetComponent<GlobalMapBank>();
+					if (component != null)
+					{
+						this._banksLocations.Add(component);
+					}
+				}
+			}
+		}
+		finally
+		{
+			IDisposable disposable;
+			if ((disposable = (enumerator as IDisposable)) != null)
+			{
+				disposable.Dispose();
+			}
+		}
+		// Keeps at least 5 units between minDist and maxDist for SearchIndex's distance window.
+		// With minDist 100 and maxDist 50, maxDist becomes 105.
+		if (this.maxDist < this.minDist + 5f)
+		{
+			this.maxDist = this.minDist + 5f;
+		}
+		this._canUpdate = true;
+		yield break;
+	}
+
+	private void LateUpdate()
+	{
+		if (!this._canUpdate)
+		{
+			return;
+		}
+		if (!GameManager.instance.Inited)
+		{
+			return;
+		}
+		if (Banks.Arrow == null || !Banks.Arrow.activeSelf)
+		{
+			return;
+		}
+		if (this.toBankDistText != null && !this.toBankDistText.gameObject.activeSelf)
+		{
+			this.toBankDistText.gameObject.SetActive(true);
+		}
+		if (Singleton<GameSettings>.Instance.cheat_codes.activateNexBank)
+		{
+			Singleton<GameSettings>.Instance.cheat_codes.activateNexBank = false;
+			this.SetNextActiveBank();
+		}
+		// The timer only counts down while the arrow is shown, since the method returns earlier
+		// otherwise. Once it drops below zero a new bank is chosen, and SetNextActiveBank resets
+		// the timer.
+		if (this._activeBankTime < 0f)
+		{
+			if (this._banksLocations.Count != 0)
+			{
+				this.SetNextActiveBank();
+			}
+		}
+		else
+		{
+			this._activeBankTime -= Time.deltaTime;
+		}
+		if (this._activeBankLocation != null)
+		{
+			Vector3 vector = Camera.main.transform.position;
+			// Flattening z keeps the direction and arrow position in the 2D map plane. The camera
+			// sits at a different depth from the banks.
+			vector.z = 0f;
+			Vector3 vector2 = this._activeBankLocation.position - vector;
+			// Cosine of the angle between the camera-to-bank vector and world up. Acos then gives
+			// 0 to 180 degrees, so a bank straight up gives 0 and straight down gives 180. A bank
+			// at the camera's own position gives a zero magnitude and a NaN angle.
+			float num = vector2.y / vector2.magnitude;
+			float num2 = Mathf.Acos(num);
+			num2 *= 57.29578f;
+			// Acos cannot tell left from right, so the sign is flipped when the bank lies left of
+			// the camera. For a bank due left, the 90 degrees becomes -90.
+			if (this._activeBankLocation.position.x < vector.x)
+			{
+				num2 *= -1f;
+			}
+			// Rotation runs about Vector3.back so that a positive angle turns the arrow clockwise
+			// on screen, matching the sign chosen above.
+			Banks.Arrow.transform.rotation = Quaternion.AngleAxis(num2, Vector3.back);
+			float num3 = Mathf.Abs(Vector2.Distance(this._activeBankLocation.transform.position, GameManager.instance.hero.transform.position));
+			if (this.toBankDistText != null)
+			{
+				this.toBankDistText.text = num3.ToString("F0") + " m";
+				// The label sits textDist closer to the camera than the arrow does, along the same
+				// direction. With the defaults 1 and 2 that is one unit behind the camera, on the
+				// side away from the bank.
+				Vector3 vector3 = vector + vector2.normalized * (this.ArrowToPlayerDistance - this.textDist);
+				this.toBankDistText.gameObject.transform.position = Camera.main.WorldToScreenPoint(vector3);
+			}
+			Banks.Arrow.transform.position = vector + vector2.normalized * this.ArrowToPlayerDistance;
+			float num4 = Mathf.Abs(Vector2.Distance(this._activeBankLocation.transform.position, Banks.Arrow.transform.position));
+			// Keeps the arrow from reaching or overlapping the bank. It is pulled back along the
+			// same direction until it is minArrowDistToBank short of the bank.
+			if (num4 < this.minArrowDistToBank)
+			{
+				Banks.Arrow.transform.position = this._activeBankLocation.transform.position - vector2.normalized * this.minArrowDistToBank;
+			}
+		}
+		this.ShowDebugInfo();
+	}
+
+	private void ShowDebugInfo()
+	{
+	}
+	
+	private int SearchIndex2()
+	{
+		float[] array = new float[3];
+		int[] array2 = new int[3];
+		for (int i = 0; i < 3; i++)
+		{
+			array[i] = 0f;
+			array2[i] = 0;
+			for (int j = 0; j < this._banksLocations.Count; j++)
+			{
+				GlobalMapBank globalMapBank = this._banksLocations[j];
+				float num = Mathf.Abs(Vector2.Distance(globalMapBank.transform.position, GameManager.instance.hero.transform.position));
+				if (num > array[i] && (i == 0 || num < array[i - 1]))
+				{
+					array[i] = num;
+					array2[i] = j;
+				}
+			}
+		}
+		// Slot 0 holds the farthest bank, slot 1 the next farther, and slot 2 the third. A slot
+		// that finds nothing stays at index 0.
+		return array2[UnityEngine.Random.Range(0, array.Length)];
+	}
+
+	private int SearchIndex3()
+	{
+		float[] array = new float[this._banksLocations.Count];
+		for (int i = 0; i < this._banksLocations.Count; i++)
+		{
+			array[i] = this.BankDist(i);
+		}
+		Array.Sort<float>(array);
+		int num = 3;
+		if (Singleton<GameSettings>.Instance.bankCount < 1)
+		{
+			num = 2;
+		}
+		if (this._banksLocations.Count < num)
+		{
+			Debug.LogError("SearchIndex3: count of bans less " + num);
+		}
+		// Chooses among the farthest num distances. For the first three banks it is replaced by
+		// one of the two nearest.
+		int num2 = UnityEngine.Random.Range(array.Length - num, array.Length);
+		if (Singleton<GameSettings>.Instance.bankCount < 3)
+		{
+			num2 = UnityEngine.Random.Range(0, 2);
+		}
+		for (int k = 0; k < this._banksLocations.Count; k++)
+		{
+			// The pick is mapped back to a bank by comparing distances within 0.1, so two banks at
+			// almost equal distance resolve to the lower index.
+			if (Mathf.Abs(this.BankDist(k) - array[num2]) < 0.1f)
+			{
+				return k;
+			}
+		}
+		return 0;
+	}
+
+	private int SearchIndex4()
+	{
+		Banks.BankInfo[] array = new Banks.BankInfo[this._banksLocations.Count];
+		for (int i = 0; i < this._banksLocations.Count; i++)
+		{
+			array[i] = new Banks.BankInfo(this.BankDist(i), this._banksLocations[i].transform, i);
+		}
+		// Sorted nearest first, so the last num entries are the farthest banks.
+		Array.Sort<Banks.BankInfo>(array, (Banks.BankInfo x, Banks.BankInfo y) => x.dist.CompareTo(y.dist));
+		int num = 3;
+		if (Singleton<GameSettings>.Instance.bankCount < 1)
+		{
+			num = 2;
+		}
+		if (this._banksLocations.Count < num)
+		{
+			Debug.LogError("SearchIndex3: count of bans less " + num);
+		}
+		int num2 = 0;
+		bool flag = true;
+		// Picks from the num farthest banks, which are the last 3, or the last 2 while bankCount
+		// is below 1. With fewer banks than that, the low bound goes negative and the pick can
+		// fall outside the array.
+		num2 = UnityEngine.Random.Range(array.Length - num, array.Length);
+		int num3 = 0;
+		while (flag && num3 < 50)
+		{
+			flag = false;
+			num2 = UnityEngine.Random.Range(array.Length - num, array.Length);
+			// Away from a near-bank stage, the loop retries up to 50 times to avoid a sorted
+			// position used recently.
+			if (!this.NearBank() && this.last_bankLocations.IndexOf(num2) >= 0)
+			{
+				flag = true;
+				num3++;
+			}
+		}
+		if (!this.NearBank())
+		{
+			this.last_bankLocations.Add(num2);
+			if (this.last_bankLocations.Count > 2)
+			{
+				this.last_bankLocations.RemoveAt(0);
+			}
+		}
+		if (this.NearBank())
+		{
+			// On a near-bank stage, the pick instead comes from the _maxNearest closest banks.
+			num2 = UnityEngine.Random.Range(0, this._maxNearest);
+		}
+		this.last_bankLocations.Add(array[num2].bankLocationsIndex);
+		return array[num2].bankLocationsIndex;
+	}
+
+	private int SearchIndex()
+	{
+		// searchCounts is never reset, so after 1000 calls in total, across all searches, this
+		// always returns 0.
+		this.searchCounts++;
+		if (this.searchCounts > 1000)
+		{
+			Debug.LogWarning("Bank cannot be founded!");
+			return 0;
+		}
+		int num = UnityEngine.Random.Range(0, this._banksLocations.Count);
+		float num2 = Mathf.Abs(Vector2.Distance(this._banksLocations[num].transform.position, GameManager.instance.hero.transform.position));
+		// Retries by recursion until the distance falls within minDist to maxDist.
+		if (num2 < this.minDist || num2 > this.maxDist)
+		{
+			num = this.SearchIndex();
+		}
+		return num;
+	}
+
+	private bool CheckIndex(int index)
+	{
+		// Accepts a bank farther than minBankDistToSearch. After a restart following death, it may
+		// be the same bank as last time; otherwise it must differ from LastGeneratedBankIndex.
+		return (GameSettings.PrevGameStatus == GameStatus.RESTART_AFTER_DEAD && this.BankDist(index) > Singleton<GameSettings>.Instance.GlobalParams.minBankDistToSearch) || (index != Singleton<GameSettings>.Instance.LastGeneratedBankIndex && this.BankDist(index) > Singleton<GameSettings>.Instance.GlobalParams.minBankDistToSearch);
+	}
+
+	private void SetNextActiveBank()
+	{
+		int num = 0;
+		this._activeBankTime = UnityEngine.Random.Range(this.MinActiveTime, this.MaxActiveTime);
+		// Re-activates the previously chosen bank first, so that CheckIndex and SearchIndex4 run
+		// while the last bank is still the one marked active.
+		this._activeBankLocation = this.ActivateBank(Singleton<GameSettings>.Instance.LastGeneratedBankIndex);
+		int num2 = this.SearchIndex4();
+		num++;
+		if (this._activeBankLocation != null)
+		{
+			while (!this.CheckIndex(num2))
+			{
+				num2 = this.SearchIndex4();
+				num++;
+				// After the first rejected pick, the near-bank choice widens to the three nearest
+				// banks.
+				this._maxNearest = 3;
+				if (num > 1000)
+				{
+					Debug.LogWarning("Good Bank cannot be founded!");
+					break;
+				}
+			}
+		}
+		// The index is stored even when the 1000-try cap breaks the loop. In that case it may
+		// still fail CheckIndex.
+		Singleton<GameSettings>.Instance.LastGeneratedBankIndex = num2;
+		this._activeBankLocation = this.ActivateBank(num2);
+		Singleton<GameSettings>.Instance.bankCount++;
+	}
+	
+	private Transform ActivateBank(int index)
+	{
+		for (int i = 0; i < this._banksLocations.Count; i++)
+		{
+			// Exactly one bank is flagged active, and every other is cleared.
+			this._banksLocations[i].IsActive = (i == index);
+		}
+		return this._banksLocations[index].transform;
+	}
+	
+	public float ArrowToPlayerDistance = 1f;
+
+	public float minArrowDistToBank = 5f;
+
+	public float minDist = 100f;
+
+	public float maxDist = 1000f;
+
+	private List<int> last_bankLocations = new List<int>();
+	
+	private static GameObject Arrow;
+
+	public GameObject Player;
+
+	private Text toBankDistText;
+
+	public float MaxActiveTime;
+
+	public float MinActiveTime;
+
+	private float _activeBankTime;
+
+	private int searchCounts;
+
+	public float textDist = 2f;
+
+	private bool _canUpdate;
+
+	private List<GlobalMapBank> _banksLocations = new List<GlobalMapBank>();
+
+	private Transform _activeBankLocation;
+
+	private int _maxNearest = 2;
+}
+
+public class EndComics : MonoBehaviour
+{
+	private void Start()
+	{
+		foreach (object obj in base.transform)
+		{
+			Transform transform = (Transform)obj;
+			this._comics.Add(transform.gameObject);
+		}
+		this.drivingSound.GetComponent<AudioSource>().Play();
+		base.StartCoroutine(this.Show());
+	}
+
+	private void Update()
+	{
+		// Escape and space trigger only on the frame they are pressed. The enter keys are checked
+		// as held, so skip can fire on several frames.
+		if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown("space") || Input.GetKey(KeyCode.KeypadEnter) || Input.GetKey("enter") || Input.GetKey(KeyCode.Return))
+		{
+			this.skip();
+		}
+	}
+
+	private IEnumerator Slide(GameObject obj)
+	{
+		float startTime = Time.time;
+		float progress = 0f;
+		SpriteRenderer sp = obj.GetComponent<SpriteRenderer>();
+		// Fades alpha from 1 to 0 over SlideTime. The loop runs until progress passes 1, and the
+		// color is then set once more with progress clamped by Lerp, so it ends at 0.
+		while (progress <= 1f)
+		{
+			progress = (Time.time - startTime) / this.SlideTime;
+			SpriteRenderer spriteRenderer = sp;
+			Color color = spriteRenderer.color;
+			float r = color.r;
+			float g = sp.color.g;
+			color = sp.color;
+			spriteRenderer.color = new Color(r, g, color.b, Mathf.Lerp(1f, 0f, progress));
+			yield return null;
+		}
+		SpriteRenderer spriteRenderer2 = sp;
+		Color color2 = spriteRenderer2.color;
+		float r2 = color2.r;
+		float g2 = sp.color.g;
+		color2 = sp.color;
+		spriteRenderer2.color = new Color(r2, g2, color2.b, Mathf.Lerp(1f, 0f, progress));
+		yield break;
+	}
+
+	private IEnumerator Show()
+	{
+		IEnumerator enumerator = this._comics.GetEnumerator();
+		try
+		{
+			while (enumerator.MoveNext())
+			{
+				object obj = enumerator.Current;
+				GameObject obj2 = (GameObject)obj;
+				// Each panel stays fully visible for ShowTime before its fade begins. Panels fade
+				// in child order.
+				yield return new WaitForSeconds(this.ShowTime);
+				yield return base.StartCoroutine(this.Slide(obj2));
+			}
+		}
+		finally
+		{
+			IDisposable disposable;
+			if ((disposable = (enumerator as IDisposable)) != null)
+			{
+				disposable.Dispose();
+			}
+		}
+		yield return new WaitForSeconds(3f);
+		Singleton<GameSettings>.Instance.OnLeaveScene.Invoke(9);
+		base.StartCoroutine(GameManager.instance.LoadLevel("StartScene"));
+		yield break;
+	}
+
+	private IEnumerator Shot()
+	{
+		this.shotSound.GetComponent<AudioSource>().Play();
+		yield return null;
+		yield break;
+	}
+
+	private IEnumerator Beep2()
+	{
+		this.beep2Sound.GetComponent<AudioSource>().Play();
+		yield return null;
+		yield break;
+	}
+
+	private IEnumerator Beep1()
+	{
+		this.beep1Sound.GetComponent<AudioSource>().Play();
+		yield return null;
+		yield break;
+	}
+
+	private void skip()
+	{
+		Singleton<GameSettings>.Instance.OnLeaveScene.Invoke(10);
+		SceneManager.LoadScene("StartScene");
+	}
+
+	public GameObject drivingSound;
+	
+	public GameObject endingSound;
+	
+	public GameObject beep1Sound;
+	
+	public GameObject beep2Sound;
+	
+	public GameObject beep3Sound;
+	
+	public GameObject shotSound;
+	
+	public GameObject explodeSound;
+	
+	public GameObject aAASound;
+	
+	public GameObject finalSound;
+	
+	public GameObject silence;
+	
+	public float ShowTime = 1f;
+	
+	public float SlideTime = 1f;
+	
+	public Action OnLeaveComics = delegate()
+	{
+		Debug.Log("End Game");
+	};
+
+	private List<GameObject> _comics = new List<GameObject>();
+}
+
+public class EnterRoomTrigger : MonoBehaviour
+{
+	private void Start()
+	{
+		// Expects the GlobalMapBank two levels up, on the trigger's grandparent. A missing parent
+		// at either level throws here.
+		this._bank = base.transform.parent.parent.GetComponent<GlobalMapBank>();
+		if (this._bank == null)
+		{
+			Debug.Log("EnterRoomTrigger:GlobalMapBank is not found");
+		}
+	}
+
+	private void OnTriggerEnter2D(Collider2D other)
+	{
+		this.enter(other.gameObject);
+	}
+
+	private void OnTriggerExit2D(Collider2D other)
+	{
+	}
+
+	private void OnTriggerStay2D(Collider2D other)
+	{
+	}
+
+	private void enter(GameObject pl)
+	{
+		if (pl.tag == "Player" && this._bank != null)
+		{
+			// The entry side is stored before the room loads.
+			Singleton<GameSettings>.Instance.bankEnter = this.bankEnter;
+			this._bank.LoadRoom(this.exitPoint.position);
+		}
+	}
+	
+	private GlobalMapBank _bank;
+
+	public Transform exitPoint;
+	
+	public BankEnterType bankEnter = BankEnterType.BOTTOM_ENTER;
+}
+
+public class ExitRoomTrigger : MonoBehaviour
+{
+	private void OnTriggerEnter2D(Collider2D other)
+	{
+		this.LoadGlobalMap(other.gameObject);
+	}
+
+	private void OnTriggerExit2D(Collider2D other)
+	{
+	}
+
+	private void OnTriggerStay2D(Collider2D other)
+	{
+	}
+
+	private void LoadGlobalMap(GameObject pl)
+	{
+		if (pl.tag == "Player")
+		{
+			switch (this.exitType)
+			{
+			case BankEnterType.BOTTOM_ENTER:
+				// Bottom and right exits use exit2, while top and left exits use exit1.
+				Singleton<GameSettings>.Instance.GlobalMapSpawnPosition = Singleton<GameSettings>.Instance.curBankInfo.exit2;
+				break;
+			case BankEnterType.TOP_ENTER:
+				Singleton<GameSettings>.Instance.GlobalMapSpawnPosition = Singleton<GameSettings>.Instance.curBankInfo.exit1;
+				break;
+			case BankEnterType.LEFT_ENTER:
+				Singleton<GameSettings>.Instance.GlobalMapSpawnPosition = Singleton<GameSettings>.Instance.curBankInfo.exit1;
+				break;
+			case BankEnterType.RIGHT_ENTER:
+				Singleton<GameSettings>.Instance.GlobalMapSpawnPosition = Singleton<GameSettings>.Instance.curBankInfo.exit2;
+				break;
+			}
+			Singleton<GameSettings>.Instance.SetGameStatus(GameStatus.EXIT_FROM_BANK);
+			// Status, the spawn flag and the leave event are all set before the teleport.
+			Singleton<GameSettings>.Instance.useGlobalMapSpawnPos = true;
+			Singleton<GameSettings>.Instance.OnLeaveScene.Invoke(5);
+			if (this.OnExit != null)
+			{
+				this.OnExit();
+			}
+			GameManager.instance.StageTeleport();
+		}
+	}
+
+	public Action OnExit;
+
+	public BankEnterType exitType;
+}
+
+public class FollowCamera : MonoBehaviour
+{
+	private void Start()
+	{
+	}
+
+	private void Update()
+	{
+		// Keeps the camera's own z so it stays at its depth in front of the 2D scene.
+		base.transform.position = new Vector3(this.target.position.x, this.target.position.y, base.transform.position.z);
+	}
+	
+	public Transform target;
+}
