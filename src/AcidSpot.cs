@@ -1,4 +1,5 @@
 using UnityEngine;
+using RenleTra;
 
 /// <summary>
 /// Trigger hazard that damages the hero when isEnemyAcid is set, or enemies when it is not.

@@ -6,4 +6,5 @@ public enum BankEnterType {
   RIGHT_ENTER = 1,
   TOP_ENTER = 2,
   BOTTOM_ENTER = 3,
+  AFTER_CARTOON = 4,
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using RenleTra;
 
 public class BtnSound : MonoBehaviour
 {

@@ -1,7 +1,5 @@
 using System.Collections;
-using _Project._Main.Core.Core.Config;
 using RenleTra;
-using TrashMan;
 using UnityEngine;
 
 public class Enemy : BaseEnemy
@@ -119,7 +117,7 @@ public class Enemy : BaseEnemy
             initWeapon(weaponType);
             // Hardcore range is the default; only Easy difficulty switches to attackRange.
             _a_range = hardcoreAttackRange;
-            if (GamerController.Session.Difficulty == Session.DifficultyEnum.Easy)
+            if (GamerController.Session.Difficulty == GameSettings.EGameDifficulty.NORMAL)
             {
                 _a_range = attackRange;
             }

@@ -165,6 +165,8 @@ public class HUD : MonoBehaviour
   /// <summary>
   /// Indexes past the last text are ignored; a negative index is not checked.
   /// </summary>
+  public void ShowDebugText(string txt) { ShowDebugText(txt, 0, Color.white); }
+
   public void ShowDebugText(string txt, int index, Color txtColor)
   {
     if (debugTexts != null && index < debugTexts.Length)

@@ -7,12 +7,13 @@ public class ListAttribute : PropertyAttribute
     public bool deleteButton = false, addButton = false, moveUpButton = false, moveDownButton = false;
     public string listName = string.Empty;
     public float buttonWidth = 20;
+    public float headerHeight;
 
     /// <summary>
     /// eName is stored in elementName, first in firstNumber and buttonW in buttonWidth. All buttons
     /// default to off and the width defaults to 20.
     /// </summary>
-    public ListAttribute(string listName = "", string eName = "Element", int first = 0, bool deleteButton = false, bool addButton = false, bool moveUpButton = false, bool moveDownButton = false, float buttonW = 20)
+    public ListAttribute(string listName = "", string eName = "Element", int first = 0, bool deleteButton = false, bool addButton = false, bool moveUpButton = false, bool moveDownButton = false, float buttonW = 20, float headerHeight = 0)
     {
         this.listName = listName;
         this.elementName = eName;
@@ -22,5 +23,6 @@ public class ListAttribute : PropertyAttribute
         this.moveUpButton = moveUpButton;
         this.moveDownButton = moveDownButton;
         this.buttonWidth = buttonW;
+        this.headerHeight = headerHeight;
     }
 }

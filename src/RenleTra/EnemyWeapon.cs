@@ -33,7 +33,7 @@ namespace RenleTra
 		{
 			// Any difficulty other than Normal uses hardcoreWeaponClass, and falls back to the
 			// base choice when that class is unset.
-			if (GamerController.Session.Difficulty == DifficultyLevel.Normal)
+			if (GamerController.Session.Difficulty == GameSettings.EGameDifficulty.NORMAL)
 			{
 				base.ChangeCurrentWeaponClass();
 			}

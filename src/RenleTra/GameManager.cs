@@ -1504,6 +1504,18 @@ namespace RenleTra
 			return ((float)Screen.height)/((float)Screen.width);
 		}
 
+		// Random point hMin..hMax from center (vertical range scaled by the display coefficient
+		// when useDisplayCoef); wh is the width and height of the area searched.
+		public Vector2 CalcMobPos(float hMin, float hMax, Vector3 center, out Vector2 wh, bool useDisplayCoef)
+		{
+			float coef = useDisplayCoef ? GetDisplaySizeCoef() : 1f;
+			float angle = UnityEngine.Random.Range(0f, 360f) * Mathf.Deg2Rad;
+			float x = UnityEngine.Random.Range(hMin, hMax) * Mathf.Sin(angle);
+			float y = UnityEngine.Random.Range(hMin * coef, hMax * coef) * Mathf.Cos(angle);
+			wh = new Vector2(hMax * 2f, hMax * coef * 2f);
+			return new Vector2(center.x + x, center.y + y);
+		}
+
 		private void FindHeroData()
 		{
 			GameObject hd = GameObject.Find("HeroData");
