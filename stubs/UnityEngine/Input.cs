@@ -1,0 +1,131 @@
+// Stand-in for Unity's Input and KeyCode (the Unity engine is not here): reads a state that the host sets (keys, buttons, axes, mouse, joysticks).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Pause = 19, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Delete = 127, KeypadEnter = 271,
+        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+        Insert = 277, Home = 278, End = 279, PageUp = 280, PageDown = 281,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308,
+        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
+        JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4, JoystickButton5,
+        JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9, JoystickButton10, JoystickButton11,
+        JoystickButton12, JoystickButton13, JoystickButton14, JoystickButton15, JoystickButton16, JoystickButton17,
+        JoystickButton18, JoystickButton19
+    }
+
+    public static class Input
+    {
+        // Held state, plus what went down / up since the last frame ended.
+        sealed class Switches<T>
+        {
+            readonly HashSet<T> held = new HashSet<T>(), down = new HashSet<T>(), up = new HashSet<T>();
+
+            public void Set(T key, bool pressed)
+            {
+                if (pressed && held.Add(key)) down.Add(key);
+                else if (!pressed && held.Remove(key)) up.Add(key);
+            }
+
+            public bool Held(T key) => held.Contains(key);
+            public bool Down(T key) => down.Contains(key);
+            public bool Up(T key) => up.Contains(key);
+            public bool AnyHeld => held.Count > 0;
+            public bool AnyDown => down.Count > 0;
+            public void Latch() { down.Clear(); up.Clear(); }
+            public void Clear() { held.Clear(); Latch(); }
+        }
+
+        static readonly Switches<KeyCode> s_keys = new Switches<KeyCode>();
+        static readonly Switches<string> s_buttons = new Switches<string>();
+        static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
+        static string[] s_joysticks = new string[0];
+        static Vector3 s_mousePosition;
+
+        static readonly Dictionary<string, KeyCode> s_keyNames = BuildKeyNames();
+
+        static Dictionary<string, KeyCode> BuildKeyNames()
+        {
+            var d = new Dictionary<string, KeyCode>
+            {
+                ["backspace"] = KeyCode.Backspace, ["tab"] = KeyCode.Tab, ["return"] = KeyCode.Return, ["pause"] = KeyCode.Pause,
+                ["escape"] = KeyCode.Escape, ["space"] = KeyCode.Space, ["delete"] = KeyCode.Delete, ["enter"] = KeyCode.KeypadEnter,
+                ["up"] = KeyCode.UpArrow, ["down"] = KeyCode.DownArrow, ["right"] = KeyCode.RightArrow, ["left"] = KeyCode.LeftArrow,
+                ["insert"] = KeyCode.Insert, ["home"] = KeyCode.Home, ["end"] = KeyCode.End, ["page up"] = KeyCode.PageUp, ["page down"] = KeyCode.PageDown,
+                ["right shift"] = KeyCode.RightShift, ["left shift"] = KeyCode.LeftShift, ["right ctrl"] = KeyCode.RightControl,
+                ["left ctrl"] = KeyCode.LeftControl, ["right alt"] = KeyCode.RightAlt, ["left alt"] = KeyCode.LeftAlt,
+            };
+            for (int i = 0; i < 26; i++) d[((char)('a' + i)).ToString()] = KeyCode.A + i;
+            for (int i = 0; i < 10; i++) d[i.ToString()] = KeyCode.Alpha0 + i;
+            for (int i = 0; i < 12; i++) d["f" + (i + 1)] = KeyCode.F1 + i;
+            for (int i = 0; i < 7; i++) d["mouse " + i] = KeyCode.Mouse0 + i;
+            for (int i = 0; i < 20; i++) d["joystick button " + i] = KeyCode.JoystickButton0 + i;
+            return d;
+        }
+
+        static KeyCode KeyNamed(string name)
+        {
+            if (name != null && s_keyNames.TryGetValue(name, out KeyCode key)) return key;
+            throw new ArgumentException("Input Key named: " + name + " is unknown");
+        }
+
+        // ---- Unity's API ----
+
+        public static float GetAxis(string axisName) => s_axes.TryGetValue(axisName, out float v) ? v : 0f;
+        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
+
+        public static bool GetButton(string buttonName) => s_buttons.Held(buttonName);
+        public static bool GetButtonDown(string buttonName) => s_buttons.Down(buttonName);
+        public static bool GetButtonUp(string buttonName) => s_buttons.Up(buttonName);
+
+        public static bool GetKey(KeyCode key) => s_keys.Held(key);
+        public static bool GetKeyDown(KeyCode key) => s_keys.Down(key);
+        public static bool GetKeyUp(KeyCode key) => s_keys.Up(key);
+        public static bool GetKey(string name) => GetKey(KeyNamed(name));
+        public static bool GetKeyDown(string name) => GetKeyDown(KeyNamed(name));
+        public static bool GetKeyUp(string name) => GetKeyUp(KeyNamed(name));
+
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+
+        public static Vector3 mousePosition => s_mousePosition;
+
+        public static bool anyKey => s_keys.AnyHeld || s_buttons.AnyHeld;
+        public static bool anyKeyDown => s_keys.AnyDown || s_buttons.AnyDown;
+
+        public static string[] GetJoystickNames() => s_joysticks.ToArray();
+
+        // ---- host-facing setters: the state holds until set again; Down/Up last until the end of the next frame ----
+
+        public static void SetAxis(string axisName, float value) => s_axes[axisName] = value;
+        public static void SetButton(string buttonName, bool pressed) => s_buttons.Set(buttonName, pressed);
+        public static void SetKey(KeyCode key, bool pressed) => s_keys.Set(key, pressed);
+        public static void SetMouseButton(int button, bool pressed) => s_keys.Set(KeyCode.Mouse0 + button, pressed);
+        public static void SetMousePosition(Vector3 position) => s_mousePosition = position;
+        public static void SetJoystickNames(params string[] names) => s_joysticks = names?.ToArray() ?? new string[0];
+
+        internal static void EndFrame()
+        {
+            s_keys.Latch();
+            s_buttons.Latch();
+        }
+
+        internal static void Reset()
+        {
+            s_keys.Clear();
+            s_buttons.Clear();
+            s_axes.Clear();
+            s_joysticks = new string[0];
+            s_mousePosition = Vector3.zero;
+        }
+    }
+}

@@ -1,0 +1,177 @@
+// Stand-in for Unity's SceneManager and Scene (the Unity engine is not here): scenes by name; a load destroys the old scene's objects (not DontDestroyOnLoad ones or prefabs) and raises the scene events, in whose sceneLoaded handler the host builds the new scene.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single = 0, Additive = 1 }
+
+    internal sealed class SceneRecord
+    {
+        internal int handle;
+        internal string name;
+        internal int buildIndex = -1;
+        internal bool loaded;
+        internal bool isAsset;
+    }
+
+    public struct Scene
+    {
+        internal readonly SceneRecord m_record;
+
+        internal Scene(SceneRecord record) { m_record = record; }
+
+        public string name => m_record?.name;
+        public int buildIndex => m_record?.buildIndex ?? -1;
+        public bool isLoaded => m_record != null && m_record.loaded;
+        public int handle => m_record?.handle ?? 0;
+        public bool IsValid() => m_record != null;
+
+        public int rootCount => GetRootGameObjects().Length;
+
+        /// <summary>The scene's root objects, inactive ones too.</summary>
+        public GameObject[] GetRootGameObjects()
+        {
+            SceneRecord r = m_record;
+            if (r == null) return new GameObject[0];
+            return EngineLoop.s_gameObjects.Where(go => !go.m_destroyed && go.m_transform.m_parent is null && go.m_scene == r).ToArray();
+        }
+
+        public static bool operator ==(Scene lhs, Scene rhs) => lhs.m_record == rhs.m_record;
+        public static bool operator !=(Scene lhs, Scene rhs) => lhs.m_record != rhs.m_record;
+        public override bool Equals(object other) => other is Scene s && s == this;
+        public override int GetHashCode() => handle;
+    }
+
+    public static class SceneManager
+    {
+        static int s_nextHandle;
+        internal static SceneRecord s_activeScene = NewRecord("", -1);
+        internal static readonly SceneRecord s_dontDestroyScene = NewRecord("DontDestroyOnLoad", -1);
+        internal static readonly SceneRecord s_assetScene = new SceneRecord { name = "", isAsset = true };
+        static readonly List<SceneRecord> s_loaded = new List<SceneRecord> { s_activeScene };
+        static readonly List<string> s_buildScenes = new List<string>();
+        static readonly List<(string name, int index, LoadSceneMode mode, AsyncOperation op)> s_pending = new List<(string, int, LoadSceneMode, AsyncOperation)>();
+
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static event UnityAction<Scene> sceneUnloaded;
+        public static event Action<Scene, Scene> activeSceneChanged;
+
+        static SceneRecord NewRecord(string name, int buildIndex) =>
+            new SceneRecord { handle = ++s_nextHandle, name = name, buildIndex = buildIndex, loaded = true };
+
+        /// <summary>Host-facing: the scenes of the build settings, in build-index order. While none are set, any name loads.</summary>
+        public static void SetBuildScenes(params string[] names)
+        {
+            s_buildScenes.Clear();
+            s_buildScenes.AddRange(names ?? new string[0]);
+        }
+
+        public static int sceneCount => s_loaded.Count;
+        public static int sceneCountInBuildSettings => s_buildScenes.Count;
+
+        public static Scene GetActiveScene() => new Scene(s_activeScene);
+
+        public static Scene GetSceneByName(string name)
+        {
+            SceneRecord r = s_loaded.FirstOrDefault(s => s.name == name);
+            return r == null ? default(Scene) : new Scene(r);
+        }
+
+        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
+        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => Request(sceneName, -1, mode, null);
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Request(null, sceneBuildIndex, mode, null);
+
+        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Request(sceneName, -1, mode, new AsyncOperation());
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => Request(null, sceneBuildIndex, mode, new AsyncOperation());
+
+        // A load asked for inside a frame happens at the frame's end; outside a frame a plain LoadScene happens at once.
+        static AsyncOperation Request(string name, int index, LoadSceneMode mode, AsyncOperation op)
+        {
+            if (!Resolve(ref name, ref index)) return null;
+            if (op == null && !EngineLoop.s_inFrame) Load(name, index, mode);
+            else s_pending.Add((name, index, mode, op));
+            return op;
+        }
+
+        // The name and build index of a scene that can be loaded; an error when it is not in the build settings.
+        static bool Resolve(ref string name, ref int index)
+        {
+            if (name == null)
+            {
+                if (index >= 0 && index < s_buildScenes.Count) { name = s_buildScenes[index]; return true; }
+                Debug.LogError("Cannot load scene: Invalid scene with build index " + index + ": scene is not in the build settings.");
+                return false;
+            }
+            string wanted = name;
+            index = s_buildScenes.FindIndex(s => s == wanted || System.IO.Path.GetFileNameWithoutExtension(s) == wanted);
+            if (index >= 0) { name = System.IO.Path.GetFileNameWithoutExtension(s_buildScenes[index]); return true; }
+            if (s_buildScenes.Count == 0) return true;
+            Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
+            return false;
+        }
+
+        internal static void ProcessPendingLoads()
+        {
+            while (s_pending.Count > 0)
+            {
+                var (name, index, mode, op) = s_pending[0];
+                if (op != null && !op.allowSceneActivation) { op.progress = 0.9f; return; }
+                s_pending.RemoveAt(0);
+                Load(name, index, mode);
+                op?.Complete();
+            }
+        }
+
+        static void Load(string name, int index, LoadSceneMode mode)
+        {
+            var scene = NewRecord(name, index);
+            if (mode == LoadSceneMode.Additive)
+            {
+                s_loaded.Add(scene);
+                Raise(sceneLoaded, new Scene(scene), mode);
+                return;
+            }
+            List<SceneRecord> old = s_loaded.ToList();
+            foreach (GameObject go in EngineLoop.s_gameObjects.ToArray())
+                if (!go.m_destroyed && go.m_transform.m_parent is null && old.Contains(go.m_scene)) go.DestroyTree();
+            foreach (SceneRecord r in old) r.loaded = false;
+            SceneRecord previous = s_activeScene;
+            s_loaded.Clear();
+            s_loaded.Add(scene);
+            s_activeScene = scene;
+            Time.LevelLoaded();
+            foreach (SceneRecord r in old) Raise(sceneUnloaded, new Scene(r));
+            Raise(activeSceneChanged, new Scene(previous), new Scene(scene));
+            Raise(sceneLoaded, new Scene(scene), mode);
+        }
+
+        // Each handler in turn; one that throws is logged and the others still run.
+        static void Raise(Delegate handlers, params object[] args)
+        {
+            if (handlers == null) return;
+            foreach (Delegate h in handlers.GetInvocationList())
+            {
+                try { h.DynamicInvoke(args); }
+                catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+            }
+        }
+
+        internal static void Reset()
+        {
+            sceneLoaded = null;
+            sceneUnloaded = null;
+            activeSceneChanged = null;
+            s_pending.Clear();
+            s_buildScenes.Clear();
+            s_loaded.Clear();
+            s_activeScene = NewRecord("", -1);
+            s_loaded.Add(s_activeScene);
+        }
+    }
+}
