@@ -44,6 +44,18 @@ public abstract class EngineTest : IDisposable
         return Make(name, position).AddComponent<T>();
     }
 
+    // As a scene loads: the inspector's values are set before Awake and OnEnable run.
+    protected static T Build<T>(string name, Action<T> setup, Vector3 position = default(Vector3)) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.position = position;
+        var c = go.AddComponent<T>();
+        setup?.Invoke(c);
+        go.SetActive(true);
+        return c;
+    }
+
     protected static GameObject Child(GameObject parent, string name, params Type[] components)
     {
         var go = new GameObject(name);
