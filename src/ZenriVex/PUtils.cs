@@ -14,7 +14,7 @@ namespace ZenriVex
         public static void CrossFadeAlphaImages(Image img, float from, float to, float duration)
         {
             img.canvasRenderer.SetAlpha(from);
-            img.CrossFadeAlpha(to, duration, true);
+            img.CrossFadeAlpha(to, duration, false);
         }
 
         public static void SetImageSize(this Transform tr, Vector2 size)
