@@ -64,7 +64,7 @@ public class Pathfinder2D : MonoBehaviour
         return FindClosestNode(pos).walkable;
     }
 
-    // A* over 8 neighbours (no cutting past a blocked corner); the node centres after the start, at the start's z. Empty when the end cell is blocked or unreachable.
+    // A* over 8 neighbours (no cutting past a blocked corner): the node centres between the start and end cells, then the end itself, at the start's z. Empty when the end cell is blocked or unreachable.
     internal List<Vector3> FindPath(Vector3 start, Vector3 end)
     {
         var m = Map;
@@ -80,7 +80,8 @@ public class Pathfinder2D : MonoBehaviour
             var n = open.Dequeue();
             if (n == to)
             {
-                for (; n != from; n = cameFrom[n]) path.Insert(0, new Vector3(n.xCoord, n.yCoord, start.z));
+                for (n = cameFrom.ContainsKey(to) ? cameFrom[to] : from; n != from; n = cameFrom[n]) path.Insert(0, new Vector3(n.xCoord, n.yCoord, start.z));
+                path.Add(new Vector3(end.x, end.y, start.z));
                 return path;
             }
             for (int dx = -1; dx <= 1; dx++)
