@@ -52,20 +52,15 @@ namespace RenleTra
             LookAt(go.transform, pos, damping, 0f);
         }
 
-        /// <summary>Mirrors the sprite on X and returns the new facing.</summary>
-        public static bool Flip(bool facingRight, GameObject sprite, bool flipRenderer)
+        /// <summary>Mirrors the sprite on X (on Y when vertical) and returns the new facing.</summary>
+        public static bool Flip(bool facingRight, GameObject sprite, bool vertical)
         {
-            if (flipRenderer)
-            {
-                SpriteRenderer sr = sprite.GetComponent<SpriteRenderer>();
-                sr.flipX = !sr.flipX;
-            }
+            Vector3 scale = sprite.transform.localScale;
+            if (vertical)
+                scale.y = -scale.y;
             else
-            {
-                Vector3 scale = sprite.transform.localScale;
                 scale.x = -scale.x;
-                sprite.transform.localScale = scale;
-            }
+            sprite.transform.localScale = scale;
             return !facingRight;
         }
 
