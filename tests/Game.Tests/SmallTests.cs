@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using IXRIRIO;
 using RenleTra;
+using RenleTra.Effects;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -124,13 +125,10 @@ public class SmallTests : EngineTest
     public void PManagerShowsCanvasKeepsItselfAndSpawnsHero()
     {
         PManager.instance = null;
-        var go = Make("GameSetting", new Vector3(3, 4, 0));
-        go.SetActive(false);
-        var pm = go.AddComponent<PManager>();
-        pm.canvas = Make<Canvas>("Canvas");
-        pm.canvas.gameObject.SetActive(false);
-        pm.heroPrefab = EngineLoop.NewPrefab("Hero");
-        go.SetActive(true);
+        var canvas = Make<Canvas>("Canvas");
+        canvas.gameObject.SetActive(false);
+        var pm = Build<PManager>("GameSetting", m => { m.canvas = canvas; m.heroPrefab = EngineLoop.NewPrefab("Hero"); }, new Vector3(3, 4, 0));
+        var go = pm.gameObject;
         Assert.True(pm.canvas.gameObject.activeSelf);
         Assert.Same(pm, PManager.instance);
         Assert.Equal(Vector3.zero, go.transform.position);
@@ -145,14 +143,8 @@ public class SmallTests : EngineTest
     public void PButtonSetsLabelAndSignalsOnPress()
     {
         var door = Receiver("Door");
-        var go = Make("Btn");
-        go.SetActive(false);
-        var pb = go.AddComponent<PButton>();
-        Child(go, "Label", typeof(Text));
-        pb.txt = "Open";
-        pb.runInAwake = true;
-        pb.recivers = Signals(door);
-        go.SetActive(true);
+        var pb = Build<PButton>("Btn", b => { Child(b.gameObject, "Label", typeof(Text)); b.txt = "Open"; b.runInAwake = true; b.recivers = Signals(door); });
+        var go = pb.gameObject;
         Assert.Equal("Open", go.GetComponentInChildren<Text>().text);
         pb.PressButton(7);
         Frames(1);
@@ -162,14 +154,12 @@ public class SmallTests : EngineTest
     [Fact]
     public void PMsgShowsTextThenDestroysItself()
     {
-        var go = Make("Msg");
-        go.SetActive(false);
-        var msg = go.AddComponent<PMsg>();
-        var text = Child(go, "Text", typeof(Text)).GetComponent<Text>();
-        msg.msg = "Saved";
-        msg.destroyTime = 1f;
-        msg.runInAwake = true;
-        go.SetActive(true);
+        Text text = null;
+        var go = Build<PMsg>("Msg", m =>
+        {
+            text = Child(m.gameObject, "Text", typeof(Text)).GetComponent<Text>();
+            m.msg = "Saved"; m.destroyTime = 1f; m.runInAwake = true;
+        }).gameObject;
         Assert.Equal("Saved", text.text);
         Seconds(0.9f);
         Assert.True(go != null);
@@ -445,11 +435,7 @@ public class SmallTests : EngineTest
     [Fact]
     public void AxisVariationOscillatesAroundItsStart()
     {
-        var av = Make<AxisVariation>("Float", new Vector3(1, 1, 0));
-        av.enabled = false;
-        av.amplitude = new Vector3(0, 2, 0);
-        av.speed = 2;
-        av.enabled = true;
+        var av = Build<AxisVariation>("Float", a => { a.amplitude = new Vector3(0, 2, 0); a.speed = 2; }, new Vector3(1, 1, 0));
         Frames(1);
         Assert.Equal(1f, av.transform.localPosition.y, 3);
         Frames(15);
@@ -516,13 +502,9 @@ public class SmallTests : EngineTest
     [Fact]
     public void RandomSpriteColorPicksFromItsList()
     {
-        var go = Make("Blob");
-        var sr = Sprite(go);
-        go.SetActive(false);
         var colors = new List<Color> { Color.red, Color.green };
-        go.AddComponent<RandomSpriteColor>().colors = colors;
-        go.SetActive(true);
-        Assert.Contains(sr.material.color, colors);
+        var rc = Build<RandomSpriteColor>("Blob", r => { Sprite(r.gameObject); r.colors = colors; });
+        Assert.Contains(rc.GetComponent<Renderer>().material.color, colors);
     }
 
     [Fact]
@@ -533,6 +515,54 @@ public class SmallTests : EngineTest
         Frames(3);
         NoErrors();
     }
+
+    [Fact]
+    public void ConstRotationSetsItsAnglesAndRunsTheAnimatorFor2s()
+    {
+        var fx = Build<ConstRotation>("Blood", c => Set(c, "angles", new Vector3(0, 0, 45)));
+        var anim = fx.gameObject.AddComponent<Animator>();
+        anim.enabled = false;
+        Frames(2);
+        Assert.Equal(45f, fx.transform.eulerAngles.z, 3);
+        Assert.True(anim.enabled);
+        Seconds(2.1f);
+        Assert.False(anim.enabled);
+        NoErrors();
+    }
+
+    [Fact]
+    public void ConstRotationSkipsCopiesThePoolMakesAhead()
+    {
+        TrashManRecycleBin.Allocated = true;
+        var fx = Build<ConstRotation>("Blood", c => Set(c, "angles", new Vector3(0, 0, 45)));
+        TrashManRecycleBin.Allocated = false;
+        Frames(2);
+        Assert.Equal(0f, fx.transform.eulerAngles.z);
+        NoErrors();
+    }
+
+    [Fact]
+    public void MoveAroundCircleOrbitsFromItsStartAndFollowsAMovingCentre()
+    {
+        var orbit = Build<MoveAroundCircle>("Moon", m => { m.rad = 2; m.speed = 1; m.useCorrection = true; }, new Vector3(0, 2, 0));
+        Seconds(1f);
+        Assert.True(Vector3.Distance(new Vector3(2 * Mathf.Sin(0.5f), 2 * Mathf.Cos(0.5f), 0), orbit.transform.position) < 0.01f);
+        orbit.dinamicCenter = Make("Planet", new Vector3(10, 0, 0)).transform;
+        Frames(1);
+        Assert.Equal(2f, Vector3.Distance(new Vector3(10, 0, 0), orbit.transform.position), 3);
+    }
+
+    [Fact]
+    public void TestBoundsChecksVisibilityWithoutErrors()
+    {
+        MainCamera();
+        Build<TestBounds>("Test", t => t.testObject = Make("Target", new Vector3(50, 0, 0)));
+        Frames(3);
+        NoErrors();
+    }
+
+    static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
 
     // ---- test / demo scripts ----
 
