@@ -114,7 +114,9 @@ public class SmallTests : EngineTest
         quit.GetComponent<Button>().onClick.Invoke();
         Assert.Equal(new[] { "Quit" }, ran);
         Assert.Equal(2, pressed);
-        Seconds(0.5f);
+        Seconds(0.2f);
+        Assert.InRange(panel.GetComponent<CanvasRenderer>().GetAlpha(), 0.2f, 0.8f);
+        Seconds(0.3f);
         Assert.True(panel == null && tooltip == null);
         Assert.False(menu.activeSelf);
         Assert.False(PMouseOver.IsOverUI());
