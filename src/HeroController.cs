@@ -828,7 +828,7 @@ public class HeroController : MonoBehaviour, IWoundAble
     /// HP are stored so that CheckEnterCar can restore that HP when this same car is re-entered. No
     /// car is left and false is returned when no exit spot exists.
     /// </summary>
-    private bool ExitCar()
+    public bool ExitCar()
     {
         Vector3 cPos = transform.position;
         
