@@ -346,6 +346,8 @@ public class HeroController : MonoBehaviour, IWoundAble
         // reset it.
         _canPress = true;
         StartCoroutine(ChekMarkTires());
+        GameEvents.onHeroShoot += OnHeroShoot;
+        GameEvents.onHeroEquip += OnHeroEquip;
     }
 
     protected virtual void InitInAwake() {}
@@ -366,9 +368,6 @@ public class HeroController : MonoBehaviour, IWoundAble
             _dualWieldController = GetComponent<DualWieldController>();
         FindHeroAnimator();
 
-        GameEvents.onHeroShoot += () => OnHeroShoot();
-        GameEvents.onHeroEquip += () => OnHeroEquip();
-
         if (CarSprite != null)
             _tireSlot = CarSprite.transform.FindChild("TireSlot");
         
@@ -381,8 +380,8 @@ public class HeroController : MonoBehaviour, IWoundAble
 
     void OnDisable()
     {
-        GameEvents.onHeroShoot -= () => OnHeroShoot();
-        GameEvents.onHeroEquip -= () => OnHeroEquip();
+        GameEvents.onHeroShoot -= OnHeroShoot;
+        GameEvents.onHeroEquip -= OnHeroEquip;
         StopAllCoroutines();
     }
 
