@@ -346,6 +346,8 @@ public class HeroController : MonoBehaviour, IWoundAble
         // reset it.
         _canPress = true;
         StartCoroutine(ChekMarkTires());
+        GameEvents.onHeroShoot += OnHeroShoot;
+        GameEvents.onHeroEquip += OnHeroEquip;
     }
 
     protected virtual void InitInAwake() {}
@@ -366,9 +368,6 @@ public class HeroController : MonoBehaviour, IWoundAble
             _dualWieldController = GetComponent<DualWieldController>();
         FindHeroAnimator();
 
-        GameEvents.onHeroShoot += () => OnHeroShoot();
-        GameEvents.onHeroEquip += () => OnHeroEquip();
-
         if (CarSprite != null)
             _tireSlot = CarSprite.transform.FindChild("TireSlot");
         
@@ -381,8 +380,8 @@ public class HeroController : MonoBehaviour, IWoundAble
 
     void OnDisable()
     {
-        GameEvents.onHeroShoot -= () => OnHeroShoot();
-        GameEvents.onHeroEquip -= () => OnHeroEquip();
+        GameEvents.onHeroShoot -= OnHeroShoot;
+        GameEvents.onHeroEquip -= OnHeroEquip;
         StopAllCoroutines();
     }
 
@@ -828,7 +827,7 @@ public class HeroController : MonoBehaviour, IWoundAble
     /// HP are stored so that CheckEnterCar can restore that HP when this same car is re-entered. No
     /// car is left and false is returned when no exit spot exists.
     /// </summary>
-    private bool ExitCar()
+    public bool ExitCar()
     {
         Vector3 cPos = transform.position;
         
