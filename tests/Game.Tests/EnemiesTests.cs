@@ -117,3 +117,14 @@ public class EnemiesTests : EngineTest
         Assert.True(border.GetComponent<PolygonCollider2D>() != null);
     }
 }
+
+public class EnemiesSceneTests : GameSceneTest
+{
+    [Fact]
+    public void BankSceneStarts()
+    {
+        var gm = Bank();
+        Assert.True(gm.Inited);
+        Assert.True(Errors.Count == 0, string.Join("\n", Logs.Where(l => !l.Contains("GetCurRageLevel")).Take(30)) + "\n----\n" + string.Join("\n", Errors.Distinct().Take(8)));
+    }
+}

@@ -1,0 +1,127 @@
+// A bank scene built as the game's scenes and prefabs hold it, for tests that need the GameManager
+// running: the settings asset, HUD prefab, hero, collections, enemy generator, TrashMan and path grid.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using RenleTra;
+using UnityEngine;
+using UnityEngine.UI;
+
+public abstract class GameSceneTest : EngineTest
+{
+    protected GlobalParams gp;
+    protected GameObject hero;
+
+    protected static T Asset<T>(Action<T> setup = null) where T : ScriptableObject
+    {
+        var a = ScriptableObject.CreateInstance<T>();
+        a.name = typeof(T).Name;
+        setup?.Invoke(a);
+        return a;
+    }
+
+    protected static void Set(object o, string field, object value) =>
+        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+
+    static RPGAttributeTable Table(float start) => Asset<RPGAttributeTable>(t => { Set(t, "startValue", start); Set(t, "stepValue", 0f); });
+
+    // A child at a slash path under root (made as needed), with the given components.
+    protected static GameObject At(GameObject root, string path, params Type[] components)
+    {
+        var tr = root.transform;
+        foreach (var part in path.Split('/'))
+            tr = tr.Find(part) ?? Child(tr.gameObject, part).transform;
+        foreach (var t in components) if (tr.GetComponent(t) == null) tr.gameObject.AddComponent(t);
+        return tr.gameObject;
+    }
+
+    static Slider Bar(GameObject root, string path)
+    {
+        var bar = At(root, path, typeof(RectTransform), typeof(Slider));
+        At(bar, "Frame", typeof(Image));
+        At(bar, "Background", typeof(Image));
+        At(bar, "Background/Fill Area/Fill", typeof(Image));
+        return bar.GetComponent<Slider>();
+    }
+
+    static HUD HudPrefab()
+    {
+        var hud = EngineLoop.NewPrefab("NewHUD");
+        foreach (var t in new[] { "bulletCountText", "dollarCountText", "rublCountText", "gameTime", "liveLevel", "HPText", "RText" })
+            At(hud, "HUDpanel/" + t, typeof(Text));
+        At(hud, "HUDpanel/GunImage", typeof(Image));
+        foreach (var b in new[] { "HealthBar", "AmmoBar", "RageBar", "MiniBossHealthBar", "HUDpanel/HeroLevelBar", "HUDpanel/AnarchyLevelBar", "ExchangePanel/ExchangeBar" }) Bar(hud, b);
+        At(hud, "MsgPanel/Text", typeof(Text));
+        At(hud, "MsgPanel", typeof(RectTransform), typeof(Image));
+        At(hud, "PausePanel");
+        At(hud, "DiePanel");
+        At(hud, "DieHeroImage", typeof(Image));
+        At(hud, "DamageImage", typeof(Image));
+        At(hud, "DebugPanel");
+        return hud.AddComponent<HUD>();
+    }
+
+    // The settings asset with what a bank scene reads; setup may change it before the scene starts.
+    protected GlobalParams Params(Action<GlobalParams> setup = null)
+    {
+        gp = Asset<GlobalParams>(g =>
+        {
+            g.newHudPrefab = HudPrefab();
+            g.gmDebugInfo = Asset<DebugInfo>();
+            g.heroWeaponUpgradeManagerPrefab = EngineLoop.NewPrefab("HeroWeaponUpgradeManager").AddComponent<HeroWeaponUpgradeManager>();
+            var bonus = EngineLoop.NewPrefab("BonusCanvas");
+            foreach (var p in new[] { "TalentsPanel", "HardGameEndScreen", "LevelEndScreen", "WeaponModsPanel" }) At(bonus, p, typeof(Image));
+            foreach (var p in new[] { "Text01", "Text02", "Text03" }) At(bonus, "LevelEndScreen/" + p, typeof(Text));
+            At(bonus, "LevelEndScreen/Button", typeof(Button));
+            bonus.AddComponent<Canvas>();
+            g.BonusCanvasManagerPrefab = bonus.AddComponent<BonusCanvasManager>();
+            g.heroDataPrefab = EngineLoop.NewPrefab("HeroData");
+            g.scenesData = Asset<ScenesData>(d => d.scenes = new[] { new ScenesData.SceneData { s_name = "Bank1", s_type = ScenesData.SceneData.SceneType.BANK } });
+            g.stagesDataV2 = Asset<StagesDataV2>(d => d.stages = new[] { new StagesDataV2.StageData { stageName = "Bank", location = "Bank1" } });
+            g.normalDifficultyOptions = Asset<DifficultyOptions>();
+            g.hpTable = Table(100); g.speedTable = Table(4); g.carHpTable = Table(50);
+            g.easyXpTable = Asset<LevelUpTable>(t => Set(t, "table", new[] { 0, 100, 200, 300 }));
+            var levels = EngineLoop.NewPrefab("BankLevels").AddComponent<LifeLevels>();
+            levels.levels = new List<LifeLevel> { new LifeLevel { lName = "calm", enemyInfos = new List<EnemySpawnInfo>() } };
+            g.BankEasyPrefab = levels;
+            g.talentsData2 = Asset<TalentsData2>(d => { d.talents = new BaseTalent[0]; d.pointLevels = new int[0]; });
+            g.weaponModsData = Asset<WeaponMods>(m => m.mods = new WeaponMods.WeaponMod[0]);
+            g.rageLevels = Asset<RageLevels>(r => r.levels = new RageLevels.RageLevel[0]);
+        });
+        setup?.Invoke(gp);
+        return gp;
+    }
+
+    // Builds the bank scene and steps until the GameManager reports it is initialised.
+    protected GameManager Bank(Action<GlobalParams> setup = null)
+    {
+        if (gp == null) Params(setup);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Bank1");
+        Singleton<GameSettings>.Instance.GlobalParams = gp;
+        GamerController.Session = new GamerSession();
+        GamerController.Statistics = new GamerStatistics();
+        StageManager.Reset();
+        var cam = Make("Main Camera", new Vector3(0, 0, -10), typeof(Camera), typeof(APCamera));
+        cam.tag = "MainCamera";
+
+        hero = new GameObject(gp.heroObjName);
+        hero.SetActive(false);
+        hero.tag = "Player";
+        var sprite = At(hero, "HeroSprite", typeof(SpriteRenderer));
+        At(sprite, "Legs", typeof(SpriteRenderer));
+        foreach (var t in new[] { typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(HeroHealth), typeof(Weapon), typeof(HeroController) }) hero.AddComponent(t);
+        hero.GetComponent<HeroController>().HeroSprite = sprite;
+        hero.SetActive(true);
+
+        Make("BulletCollection");
+        Make("EnemyCollection", default, typeof(EnemyCollection));
+        Make("PickupCollection");
+        Make("DespawnerCollection");
+        Make("EnemyGenerator", default, typeof(EnemyGenerator));
+        Make("TrashMan", default, typeof(TrashMan));
+        var gm = Build<GameManager>("GameManager", g => g.musicsHolders = new GameObject[0]);
+        for (int i = 0; i < 120 && !gm.Inited; i++) Frames(1);
+        return gm;
+    }
+}
