@@ -120,11 +120,67 @@ public class EnemiesTests : EngineTest
 
 public class EnemiesSceneTests : GameSceneTest
 {
-    [Fact]
-    public void BankSceneStarts()
+    static GameObject BulletPrefab()
     {
-        var gm = Bank();
-        Assert.True(gm.Inited);
-        Assert.True(Errors.Count == 0, string.Join("\n", Logs.Where(l => !l.Contains("GetCurRageLevel")).Take(30)) + "\n----\n" + string.Join("\n", Errors.Distinct().Take(8)));
+        var b = EngineLoop.NewPrefab("Bullet");
+        b.AddComponent<Rigidbody2D>();
+        b.AddComponent<CircleCollider2D>().isTrigger = true;
+        b.AddComponent<Bullet>();
+        return b;
+    }
+
+    static WeaponClass Gun(float fireRate = 2f) => Asset<WeaponClass>(w => { w.bulletPrefab = BulletPrefab(); w.fireRate = fireRate; w.speed = 10; w.damage = 3; });
+
+    // A dead body prefab whose LootTable drops the given pickups (chance %).
+    static GameObject Body(string name, params (GameObject pickup, float chance)[] loot)
+    {
+        var body = EngineLoop.NewPrefab(name);
+        body.AddComponent<SpriteRenderer>();
+        body.AddComponent<LootTable>().lootInfos = loot.Select(l => new LootInfo(l.pickup, l.chance)).ToList();
+        return body;
+    }
+
+    // An enemy prefab as the game's are made: body, collider, Enemy-kind component, its weapon and gun spot.
+    static T EnemyPrefab<T>(string name, System.Action<T> setup = null) where T : BaseEnemy
+    {
+        var go = EngineLoop.NewPrefab(name);
+        go.tag = "Enemy";
+        go.AddComponent<Rigidbody2D>();
+        go.AddComponent<BoxCollider2D>();
+        Child(go, "Gun", typeof(GunObject));
+        go.AddComponent<EnemyWeapon>().weaponClass = Gun();
+        var e = go.AddComponent<T>();
+        e.deadBodyPrefab = Body(name + "Dead");
+        e.lootInfos = new List<LootInfo>();
+        setup?.Invoke(e);
+        return e;
+    }
+
+    [Fact]
+    public void EnemyFiresAtTheHeroInRangeAndDiesIntoADeadBody()
+    {
+        Bank();
+        var prefab = EnemyPrefab<Enemy>("RiotCop", e => e.health = 10);
+        var enemy = TrashMan.SafeSpawn(prefab.gameObject, new Vector3(3, 0), Quaternion.Euler(0, 0, 180), 0).GetComponent<Enemy>();
+        var hp = GameManager.instance.GetHeroAttribute(ERPGAttributeType.HP);
+        Seconds(0.2f);
+        var bullet = Object.FindObjectsOfType<Bullet>().Single();
+        Assert.True(bullet.transform.parent == GameManager.instance.bulletCollection.transform);
+        Assert.True(bullet.GetComponent<Rigidbody2D>().velocity.x < -9f);
+        Seconds(0.3f);
+        Assert.Equal(hp.BaseValue - 3, hp.CurValue);
+
+        float rubles = Singleton<GameSettings>.Instance.heroRubles;
+        enemy.makeDamage(4, hero, hero.transform.position);
+        Assert.Equal(6f, enemy.GetCurHP());
+        enemy.makeDamage(6, hero, hero.transform.position);
+        Frames(1);
+        Assert.False(enemy.gameObject.activeInHierarchy);
+        Assert.Equal(rubles + gp.rewardForEnemy, Singleton<GameSettings>.Instance.heroRubles);
+        var body = GameManager.instance.enemyCollection.transform.Find("RiotCopDead(Clone)");
+        Assert.NotNull(body);
+        Assert.Equal(new Vector3(3, 0), body.position);
+        Assert.Equal(1, GamerController.Statistics.GetTotalKills());
+        NoErrors();
     }
 }

@@ -17,8 +17,27 @@ public abstract class GameSceneTest : EngineTest
     {
         var a = ScriptableObject.CreateInstance<T>();
         a.name = typeof(T).Name;
+        Serialized(a, 0);
         setup?.Invoke(a);
         return a;
+    }
+
+    // As Unity's serializer leaves an asset: serializable class fields, arrays and lists are never null.
+    static void Serialized(object o, int depth)
+    {
+        if (depth > 3) return;
+        foreach (var f in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            var t = f.FieldType;
+            if (f.GetValue(o) != null || typeof(UnityEngine.Object).IsAssignableFrom(t) || t == typeof(string) || t.IsValueType) continue;
+            if (f.IsPrivate && f.GetCustomAttribute<SerializeField>() == null) continue;
+            object v = t.IsArray ? Array.CreateInstance(t.GetElementType(), 0)
+                : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(t)
+                : t.IsSerializable && t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : null;
+            if (v == null) continue;
+            f.SetValue(o, v);
+            if (!t.IsArray && !t.IsGenericType) Serialized(v, depth + 1);
+        }
     }
 
     protected static void Set(object o, string field, object value) =>
@@ -70,6 +89,7 @@ public abstract class GameSceneTest : EngineTest
             g.newHudPrefab = HudPrefab();
             g.gmDebugInfo = Asset<DebugInfo>();
             g.heroWeaponUpgradeManagerPrefab = EngineLoop.NewPrefab("HeroWeaponUpgradeManager").AddComponent<HeroWeaponUpgradeManager>();
+            g.heroWeaponUpgradeManagerPrefab.upgradeSequence = new List<WeaponClass> { Asset<WeaponClass>() };
             var bonus = EngineLoop.NewPrefab("BonusCanvas");
             foreach (var p in new[] { "TalentsPanel", "HardGameEndScreen", "LevelEndScreen", "WeaponModsPanel" }) At(bonus, p, typeof(Image));
             foreach (var p in new[] { "Text01", "Text02", "Text03" }) At(bonus, "LevelEndScreen/" + p, typeof(Text));
@@ -88,6 +108,7 @@ public abstract class GameSceneTest : EngineTest
             g.talentsData2 = Asset<TalentsData2>(d => { d.talents = new BaseTalent[0]; d.pointLevels = new int[0]; });
             g.weaponModsData = Asset<WeaponMods>(m => m.mods = new WeaponMods.WeaponMod[0]);
             g.rageLevels = Asset<RageLevels>(r => r.levels = new RageLevels.RageLevel[0]);
+            g.easyLevelKoefs = g.hardcoreLevelKoefs = new GlobalParams.LevelKoef { maxEnemiesKoef = 1, respTimeKoef = 1, idleTimeKoef = 1, durationKoef = 1, hpKoef = 1, damageKoef = 1, enemyDamageKoef = 1, enemyFireRateKoef = 1 };
         });
         setup?.Invoke(gp);
         return gp;
@@ -102,6 +123,7 @@ public abstract class GameSceneTest : EngineTest
         GamerController.Session = new GamerSession();
         GamerController.Statistics = new GamerStatistics();
         StageManager.Reset();
+        Singleton<LocalizManager>.Instance.LoadData();
         var cam = Make("Main Camera", new Vector3(0, 0, -10), typeof(Camera), typeof(APCamera));
         cam.tag = "MainCamera";
 
@@ -120,6 +142,11 @@ public abstract class GameSceneTest : EngineTest
         Make("DespawnerCollection");
         Make("EnemyGenerator", default, typeof(EnemyGenerator));
         Make("TrashMan", default, typeof(TrashMan));
+        Make("SoundManager", default, typeof(SoundManager));
+        var grid = Make("Pathfinder", default, typeof(Pathfinder2D), typeof(PathAdapter));
+        grid.GetComponent<Pathfinder2D>().MapStartPosition = new Vector2(-20, -20);
+        grid.GetComponent<Pathfinder2D>().MapEndPosition = new Vector2(20, 20);
+        grid.GetComponent<PathAdapter>().pathfinder = grid.GetComponent<Pathfinder2D>();
         var gm = Build<GameManager>("GameManager", g => g.musicsHolders = new GameObject[0]);
         for (int i = 0; i < 120 && !gm.Inited; i++) Frames(1);
         return gm;
