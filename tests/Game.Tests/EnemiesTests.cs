@@ -183,4 +183,128 @@ public class EnemiesSceneTests : GameSceneTest
         Assert.Equal(1, GamerController.Statistics.GetTotalKills());
         NoErrors();
     }
+
+    static GameObject Pickup(string name, string tag = "Untagged")
+    {
+        var p = EngineLoop.NewPrefab(name);
+        p.tag = tag;
+        p.AddComponent<SpriteRenderer>();
+        return p;
+    }
+
+    static Sprite NewSprite(string name)
+    {
+        var sprite = Sprite.Create(new Texture2D(16, 16), new Rect(0, 0, 16, 16), new Vector2(8, 8));
+        sprite.name = name;
+        return sprite;
+    }
+
+    static T Spawn<T>(T prefab, Vector3 pos) where T : Component => TrashMan.SafeSpawn(prefab.gameObject, pos, Quaternion.identity, 0).GetComponent<T>();
+
+    static ObjectWithHP Crate(string name, float health = 5) => EnemyPrefab<ObjectWithHP>(name, o => o.health = health);
+
+    static Enemy Foe(string name, float health = 5) => EnemyPrefab<Enemy>(name, e => e.health = health);
+
+    [Fact]
+    public void KilledEnemiesAreCountedByNameAndRewardExp()
+    {
+        Bank();
+        int exp = GamerController.Session.Exp;
+        foreach (var name in new[] { "RiotCop", "PoliceCar", "BBSaucer", "TurretA" })
+        {
+            var o = Spawn(Foe(name), new Vector3(2, 2));
+            o.expReward = 7;
+            o.makeDamage(5, hero, hero.transform.position);
+        }
+        Frames(2);
+        var stats = Singleton<FenvoLio.SOAStatsAchivesManager>.Instance.GetStatsInfo();
+        foreach (var line in new[] { "KillEnemy: 1", "DestroyCar: 1", "KillUFO: 1", "DestroyTurret: 1", "KillAlien: 0" }) Assert.Contains(line, stats);
+        Assert.Equal(4, GamerController.Statistics.GetTotalKills());
+        Assert.Equal(exp + 28, GamerController.Session.Exp);
+        NoErrors();
+    }
+
+    [Fact]
+    public void DeadBodyIsPushedFromTheHitThenSettlesAndCarriesTheEnemysLoot()
+    {
+        Bank(g => { g.deadBodyMass = 1; g.deadBodyDrag = 0; g.deadBodyDelayStopMoving = 0.5f; });
+        var medkit = Pickup("Medkit");
+        var enemy = Spawn(EnemyPrefab<Enemy>("RiotCop", e => { e.health = 1; e.lootInfos.Add(new LootInfo(medkit, 100)); }), new Vector3(3, 0));
+        Frames(2);
+        enemy.makeDamage(1, hero, Vector3.zero, 50);
+        var body = GameManager.instance.enemyCollection.transform.Find("RiotCopDead(Clone)").gameObject;
+        var rb = body.GetComponent<Rigidbody2D>();
+        Seconds(0.2f);
+        Assert.True(rb.velocity.x > 2f && body.transform.position.x > 3.2f);
+        Seconds(0.4f);
+        Assert.Equal(Vector2.zero, rb.velocity);
+        Assert.True(rb.isKinematic);
+        Assert.False(body.GetComponent<Collider2D>().enabled);
+        var drop = GameManager.instance.pickupCollection.transform.Cast<Transform>().Single();
+        Assert.Equal("Medkit(Clone)", drop.name);
+        Assert.Empty(body.GetComponent<LootTable>().lootInfos);
+        NoErrors();
+    }
+
+    [Fact]
+    public void LootTableRollsEachEntryAroundTheBodyAndPutsUniqueDropsAtTheSetSpot()
+    {
+        Bank();
+        var gold = Pickup("GoldBar", "UniqueDrop");
+        var body = Body("VaultDead", (Pickup("Medkit"), 100), (Pickup("Ammo"), 0), (gold, 100));
+        Singleton<GameSettings>.Instance.uniqueDropPosition = new Vector3(5, 5);
+        var at = new Vector3(-2, 1);
+        TrashMan.SafeSpawn(body, at, Quaternion.identity, 0);
+        Frames(3);
+        var drops = GameManager.instance.pickupCollection.transform.Cast<Transform>().ToDictionary(t => t.name);
+        Assert.Equal(new[] { "GoldBar(Clone)", "Medkit(Clone)" }, drops.Keys.OrderBy(k => k));
+        Assert.Equal(1f, Vector3.Distance(drops["Medkit(Clone)"].position, at), 3);
+        Assert.Equal(new Vector3(5, 5), drops["GoldBar(Clone)"].position);
+        NoErrors();
+    }
+
+    [Fact]
+    public void HitEnemyIsTintedAndItsDamageStateShown()
+    {
+        Bank(g => g.showMakeDamage = true);
+        Sprite whole = NewSprite("kiosk"), broken = NewSprite("kiosk_broken");
+        var prefab = Foe("Kiosk", 10);
+        var img = Child(prefab.gameObject, "img");
+        var sr = img.AddComponent<SpriteRenderer>();
+        sr.sprite = whole;
+        sr.color = new Color(0.5f, 0.5f, 0.5f, 1);
+        img.AddComponent<DamagedImage>().states = new[] { new DamagedImage.DamageState { hpPercent = 50, sprite = broken }, new DamagedImage.DamageState { hpPercent = 100 } };
+        var kiosk = Spawn(prefab, new Vector3(2, 0));
+        var look = kiosk.GetComponentInChildren<SpriteRenderer>();
+        Frames(1);
+        kiosk.makeDamage(6, hero, hero.transform.position);
+        Assert.Same(broken, look.sprite);
+        Seconds(0.22f);
+        Assert.Equal(gp.EnemyDmgTintEffect.tintColor, look.color);
+        Seconds(0.25f);
+        Assert.Equal(new Color(0.5f, 0.5f, 0.5f, 1), look.color);
+        NoErrors();
+    }
+
+    [Fact]
+    public void ObjectWithHPDetonatesAndIsReleasedWhenItsHPRunsOut()
+    {
+        Bank();
+        var blast = BulletPrefab().GetComponent<Bullet>();
+        var prefab = Crate("GasTank", 4);
+        prefab.useDetonateBulletPrefab = true;
+        prefab.detonateBulletPrefab = blast;
+        var tank = Spawn(prefab, new Vector3(-3, 2));
+        Frames(1);
+        tank.makeDamage(3, hero, hero.transform.position);
+        Assert.True(tank.gameObject.activeSelf);
+        tank.makeDamage(3, hero, hero.transform.position);
+        Assert.False(tank.gameObject.activeSelf);
+        Assert.Equal(new Vector3(-3, 2), Object.FindObjectsOfType<Bullet>().Single().transform.position);
+        Assert.NotNull(GameManager.instance.enemyCollection.transform.Find("GasTankDead(Clone)"));
+        var again = Spawn(prefab, new Vector3(1, 1));
+        Assert.Same(tank, again);
+        Assert.Equal(4f, again.GetCurHP());
+        NoErrors();
+    }
 }

@@ -97,6 +97,10 @@ public abstract class GameSceneTest : EngineTest
             bonus.AddComponent<Canvas>();
             g.BonusCanvasManagerPrefab = bonus.AddComponent<BonusCanvasManager>();
             g.heroDataPrefab = EngineLoop.NewPrefab("HeroData");
+            g.msgPanelPrefab = EngineLoop.NewPrefab("MsgPanel");
+            At(g.msgPanelPrefab, "Text", typeof(Text));
+            g.msgPanelPrefab.AddComponent<RectTransform>();
+            g.msgPanelPrefab.AddComponent<Image>();
             g.scenesData = Asset<ScenesData>(d => d.scenes = new[] { new ScenesData.SceneData { s_name = "Bank1", s_type = ScenesData.SceneData.SceneType.BANK } });
             g.stagesDataV2 = Asset<StagesDataV2>(d => d.stages = new[] { new StagesDataV2.StageData { stageName = "Bank", location = "Bank1" } });
             g.normalDifficultyOptions = Asset<DifficultyOptions>();
