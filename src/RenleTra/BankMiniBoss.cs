@@ -29,11 +29,11 @@ public class BankMiniBoss : Boss {
 
         base.makeDamage(damage, who, sourceImpulse, impulse, crit);
 
-        // The game is paused first, then OnDead runs, then the death event is published.
+        // Boss.makeDamage has already run OnDead; the game is paused, then the death event is
+        // published.
         if (IsEnemyDead())
         {
             Singleton<GameSettings>.Instance.SetPause(true);
-            OnDead();
             SceneEvents.PublishOnMinibossDeaded();
         }
     }

@@ -85,13 +85,10 @@ namespace RenleTra
 
         public override void makeDamage(float damage, GameObject who, Vector3 sourceImpulse, float impulse = 0.0f, bool crit = false)
         {
-            // _health is reduced here before base.makeDamage is called, so the sprite check sees
-            // the post-hit value.
-            _health -= damage;
-
+            // The sprite check uses the post-hit value; base.makeDamage then applies the hit.
             // For example, 40 of 100 hp gives 40, which is below the default 50 and shows
             // damagedSprite.
-            float percent = (_health / health)* 100.0f;
+            float percent = ((_health - damage) / health)* 100.0f;
             if (percent < percentForDamagedState )
             {
                 ChangeSprite(damagedSprite);

@@ -43,13 +43,11 @@ namespace RenleTra
 
         public override void makeDamage(float damage, GameObject who, Vector3 sourceImpulse, float impulse = 0, bool crit = false)
         {
-            // Hits are ignored once the turret or the hero is dead, so OnDead runs only on the hit
-            // that kills.
+            // Hits are ignored once the turret or the hero is dead; Boss.makeDamage runs OnDead on
+            // the hit that kills.
             if (IsEnemyDead()) return;
             if (GameManager.instance.GetHeroHealth().IsDead) return;
             base.makeDamage(damage, who, sourceImpulse, impulse, crit);
-            if (IsEnemyDead())
-                OnDead();
         }
 
         public override bool GetCanAttack()

@@ -307,4 +307,184 @@ public class EnemiesSceneTests : GameSceneTest
         Assert.Equal(4f, again.GetCurHP());
         NoErrors();
     }
+
+    // A boss prefab: two gun slots (BossWeapon added by Awake), a body, and its phases.
+    static T BossPrefab<T>(string name, float hp, params AttackTurn[] attacks) where T : Boss
+    {
+        var go = EngineLoop.NewPrefab(name);
+        go.tag = "Enemy";
+        go.AddComponent<Rigidbody2D>().isKinematic = true;
+        go.AddComponent<BoxCollider2D>();
+        var boss = go.AddComponent<T>();
+        boss.gun1 = Child(go, "Gun1").transform;
+        boss.gun2 = Child(go, "Gun2").transform;
+        boss.baseHealth = hp;
+        boss.attacks = attacks.ToList();
+        boss.deadBodyPrefab = Body(name + "Dead");
+        boss.lootInfos = new List<LootInfo>();
+        return boss;
+    }
+
+    static AttackTurn Phase(WeaponClass w, AttackTurn.NextAttackConditionType until, float value) =>
+        new AttackTurn { easy_weapon1 = w, easy_weapon2 = w, condition = until, conditionValue = value };
+
+    [Fact]
+    public void BossRunsItsPhasesFiringLeadAimedShotsAndShowsItsBar()
+    {
+        Bank(g => g.smartHPBar = false);
+        WeaponClass pistol = Gun(1), rifle = Gun(4);
+        var boss = Spawn(BossPrefab<Boss>("Boss", 200, Phase(pistol, AttackTurn.NextAttackConditionType.END_DURATION, 0.5f),
+            Phase(rifle, AttackTurn.NextAttackConditionType.INFINITY, 0)), new Vector3(0, 4));
+        var bar = GameManager.instance.FindHudSlider("MiniBossHealthBar");
+        boss.health.SetValueBar(bar);
+        boss.SetCanAttack(true);
+        hero.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+        Seconds(0.3f);
+        var w1 = boss.gun1.GetComponent<BossWeapon>();
+        Assert.Same(pistol, w1.CurrentWeapon);
+        Assert.Equal(Vector2.zero, w1.smartPos);
+        Assert.Equal(2, Object.FindObjectsOfType<Bullet>().Length);
+        Assert.True(Object.FindObjectsOfType<Bullet>().All(b => b.GetComponent<Rigidbody2D>().velocity.y < -9f));
+        Seconds(0.4f);
+        Assert.Same(rifle, w1.CurrentWeapon);
+        Assert.True(bar.gameObject.activeSelf);
+        Assert.Equal(200f, bar.maxValue);
+        Assert.Equal(200f, bar.value);
+        NoErrors();
+    }
+
+    [Fact]
+    public void BossDiesIntoABodyAndAnnouncesItsDeath()
+    {
+        Bank();
+        var boss = Spawn(BossPrefab<Boss>("Boss", 50), new Vector3(0, 4));
+        boss.health.SetValueBar(GameManager.instance.FindHudSlider("MiniBossHealthBar"));
+        GameObject announced = null;
+        SceneEvents.instance.onBossDeaded += go => announced = go;
+        Frames(2);
+        boss.makeDamage(30, hero, hero.transform.position);
+        Assert.Equal(20f, boss.GetCurHP());
+        boss.makeDamage(30, hero, hero.transform.position);
+        boss.makeDamage(30, hero, hero.transform.position);
+        Assert.Same(boss.gameObject, announced);
+        Assert.False(boss.gameObject.activeSelf);
+        Assert.False(boss.health.GetValueBar().gameObject.activeSelf);
+        Assert.NotNull(GameManager.instance.enemyCollection.transform.Find("BossDead(Clone)"));
+        Assert.Equal(1, GamerController.Statistics.GetTotalKills());
+        NoErrors();
+    }
+
+    [Fact]
+    public void BossBodyAnnouncesItsLootDropTwice()
+    {
+        Bank();
+        var body = EngineLoop.NewPrefab("BossDead");
+        body.AddComponent<BossLootTable>().lootInfos = new List<LootInfo>();
+        var drops = new List<GameObject>();
+        SceneEvents.instance.onBossDropLoot += drops.Add;
+        var spawned = TrashMan.SafeSpawn(body, new Vector3(1, 1), Quaternion.identity, 0);
+        Assert.Same(spawned, BossLootTable.deadBodyBoss);
+        Seconds(0.15f);
+        Assert.Single(drops);
+        Seconds(0.3f);
+        Assert.Equal(new[] { spawned, spawned }, drops);
+        NoErrors();
+    }
+
+    [Fact]
+    public void BankMiniBossDeathPausesTheGameAndRaisesTheMiniBossEvent()
+    {
+        Bank();
+        var mb = Spawn(BossPrefab<BankMiniBoss>("MBLv1", 40), new Vector3(3, 3));
+        int events = 0, exp = GamerController.Session.Exp;
+        SceneEvents.instance.onMiniBossDeaded += () => events++;
+        Frames(2);
+        mb.makeDamage(40, hero, hero.transform.position);
+        Assert.True(Singleton<GameSettings>.Instance.IsPause);
+        Assert.Equal(1, events);
+        Assert.Equal(exp + mb.expReward, GamerController.Session.Exp);
+        Assert.Contains("KillMiniboss: 1", Singleton<FenvoLio.SOAStatsAchivesManager>.Instance.GetStatsInfo());
+        NoErrors();
+    }
+
+    [Fact]
+    public void BankMiniBossTakesNoDamageOnceTheHeroIsDead()
+    {
+        Bank();
+        var mb = Spawn(BossPrefab<BankMiniBoss>("MBLv1", 40), new Vector3(3, 3));
+        Frames(2);
+        hero.GetComponent<HeroHealth>().MakeHeroDmg(1000);
+        mb.makeDamage(40, hero, hero.transform.position);
+        Assert.Equal(40f, mb.GetCurHP());
+    }
+
+    [Fact]
+    public void MiniBossSpawnerPutsTheStagesMiniBossAtTheBankSpotWithTheHudBar()
+    {
+        Bank();
+        var prefab = BossPrefab<BankMiniBoss>("MBLv1", 40);
+        prefab.gameObject.AddComponent<TurnToTarget>();
+        gp.stagesDataV2.stages[0].bossPrefab = prefab;
+        var spawner = Make<MiniBossSpawner>("MiniBossSpawner");
+        spawner.bankScene1Position = new Vector2(6, -2);
+        spawner.bankScene2Position = new Vector2(-6, 2);
+        Seconds(0.4f);
+        Assert.Empty(Object.FindObjectsOfType<BankMiniBoss>());
+        Seconds(0.2f);
+        var mb = Object.FindObjectsOfType<BankMiniBoss>().Single();
+        Assert.Equal(new Vector3(6, -2), mb.transform.position);
+        Assert.Same(GameManager.instance.FindHudSlider("MiniBossHealthBar"), mb.health.GetValueBar());
+        Assert.Same(hero.transform, mb.GetComponent<TurnToTarget>().target);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TurretAimsAtTheHeroAndFiresOnlyWithinRange()
+    {
+        Bank(g => g.smartHPBar = false);
+        var prefab = BossPrefab<Turret>("Turret", 30, Phase(Gun(2), AttackTurn.NextAttackConditionType.INFINITY, 0));
+        var rotate = Child(prefab.gameObject, "RotatePart", typeof(TurnToTarget));
+        Child(rotate, "Human");
+        prefab.barName = "MiniBossHealthBar";
+        prefab.attackRange = 5;
+        var turret = Spawn(prefab, new Vector3(0, 3));
+        turret.SetCanAttack(true);
+        Seconds(1f);
+        Assert.Same(hero.transform, turret.GetComponentInChildren<TurnToTarget>().target);
+        Assert.True(Vector3.Angle(turret.transform.Find("RotatePart").right, Vector3.down) < 5f);
+        Assert.NotNull(turret.health.GetValueBar());
+        var hp = GameManager.instance.GetHeroAttribute(ERPGAttributeType.HP);
+        Assert.True(hp.CurValue < hp.BaseValue);
+        hero.transform.position = new Vector3(8, 3);
+        Seconds(0.5f);
+        float hpFar = hp.CurValue;
+        Seconds(1f);
+        Assert.Equal(hpFar, hp.CurValue);
+        turret.makeDamage(30, hero, hero.transform.position);
+        Assert.Equal(1, GamerController.Statistics.GetTotalKills());
+        NoErrors();
+    }
+
+    [Fact]
+    public void EnemyCarRamsTheHeroAndShowsItsDamagedSprite()
+    {
+        Bank(g => g.enemyCarDamage = 7);
+        Sprite clean = NewSprite("car"), dented = NewSprite("car_dented");
+        var prefab = EnemyPrefab<EnemyCar>("EnemyCar", c => { c.health = 10; c.damagedSprite = dented; });
+        Child(prefab.gameObject, "img").AddComponent<SpriteRenderer>().sprite = clean;
+        var car = Spawn(prefab, new Vector3(0.8f, 0));
+        var look = car.transform.Find("img").GetComponent<SpriteRenderer>();
+        var hp = GameManager.instance.GetHeroAttribute(ERPGAttributeType.HP);
+        Frames(3);
+        Assert.Equal(hp.BaseValue - 7, hp.CurValue);
+        car.makeDamage(4, hero, hero.transform.position);
+        Assert.Same(clean, look.sprite);
+        car.makeDamage(2, hero, hero.transform.position);
+        Assert.Equal(4f, car.GetCurHP());
+        Assert.Same(dented, look.sprite);
+        car.makeDamage(4, hero, hero.transform.position);
+        Assert.Same(car, Spawn(prefab, new Vector3(9, 9)));
+        Assert.Same(clean, look.sprite);
+        NoErrors();
+    }
 }

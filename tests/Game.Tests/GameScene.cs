@@ -109,7 +109,7 @@ public abstract class GameSceneTest : EngineTest
             var levels = EngineLoop.NewPrefab("BankLevels").AddComponent<LifeLevels>();
             levels.levels = new List<LifeLevel> { new LifeLevel { lName = "calm", enemyInfos = new List<EnemySpawnInfo>() } };
             g.BankEasyPrefab = levels;
-            g.talentsData2 = Asset<TalentsData2>(d => { d.talents = new BaseTalent[0]; d.pointLevels = new int[0]; });
+            g.talentsData2 = Asset<TalentsData2>(d => { d.talents = new BaseTalent[] { Asset<KarateTalent>() }; d.pointLevels = new int[0]; });
             g.weaponModsData = Asset<WeaponMods>(m => m.mods = new WeaponMods.WeaponMod[0]);
             g.rageLevels = Asset<RageLevels>(r => r.levels = new RageLevels.RageLevel[0]);
             g.easyLevelKoefs = g.hardcoreLevelKoefs = new GlobalParams.LevelKoef { maxEnemiesKoef = 1, respTimeKoef = 1, idleTimeKoef = 1, durationKoef = 1, hpKoef = 1, damageKoef = 1, enemyDamageKoef = 1, enemyFireRateKoef = 1 };
@@ -145,7 +145,8 @@ public abstract class GameSceneTest : EngineTest
         Make("PickupCollection");
         Make("DespawnerCollection");
         Make("EnemyGenerator", default, typeof(EnemyGenerator));
-        Make("TrashMan", default, typeof(TrashMan));
+        Build<TrashMan>("TrashMan", t => t.recycleBinCollection = new[] { "BulletHole", "SplashHole" }
+            .Select(n => new TrashManRecycleBin { prefab = EngineLoop.NewPrefab(n), instancesToPreallocate = 2 }).ToList());
         Make("SoundManager", default, typeof(SoundManager));
         var grid = Make("Pathfinder", default, typeof(Pathfinder2D), typeof(PathAdapter));
         grid.GetComponent<Pathfinder2D>().MapStartPosition = new Vector2(-20, -20);
