@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RenleTra;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Jobs of the "stubs" area: the distribution test scripts, the path-following AIs and the path grid checks.
@@ -22,11 +24,48 @@ public class OutsideTests : EngineTest
         return bars.Where(b => b.Key >= from && b.Key <= to).Sum(b => b.Value);
     }
 
-    // A walled map: the pathfinder over (-6,-6)..(6,6) and solid wall boxes (no rigidbody).
+    // A walled map: the pathfinder over (-10,-6)..(10,6) and solid wall boxes (no rigidbody).
     static Pathfinder2D Map(params Rect[] walls)
     {
         foreach (var w in walls) Make<BoxCollider2D>("Wall", w.center).size = w.size;
-        return Build<Pathfinder2D>("Pathfinder", p => { p.MapStartPosition = new Vector2(-6, -6); p.MapEndPosition = new Vector2(6, 6); });
+        return Build<Pathfinder2D>("Pathfinder", p => { p.MapStartPosition = new Vector2(-10, -6); p.MapEndPosition = new Vector2(10, 6); });
+    }
+
+    // The settings asset with the attribute tables a new session reads; a new (normal difficulty) session.
+    static void Settings()
+    {
+        var gp = ScriptableObject.CreateInstance<GlobalParams>();
+        gp.hpTable = gp.speedTable = gp.carHpTable = ScriptableObject.CreateInstance<RPGAttributeTable>();
+        Singleton<GameSettings>.Instance.GlobalParams = gp;
+        GamerController.Session = new GamerSession();
+    }
+
+    // The scene's GameManager (not started) holding the hero, and an enemy prefab with its AI. The Enemy's own combat
+    // (weapon, attacks) is switched off: the chase reads only its animation speed and attack flag.
+    static GameObject Hunter<T>(Vector3 heroAt, Action<T> setup) where T : Component
+    {
+        Settings();
+        var gm = new GameObject("GameManager");
+        gm.SetActive(false);
+        GameManager.instance = gm.AddComponent<GameManager>();
+        GameManager.instance.hero = Make("Hero", heroAt);
+        var prefab = EngineLoop.NewPrefab("Enemy");
+        prefab.AddComponent<Rigidbody2D>().drag = 10;
+        prefab.AddComponent<Enemy>().enabled = false;
+        setup(prefab.AddComponent<T>());
+        return prefab;
+    }
+
+    // True when the body crosses the wall box (-0.5..0.5, -2..2) in any frame of the given time.
+    static bool CrossesWall(Transform body, float seconds)
+    {
+        bool hit = false;
+        for (int i = 0; i < seconds * 60; i++)
+        {
+            Frames(1);
+            hit |= Mathf.Abs(body.position.x) < 0.5f && Mathf.Abs(body.position.y) < 2f;
+        }
+        return hit;
     }
 
     [Fact]
@@ -79,8 +118,8 @@ public class OutsideTests : EngineTest
         Assert.False(adapter.canSpawn(new Vector2(2, 0)));
         Assert.True(adapter.canSpawn(new Vector2(-2, 0)));  // bodies with a rigidbody move: not obstacles
         Assert.True(adapter.canSpawn(new Vector2(-3, 0)));  // triggers are not obstacles
-        Assert.True(adapter.canSpawn(new Vector2(6, 6)));
-        Assert.False(adapter.canSpawn(new Vector2(6.5f, 0)));
+        Assert.True(adapter.canSpawn(new Vector2(10, 6)));
+        Assert.False(adapter.canSpawn(new Vector2(10.5f, 0)));
     }
 
     [Fact]
@@ -110,5 +149,60 @@ public class OutsideTests : EngineTest
         Seconds(2);
         Assert.Empty(ai.Path);
         Assert.Equal(new Vector3(-4, 0), ai.transform.position);
+    }
+
+    [Fact]
+    public void SimpleAI2D_from_the_pool_chases_then_paths_around_a_wall_to_the_hero()
+    {
+        Map(new Rect(-0.5f, -2, 1, 4));
+        var prefab = Hunter<SimpleAI2D>(new Vector3(4, 0), ai => { ai.Speed = 1; ai.SearchPerSecond = 2; });
+        // The pool makes the enemy ahead of use; its spawn re-enables it, which starts the 3 s direct chase, then the search.
+        var enemy = TrashMan.SafeSpawn(prefab, new Vector3(-9, 0), Quaternion.identity, 1);
+        var ai = enemy.GetComponent<SimpleAI2D>();
+        Seconds(2.9f);
+        Assert.InRange(enemy.transform.position.x, -6.2f, -6f);
+        Assert.True(ai.IsDisabledAI());
+
+        Assert.False(CrossesWall(enemy.transform, 14));
+        Assert.True(Vector3.Distance(enemy.transform.position, new Vector3(4, 0)) < 0.5f);
+        NoErrors();
+    }
+
+    [Fact]
+    public void SniperAI_paths_to_the_hero_and_stops_in_attack_range()
+    {
+        Map(new Rect(-0.5f, -2, 1, 4));
+        var prefab = Hunter<SniperAI>(new Vector3(4, 0), ai => { ai.Speed = 1.5f; ai.notUseTrashman = true; });
+        prefab.GetComponent<Enemy>().attackRange = 3;
+        var sniper = UnityEngine.Object.Instantiate(prefab, new Vector3(-9, 0), Quaternion.identity);
+
+        Assert.False(CrossesWall(sniper.transform, 14));
+        float dist = Vector3.Distance(sniper.transform.position, new Vector3(4, 0));
+        Assert.InRange(dist, 2.5f, 3f);
+        Seconds(1);
+        Assert.Equal(dist, Vector3.Distance(sniper.transform.position, new Vector3(4, 0)), 1);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TestJoystck_turns_toward_the_stick_and_writes_the_pressed_button()
+    {
+        Settings();
+        var panel = Make("Panel");
+        Child(panel, "Toggle", typeof(Toggle)).GetComponent<Toggle>().isOn = true;
+        var field = Child(panel, "Field", typeof(InputField)).GetComponent<InputField>();
+        var cursor = Make("Cursor");
+        var tester = Build<TestJoystck>("Tester", t => { t.cursor = cursor.transform; t.btnPanels = new[] { panel }; t.rotateType = TestJoystck.RotateType.CURSOR; });
+        tester.ClickSelectButton(0);
+        Input.SetAxis(JoystickManager.rhAxesName, 1);
+        Frames(30);
+        Assert.Equal(1f, cursor.transform.position.magnitude, 3);
+        Assert.Equal(90f, tester.transform.eulerAngles.z, 1);  // cursor at (1,0)
+
+        Input.SetKey(KeyCode.JoystickButton3, true);
+        Frames(1);
+        Assert.Equal("JoystickButton3", field.text);
+        Assert.Contains(Logs, l => l.Contains("Pressed: <color=blue> JoystickButton3 </color>"));
+        NoErrors();
     }
 }
