@@ -185,6 +185,31 @@ public class OutsideTests : EngineTest
     }
 
     [Fact]
+    public void SimpleAI2D_disabled_by_a_stun_stands_still_until_restored_after_the_delay()
+    {
+        Map();
+        var prefab = Hunter<SimpleAI2D>(new Vector3(8, 0), ai => ai.Speed = 1);
+        prefab.AddComponent<Animator>();
+        var enemy = TrashMan.SafeSpawn(prefab, new Vector3(-8, 0), Quaternion.identity, 1);
+        var ai = enemy.GetComponent<SimpleAI2D>();
+        Seconds(3.5f);
+        Assert.False(ai.IsDisabledAI());
+
+        ai.DisableAI();
+        var at = enemy.transform.position;
+        Seconds(1);
+        Assert.Equal(at, enemy.transform.position);
+        Assert.False(ai.animator.enabled);
+        ai.RestoreAIByDelay(0.5f);
+        Seconds(0.4f);
+        Assert.Equal(at, enemy.transform.position);
+        Seconds(0.5f);
+        Assert.True(ai.animator.enabled);
+        Assert.True(enemy.transform.position.x > at.x + 0.2f);
+        NoErrors();
+    }
+
+    [Fact]
     public void TestJoystck_turns_toward_the_stick_and_writes_the_pressed_button()
     {
         Settings();
