@@ -6,7 +6,7 @@ namespace FenvoLio
 {
     /// <summary>
     /// Counts the game's statistics from game-state events: totals (level, mods, talents) keep
-    /// their highest value, one-off events count one each, the rest add the event's value.
+    /// their highest value, collected cash adds the event's value, every other event counts one.
     /// Achievements are Steam's: without Steam running they are not available.
     /// </summary>
     public class SOAStatsAchivesManager : Singleton<SOAStatsAchivesManager>
@@ -48,13 +48,11 @@ namespace FenvoLio
                 case EGameState.k_EGameTalents:
                     _stats[state] = value > cur ? value : cur;
                     break;
-                case EGameState.k_EGameActive:
-                case EGameState.k_EGameWinner:
-                case EGameState.k_EGameFinishStage:
-                    _stats[state] = cur + 1;
+                case EGameState.k_EGameCollectCash:
+                    _stats[state] = cur + value;
                     break;
                 default:
-                    _stats[state] = cur + value;
+                    _stats[state] = cur + 1;
                     break;
             }
         }

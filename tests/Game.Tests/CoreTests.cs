@@ -1,11 +1,16 @@
 // Tests of the "core" area: singletons, settings, localisation, sound, session, data assets and their helpers.
-using System.IO;
+using System;
+using System.Collections.Generic;
 using System.Reflection;
+using FenvoLio;
 using RenleTra;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class CoreTests : EngineTest
 {
@@ -22,6 +27,75 @@ public class CoreTests : EngineTest
         var a = ScriptableObject.CreateInstance<T>();
         JsonUtility.FromJsonOverwrite(json, a);
         return a;
+    }
+
+    static Sprite NewSprite() => Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+
+    static void Set(object o, string field, object value) =>
+        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+
+    // The run's settings as the start scene holds them: GlobalParams with the RPG and XP tables,
+    // one stage, no scenes; a fresh session read from it.
+    GlobalParams gp;
+    GameSettings Settings(Action<GlobalParams> setup = null)
+    {
+        gp = ScriptableObject.CreateInstance<GlobalParams>();
+        gp.hpTable = Asset<RPGAttributeTable>("{\"startValue\":100,\"stepValue\":10,\"maxLevel\":10}");
+        gp.speedTable = Asset<RPGAttributeTable>("{\"startValue\":4,\"stepValue\":0}");
+        gp.carHpTable = Asset<RPGAttributeTable>("{\"startValue\":50,\"stepValue\":5}");
+        gp.easyXpTable = Asset<LevelUpTable>("{\"table\":[0,100,200,400]}");
+        gp.hardXpTable = Asset<LevelUpTable>("{\"table\":[0,200,400,800]}");
+        gp.scenesData = ScriptableObject.CreateInstance<ScenesData>();
+        gp.scenesData.scenes = new ScenesData.SceneData[0];
+        gp.stagesDataV2 = ScriptableObject.CreateInstance<StagesDataV2>();
+        gp.stagesDataV2.stages = new[] { new StagesDataV2.StageData { stageName = "Stage 1", location = "GlobalMap", anarchyLevel = 1, minibossCount = 2 } };
+        gp.talentsData2 = ScriptableObject.CreateInstance<TalentsData2>();
+        gp.talentsData2.talents = new BaseTalent[0];
+        gp.talentsData2.pointLevels = new int[0];
+        gp.weaponModsData = ScriptableObject.CreateInstance<WeaponMods>();
+        gp.weaponModsData.mods = new WeaponMods.WeaponMod[0];
+        setup?.Invoke(gp);
+        GameSettings.gameStatus = GameSettings.PrevGameStatus = GameStatus.BEFORE;
+        StageManager.SetCurrentStageId(0);
+        var gs = Build<GameSettings>("GameSettings", g => g.GlobalParams = gp);
+        GamerController.Session = new GamerSession();
+        return gs;
+    }
+
+    static SoundManager Sounds(params int[] ids) => Build<SoundManager>("SoundManager", sm =>
+    {
+        foreach (int id in ids)
+            sm.sound_List.Add(new SoundManager.SoundGroup { sound_id = id, soundName = "snd" + id, createSource = id < 100, isMusic = id >= 50 && id < 100,
+                audioClip = AudioClip.Create("snd" + id, 44100 * 3, 1, 44100, false) });
+    });
+
+    static SoundManager.SoundGroup Group(int id) => SoundManager.instance.sound_List.Find(g => g.sound_id == id);
+
+    static LocalizManager Texts()
+    {
+        Application.systemLanguage = SystemLanguage.English;
+        var loc = Singleton<LocalizManager>.Instance;
+        loc.LoadData();
+        return loc;
+    }
+
+    static GameObject UI(string name, GameObject parent, params Type[] components)
+    {
+        var go = parent == null ? EngineLoop.NewPrefab(name) : Child(parent, name);
+        go.AddComponent<RectTransform>();
+        foreach (var t in components) go.AddComponent(t);
+        return go;
+    }
+
+    // The scene's GameManager, not started: only its references are set.
+    static GameManager Manager(Action<GameManager> setup = null)
+    {
+        var go = new GameObject("GameManager");
+        go.SetActive(false);
+        var gm = go.AddComponent<GameManager>();
+        GameManager.instance = gm;
+        setup?.Invoke(gm);
+        return gm;
     }
 
     // ---- singletons ----
@@ -161,8 +235,8 @@ public class CoreTests : EngineTest
     [Fact]
     public void SoundMuteTogglesTheListenerAndEveryToggleIcon()
     {
-        var on = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
-        var off = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+        var on = NewSprite();
+        var off = NewSprite();
         var a = Make("MuteA", default, typeof(Image)).AddComponent<SoundMute>();
         var b = Make("MuteB", default, typeof(Image)).AddComponent<SoundMute>();
         a.originalSprite = b.originalSprite = on;
@@ -213,5 +287,347 @@ public class CoreTests : EngineTest
         var local = Asset<Localization>("{\"loadhints\":{\"hints\":[{\"id_txt\":\"h1\",\"value_txt\":\"Drive fast\"}]}}");
         Assert.Equal("Drive fast", local.FindHintValue("h1"));
         Assert.Equal(string.Empty, local.FindHintValue("h2"));
+    }
+
+    // ---- settings, session and statistics ----
+
+    [Fact]
+    public void GameSettingsResetStartsARunFromTheSettingsAsset()
+    {
+        var gs = Settings(g => { g.initDollarCount = 50; g.initRublCount = 9000; g.GlobalMapSpawnPosition = new Vector3(1, 2, 0); g.dollarsForSecond = 25; g.heroObjName = "Hero"; });
+        gs.heroDollars = 7; gs.bankCount = 3; gs.gameTime = 99; gs.AddBadSpawn(); gs.lastCar = Make("Car"); gs.SetPause(true);
+        gs.SetGameStatus(GameStatus.ENTER_TO_BANK);
+        gs.SetGameStatus(GameStatus.HERO_DEAD);
+        gs.Reset();
+        Assert.Equal((50f, 9000f, 0, 0f, 0), (gs.heroDollars, gs.heroRubles, gs.bankCount, gs.gameTime, gs.BadSpawns));
+        Assert.Equal(new Vector3(1, 2, 0), gs.GlobalMapSpawnPosition);
+        Assert.True(gs.lastCar == null);
+        Assert.False(gs.IsPause);
+        Assert.Equal((GameStatus.HERO_DEAD, GameStatus.ENTER_TO_BANK), (GameSettings.gameStatus, GameSettings.PrevGameStatus));
+        Assert.Equal((25, "Hero"), (gs.dollarsForSecond, gs.heroObjName));
+    }
+
+    [Fact]
+    public void SceneDataAndLevelPrefabFollowTheActiveSceneAndDifficulty()
+    {
+        var easy = EngineLoop.NewPrefab("MapEasy").AddComponent<LifeLevels>();
+        var hard = EngineLoop.NewPrefab("MapHard").AddComponent<LifeLevels>();
+        var own = EngineLoop.NewPrefab("Own").AddComponent<LifeLevels>();
+        var gs = Settings(g =>
+        {
+            g.GlobalMapEasyPrefab = easy; g.GlobalMapHardPrefab = hard;
+            g.scenesData.scenes = new[] { new ScenesData.SceneData { s_name = "GlobalMap", s_type = ScenesData.SceneData.SceneType.GLOBAL_MAP, startMusikId = 3 },
+                new ScenesData.SceneData { s_name = "Chase", s_type = ScenesData.SceneData.SceneType.CHASE_MAP, levels = own } };
+        });
+        SceneManager.LoadScene("GlobalMap");
+        Frames(1);
+        Assert.Equal(3, GameSettings.FindActiveSceneData().startMusikId);
+        Assert.Same(easy, gs.SelectSceneLifeLevelsPrefab("GlobalMap"));
+        GamerController.Session.SetDifficulty(GameSettings.EGameDifficulty.HARDCORE);
+        Assert.Same(hard, gs.SelectSceneLifeLevelsPrefab("GlobalMap"));
+        Assert.Same(own, gs.SelectSceneLifeLevelsPrefab("Chase"));
+        Assert.Null(gs.SelectSceneLifeLevelsPrefab("Nowhere"));
+    }
+
+    [Fact]
+    public void MusicStartsWithAFadeInAndStopsWithAFadeOut()
+    {
+        MainCamera();
+        var gs = Settings();
+        Sounds(50, 51);
+        Frames(1);
+        gs.StartMusic(50, 0.5f);
+        var src = Group(50).Source;
+        Assert.True(src.isPlaying);
+        Seconds(0.6f);
+        Assert.Equal((50, 1f), (gs.CurMusicId, src.volume));
+        gs.StopCurrentMusic(0.5f);
+        gs.StartMusic(51, 0f);
+        Seconds(0.6f);
+        Assert.False(src.isPlaying);
+        Assert.True(Group(51).Source.isPlaying);
+        Assert.Equal(51, gs.CurMusicId);
+    }
+
+    [Fact]
+    public void KillStatisticsCountEachKindOfEnemy()
+    {
+        var stats = new GamerStatistics();
+        GameObject Dead(Type t) { var go = new GameObject("Dead"); go.SetActive(false); go.AddComponent(t); return go; }
+        stats.AddDeadEnemy(Dead(typeof(Enemy)).GetComponent<BaseEnemy>());
+        stats.AddDeadEnemy(Dead(typeof(EnemyCar)).GetComponent<BaseEnemy>());
+        stats.AddDeadEnemy(Dead(typeof(BankMiniBoss)).GetComponent<BaseEnemy>());
+        Assert.Equal(5, stats.GetTotalKills());
+        stats.Reset();
+        Assert.Equal(0, stats.GetTotalKills());
+    }
+
+    [Fact]
+    public void SessionRewardLevelsUpOnceAndAnnouncesIt()
+    {
+        MainCamera();
+        Settings();
+        Sounds(17);
+        var events = Make<SceneEvents>("SceneEvents");
+        int announced = -1;
+        events.OnLevelUp = l => announced = l;
+        Frames(1);
+        var session = GamerController.Session;
+        session.SetLevelAndExp(0);
+        var hp = session.AttributeByType(ERPGAttributeType.HP);
+        session.RewardExp(250);
+        Assert.Equal((1, 250, 1), (session.Level, session.Exp, announced));
+        Assert.Equal((110f, 110f), (hp.BaseValue, hp.CurValue));
+        Assert.Equal(1, Group(17).playTimes);
+        Assert.Contains("HeroLevel: 2\n", SOAStatsAchivesManager.Instance.GetStatsInfo());
+        session.RewardExp(0);
+        Assert.Equal(2, session.Level);
+        session.SetDifficulty(GameSettings.EGameDifficulty.HARDCORE);
+        Assert.Same(gp.hardXpTable, session.ExpTable);
+    }
+
+    [Fact]
+    public void RPGAttributeLevelsClampsAndDrivesItsBar()
+    {
+        var cam = MainCamera();
+        Screen.SetResolution(800, 600, false);
+        var attr = new RPGAttribute(ERPGAttributeType.HP, true, Asset<RPGAttributeTable>("{\"startValue\":100,\"stepValue\":10,\"maxLevel\":5}"));
+        attr.LevelUp(2);
+        attr.ApplyDamage(150);
+        Assert.Equal((120f, 0f), (attr.BaseValue, attr.CurValue));
+        attr.HealDamage(500);
+        Assert.Equal(120f, attr.CurValue);
+        attr.LevelUp(7);
+        Assert.Equal(120f, attr.BaseValue);
+        var bar = Make<Slider>("HPBar");
+        attr.SetValueBar(bar);
+        attr.ApplyDamage(30);
+        attr.UpdateBar(new Vector3(0, 0, 0), 1f);
+        Assert.Equal((90f, 120f), (bar.value, bar.maxValue));
+        Assert.Equal(cam.WorldToScreenPoint(Vector3.up), bar.transform.position);
+        attr.ShowBar(false, null);
+        Assert.False(bar.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void DifficultyRulesCompareTheRunsValues()
+    {
+        var gs = Settings();
+        gs.finishedBankCount = 2;
+        GamerController.Session.SetDifficulty(GameSettings.EGameDifficulty.HARDCORE);
+        var banks = new Rule { ruleType = Rule.RuleType.FINISHED_BANK_COUNT, operation = Rule.OperationType.GREATER, finishedBankCountValue = 1 };
+        var level = new Rule { ruleType = Rule.RuleType.LEVEL, operation = Rule.OperationType.EQUAL, levelValue = 2 };
+        var normal = new Rule { ruleType = Rule.RuleType.DIFFICULTY, operation = Rule.OperationType.EQUAL, difficultyValue = GameSettings.EGameDifficulty.NORMAL };
+        Assert.True(new GameRules { rules = new List<Rule> { banks, level } }.IsTrueRules());
+        Assert.False(new GameRules { rules = new List<Rule> { banks, normal } }.IsTrueRules());
+        Assert.False(new Rule().IsTrue());
+        Assert.True(new GameRules { rules = new List<Rule>() }.IsTrueRules());
+    }
+
+    [Fact]
+    public void StageDataIsAppliedByIndexOnceUntilReset()
+    {
+        var gs = Settings(g => g.stagesDataV2.stages[0].weaponIndex = 0);
+        var levels = new GameObject("Levels").AddComponent<LifeLevels>();
+        Manager(m => { m.heroWeaponUpgradeManager = Make<HeroWeaponUpgradeManager>("Upgrades"); Set(m, "_baseLifeLevels", levels); });
+        StageManager.Reset();
+        StageManager.LoadStageData(0);
+        Assert.Equal(2, gs.finishedBankCount);
+        gs.finishedBankCount = 0;
+        StageManager.LoadStageData(0);
+        Assert.Equal(0, gs.finishedBankCount);
+        Assert.Equal(0, StageManager.DefineCurrentStageByLocation("GlobalMap"));
+        Assert.Equal(-1, StageManager.DefineCurrentStageByLocation("Bank"));
+        StageManager.Reset();
+    }
+
+    [Fact]
+    public void StageWeaponIsPickedByWeight()
+    {
+        var a = ScriptableObject.CreateInstance<WeaponClass>();
+        var b = ScriptableObject.CreateInstance<WeaponClass>();
+        var heavy = new WeaponChance { prefab = a }; Set(heavy, "chanceWeight", 3f);
+        var light = new WeaponChance { prefab = b }; Set(light, "chanceWeight", 1f);
+        var hw = new StagesDataV2.StageData.HeroWeapon();
+        UnityEngine.Random.InitState(7);
+        int picksA = 0;
+        for (int i = 0; i < 400; i++) if (hw.SelectWeapon(new[] { heavy, light }) == a) picksA++;
+        Assert.Equal((75f, 25f), (heavy.realChance, light.realChance));
+        Assert.InRange(picksA, 260, 340);
+    }
+
+    [Fact]
+    public void SavesManagerWritesAndReadsProgress()
+    {
+        var gs = Settings();
+        Manager();
+        var session = GamerController.Session;
+        session.SetLevelAndExp(2, 250);
+        gs.heroDollars = 10.6f;
+        StageManager.SetCurrentStageId(1);
+        SavesManager.Save(session);
+        Assert.Equal((2, 250, 11, 1), (PlayerPrefs.GetInt("HERO_LEVEL"), PlayerPrefs.GetInt("HERO_XP"), PlayerPrefs.GetInt("HERO_MONEY"), SavesManager.GetOpenStages()));
+        gs.heroDollars = 0;
+        GamerController.Session = new GamerSession();
+        SavesManager.SoftReset();
+        SavesManager.Load(GamerController.Session);
+        Assert.Equal((2, 11f), (GamerController.Session.Level, gs.heroDollars));
+        SavesManager.Reset();
+        Assert.Equal(0, SavesManager.GetHeroLevel());
+        StageManager.SetCurrentStageId(0);
+    }
+
+    // ---- Steam stats ----
+
+    [Fact]
+    public void SOATestPanelCountsEventsAndShowsThemOnTheHud()
+    {
+        SOAStatsAchivesManager.Instance.ResetStatsAndAchievements();
+        var hud = Make<HudManager>("Hud");
+        hud.msgText = Child(hud.gameObject, "Msg").AddComponent<Text>();
+        var panel = Make<TestSOAManager>("Panel");
+        Frames(1);
+        panel.KillEnemy(); panel.KillEnemy(); panel.CollectMoney(40); panel.CollectMoney(10); panel.GameWin();
+        panel.StatsInfo();
+        Assert.Contains("Active: 1\n", hud.msgText.text);
+        Assert.Contains("KillEnemy: 2\n", hud.msgText.text);
+        Assert.Contains("CollectCash: 50\n", hud.msgText.text);
+        Assert.Contains("Winner: 1\n", hud.msgText.text);
+        panel.ResetAll();
+        panel.AllInfo();
+        Assert.Contains("Steam is not running", hud.msgText.text);
+        Assert.Contains("KillEnemy: 0\n", hud.msgText.text);
+        NoErrors();
+    }
+
+    // ---- sound ----
+
+    [Fact]
+    public void SoundManagerPlaysByIdAndNameWithinItsLimits()
+    {
+        MainCamera();
+        Settings();
+        var sm = Sounds(1, 200);
+        Frames(1);
+        Assert.Equal(3f, sm.PlaySelfSound(1));
+        Assert.True(Group(1).Source.isPlaying);
+        sm.PlayingSound("snd200");
+        Assert.Equal(1, Group(200).playTimes);
+        Assert.NotNull(GameObject.Find("One shot audio"));
+        Assert.Equal(0f, sm.PlaySelfSound(1, 0, 0, Make("Far", new Vector3(50, 0, 0))));
+        sm.PlaySelfSound(9);
+        Assert.Contains("SoudManager error: sound 9 is not founded", Logs);
+        gp.soundsOFF = true;
+        sm.PlayingSound(200);
+        Assert.Equal(1, Group(200).playTimes);
+    }
+
+    [Fact]
+    public void ButtonSoundPlaysTheSoundSetForItsType()
+    {
+        MainCamera();
+        Settings(g => { g.normalBtnSoundId = 1; g.learnTalentSoundId = -1; });
+        Sounds(1);
+        var normal = Make<BtnSound>("Btn");
+        var learn = Make<BtnSound>("Learn");
+        learn.btnType = BtnSound.BtnType.LEARN_TALENT;
+        Frames(1);
+        learn.Press();
+        Assert.False(Group(1).Source.isPlaying);
+        normal.Press();
+        Assert.True(Group(1).Source.isPlaying);
+    }
+
+    [Fact]
+    public void PlaySoundIdPlaysAfterItsDelay()
+    {
+        MainCamera();
+        Settings();
+        Sounds(2);
+        Build<PlaySoundID>("Jingle", p => { p.id = 2; p.autorunType = PlaySoundID.AutorunType.ON_START; p.fadeIn = 0; p.startDelay = 0.5f; });
+        Frames(2);
+        Assert.Equal(0, Group(2).playTimes);
+        Seconds(0.5f);
+        Assert.Equal(1, Group(2).playTimes);
+    }
+
+    [Fact]
+    public void TestSoundManagerClicksAfterTwoSeconds()
+    {
+        MainCamera();
+        Settings();
+        var sm = Sounds(300);
+        sm.sound_List[0].soundName = "ButtonClick";
+        Make<TestSoundManager>("Test");
+        Seconds(1.9f);
+        Assert.Equal(0, Group(300).playTimes);
+        Seconds(0.2f);
+        Assert.Equal(1, Group(300).playTimes);
+    }
+
+    // ---- localised UI ----
+
+    [Fact]
+    public void ButtonGetsTheSharedSpriteAndItsLocalisedLabel()
+    {
+        var sprite = NewSprite();
+        Settings(g => g.button_image = sprite);
+        Texts();
+        ChangeButtonSprite Btn(ChangeButtonSprite.ButonTxtType type, string id)
+        {
+            var go = Make("Btn", default, typeof(Image));
+            Child(go, "Text", typeof(Text));
+            var c = go.AddComponent<ChangeButtonSprite>();
+            c.txType = type; c.txt_id = id;
+            return c;
+        }
+        var start = Btn(ChangeButtonSprite.ButonTxtType.BTXT_START_GAME, "");
+        var mods = Btn(ChangeButtonSprite.ButonTxtType.BTXT_START_GAME, "BTXT_MODS");
+        Frames(1);
+        Assert.Same(sprite, start.GetComponent<Image>().sprite);
+        Assert.Equal(("Start", "Mods"), (start.GetComponentInChildren<Text>().text, mods.GetComponentInChildren<Text>().text));
+    }
+
+    [Fact]
+    public void LabelShowsTheNextHeroLevelInNormalModeAndOneInHardcore()
+    {
+        Texts();
+        PlayerPrefs.SetInt("HERO_LEVEL", 4);
+        var normal = Build<ChangeGUIText>("Normal", c => { c.gameObject.AddComponent<Text>(); c.txType = ChangeGUIText.TxtType.TXT_NORMALMODE_HEROLEVEL; });
+        var hard = Build<ChangeGUIText>("Hard", c => { c.gameObject.AddComponent<Text>(); c.txType = ChangeGUIText.TxtType.TXT_HARDMODE_HEROLEVEL; });
+        Assert.Equal("Normal (hero level 5)", normal.GetComponent<Text>().text);
+        Assert.Equal("Hardcore (hero level 1)", hard.GetComponent<Text>().text);
+    }
+
+    [Fact]
+    public void BuildingTakesTheRegionsSprite()
+    {
+        var gs = Settings();
+        var original = NewSprite();
+        gs.local = ScriptableObject.CreateInstance<Localization>();
+        gs.local.bank_tall = NewSprite();
+        SpriteRenderer Building(ChangeLocalSprite.SpriteType type) =>
+            Build<ChangeLocalSprite>("Building", c => { c.gameObject.AddComponent<SpriteRenderer>().sprite = original; c.spriteType = type; }).GetComponent<SpriteRenderer>();
+        Assert.Same(gs.local.bank_tall, Building(ChangeLocalSprite.SpriteType.BANK_TALL).sprite);
+        Assert.Same(original, Building(ChangeLocalSprite.SpriteType.ORIGINAL).sprite);
+    }
+
+    [Fact]
+    public void StageButtonShowsItsTooltipOnSelect()
+    {
+        var gs = Settings(g => { g.messangerPrefab = null; g.stagesDataV2.stages[0].weaponIndex = 1; });
+        Texts();
+        gs.local = Asset<Localization>("{\"w_names\":[\"Pistol\",\"MP4\",\"AK47\"]}");
+        var messanger = Make<UI_Messanger>("Messanger");
+        var msgPanel = UI("MsgPanel", messanger.gameObject, typeof(Image));
+        UI("Text", msgPanel, typeof(Text));
+        Manager(m => { Set(m, "messanger", messanger); m.heroWeaponUpgradeManager = Make<HeroWeaponUpgradeManager>("Upgrades"); });
+        var btn = Make<StageButton>("Stage1");
+        Frames(1);
+        btn.OnSelect(null);
+        Assert.True(msgPanel.activeSelf);
+        Assert.Equal("Stage 1\nAnarchy level 2\nWeapon: MP4", msgPanel.GetComponentInChildren<Text>().text);
+        btn.OnDeselect(null);
+        Assert.False(msgPanel.activeSelf);
     }
 }
