@@ -630,4 +630,260 @@ public class CoreTests : EngineTest
         btn.OnDeselect(null);
         Assert.False(msgPanel.activeSelf);
     }
+
+    // ---- stage selection ----
+
+    void Stages(int count)
+    {
+        var list = new List<StagesDataV2.StageData>();
+        for (int i = 0; i < count; i++) list.Add(new StagesDataV2.StageData { stageName = "Stage " + (i + 1), icon = NewSprite() });
+        gp.stagesDataV2.stages = list.ToArray();
+    }
+
+    static Button StageButtonPrefab()
+    {
+        var go = UI("StageBtn", null, typeof(Image), typeof(Button), typeof(StageButton));
+        go.GetComponent<Button>().targetGraphic = go.GetComponent<Image>();
+        UI("Text", go, typeof(Text));
+        UI("Side", go, typeof(Image));
+        return go.GetComponent<Button>();
+    }
+
+    [Fact]
+    public void PagedStageSelectMakesNumberedButtonsAndOpensTheReachedOnes()
+    {
+        Settings();
+        Stages(4);
+        var messanger = Make<UI_Messanger>("Messanger");
+        UI("Text", UI("MsgPanel", messanger.gameObject, typeof(Image)), typeof(Text));
+        Manager(m => Set(m, "messanger", messanger));
+        PlayerPrefs.SetInt("OPEN_STAGES", 0);
+        var canvas = Make<Canvas>("Canvas").gameObject;
+        var levels = Build<GameLevelsV2>("Levels", l =>
+        {
+            l.mainPanel = UI("Main", canvas, typeof(Image)).GetComponent<Image>();
+            l.buttonsPanel = UI("Buttons", canvas, typeof(Image), typeof(GridLayoutGroup)).GetComponent<Image>();
+            l.prevButton = UI("Prev", canvas, typeof(Button)).GetComponent<Button>();
+            l.nextButton = UI("Next", canvas, typeof(Button)).GetComponent<Button>();
+            l.buttonPrefab = StageButtonPrefab();
+            l.maxButtons = 2;
+        });
+        Frames(1);
+        var shown = levels.buttonsPanel.GetComponentsInChildren<Button>();
+        Assert.Equal(new[] { "1", "2" }, Array.ConvertAll(shown, b => b.GetComponentInChildren<Text>().text));
+        Assert.Equal((true, false), (shown[0].interactable, shown[1].interactable));
+        Assert.Equal(1, shown[1].GetComponent<StageButton>().id);
+        Assert.Same(gp.stagesDataV2.stages[1].icon, shown[1].transform.Find("Side").GetComponent<Image>().sprite);
+        levels.NextButtonClick();
+        shown = levels.buttonsPanel.GetComponentsInChildren<Button>();
+        Assert.Equal(new[] { "3", "4" }, Array.ConvertAll(shown, b => b.GetComponentInChildren<Text>().text));
+        Assert.True(levels.prevButton.gameObject.activeSelf);
+        Assert.False(levels.mainPanel.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void StageGridLaysOutRowsAndUnlocksOpenedStages()
+    {
+        Settings();
+        Stages(3);
+        PlayerPrefs.SetInt("OPEN_STAGES", 1);
+        var canvas = Make<Canvas>("Canvas").gameObject;
+        var rows = new[] { UI("Row0", canvas), UI("Row1", canvas) };
+        var levels = Build<GameLevels>("Levels", l =>
+        {
+            l.mainPanel = UI("Main", canvas, typeof(Image)).GetComponent<Image>();
+            l.buttonsInPanel = 2;
+            for (int i = 0; i < 3; i++)
+            {
+                var b = UI("B" + i, rows[i / 2], typeof(Image), typeof(Button)).GetComponent<Button>();
+                b.targetGraphic = b.GetComponent<Image>();
+                l.g_levels.Add(new GameLevels.GameLevel { button = b, sideIcon = UI("Icon", b.gameObject, typeof(Image)).GetComponent<Image>() });
+            }
+        });
+        var btns = levels.g_levels.ConvertAll(g => g.button);
+        Assert.Equal((true, true, false), (btns[0].interactable, btns[1].interactable, btns[2].interactable));
+        Assert.Equal((30f, 100f, 30f), (((RectTransform)btns[0].transform).anchoredPosition.x, ((RectTransform)btns[1].transform).anchoredPosition.x, ((RectTransform)btns[2].transform).anchoredPosition.x));
+        Assert.Equal(-90f, ((RectTransform)rows[1].transform).anchoredPosition.y);
+        Assert.Equal(new Vector2(100, 120), ((RectTransform)levels.mainPanel.transform).sizeDelta);
+        Assert.Same(gp.stagesDataV2.stages[2].icon, levels.g_levels[2].sideIcon.sprite);
+    }
+
+    // ---- anarchy levels ----
+
+    LifeLevels AnarchyLevels(float duration, params int[] maxEnemies)
+    {
+        LifeLevels.difficultyKoefs = new GlobalParams.LevelKoef { maxEnemiesKoef = 1, respTimeKoef = 1, idleTimeKoef = 1, durationKoef = 1 };
+        var mob = EngineLoop.NewPrefab("Mob");
+        mob.AddComponent<Enemy>();
+        var ll = Make<LifeLevels>("Levels");
+        ll.levels = new List<LifeLevel>();
+        foreach (int max in maxEnemies)
+        {
+            var l = new LifeLevel { autoIntensity = new SpawnIntensity(), enemyInfos = new List<EnemySpawnInfo> { new EnemySpawnInfo { enemyPrefab = mob } } };
+            JsonUtility.FromJsonOverwrite("{\"maxEnemies\":" + max + ",\"respawn_time\":0.5,\"idle_time\":0,\"duration\":" + duration + "}", l);
+            ll.levels.Add(l);
+        }
+        ll.LoadData(gp.stagesDataV2.stages[0], true);
+        return ll;
+    }
+
+    [Fact]
+    public void AnarchyLevelsAdvanceByTimeAndCheatsAndKeepSpawnRules()
+    {
+        var gs = Settings(g => g.stagesDataV2.stages[0].anarchyLevel = 0);
+        var ll = AnarchyLevels(1f, 4, 6, 8);
+        Assert.True(ll.IsInited());
+        var first = ll.GetCurrentLevelData();
+        Assert.Equal("Mob", first.RandomedEnemyName());
+        Assert.True(first.CheckMaxEnemies(3));
+        Assert.False(first.CheckMaxEnemies(4));
+        Seconds(1.05f);
+        Assert.Equal(1, ll.GetCurrentLevelData().level);
+        gs.cheat_codes.next_anarchy_level = true;
+        Frames(1);
+        Assert.True(ll.GetCurrentLevelData().IsLastLevel());
+        Seconds(2f);
+        Assert.Equal(2, ll.GetCurrentLevelData().level);
+        ll.SaveData();
+        Assert.Equal(2, gs.currentLevel);
+        gs.cheat_codes.easy_enemies = GameSettings.CheatCodes.EasyEnemyType.FEW;
+        Assert.False(ll.GetCurrentLevelData().CheckMaxEnemies(1));
+        ll.StopTimer();
+        gs.cheat_codes.prev_anarchy_level = true;
+        Frames(1);
+        Assert.Equal(2, ll.GetCurrentLevelData().level);
+    }
+
+    [Fact]
+    public void WavesScaleTheMaxEnemiesOfEachReachedLevel()
+    {
+        Settings(g => g.stagesDataV2.stages[0].anarchyLevel = 0);
+        var ll = AnarchyLevels(100f, 4, 6);
+        Manager(m => { Set(m, "_inited", true); Set(m, "_baseLifeLevels", ll); });
+        var waves = Make<LevelWaves>("Waves");
+        waves.waves = new List<Wafe> { new Wafe { delay = 0.5f, coeff = 2f, modifyDuration = 2f }, new Wafe { modifyType = Wafe.ModifyCountType.RESTORE_NORMAL, modifyDuration = 0.5f } };
+        Seconds(0.4f);
+        Assert.Equal(4, ll.GetCurrentLevelData().MaxEnemies);
+        Seconds(0.3f);
+        Assert.Equal(8, ll.GetCurrentLevelData().MaxEnemies);
+        Seconds(2.2f);
+        Assert.Equal(4, ll.GetCurrentLevelData().MaxEnemies);
+    }
+
+    // ---- scene services ----
+
+    [Fact]
+    public void SceneEventsReachTheirSubscribers()
+    {
+        var events = Make<SceneEvents>("SceneEvents");
+        GameObject dead = null;
+        int minibosses = 0;
+        SceneEvents.PublishOnMinibossDeaded();
+        events.onEnemyDeaded += go => dead = go;
+        events.onMiniBossDeaded += () => minibosses++;
+        var mob = Make("Mob");
+        SceneEvents.PublisOnEnemyDeaded(mob);
+        SceneEvents.PublishOnMinibossDeaded();
+        Assert.Same(mob, dead);
+        Assert.Equal(1, minibosses);
+    }
+
+    [Fact]
+    public void DebugInfoFormatsOnlyItsShownLines()
+    {
+        var hud = new GameObject("HUD");
+        hud.SetActive(false);
+        var line = Make<Text>("Line0");
+        Set(hud.AddComponent<HUD>(), "debugTexts", new[] { line });
+        Manager(m => m.hud = hud.GetComponent<HUD>());
+        var info = ScriptableObject.CreateInstance<DebugInfo>();
+        info.debugLines.Add(new DebugInfo.DebugLine { infoType = DebugInfo.DebugInfoType.FPS, color = Color.red, formatTxt = "" });
+        info.debugLines.Add(new DebugInfo.DebugLine { infoType = DebugInfo.DebugInfoType.HERO_LEVEL, formatTxt = "Lv {0}" });
+        info.debugLines.Add(new DebugInfo.DebugLine { infoType = DebugInfo.DebugInfoType.BANK, show = false });
+        info.DebugInfoInit();
+        Assert.Equal("FPS 60", info.GetStr(DebugInfo.DebugInfoType.FPS, "FPS {0}", 60));
+        Assert.Equal(string.Empty, info.GetStr(DebugInfo.DebugInfoType.BANK, "bank"));
+        var sb = new System.Text.StringBuilder();
+        info.AppendStr(sb, DebugInfo.DebugInfoType.HERO_LEVEL, "level {0}", 3);
+        Assert.Equal("Lv 3\n", sb.ToString());
+        info.ShowDebugLine(DebugInfo.DebugInfoType.FPS, "fps 60");
+        Assert.Equal(("fps 60", Color.red), (line.text, line.color));
+    }
+
+    static ScenePreloader PreloaderPrefab()
+    {
+        var root = EngineLoop.NewPrefab("Preloader");
+        var cam = Child(root, "PreloadCamera", typeof(Camera));
+        var canvas = Child(root, "Canvas", typeof(RectTransform), typeof(Canvas));
+        var hint = Child(canvas, "Hint", typeof(RectTransform), typeof(Text), typeof(Outline));
+        var p = root.AddComponent<ScenePreloader>();
+        p.camera = cam.GetComponent<Camera>();
+        p.canvas = canvas.GetComponent<Canvas>();
+        p.image = Child(canvas, "Image", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+        p.hintText = hint.GetComponent<Text>();
+        canvas.SetActive(false);
+        cam.SetActive(false);
+        return p;
+    }
+
+    [Fact]
+    public void SceneLoaderShowsTheLoadingScreenThenLoadsTheScene()
+    {
+        var image = NewSprite();
+        var gs = Settings(g =>
+        {
+            g.scenePreloaderPrefab = PreloaderPrefab();
+            g.preloadHintOptions = new GlobalParams.PreloadHint { fonsize = 30, outlineColor = Color.blue };
+            g.hideAfterLoadDelay = 0.5f;
+            g.scenesData.scenes = new[] { new ScenesData.SceneData { s_name = "Bank", preloadImage = image, preloadHintId = "bankHint" } };
+            g.stagesDataV2.stages[0].preloadHintId = "loadHint1";
+        });
+        gs.local = Asset<Localization>("{\"loadhints\":{\"hints\":[{\"id_txt\":\"bankHint\",\"value_txt\":\"Rob it\"}]}}");
+        Texts();
+        Build<GameManager>("GameManager", m => { m.skipAllReferences = true; m.musicsHolders = new GameObject[0]; });
+        Build<SceneLoader>("Loader", l => l.sceneName = "Bank").LoadScene();
+        Frames(3);
+        Assert.Equal(("Bank", "Bank"), (SceneManager.GetActiveScene().name, gs.firstLoadedScene));
+        var pre = gs.GetComponentInChildren<ScenePreloader>();
+        Assert.True(pre.canvas.gameObject.activeSelf && pre.camera.gameObject.activeSelf);
+        Assert.Equal(("Rob it", 30, Color.blue), (pre.hintText.text, pre.hintText.fontSize, pre.hintText.GetComponent<Outline>().effectColor));
+        Assert.Same(image, pre.image.sprite);
+        gs.StartCoroutine(gs.HidePreloader2());
+        Seconds(0.6f);
+        Assert.False(pre.canvas.gameObject.activeSelf);
+    }
+
+    // ---- gamepad ----
+
+    [Fact]
+    public void GamepadTakesOverSelectsTheWindowButtonAndGivesBackToTheMouse()
+    {
+        Settings();
+        var es = Make<EventSystem>("EventSystem");
+        var jm = JoystickManager.Instance;
+        jm.Load();
+        int joy = 0, mouse = 0, back = 0;
+        jm.OnJoystickActivate = () => joy++;
+        jm.OnMouseActivate = () => mouse++;
+        var ok = UI("Ok", Make("Window"), typeof(Image), typeof(Button)).GetComponent<Button>();
+        Build<UIRegistratorForJoystick>("Registrator", r => { r.selectedButton = ok; r.pressBackEvent = new UnityEvent(); r.pressBackEvent.AddListener(() => back++); });
+        Input.SetJoystickNames("Gamepad F310");
+        Seconds(1.1f);
+        Assert.True(JoystickManager.Actived && JoystickManager.Connected);
+        Assert.False(Cursor.visible);
+        Assert.Same(ok.gameObject, es.currentSelectedGameObject);
+        Input.SetButton(JoystickManager.backButtonName, true);
+        Frames(1);
+        Input.SetButton(JoystickManager.backButtonName, false);
+        Frames(1);
+        Assert.Equal(1, back);
+        Input.SetAxis("Mouse X", 0.5f);
+        Seconds(1.1f);
+        Assert.False(JoystickManager.Actived);
+        Assert.True(Cursor.visible);
+        Input.SetJoystickNames();
+        Seconds(1.1f);
+        Assert.Equal((false, 1, 2), (JoystickManager.Connected, joy, mouse));
+        Assert.Equal(("Fire5_A3", "Cancel7"), (JoystickManager.fireButtonName, JoystickManager.pauseButtonName));
+    }
 }
