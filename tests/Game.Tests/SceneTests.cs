@@ -50,3 +50,18 @@ public class SceneTests : EngineTest
         Assert.Equal(CursorMode.ForceSoftware, Cursor.CurrentMode);
     }
 }
+
+public class SceneProbe : EngineTest
+{
+    [Fact]
+    public void Probe()
+    {
+        var gm = GameScene.Run();
+        Seconds(3f);
+        Assert.True(gm.hud.gameObject.activeSelf);
+        Assert.True(gm.GetHeroController().IsInited);
+        System.IO.File.WriteAllLines("/tmp/scene_probe.txt", Logs); System.IO.File.WriteAllLines("/tmp/scene_err.txt", Errors);
+        Assert.True(gm.Inited);
+        NoErrors();
+    }
+}

@@ -1,0 +1,247 @@
+// The playing scene, built as the real one is: GameSettings with its GlobalParams, the HUD prefab with
+// the children the game looks up, the hero, the level prefab and the scene's collections. Shared by the tests.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using RenleTra;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+internal static class GameScene
+{
+    public const string Map = "GlobalMap";
+
+    internal static void Set(object o, string field, object value) =>
+        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+
+    internal static T Asset<T>(Action<T> setup = null) where T : ScriptableObject
+    {
+        var a = ScriptableObject.CreateInstance<T>();
+        a.name = typeof(T).Name;
+        setup?.Invoke(a);
+        return a;
+    }
+
+    static GameObject Node(Transform parent, string path, params Type[] components)
+    {
+        Transform t = parent;
+        foreach (var part in path.Split('/'))
+        {
+            Transform c = t.Find(part);
+            if (c == null)
+            {
+                var go = new GameObject(part);
+                go.transform.SetParent(t, false);
+                c = go.transform;
+            }
+            t = c;
+        }
+        foreach (var type in components)
+            if (t.GetComponent(type) == null) t.gameObject.AddComponent(type);
+        return t.gameObject;
+    }
+
+    // A HUD bar: Slider with "Frame", "Background" and "Background/Fill Area/Fill" images.
+    static void Bar(Transform parent, string path)
+    {
+        var bar = Node(parent, path, typeof(RectTransform), typeof(Slider));
+        Node(bar.transform, "Frame", typeof(Image));
+        Node(bar.transform, "Background", typeof(Image));
+        Node(bar.transform, "Background/Fill Area/Fill", typeof(Image));
+    }
+
+    static void Panel(Transform hud, string name)
+    {
+        Node(hud, name, typeof(Image));
+        Node(hud, name + "/TalentsButton/Badge", typeof(Image));
+        Node(hud, name + "/ModsButton/Badge", typeof(Image));
+    }
+
+    public static HUD HudPrefab()
+    {
+        var hud = EngineLoop.NewPrefab("NewHUD");
+        hud.AddComponent<RectTransform>();
+        hud.AddComponent<Canvas>();
+        var t = hud.transform;
+        foreach (var text in new[] { "bulletCountText", "dollarCountText", "rublCountText", "gameTime", "liveLevel", "HPText", "RText" })
+            Node(t, "HUDpanel/" + text, typeof(Text));
+        Node(t, "HUDpanel/GunImage", typeof(Image));
+        Bar(t, "HUDpanel/HeroLevelBar");
+        Bar(t, "HUDpanel/AnarchyLevelBar");
+        Bar(t, "HealthBar");
+        Bar(t, "MiniBossHealthBar");
+        Bar(t, "AmmoBar");
+        Bar(t, "RageBar");
+        Node(t, "MsgPanel", typeof(Image));
+        Node(t, "MsgPanel/Text", typeof(Text));
+        Panel(t, "PausePanel");
+        Panel(t, "DiePanel");
+        Node(t, "ExchangePanel", typeof(Image));
+        Node(t, "ExchangePanel/ExchangeBar", typeof(RectTransform), typeof(Slider));
+        Node(t, "DebugPanel/Text", typeof(Text));
+        Node(t, "DieHeroImage", typeof(Image));
+        Node(t, "DamageImage", typeof(Image));
+        return hud.AddComponent<HUD>();
+    }
+
+    static WeaponClass Gun(string name, int popupId) => Asset<WeaponClass>(w =>
+    {
+        w.name = name; w.heropopup_id = popupId; w.walkSpeed = 3f; w.damage = 10f; w.fireRate = 4f; w.ammoCount = 12; w.speed = 10f; w.pathLength = 8f;
+    });
+
+    static RPGAttributeTable Table(float start) => Asset<RPGAttributeTable>(t => { Set(t, "startValue", start); Set(t, "stepValue", 0f); });
+
+    static LifeLevels LevelsPrefab()
+    {
+        var go = EngineLoop.NewPrefab("GlobalMapEasyLevels");
+        var l = go.AddComponent<LifeLevels>();
+        l.levels = new List<LifeLevel>();
+        for (int i = 0; i < 2; i++)
+        {
+            var level = new LifeLevel { lName = "L" + i, enemyInfos = new List<EnemySpawnInfo>(), autoIntensity = new SpawnIntensity() };
+            Set(level, "maxEnemies", 5); Set(level, "respawn_time", 2f); Set(level, "duration", 60f);
+            l.levels.Add(level);
+        }
+        return l;
+    }
+
+    static T PrefabWith<T>(string name) where T : Component => EngineLoop.NewPrefab(name).AddComponent<T>();
+
+    static BonusCanvasManager BonusCanvasPrefab()
+    {
+        var go = EngineLoop.NewPrefab("BonusCanvas");
+        go.AddComponent<Canvas>();
+        Node(go.transform, "TalentsPanel", typeof(Image));
+        Node(go.transform, "WeaponModsPanel", typeof(Image));
+        Node(go.transform, "HardGameEndScreen", typeof(Image));
+        Node(go.transform, "LevelEndScreen", typeof(Image));
+        foreach (var t in new[] { "Text01", "Text02", "Text03" }) Node(go.transform, "LevelEndScreen/" + t, typeof(Text));
+        Node(go.transform, "LevelEndScreen/Button", typeof(Button));
+        return go.AddComponent<BonusCanvasManager>();
+    }
+
+    /// <summary>The settings asset of the playing scene: stage 0 lies on <see cref="Map"/>.</summary>
+    public static GlobalParams Params()
+    {
+        var debug = Asset<DebugInfo>(d => d.debugLines = new List<DebugInfo.DebugLine>());
+        var upgrades = PrefabWith<HeroWeaponUpgradeManager>("HeroWeaponUpgradeManager");
+        upgrades.upgradeSequence = new List<WeaponClass> { Gun("Pistol", 0), Gun("Uzi", 1) };
+        return Asset<GlobalParams>(g =>
+        {
+            g.newHudPrefab = HudPrefab();
+            g.gmDebugInfo = g.bankDebugInfo = g.startDebugInfo = debug;
+            g.heroWeaponUpgradeManagerPrefab = upgrades;
+            g.BonusCanvasManagerPrefab = BonusCanvasPrefab();
+            g.heroDataPrefab = EngineLoop.NewPrefab("HeroData");
+            g.GlobalMapEasyPrefab = g.GlobalMapHardPrefab = LevelsPrefab();
+            g.scenesData = Asset<ScenesData>(s => s.scenes = new[] { new ScenesData.SceneData { s_name = Map, s_type = ScenesData.SceneData.SceneType.GLOBAL_MAP } });
+            g.stagesDataV2 = Asset<StagesDataV2>(s => s.stages = new[] {
+                new StagesDataV2.StageData { stageName = "First", location = Map, enableRage = true },
+                new StagesDataV2.StageData { stageName = "Second", location = "Bank" } });
+            g.normalDifficultyOptions = Asset<DifficultyOptions>();
+            g.hardcoreDifficultyOptions = Asset<DifficultyOptions>();
+            g.hpTable = Table(100); g.speedTable = Table(4); g.carHpTable = Table(50);
+            g.easyXpTable = g.hardXpTable = Asset<LevelUpTable>(t => Set(t, "table", new[] { 0, 100, 200, 300, 400 }));
+            g.talentsData2 = Asset<TalentsData2>(d => { d.pointLevels = new[] { 2, 3 }; d.talents = new BaseTalent[0]; });
+            g.weaponModsData = Asset<WeaponMods>(m => m.mods = new WeaponMods.WeaponMod[0]);
+            g.rageLevels = Asset<RageLevels>(r => r.levels = new RageLevels.RageLevel[0]);
+            g.aimCursor = new Texture2D(32, 32);
+            g.messangerPrefab = UiMessangerPrefab();
+            g.msgPanelPrefab = MsgPanelPrefab();
+        });
+    }
+
+    static GameObject MsgPanelPrefab()
+    {
+        var go = EngineLoop.NewPrefab("MsgPanel");
+        go.AddComponent<Image>();
+        Node(go.transform, "Text", typeof(Text));
+        return go;
+    }
+
+    static UI_Messanger UiMessangerPrefab()
+    {
+        var go = EngineLoop.NewPrefab("Messanger");
+        go.AddComponent<Canvas>();
+        Node(go.transform, "MsgPanel", typeof(Image));
+        Node(go.transform, "MsgPanel/Text", typeof(Text));
+        return go.AddComponent<UI_Messanger>();
+    }
+
+    public static GameObject Hero(GlobalParams gp)
+    {
+        var hero = new GameObject(gp.heroObjName);
+        hero.SetActive(false);
+        hero.tag = "Player";
+        hero.AddComponent<Rigidbody2D>();
+        hero.AddComponent<CircleCollider2D>();
+        var body = Node(hero.transform, "Hero", typeof(SpriteRenderer), typeof(Animator));
+        Node(body.transform, "Legs", typeof(SpriteRenderer));
+        Node(body.transform, "Gun");
+        Node(body.transform, "SmokeSlot");
+        var hc = hero.AddComponent<HeroController>();
+        hc.HeroSprite = body;
+        hc.gunTransform = body.transform.Find("Gun");
+        hero.AddComponent<HeroHealth>();
+        hero.AddComponent<HeroWeapon>();
+        hero.AddComponent<HeroPopup>();
+        hero.AddComponent<BaseHeroInputController>();
+        hero.SetActive(true);
+        return hero;
+    }
+
+    /// <summary>
+    /// Loads <see cref="Map"/> and builds its objects: camera, settings, sound, collections, the hero
+    /// and the GameManager, whose Awake runs as the scene loads. Statics of earlier runs are reset.
+    /// </summary>
+    public static GameManager Build(Action<GlobalParams> tune = null)
+    {
+        SceneManager.LoadScene(Map);
+        var gp = Params();
+        tune?.Invoke(gp);
+        GameSettings.gameStatus = GameStatus.BEFORE;
+        GameSettings.PrevGameStatus = GameStatus.BEFORE;
+        var gs = Singleton<GameSettings>.Instance;
+        gs.GlobalParams = gp;
+        gs.local = Asset<Localization>();
+        gs.Reset();
+        Singleton<LocalizManager>.Instance.LoadData();
+        GamerController.Session = new GamerSession();
+        GamerController.Statistics = new GamerStatistics();
+        StageManager.SetCurrentStageId(0);
+        StageManager.Reset();
+        TalentsManager2.Instance().ResetData();
+        WeaponModsManager.Instance().ResetData(false);
+        Singleton<RageManager>.Instance.Reset();
+
+        var cam = new GameObject("Main Camera");
+        cam.tag = "MainCamera";
+        cam.transform.position = new Vector3(0, 0, -10);
+        cam.AddComponent<Camera>().orthographicSize = 5f;
+        cam.AddComponent<APCamera>();
+        cam.AddComponent<AimCursor>();
+        new GameObject("SoundManager").AddComponent<SoundManager>();
+        foreach (var name in new[] { "BulletCollection", "EnemyCollection", "PickupCollection", "DespawnerCollection" })
+            new GameObject(name);
+        new GameObject("TrashMan").AddComponent<TrashMan>();
+        var eg = new GameObject("EnemyGenerator");
+        eg.AddComponent<EnemyGenerator>();
+        Hero(gp);
+
+        var go = new GameObject("GameManager");
+        go.SetActive(false);
+        var gm = go.AddComponent<GameManager>();
+        gm.musicsHolders = new GameObject[0];
+        go.SetActive(true);
+        return gm;
+    }
+
+    /// <summary>Builds the scene and steps frames until GameManager is inited (Start1 waits 0.2 s).</summary>
+    public static GameManager Run(Action<GlobalParams> tune = null)
+    {
+        var gm = Build(tune);
+        for (int i = 0; i < 120 && !gm.Inited; i++) EngineLoop.Step(1f / 60f);
+        return gm;
+    }
+}
