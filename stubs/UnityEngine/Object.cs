@@ -259,7 +259,22 @@ namespace UnityEngine
             try { o = Activator.CreateInstance(t, true); }
             catch (MissingMethodException) { o = RuntimeHelpers.GetUninitializedObject(t); }
             if (o is Object obj && obj.m_id == 0) obj.m_id = Object.NextId();
+            if (t.Assembly != EngineAssembly) FillNulls(o, 0);
             return o;
+        }
+
+        // As Unity's serializer leaves them: serialized strings, arrays, lists and [Serializable] classes are never null.
+        static void FillNulls(object o, int depth)
+        {
+            if (depth > 7) return;
+            foreach (FieldInfo f in SerializedFields(o.GetType()))
+            {
+                Type ft = f.FieldType;
+                if (f.GetValue(o) != null || typeof(Object).IsAssignableFrom(ft)) continue;
+                object v = ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft, true);
+                if (!ft.IsArray && ft != typeof(string) && !(v is System.Collections.IList)) FillNulls(v, depth + 1);
+                f.SetValue(o, v);
+            }
         }
 
         internal static void CopyFields(object src, object dst, Dictionary<object, object> map)
