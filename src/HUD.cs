@@ -148,7 +148,7 @@ public class HUD : MonoBehaviour
       debugPanel.gameObject.SetActive(active);
       if (active)
       {
-        debugTexts = debugPanel.GetComponentsInChildren<Text>();
+        debugTexts = debugPanel.GetComponentsInChildren<Text>(true);
         ClearDebugTexts();
       }
     }

@@ -431,6 +431,7 @@ namespace RenleTra
 			GamerController.Session.StartSession();
 
 			_inited = true;
+			GameEvents.PublishHeroStartPosition();
 
 			yield return StartCoroutine(Singleton<GameSettings>.Instance.HidePreloader2());
 			// The stage timer is reset only after the preloader has hidden, so loading time is not

@@ -71,6 +71,7 @@ namespace RenleTra
 			hp.ApplyDamage(damage);
 			SceneEvents.PublishMakeDamage(gameObject, null, damage, false);
 			ShowDamageImage();
+			GameManager.instance.OnHeroDamage();
 
 			if (hp.CurValue <= 0)
 				Die();

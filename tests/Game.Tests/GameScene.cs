@@ -82,6 +82,7 @@ internal static class GameScene
         Node(t, "DebugPanel/Text", typeof(Text));
         Node(t, "DieHeroImage", typeof(Image));
         Node(t, "DamageImage", typeof(Image));
+        Node(t, "ToBankDistText", typeof(Text));
         return hud.AddComponent<HUD>();
     }
 
@@ -112,8 +113,17 @@ internal static class GameScene
     {
         var go = EngineLoop.NewPrefab("BonusCanvas");
         go.AddComponent<Canvas>();
-        Node(go.transform, "TalentsPanel", typeof(Image));
-        Node(go.transform, "WeaponModsPanel", typeof(Image));
+        var talents = Node(go.transform, "TalentsPanel", typeof(Image), typeof(TalentsPanelUI2)).GetComponent<TalentsPanelUI2>();
+        talents.talentButtons = new Button[0];
+        talents.pointsText = Node(talents.transform, "Points", typeof(Text)).GetComponent<Text>();
+        talents.nextPointsText = Node(talents.transform, "NextPoints", typeof(Text)).GetComponent<Text>();
+        talents.confirmButton = Node(talents.transform, "Confirm", typeof(Image), typeof(Button)).GetComponent<Button>();
+        talents.resetButton = Node(talents.transform, "Reset", typeof(Image), typeof(Button)).GetComponent<Button>();
+        var mods = Node(go.transform, "WeaponModsPanel", typeof(Image), typeof(WeaponModsPanelUI)).GetComponent<WeaponModsPanelUI>();
+        mods.modButtons = new Button[0];
+        mods.moneyText = Node(mods.transform, "Money", typeof(Text)).GetComponent<Text>();
+        mods.confirmButton = Node(mods.transform, "Confirm", typeof(Image), typeof(Button)).GetComponent<Button>();
+        mods.resetButton = Node(mods.transform, "Reset", typeof(Image), typeof(Button)).GetComponent<Button>();
         Node(go.transform, "HardGameEndScreen", typeof(Image));
         Node(go.transform, "LevelEndScreen", typeof(Image));
         foreach (var t in new[] { "Text01", "Text02", "Text03" }) Node(go.transform, "LevelEndScreen/" + t, typeof(Text));
@@ -147,9 +157,29 @@ internal static class GameScene
             g.weaponModsData = Asset<WeaponMods>(m => m.mods = new WeaponMods.WeaponMod[0]);
             g.rageLevels = Asset<RageLevels>(r => r.levels = new RageLevels.RageLevel[0]);
             g.aimCursor = new Texture2D(32, 32);
+            g.enemyDmgEffect = new GlobalParams.DamageHealEffect(); g.heroDmgEffect = new GlobalParams.DamageHealEffect(); g.heroHealEffect = new GlobalParams.DamageHealEffect();
+            Set(g, "enemyDmgTintEffect", new GlobalParams.DamageTintEffect());
+            Set(g, "heroWoundEffect", new GlobalParams.WoundEffect());
+            Set(g, "enemyDefaultWoundEffect", new GlobalParams.WoundEffect());
             g.messangerPrefab = UiMessangerPrefab();
             g.msgPanelPrefab = MsgPanelPrefab();
+            g.bankArrowPrefab = EngineLoop.NewPrefab("BankArrow");
+            g.bankTutorFSMPrefab = TutorFsmPrefab();
+            g.emptyCarPlan = Asset<EmptyCarPlan>(p => p.profile = new[] { new EmptyCarProfile { levelAppearence = 2, hp = 40 } });
         });
+    }
+
+    // The pause-menu screens' machine: its talents and mods states (no popup delay or fade-in, as the
+    // screens run at time scale 0.0001).
+    static GameObject TutorFsmPrefab()
+    {
+        var go = EngineLoop.NewPrefab("BankTutorFSM");
+        go.AddComponent<BaseFSM>();
+        var talents = Node(go.transform, "TutorTalents", typeof(TutorStateTalents)).GetComponent<TutorStateTalents>();
+        talents.popupDelay = talents.fadeInTime = 0f; talents.fadeOutTime = 0.1f;
+        var mods = Node(go.transform, "TutorMods", typeof(TutorStateMods)).GetComponent<TutorStateMods>();
+        mods.popupDelay = mods.fadeInTime = 0f; mods.fadeOutTime = 0.1f;
+        return go;
     }
 
     static GameObject MsgPanelPrefab()
@@ -184,9 +214,10 @@ internal static class GameScene
         hc.HeroSprite = body;
         hc.gunTransform = body.transform.Find("Gun");
         hero.AddComponent<HeroHealth>();
-        hero.AddComponent<HeroWeapon>();
+        hero.AddComponent<HeroWeapon>().weaponClass = gp.heroWeaponUpgradeManagerPrefab.upgradeSequence[0];
         hero.AddComponent<HeroPopup>();
         hero.AddComponent<BaseHeroInputController>();
+        hero.AddComponent<CarVersion7>();
         hero.SetActive(true);
         return hero;
     }
@@ -195,7 +226,7 @@ internal static class GameScene
     /// Loads <see cref="Map"/> and builds its objects: camera, settings, sound, collections, the hero
     /// and the GameManager, whose Awake runs as the scene loads. Statics of earlier runs are reset.
     /// </summary>
-    public static GameManager Build(Action<GlobalParams> tune = null)
+    public static GameManager Build(Action<GlobalParams> tune = null, Action<GameManager> setup = null)
     {
         SceneManager.LoadScene(Map);
         var gp = Params();
@@ -233,15 +264,18 @@ internal static class GameScene
         go.SetActive(false);
         var gm = go.AddComponent<GameManager>();
         gm.musicsHolders = new GameObject[0];
+        setup?.Invoke(gm);
         go.SetActive(true);
         return gm;
     }
 
-    /// <summary>Builds the scene and steps frames until GameManager is inited (Start1 waits 0.2 s).</summary>
-    public static GameManager Run(Action<GlobalParams> tune = null)
+    /// <summary>Steps frames until GameManager is inited (Start1 waits 0.2 s), then one more.</summary>
+    public static GameManager Start(GameManager gm)
     {
-        var gm = Build(tune);
         for (int i = 0; i < 120 && !gm.Inited; i++) EngineLoop.Step(1f / 60f);
+        EngineLoop.Step(1f / 60f);
         return gm;
     }
+
+    public static GameManager Run(Action<GlobalParams> tune = null) => Start(Build(tune));
 }
