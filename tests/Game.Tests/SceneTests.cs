@@ -705,6 +705,19 @@ public class SceneTests : EngineTest
     }
 
     [Fact]
+    public void EndComics_escape_skips_to_the_start_scene()
+    {
+        Play();
+        WatchLoads();
+        With<EndComics>(new GameObject("Comics"), c => c.drivingSound = Make("Driving", default, typeof(AudioSource)));
+        Frames(1);
+        Input.SetKey(KeyCode.Escape, true);
+        Frames(1);
+        Assert.Equal("StartScene", loaded);
+        NoErrors();
+    }
+
+    [Fact]
     public void DamagedImage_picks_the_sprite_of_the_hp_range()
     {
         Sprite S(string n) { var s = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero); s.name = n; return s; }
