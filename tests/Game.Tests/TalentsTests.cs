@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using RenleTra;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,16 +8,8 @@ public class TalentsTests : EngineTest
 {
     GlobalParams gp;
 
-    static void Set(object o, string field, object value) =>
-        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
-
-    static T Asset<T>(System.Action<T> setup = null) where T : ScriptableObject
-    {
-        var a = ScriptableObject.CreateInstance<T>();
-        a.name = typeof(T).Name;
-        setup?.Invoke(a);
-        return a;
-    }
+    static void Set(object o, string field, object value) => GameScene.Set(o, field, value);
+    static T Asset<T>(System.Action<T> setup = null) where T : ScriptableObject => GameScene.Asset(setup);
 
     static RPGAttributeTable Table(float start) => Asset<RPGAttributeTable>(t => { Set(t, "startValue", start); Set(t, "stepValue", 0f); });
 
@@ -29,6 +20,15 @@ public class TalentsTests : EngineTest
     static WeaponMods.WeaponMod Mod(WeaponMods.ModType type, float perLevel, float v1 = 0, float v2 = 0) =>
         new WeaponMods.WeaponMod { modType = type, modName_id = "mod_damage", baseCost = 100, costStep = 50, levelValue = perLevel, modValue1 = v1, modValue2 = v2 };
 
+    // The six talents; a point at each of the given hero levels.
+    static TalentsData2 Talents(params int[] pointLevels) => Asset<TalentsData2>(d =>
+    {
+        d.pointLevels = pointLevels;
+        d.talents = new BaseTalent[] { NewTalent<AddHPTalent>(20, 0, 50, 0), NewTalent<AddSpeedTalent>(25, 0), NewTalent<AddRageLevelTalent>(1, 0, 2, 0),
+            NewTalent<BloodlustTalent>(5, 100), Asset<KarateTalent>(k => { k.levels = NewTalent<KarateTalent>(7, 3).levels; k.enemyFilter = new[] { "Zombie" }; k.stunningTime = 0.5f; }),
+            Asset<RegenHPTalent>(r => { r.levels = NewTalent<RegenHPTalent>(2, 0).levels; r.regenInterval = 0.45f; }) };
+    });
+
     // The game's settings asset with the talent and mod tables, the hero at the shown level
     // (session level + 1), talents and mods reset, localization loaded.
     void Game(int shownLevel, params int[] pointLevels)
@@ -37,12 +37,7 @@ public class TalentsTests : EngineTest
         {
             g.hpTable = Table(100); g.speedTable = Table(4); g.carHpTable = Table(50);
             g.easyXpTable = Asset<LevelUpTable>(t => Set(t, "table", new[] { 0, 100, 200, 300, 400 }));
-            g.talentsData2 = Asset<TalentsData2>(d =>
-            {
-                d.pointLevels = pointLevels;
-                d.talents = new BaseTalent[] { NewTalent<AddHPTalent>(20, 0, 50, 0), NewTalent<AddSpeedTalent>(25, 0), NewTalent<AddRageLevelTalent>(1, 0, 2, 0),
-                    NewTalent<BloodlustTalent>(5, 30), NewTalent<KarateTalent>(7, 3), Asset<RegenHPTalent>(r => { r.levels = NewTalent<RegenHPTalent>(2, 0).levels; r.regenInterval = 0.45f; }) };
-            });
+            g.talentsData2 = Talents(pointLevels);
             g.weaponModsData = Asset<WeaponMods>(m => m.mods = new[] { Mod(WeaponMods.ModType.DAMAGE, 10), Mod(WeaponMods.ModType.FIRE_RATE, -5),
                 Mod(WeaponMods.ModType.CRIT, 4, 2, 3), Mod(WeaponMods.ModType.RANGE, 20), Mod(WeaponMods.ModType.BULLET_SPEED, 50) });
             g.maxModLevel = 2;
@@ -176,16 +171,56 @@ public class TalentsTests : EngineTest
     }
 
     [Fact]
-    public void Regen_talent_heals_hp_once_per_interval_while_bought()
+    public void Regen_talent_heals_the_hero_each_interval_in_the_running_game()
     {
-        Game(1, 1);
-        Attr(ERPGAttributeType.HP).ApplyDamage(50);
-        for (int i = 0; i < 60; i++) { Frames(1); TalentsManager2.Instance().Update(); }
-        Assert.Equal(50f, Attr(ERPGAttributeType.HP).CurValue);
-
+        GameScene.Run(g => g.talentsData2 = Talents(1));
+        var hp = Attr(ERPGAttributeType.HP);
+        hp.ApplyDamage(50);
+        Frames(60);
+        Assert.Equal(50f, hp.CurValue);
         TalentsManager2.Instance().LearnTalent(Talent<RegenHPTalent>());
-        for (int i = 0; i < 70; i++) { Frames(1); TalentsManager2.Instance().Update(); }
-        Assert.Equal(54f, Attr(ERPGAttributeType.HP).CurValue);
+        Frames(70);
+        Assert.Equal(54f, hp.CurValue);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Bloodlust_talent_heals_the_hero_on_each_kill()
+    {
+        // As Unity's serializer would, the heal effect settings exist (effect off).
+        GameScene.Run(g => { g.talentsData2 = Talents(1); g.heroHealEffect = new GlobalParams.DamageHealEffect(); });
+        var hp = Attr(ERPGAttributeType.HP);
+        hp.ApplyDamage(50);
+        SceneEvents.PublisOnEnemyDeaded(new GameObject("Zombie"));
+        Assert.Equal(50f, hp.CurValue);
+        TalentsManager2.Instance().LearnTalent(Talent<BloodlustTalent>());
+        SceneEvents.PublisOnEnemyDeaded(new GameObject("Zombie"));
+        Assert.Equal(55f, hp.CurValue);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Karate_talent_hits_a_touching_enemy_once_per_stun_and_pushes_it_away()
+    {
+        var gm = GameScene.Run(g => g.talentsData2 = Talents(1));
+        TalentsManager2.Instance().LearnTalent(Talent<KarateTalent>());
+        SimpleAI2D ai = null;
+        var enemy = Build<ObjectWithHP>("Zombie", e =>
+        {
+            e.health = 20;
+            e.tag = "Enemy";
+            e.gameObject.AddComponent<Rigidbody2D>();
+            e.gameObject.AddComponent<CircleCollider2D>();
+            ai = e.gameObject.AddComponent<SimpleAI2D>();
+        }, gm.hero.transform.position + Vector3.right * 0.6f);
+        ai.SetCanUpdate(true);
+        Frames(3);
+        Assert.Equal(13f, enemy.GetCurHP());
+        Assert.True(ai.IsDisabledAI());
+        Assert.True(enemy.GetComponent<Rigidbody2D>().velocity.x > 0f);
+        Seconds(0.6f);
+        Assert.Equal(6f, enemy.GetCurHP());
+        NoErrors();
     }
 
     [Fact]
@@ -194,7 +229,7 @@ public class TalentsTests : EngineTest
         Game(2, 1, 2);
         TalentsManager2.Instance().LearnTalent(Talent<BloodlustTalent>());
         TalentsManager2.Instance().LearnTalent(Talent<KarateTalent>());
-        Assert.Equal((5f, 30f), (TalentsManager2.Instance().bloodlustValue, TalentsManager2.Instance().bloodlustChance));
+        Assert.Equal((5f, 100f), (TalentsManager2.Instance().bloodlustValue, TalentsManager2.Instance().bloodlustChance));
         Assert.Equal((7f, 3f), (TalentsManager2.Instance().karateDamage, TalentsManager2.Instance().karateImpulse));
         SaveAndReload(TalentsManager2.Instance().SaveTalents, TalentsManager2.Instance().ResetData, TalentsManager2.Instance().LoadTalents);
         Assert.Equal(0, TalentsManager2.Instance().KarateTalentLevel);
