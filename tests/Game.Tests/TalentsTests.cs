@@ -54,15 +54,6 @@ public class TalentsTests : EngineTest
     static T Talent<T>() where T : BaseTalent => (T)TalentsManager2.Instance().FindTalent<T>();
     static RPGAttribute Attr(ERPGAttributeType type) => GamerController.Session.AttributeByType(type);
 
-    static Button UIButton(GameObject parent, string name)
-    {
-        var go = Child(parent, name, typeof(Image), typeof(Button));
-        Child(go, "Text", typeof(Text));
-        return go.GetComponent<Button>();
-    }
-
-    static Text UIText(GameObject parent, string name) => Child(parent, name, typeof(Text)).GetComponent<Text>();
-
     // Bought, saved to the prefs file, forgotten, then read back as a new run would.
     static void SaveAndReload(System.Action save, System.Action reset, System.Action load)
     {
@@ -77,14 +68,7 @@ public class TalentsTests : EngineTest
     public void HP_talent_learned_on_the_panel_spends_a_point_raises_max_hp_and_survives_a_save_and_load()
     {
         Game(2, 1, 5);
-        var panel = Build<TalentsPanelUI2>("TalentsPanel", p =>
-        {
-            p.talentButtons = gp.talentsData2.talents.Select((t, i) => UIButton(p.gameObject, "Talent" + i)).ToArray();
-            p.pointsText = UIText(p.gameObject, "Points");
-            p.nextPointsText = UIText(p.gameObject, "NextPoints");
-            p.confirmButton = UIButton(p.gameObject, "Confirm");
-            p.resetButton = UIButton(p.gameObject, "Reset");
-        });
+        var panel = TalentsUI.TalentsPanel(Make("TalentsPanel", default, typeof(Image)), 6);
         bool confirmed = false;
         panel.Init(1f, false);
         panel.onPressConfirm = () => confirmed = true;
@@ -263,13 +247,7 @@ public class TalentsTests : EngineTest
     {
         Game(1);
         Singleton<GameSettings>.Instance.heroDollars = 260;
-        var panel = Build<WeaponModsPanelUI>("WeaponModsPanel", p =>
-        {
-            p.modButtons = gp.weaponModsData.mods.Select((m, i) => UIButton(p.gameObject, "Mod" + i)).ToArray();
-            p.moneyText = UIText(p.gameObject, "Money");
-            p.confirmButton = UIButton(p.gameObject, "Confirm");
-            p.resetButton = UIButton(p.gameObject, "Reset");
-        });
+        var panel = TalentsUI.ModsPanel(Make("WeaponModsPanel", default, typeof(Image)), 5);
         panel.Init(1f);
         panel.modButtons[0].onClick.Invoke();
         panel.modButtons[0].onClick.Invoke();
@@ -302,5 +280,48 @@ public class TalentsTests : EngineTest
         Assert.Equal(14f, BonusManager.Instance().GetHeroWeaponRange(10));
         Assert.Equal(20f, BonusManager.Instance().GetHeroWeaponBulletSpeed(10));
         Assert.Equal(10000 - 5 * 250, Singleton<GameSettings>.Instance.heroDollars);
+    }
+}
+
+/// <summary>The talents and weapon-mods screens as their prefabs hold them (one button per talent or
+/// mod, in the data's order); for any test that opens them.</summary>
+internal static class TalentsUI
+{
+    static GameObject Node(GameObject parent, string name, params System.Type[] components)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        foreach (var t in components) go.AddComponent(t);
+        return go;
+    }
+
+    static Button UIButton(GameObject parent, string name)
+    {
+        var go = Node(parent, name, typeof(Image), typeof(Button));
+        Node(go, "Text", typeof(Text));
+        return go.GetComponent<Button>();
+    }
+
+    static Text UIText(GameObject parent, string name) => Node(parent, name, typeof(Text)).GetComponent<Text>();
+
+    public static TalentsPanelUI2 TalentsPanel(GameObject panel, int talents)
+    {
+        var p = panel.AddComponent<TalentsPanelUI2>();
+        p.talentButtons = Enumerable.Range(0, talents).Select(i => UIButton(panel, "Talent" + i)).ToArray();
+        p.pointsText = UIText(panel, "Points");
+        p.nextPointsText = UIText(panel, "NextPoints");
+        p.confirmButton = UIButton(panel, "Confirm");
+        p.resetButton = UIButton(panel, "Reset");
+        return p;
+    }
+
+    public static WeaponModsPanelUI ModsPanel(GameObject panel, int mods)
+    {
+        var p = panel.AddComponent<WeaponModsPanelUI>();
+        p.modButtons = Enumerable.Range(0, mods).Select(i => UIButton(panel, "Mod" + i)).ToArray();
+        p.moneyText = UIText(panel, "Money");
+        p.confirmButton = UIButton(panel, "Confirm");
+        p.resetButton = UIButton(panel, "Reset");
+        return p;
     }
 }
