@@ -118,8 +118,35 @@ public class EnemiesTests : EngineTest
     }
 }
 
-public class EnemiesSceneTests : GameSceneTest
+public class EnemiesSceneTests : EngineTest
 {
+    GlobalParams gp;
+    GameObject hero;
+
+    static T Asset<T>(System.Action<T> setup = null) where T : ScriptableObject => GameScene.Asset(setup);
+
+    // The playing scene (GameScene) with what enemies also meet there: the talents' karate filter,
+    // the pool's hole bins, the path grid, and the enemy generator's settings.
+    GameManager Bank(System.Action<GlobalParams> tune = null, System.Action<EnemyGenerator> generator = null)
+    {
+        var gm = GameScene.Build(g =>
+        {
+            g.talentsData2.talents = new BaseTalent[] { Asset<KarateTalent>(k => k.enemyFilter = new string[0]) };
+            g.easyLevelKoefs = g.hardcoreLevelKoefs = new GlobalParams.LevelKoef { maxEnemiesKoef = 1, respTimeKoef = 1, idleTimeKoef = 1, durationKoef = 1, hpKoef = 1, damageKoef = 1, enemyDamageKoef = 1, enemyFireRateKoef = 1 };
+            tune?.Invoke(g);
+        });
+        gp = Singleton<GameSettings>.Instance.GlobalParams;
+        hero = GameObject.Find(gp.heroObjName);
+        foreach (var hole in new[] { "BulletHole", "SplashHole" })
+            Object.FindObjectOfType<TrashMan>().recycleBinCollection.Add(new TrashManRecycleBin { prefab = EngineLoop.NewPrefab(hole) });
+        var grid = Make("Pathfinder", default, typeof(Pathfinder2D), typeof(PathAdapter));
+        grid.GetComponent<Pathfinder2D>().MapStartPosition = new Vector2(-30, -30);
+        grid.GetComponent<Pathfinder2D>().MapEndPosition = new Vector2(30, 30);
+        grid.GetComponent<PathAdapter>().pathfinder = grid.GetComponent<Pathfinder2D>();
+        generator?.Invoke(Object.FindObjectOfType<EnemyGenerator>());
+        return GameScene.Start(gm);
+    }
+
     static GameObject BulletPrefab()
     {
         var b = EngineLoop.NewPrefab("Bullet");
@@ -168,6 +195,7 @@ public class EnemiesSceneTests : GameSceneTest
         Assert.True(bullet.transform.parent == GameManager.instance.bulletCollection.transform);
         Assert.True(bullet.GetComponent<Rigidbody2D>().velocity.x < -9f);
         Seconds(0.3f);
+        System.Console.WriteLine(string.Join("\n", Logs.Distinct()));
         Assert.Equal(hp.BaseValue - 3, hp.CurValue);
 
         float rubles = Singleton<GameSettings>.Instance.heroRubles;
@@ -432,7 +460,8 @@ public class EnemiesSceneTests : GameSceneTest
         Assert.Empty(Object.FindObjectsOfType<BankMiniBoss>());
         Seconds(0.2f);
         var mb = Object.FindObjectsOfType<BankMiniBoss>().Single();
-        Assert.Equal(new Vector3(6, -2), mb.transform.position);
+        Assert.Equal(new Vector3(-6, 2), mb.transform.position); // the scene's name holds no "1"
+
         Assert.Same(GameManager.instance.FindHudSlider("MiniBossHealthBar"), mb.health.GetValueBar());
         Assert.Same(hero.transform, mb.GetComponent<TurnToTarget>().target);
         NoErrors();

@@ -1,159 +1,281 @@
-// A bank scene built as the game's scenes and prefabs hold it, for tests that need the GameManager
-// running: the settings asset, HUD prefab, hero, collections, enemy generator, TrashMan and path grid.
+// The playing scene, built as the real one is: GameSettings with its GlobalParams, the HUD prefab with
+// the children the game looks up, the hero, the level prefab and the scene's collections. Shared by the tests.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using RenleTra;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-public abstract class GameSceneTest : EngineTest
+internal static class GameScene
 {
-    protected GlobalParams gp;
-    protected GameObject hero;
+    public const string Map = "GlobalMap";
 
-    protected static T Asset<T>(Action<T> setup = null) where T : ScriptableObject
+    internal static void Set(object o, string field, object value) =>
+        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+
+    internal static T Asset<T>(Action<T> setup = null) where T : ScriptableObject
     {
         var a = ScriptableObject.CreateInstance<T>();
         a.name = typeof(T).Name;
-        Serialized(a, 0);
         setup?.Invoke(a);
         return a;
     }
 
-    // As Unity's serializer leaves an asset: serializable class fields, arrays and lists are never null.
-    static void Serialized(object o, int depth)
+    static GameObject Node(Transform parent, string path, params Type[] components)
     {
-        if (depth > 3) return;
-        foreach (var f in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-        {
-            var t = f.FieldType;
-            if (f.GetValue(o) != null || typeof(UnityEngine.Object).IsAssignableFrom(t) || t == typeof(string) || t.IsValueType) continue;
-            if (f.IsPrivate && f.GetCustomAttribute<SerializeField>() == null) continue;
-            object v = t.IsArray ? Array.CreateInstance(t.GetElementType(), 0)
-                : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(t)
-                : t.IsSerializable && t.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(t) : null;
-            if (v == null) continue;
-            f.SetValue(o, v);
-            if (!t.IsArray && !t.IsGenericType) Serialized(v, depth + 1);
-        }
-    }
-
-    protected static void Set(object o, string field, object value) =>
-        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
-
-    static RPGAttributeTable Table(float start) => Asset<RPGAttributeTable>(t => { Set(t, "startValue", start); Set(t, "stepValue", 0f); });
-
-    // A child at a slash path under root (made as needed), with the given components.
-    protected static GameObject At(GameObject root, string path, params Type[] components)
-    {
-        var tr = root.transform;
+        Transform t = parent;
         foreach (var part in path.Split('/'))
-            tr = tr.Find(part) ?? Child(tr.gameObject, part).transform;
-        foreach (var t in components) if (tr.GetComponent(t) == null) tr.gameObject.AddComponent(t);
-        return tr.gameObject;
+        {
+            Transform c = t.Find(part);
+            if (c == null)
+            {
+                var go = new GameObject(part);
+                go.transform.SetParent(t, false);
+                c = go.transform;
+            }
+            t = c;
+        }
+        foreach (var type in components)
+            if (t.GetComponent(type) == null) t.gameObject.AddComponent(type);
+        return t.gameObject;
     }
 
-    static Slider Bar(GameObject root, string path)
+    // A HUD bar: Slider with "Frame", "Background" and "Background/Fill Area/Fill" images.
+    static void Bar(Transform parent, string path)
     {
-        var bar = At(root, path, typeof(RectTransform), typeof(Slider));
-        At(bar, "Frame", typeof(Image));
-        At(bar, "Background", typeof(Image));
-        At(bar, "Background/Fill Area/Fill", typeof(Image));
-        return bar.GetComponent<Slider>();
+        var bar = Node(parent, path, typeof(RectTransform), typeof(Slider));
+        Node(bar.transform, "Frame", typeof(Image));
+        Node(bar.transform, "Background", typeof(Image));
+        Node(bar.transform, "Background/Fill Area/Fill", typeof(Image));
     }
 
-    static HUD HudPrefab()
+    static void Panel(Transform hud, string name)
+    {
+        Node(hud, name, typeof(Image));
+        Node(hud, name + "/TalentsButton/Badge", typeof(Image));
+        Node(hud, name + "/ModsButton/Badge", typeof(Image));
+    }
+
+    public static HUD HudPrefab()
     {
         var hud = EngineLoop.NewPrefab("NewHUD");
-        foreach (var t in new[] { "bulletCountText", "dollarCountText", "rublCountText", "gameTime", "liveLevel", "HPText", "RText" })
-            At(hud, "HUDpanel/" + t, typeof(Text));
-        At(hud, "HUDpanel/GunImage", typeof(Image));
-        foreach (var b in new[] { "HealthBar", "AmmoBar", "RageBar", "MiniBossHealthBar", "HUDpanel/HeroLevelBar", "HUDpanel/AnarchyLevelBar", "ExchangePanel/ExchangeBar" }) Bar(hud, b);
-        At(hud, "MsgPanel/Text", typeof(Text));
-        At(hud, "MsgPanel", typeof(RectTransform), typeof(Image));
-        At(hud, "PausePanel");
-        At(hud, "DiePanel");
-        At(hud, "DieHeroImage", typeof(Image));
-        At(hud, "DamageImage", typeof(Image));
-        At(hud, "DebugPanel");
+        hud.AddComponent<RectTransform>();
+        hud.AddComponent<Canvas>();
+        var t = hud.transform;
+        foreach (var text in new[] { "bulletCountText", "dollarCountText", "rublCountText", "gameTime", "liveLevel", "HPText", "RText" })
+            Node(t, "HUDpanel/" + text, typeof(Text));
+        Node(t, "HUDpanel/GunImage", typeof(Image));
+        Bar(t, "HUDpanel/HeroLevelBar");
+        Bar(t, "HUDpanel/AnarchyLevelBar");
+        Bar(t, "HealthBar");
+        Bar(t, "MiniBossHealthBar");
+        Bar(t, "AmmoBar");
+        Bar(t, "RageBar");
+        Node(t, "MsgPanel", typeof(Image));
+        Node(t, "MsgPanel/Text", typeof(Text));
+        Panel(t, "PausePanel");
+        Panel(t, "DiePanel");
+        Node(t, "ExchangePanel", typeof(Image));
+        Node(t, "ExchangePanel/ExchangeBar", typeof(RectTransform), typeof(Slider));
+        Node(t, "DebugPanel/Text", typeof(Text));
+        Node(t, "DieHeroImage", typeof(Image));
+        Node(t, "DamageImage", typeof(Image));
+        Node(t, "ToBankDistText", typeof(Text));
         return hud.AddComponent<HUD>();
     }
 
-    // The settings asset with what a bank scene reads; setup may change it before the scene starts.
-    protected GlobalParams Params(Action<GlobalParams> setup = null)
+    static WeaponClass Gun(string name, int popupId) => Asset<WeaponClass>(w =>
     {
-        gp = Asset<GlobalParams>(g =>
+        w.name = name; w.heropopup_id = popupId; w.walkSpeed = 3f; w.damage = 10f; w.fireRate = 4f; w.ammoCount = 12; w.speed = 10f; w.pathLength = 8f;
+    });
+
+    static RPGAttributeTable Table(float start) => Asset<RPGAttributeTable>(t => { Set(t, "startValue", start); Set(t, "stepValue", 0f); });
+
+    static LifeLevels LevelsPrefab()
+    {
+        var go = EngineLoop.NewPrefab("GlobalMapEasyLevels");
+        var l = go.AddComponent<LifeLevels>();
+        l.levels = new List<LifeLevel>();
+        for (int i = 0; i < 2; i++)
+        {
+            var level = new LifeLevel { lName = "L" + i, enemyInfos = new List<EnemySpawnInfo>(), autoIntensity = new SpawnIntensity() };
+            Set(level, "maxEnemies", 5); Set(level, "respawn_time", 2f); Set(level, "duration", 60f);
+            l.levels.Add(level);
+        }
+        return l;
+    }
+
+    static T PrefabWith<T>(string name) where T : Component => EngineLoop.NewPrefab(name).AddComponent<T>();
+
+    static BonusCanvasManager BonusCanvasPrefab()
+    {
+        var go = EngineLoop.NewPrefab("BonusCanvas");
+        go.AddComponent<Canvas>();
+        var talents = Node(go.transform, "TalentsPanel", typeof(Image), typeof(TalentsPanelUI2)).GetComponent<TalentsPanelUI2>();
+        talents.talentButtons = new Button[0];
+        talents.pointsText = Node(talents.transform, "Points", typeof(Text)).GetComponent<Text>();
+        talents.nextPointsText = Node(talents.transform, "NextPoints", typeof(Text)).GetComponent<Text>();
+        talents.confirmButton = Node(talents.transform, "Confirm", typeof(Image), typeof(Button)).GetComponent<Button>();
+        talents.resetButton = Node(talents.transform, "Reset", typeof(Image), typeof(Button)).GetComponent<Button>();
+        var mods = Node(go.transform, "WeaponModsPanel", typeof(Image), typeof(WeaponModsPanelUI)).GetComponent<WeaponModsPanelUI>();
+        mods.modButtons = new Button[0];
+        mods.moneyText = Node(mods.transform, "Money", typeof(Text)).GetComponent<Text>();
+        mods.confirmButton = Node(mods.transform, "Confirm", typeof(Image), typeof(Button)).GetComponent<Button>();
+        mods.resetButton = Node(mods.transform, "Reset", typeof(Image), typeof(Button)).GetComponent<Button>();
+        Node(go.transform, "HardGameEndScreen", typeof(Image));
+        Node(go.transform, "LevelEndScreen", typeof(Image));
+        foreach (var t in new[] { "Text01", "Text02", "Text03" }) Node(go.transform, "LevelEndScreen/" + t, typeof(Text));
+        Node(go.transform, "LevelEndScreen/Button", typeof(Button));
+        return go.AddComponent<BonusCanvasManager>();
+    }
+
+    /// <summary>The settings asset of the playing scene: stage 0 lies on <see cref="Map"/>.</summary>
+    public static GlobalParams Params()
+    {
+        var debug = Asset<DebugInfo>(d => d.debugLines = new List<DebugInfo.DebugLine>());
+        var upgrades = PrefabWith<HeroWeaponUpgradeManager>("HeroWeaponUpgradeManager");
+        upgrades.upgradeSequence = new List<WeaponClass> { Gun("Pistol", 0), Gun("Uzi", 1) };
+        return Asset<GlobalParams>(g =>
         {
             g.newHudPrefab = HudPrefab();
-            g.gmDebugInfo = Asset<DebugInfo>();
-            g.heroWeaponUpgradeManagerPrefab = EngineLoop.NewPrefab("HeroWeaponUpgradeManager").AddComponent<HeroWeaponUpgradeManager>();
-            g.heroWeaponUpgradeManagerPrefab.upgradeSequence = new List<WeaponClass> { Asset<WeaponClass>() };
-            var bonus = EngineLoop.NewPrefab("BonusCanvas");
-            foreach (var p in new[] { "TalentsPanel", "HardGameEndScreen", "LevelEndScreen", "WeaponModsPanel" }) At(bonus, p, typeof(Image));
-            foreach (var p in new[] { "Text01", "Text02", "Text03" }) At(bonus, "LevelEndScreen/" + p, typeof(Text));
-            At(bonus, "LevelEndScreen/Button", typeof(Button));
-            bonus.AddComponent<Canvas>();
-            g.BonusCanvasManagerPrefab = bonus.AddComponent<BonusCanvasManager>();
+            g.gmDebugInfo = g.bankDebugInfo = g.startDebugInfo = debug;
+            g.heroWeaponUpgradeManagerPrefab = upgrades;
+            g.BonusCanvasManagerPrefab = BonusCanvasPrefab();
             g.heroDataPrefab = EngineLoop.NewPrefab("HeroData");
-            g.msgPanelPrefab = EngineLoop.NewPrefab("MsgPanel");
-            At(g.msgPanelPrefab, "Text", typeof(Text));
-            g.msgPanelPrefab.AddComponent<RectTransform>();
-            g.msgPanelPrefab.AddComponent<Image>();
-            g.scenesData = Asset<ScenesData>(d => d.scenes = new[] { new ScenesData.SceneData { s_name = "Bank1", s_type = ScenesData.SceneData.SceneType.BANK } });
-            g.stagesDataV2 = Asset<StagesDataV2>(d => d.stages = new[] { new StagesDataV2.StageData { stageName = "Bank", location = "Bank1" } });
+            g.GlobalMapEasyPrefab = g.GlobalMapHardPrefab = LevelsPrefab();
+            g.scenesData = Asset<ScenesData>(s => s.scenes = new[] { new ScenesData.SceneData { s_name = Map, s_type = ScenesData.SceneData.SceneType.GLOBAL_MAP } });
+            g.stagesDataV2 = Asset<StagesDataV2>(s => s.stages = new[] {
+                new StagesDataV2.StageData { stageName = "First", location = Map, enableRage = true },
+                new StagesDataV2.StageData { stageName = "Second", location = "Bank" } });
             g.normalDifficultyOptions = Asset<DifficultyOptions>();
+            g.hardcoreDifficultyOptions = Asset<DifficultyOptions>();
             g.hpTable = Table(100); g.speedTable = Table(4); g.carHpTable = Table(50);
-            g.easyXpTable = Asset<LevelUpTable>(t => Set(t, "table", new[] { 0, 100, 200, 300 }));
-            var levels = EngineLoop.NewPrefab("BankLevels").AddComponent<LifeLevels>();
-            levels.levels = new List<LifeLevel> { new LifeLevel { lName = "calm", enemyInfos = new List<EnemySpawnInfo>() } };
-            g.BankEasyPrefab = levels;
-            g.talentsData2 = Asset<TalentsData2>(d => { d.talents = new BaseTalent[] { Asset<KarateTalent>() }; d.pointLevels = new int[0]; });
+            g.easyXpTable = g.hardXpTable = Asset<LevelUpTable>(t => Set(t, "table", new[] { 0, 100, 200, 300, 400 }));
+            g.talentsData2 = Asset<TalentsData2>(d => { d.pointLevels = new[] { 2, 3 }; d.talents = new BaseTalent[0]; });
             g.weaponModsData = Asset<WeaponMods>(m => m.mods = new WeaponMods.WeaponMod[0]);
             g.rageLevels = Asset<RageLevels>(r => r.levels = new RageLevels.RageLevel[0]);
-            g.easyLevelKoefs = g.hardcoreLevelKoefs = new GlobalParams.LevelKoef { maxEnemiesKoef = 1, respTimeKoef = 1, idleTimeKoef = 1, durationKoef = 1, hpKoef = 1, damageKoef = 1, enemyDamageKoef = 1, enemyFireRateKoef = 1 };
+            g.aimCursor = new Texture2D(32, 32);
+            g.enemyDmgEffect = new GlobalParams.DamageHealEffect(); g.heroDmgEffect = new GlobalParams.DamageHealEffect(); g.heroHealEffect = new GlobalParams.DamageHealEffect();
+            Set(g, "enemyDmgTintEffect", new GlobalParams.DamageTintEffect());
+            Set(g, "heroWoundEffect", new GlobalParams.WoundEffect());
+            Set(g, "enemyDefaultWoundEffect", new GlobalParams.WoundEffect());
+            g.messangerPrefab = UiMessangerPrefab();
+            g.msgPanelPrefab = MsgPanelPrefab();
+            g.bankArrowPrefab = EngineLoop.NewPrefab("BankArrow");
+            g.bankTutorFSMPrefab = TutorFsmPrefab();
+            g.emptyCarPlan = Asset<EmptyCarPlan>(p => p.profile = new[] { new EmptyCarProfile { levelAppearence = 2, hp = 40 } });
         });
-        setup?.Invoke(gp);
-        return gp;
     }
 
-    // Builds the bank scene and steps until the GameManager reports it is initialised.
-    protected GameManager Bank(Action<GlobalParams> setup = null)
+    // The pause-menu screens' machine: its talents and mods states (no popup delay or fade-in, as the
+    // screens run at time scale 0.0001).
+    static GameObject TutorFsmPrefab()
     {
-        if (gp == null) Params(setup);
-        UnityEngine.SceneManagement.SceneManager.LoadScene("Bank1");
-        Singleton<GameSettings>.Instance.GlobalParams = gp;
-        GamerController.Session = new GamerSession();
-        GamerController.Statistics = new GamerStatistics();
-        StageManager.Reset();
-        Singleton<LocalizManager>.Instance.LoadData();
-        var cam = Make("Main Camera", new Vector3(0, 0, -10), typeof(Camera), typeof(APCamera));
-        cam.tag = "MainCamera";
+        var go = EngineLoop.NewPrefab("BankTutorFSM");
+        go.AddComponent<BaseFSM>();
+        var talents = Node(go.transform, "TutorTalents", typeof(TutorStateTalents)).GetComponent<TutorStateTalents>();
+        talents.popupDelay = talents.fadeInTime = 0f; talents.fadeOutTime = 0.1f;
+        var mods = Node(go.transform, "TutorMods", typeof(TutorStateMods)).GetComponent<TutorStateMods>();
+        mods.popupDelay = mods.fadeInTime = 0f; mods.fadeOutTime = 0.1f;
+        return go;
+    }
 
-        hero = new GameObject(gp.heroObjName);
+    static GameObject MsgPanelPrefab()
+    {
+        var go = EngineLoop.NewPrefab("MsgPanel");
+        go.AddComponent<Image>();
+        Node(go.transform, "Text", typeof(Text));
+        return go;
+    }
+
+    static UI_Messanger UiMessangerPrefab()
+    {
+        var go = EngineLoop.NewPrefab("Messanger");
+        go.AddComponent<Canvas>();
+        Node(go.transform, "MsgPanel", typeof(Image));
+        Node(go.transform, "MsgPanel/Text", typeof(Text));
+        return go.AddComponent<UI_Messanger>();
+    }
+
+    public static GameObject Hero(GlobalParams gp)
+    {
+        var hero = new GameObject(gp.heroObjName);
         hero.SetActive(false);
         hero.tag = "Player";
-        var sprite = At(hero, "HeroSprite", typeof(SpriteRenderer));
-        At(sprite, "Legs", typeof(SpriteRenderer));
-        foreach (var t in new[] { typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(HeroHealth), typeof(Weapon), typeof(HeroController) }) hero.AddComponent(t);
-        hero.GetComponent<HeroController>().HeroSprite = sprite;
+        hero.AddComponent<Rigidbody2D>();
+        hero.AddComponent<CircleCollider2D>();
+        var body = Node(hero.transform, "Hero", typeof(SpriteRenderer), typeof(Animator));
+        Node(body.transform, "Legs", typeof(SpriteRenderer));
+        Node(body.transform, "Gun");
+        Node(body.transform, "SmokeSlot");
+        var hc = hero.AddComponent<HeroController>();
+        hc.HeroSprite = body;
+        hc.gunTransform = body.transform.Find("Gun");
+        hero.AddComponent<HeroHealth>();
+        hero.AddComponent<HeroWeapon>().weaponClass = gp.heroWeaponUpgradeManagerPrefab.upgradeSequence[0];
+        hero.AddComponent<HeroPopup>();
+        hero.AddComponent<BaseHeroInputController>();
+        hero.AddComponent<CarVersion7>();
         hero.SetActive(true);
+        return hero;
+    }
 
-        Make("BulletCollection");
-        Make("EnemyCollection", default, typeof(EnemyCollection));
-        Make("PickupCollection");
-        Make("DespawnerCollection");
-        Make("EnemyGenerator", default, typeof(EnemyGenerator));
-        Build<TrashMan>("TrashMan", t => t.recycleBinCollection = new[] { "BulletHole", "SplashHole" }
-            .Select(n => new TrashManRecycleBin { prefab = EngineLoop.NewPrefab(n), instancesToPreallocate = 2 }).ToList());
-        Make("SoundManager", default, typeof(SoundManager));
-        var grid = Make("Pathfinder", default, typeof(Pathfinder2D), typeof(PathAdapter));
-        grid.GetComponent<Pathfinder2D>().MapStartPosition = new Vector2(-20, -20);
-        grid.GetComponent<Pathfinder2D>().MapEndPosition = new Vector2(20, 20);
-        grid.GetComponent<PathAdapter>().pathfinder = grid.GetComponent<Pathfinder2D>();
-        var gm = Build<GameManager>("GameManager", g => g.musicsHolders = new GameObject[0]);
-        for (int i = 0; i < 120 && !gm.Inited; i++) Frames(1);
+    /// <summary>
+    /// Loads <see cref="Map"/> and builds its objects: camera, settings, sound, collections, the hero
+    /// and the GameManager, whose Awake runs as the scene loads. Statics of earlier runs are reset.
+    /// </summary>
+    public static GameManager Build(Action<GlobalParams> tune = null, Action<GameManager> setup = null)
+    {
+        SceneManager.LoadScene(Map);
+        var gp = Params();
+        tune?.Invoke(gp);
+        GameSettings.gameStatus = GameStatus.BEFORE;
+        GameSettings.PrevGameStatus = GameStatus.BEFORE;
+        var gs = Singleton<GameSettings>.Instance;
+        gs.GlobalParams = gp;
+        gs.local = Asset<Localization>();
+        gs.Reset();
+        Singleton<LocalizManager>.Instance.LoadData();
+        GamerController.Session = new GamerSession();
+        GamerController.Statistics = new GamerStatistics();
+        StageManager.SetCurrentStageId(0);
+        StageManager.Reset();
+        TalentsManager2.Instance().ResetData();
+        WeaponModsManager.Instance().ResetData(false);
+        Singleton<RageManager>.Instance.Reset();
+
+        var cam = new GameObject("Main Camera");
+        cam.tag = "MainCamera";
+        cam.transform.position = new Vector3(0, 0, -10);
+        cam.AddComponent<Camera>().orthographicSize = 5f;
+        cam.AddComponent<APCamera>();
+        cam.AddComponent<AimCursor>();
+        new GameObject("SoundManager").AddComponent<SoundManager>();
+        foreach (var name in new[] { "BulletCollection", "EnemyCollection", "PickupCollection", "DespawnerCollection" })
+            new GameObject(name);
+        new GameObject("TrashMan").AddComponent<TrashMan>();
+        var eg = new GameObject("EnemyGenerator");
+        eg.AddComponent<EnemyGenerator>();
+        Hero(gp);
+
+        var go = new GameObject("GameManager");
+        go.SetActive(false);
+        var gm = go.AddComponent<GameManager>();
+        gm.musicsHolders = new GameObject[0];
+        setup?.Invoke(gm);
+        go.SetActive(true);
         return gm;
     }
+
+    /// <summary>Steps frames until GameManager is inited (Start1 waits 0.2 s), then one more.</summary>
+    public static GameManager Start(GameManager gm)
+    {
+        for (int i = 0; i < 120 && !gm.Inited; i++) EngineLoop.Step(1f / 60f);
+        EngineLoop.Step(1f / 60f);
+        return gm;
+    }
+
+    public static GameManager Run(Action<GlobalParams> tune = null) => Start(Build(tune));
 }
