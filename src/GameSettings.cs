@@ -17,7 +17,8 @@ public class GameSettings : Singleton<GameSettings>
     [Serializable]
     public class CheatCodes
     {
-        public enum EasyEnemyType { NO, FEW }
+        // OFF (the default) leaves enemies as the levels set them; NO stops generation, FEW thins it.
+        public enum EasyEnemyType { OFF, NO, FEW }
 
         public EasyEnemyType easy_enemies;
         public bool next_anarchy_level;

@@ -143,9 +143,26 @@ public class EnemiesSceneTests : EngineTest
         grid.GetComponent<Pathfinder2D>().MapStartPosition = new Vector2(-30, -30);
         grid.GetComponent<Pathfinder2D>().MapEndPosition = new Vector2(30, 30);
         grid.GetComponent<PathAdapter>().pathfinder = grid.GetComponent<Pathfinder2D>();
+        GameObject.Find("EnemyCollection").AddComponent<EnemyCollection>();
         generator?.Invoke(Object.FindObjectOfType<EnemyGenerator>());
         return GameScene.Start(gm);
     }
+
+    // The first anarchy level spawns these enemies, up to max, one every respawn seconds.
+    static System.Action<GlobalParams> Level(int max, float respawn, params BaseEnemy[] enemies) => g =>
+    {
+        var level = g.GlobalMapEasyPrefab.levels[0];
+        level.enemyInfos.AddRange(enemies.Select(e => new EnemySpawnInfo { enemyPrefab = e.gameObject }));
+        GameScene.Set(level, "maxEnemies", max);
+        GameScene.Set(level, "respawn_time", respawn);
+    };
+
+    // The scene's pool holds a bin for this prefab, so it can be spawned by name.
+    static void Pool(Component prefab) =>
+        Object.FindObjectOfType<TrashMan>().recycleBinCollection.Add(new TrashManRecycleBin { prefab = prefab.gameObject });
+
+    static T[] Active<T>() where T : Component =>
+        GameManager.instance.enemyCollection.GetComponentsInChildren<T>().Where(e => e.gameObject.activeInHierarchy).ToArray();
 
     static GameObject BulletPrefab()
     {
@@ -514,6 +531,101 @@ public class EnemiesSceneTests : EngineTest
         car.makeDamage(4, hero, hero.transform.position);
         Assert.Same(car, Spawn(prefab, new Vector3(9, 9)));
         Assert.Same(clean, look.sprite);
+        NoErrors();
+    }
+
+    [Fact]
+    public void EnemyGeneratorKeepsTheLevelsEnemiesAroundTheHeroAndReplacesFarOnes()
+    {
+        Random.InitState(3);
+        var riot = Foe("RiotCop");
+        Bank(Level(3, 0.1f, riot), eg => { eg.enemySpawnHorDistMin = 6; eg.enemySpawnHorDistMax = 8; });
+        Pool(riot);
+        Seconds(1f);
+        var first = Active<Enemy>();
+        Assert.Equal(3, first.Length);
+        foreach (var e in first)
+        {
+            Assert.InRange(Vector3.Distance(e.transform.position, hero.transform.position), 3f, 9f);
+            Assert.Equal(Mathf.Round(e.transform.position.x), e.transform.position.x);
+        }
+        hero.transform.position = new Vector3(20, 0);
+        Seconds(0.5f);
+        var moved = Active<Enemy>();
+        Assert.Equal(3, moved.Length);
+        Assert.All(moved, e => Assert.InRange(Vector3.Distance(e.transform.position, hero.transform.position), 3f, 9f));
+        Assert.Subset(first.ToHashSet(), moved.ToHashSet());
+        GameManager.instance.enemyGenerator.LevelEnd();
+        Assert.Empty(Active<Enemy>());
+        NoErrors();
+    }
+
+    [Fact]
+    public void SpawnerPutsCarsOnRoadsOnlyAndCountsSpotsItCannotFind()
+    {
+        Random.InitState(5);
+        var car = EnemyPrefab<EnemyCar>("PoliceCar", c => c.health = 20);
+        Child(car.gameObject, "img", typeof(SpriteRenderer));
+        Bank(Level(3, 0.1f, car), eg => { eg.enemyCarSpawnHorDistMin = 4; eg.enemyCarSpawnHorDistMax = 8; });
+        Pool(car);
+        var road = Make("Road", new Vector3(15, 0), typeof(BoxCollider2D));
+        road.tag = "Road";
+        road.GetComponent<BoxCollider2D>().size = new Vector2(30, 60);
+        road.GetComponent<BoxCollider2D>().isTrigger = true;
+        Seconds(1f);
+        var cars = Active<EnemyCar>();
+        Assert.Equal(3, cars.Length);
+        Assert.All(cars, c => Assert.True(c.transform.position.x >= 0));
+        Assert.Contains(Logs, l => l.StartsWith("SpawnEnemy PoliceCar"));
+        Assert.Equal(0, Singleton<GameSettings>.Instance.BadSpawns);
+        Object.Destroy(road);
+        hero.transform.position = new Vector3(-20, 0);
+        Seconds(0.5f);
+        Assert.Empty(Active<EnemyCar>());
+        Assert.True(Singleton<GameSettings>.Instance.BadSpawns > 0);
+        NoErrors();
+    }
+
+    [Fact]
+    public void LocalSpawnerEmitsAPackAroundItselfAndDropsThoseFarFromTheHero()
+    {
+        Random.InitState(7);
+        var riot = Foe("RiotCop");
+        Bank();
+        Pool(riot);
+        var spawner = Make("LocalSpawner", new Vector3(4, 2), typeof(CircleCollider2D));
+        spawner.GetComponent<CircleCollider2D>().radius = 1.5f;
+        spawner.GetComponent<CircleCollider2D>().isTrigger = true;
+        var local = spawner.AddComponent<LocalEnemySpawner>();
+        local.enemyList = new List<EnemySpawnInfo> { new EnemySpawnInfo { enemyPrefab = riot.gameObject, spawnChance = 100 } };
+        local.packSize = 3;
+        local.pauseTime = -1;
+        Frames(1);
+        spawner.SendMessage("ActivateSpawn");
+        Seconds(1f);
+        var pack = Active<Enemy>();
+        Assert.Equal(3, pack.Length);
+        Assert.All(pack, e => Assert.InRange(Vector3.Distance(e.transform.position, spawner.transform.position), 1f, 3.8f));
+        Assert.Equal(pack.Cast<BaseEnemy>().ToHashSet(), local.availableEnemies.ToHashSet());
+        hero.transform.position = new Vector3(-8, 2);
+        Frames(2);
+        Assert.Empty(Active<Enemy>());
+        Assert.Empty(local.availableEnemies);
+        NoErrors();
+    }
+
+    [Fact]
+    public void BossSpawnerPutsTheBossBesideItAndNeverDropsItForDistance()
+    {
+        Bank();
+        var spawner = Build<BossSpawner>("BossSpawner", b => { b.bossPrefab = BossPrefab<Boss>("Boss", 100); b.activateOnStart = true; }, new Vector3(-6, 4));
+        Frames(2);
+        var boss = Active<Boss>().Single();
+        Assert.True(Vector3.Distance(boss.transform.position, spawner.transform.position) < 0.75f);
+        Assert.Same(boss, spawner.availableEnemies.Single());
+        hero.transform.position = new Vector3(25, -25);
+        Seconds(1f);
+        Assert.True(boss.gameObject.activeSelf);
         NoErrors();
     }
 }
