@@ -7,7 +7,7 @@ using Xunit;
 
 public class EnemiesTests : EngineTest
 {
-    static PatrolRoute Route(params Vector2[] points)
+    internal static PatrolRoute Route(params Vector2[] points)
     {
         var route = Make<PatrolRoute>("Route");
         foreach (var p in points) route.patrolPoints.Add(Child(route.gameObject, "Point").transform);
@@ -16,7 +16,7 @@ public class EnemiesTests : EngineTest
     }
 
     // The route indexes the body passes within radius of, in the order it reaches them.
-    static List<int> Visits(Transform body, PatrolRoute route, float seconds, float radius)
+    internal static List<int> Visits(Transform body, PatrolRoute route, float seconds, float radius)
     {
         var seen = new List<int>();
         for (float t = 0; t < seconds; t += 1f / 60f)
@@ -115,6 +115,104 @@ public class EnemiesTests : EngineTest
         Assert.True(inside.GetComponent<BoxCollider2D>() == null && inside.GetComponent<Rigidbody2D>() == null);
         Assert.True(outside.GetComponent<BoxCollider2D>() != null);
         Assert.True(border.GetComponent<PolygonCollider2D>() != null);
+    }
+
+    [Fact]
+    public void CreatePrefabSpawnsOnAwakeOnEnableOrOnlyOnReEnable()
+    {
+        GameObject Maker(string name, CreatePrefab.CreateType type) =>
+            Build<CreatePrefab>(name, c => { c.prefab = EngineLoop.NewPrefab(name + "Smoke"); c.createType = type; }, new Vector3(2, 1)).gameObject;
+        int Count(string name) => Object.FindObjectsOfType<Transform>().Count(t => t.name == name + "Smoke(Clone)");
+        var awake = Maker("A", CreatePrefab.CreateType.ON_AWAKE);
+        var enable = Maker("E", CreatePrefab.CreateType.ON_ENABLE);
+        var second = Maker("S", CreatePrefab.CreateType.ON_SECONDENABLE);
+        Assert.Equal(1, Count("A"));
+        Assert.Equal(0, Count("E"));
+        Seconds(0.1f);
+        Assert.Equal(1, Count("E"));
+        Assert.Equal(0, Count("S"));
+        foreach (var go in new[] { awake, enable, second }) { go.SetActive(false); go.SetActive(true); }
+        Seconds(0.1f);
+        Assert.Equal(new[] { 1, 2, 1 }, new[] { Count("A"), Count("E"), Count("S") });
+        Assert.Equal(new Vector3(2, 1), GameObject.Find("SSmoke(Clone)").transform.position);
+        NoErrors();
+    }
+
+    [Fact]
+    public void EnemyAIStateMachineStaysIdle()
+    {
+        var ai = Make<EnemyAI>("Drone", new Vector3(1, 2));
+        Seconds(2f);
+        Assert.Equal(new Vector3(1, 2), ai.transform.position);
+        Assert.Empty(ai.Path);
+        ai.enabled = false;
+        Frames(2);
+        NoErrors();
+    }
+
+    static GameObject Fader(string name, float wait, float fade, bool drop = false)
+    {
+        var prefab = EngineLoop.NewPrefab(name);
+        var sr = prefab.AddComponent<SpriteRenderer>();
+        var d = prefab.AddComponent<Despawner>();
+        d.secBeforeDissapear = wait;
+        d.dissapearDuration = fade;
+        typeof(OnlyFading).GetField("_isDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(d, drop);
+        return prefab;
+    }
+
+    [Fact]
+    public void DespawnerFadesAPooledObjectBackIntoThePool()
+    {
+        var prefab = Fader("Smoke", 0.2f, 0.2f);
+        var smoke = TrashMan.SafeSpawn(prefab, Vector3.zero, Quaternion.identity, 1);
+        var sr = smoke.GetComponent<SpriteRenderer>();
+        Seconds(0.3f);
+        Assert.InRange(sr.color.a, 0.3f, 0.7f);
+        Seconds(0.2f);
+        Assert.True(smoke != null && !smoke.activeSelf);
+        Assert.Equal(1f, sr.color.a);
+        Assert.Same(smoke, TrashMan.SafeSpawn(prefab, Vector3.zero, Quaternion.identity, 1));
+        Seconds(0.5f);
+        Assert.False(smoke.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void DespawnerLeavesADropAloneWhileTheGameIsPaused()
+    {
+        Singleton<GameSettings>.Instance.SetPause(true);
+        var drop = Object.Instantiate(Fader("Coin", 0.1f, 0.1f, drop: true));
+        drop.GetComponent<Despawner>().useObjectPool = false;
+        Seconds(0.5f);
+        Assert.True(drop != null && drop.activeSelf);
+        Singleton<GameSettings>.Instance.SetPause(false);
+        var later = Object.Instantiate(Fader("Coin", 0.1f, 0.1f, drop: true));
+        later.GetComponent<Despawner>().useObjectPool = false;
+        Seconds(0.5f);
+        Assert.True(later == null);
+    }
+
+    [Fact]
+    public void PatrolCarAIFindsPathsToItsPointsAndPingPongs()
+    {
+        var grid = Make<Pathfinder2D>("Pathfinder");
+        grid.MapStartPosition = new Vector2(-5, -5);
+        grid.MapEndPosition = new Vector2(15, 15);
+        Make("Block", new Vector3(5, 0), typeof(BoxCollider2D));
+        var route = Route(new Vector2(0, 0), new Vector2(10, 0), new Vector2(10, 8));
+        route.pingPong = true;
+        var car = Make("PatrolCar", new Vector3(-1, -1), typeof(Rigidbody2D)).AddComponent<PatrolCarAI>();
+        car.GetComponent<Rigidbody2D>().drag = 3f;
+        car.Speed = 20f;
+        car.rotateDamping = 8f;
+        car.Init(route);
+        var seen = Visits(car.transform, route, 40f, car.patrolPointRadius);
+        Assert.Equal(new[] { 0, 1, 2, 1, 0 }, seen.Take(5));
+        Assert.DoesNotContain(car.Path, p => Vector3.Distance(p, new Vector3(5, 0)) < 0.5f);
+        Object.Destroy(car.gameObject);
+        Frames(1);
+        NoErrors();
     }
 }
 
