@@ -726,4 +726,195 @@ public class EnemiesSceneTests : EngineTest
         Assert.True(boss.gameObject.activeSelf);
         NoErrors();
     }
+
+    [Fact]
+    public void BarrierHurtsTheHeroInsideItAndFadesAwayWhenDeactivated()
+    {
+        Bank();
+        var barrier = Make("Barrier", Vector3.zero, typeof(BoxCollider2D), typeof(SpriteRenderer));
+        barrier.GetComponent<BoxCollider2D>().isTrigger = true;
+        var eb = barrier.AddComponent<EnemyBarier>();
+        eb.damage = 1;
+        eb.OnDeactivate = new UnityEngine.Events.UnityEvent();
+        int deactivated = 0;
+        eb.OnDeactivate.AddListener(() => deactivated++);
+        var hp = GameManager.instance.GetHeroAttribute(ERPGAttributeType.HP);
+        Seconds(0.2f);
+        Assert.InRange(hp.BaseValue - hp.CurValue, 8f, 12f);
+        eb.secBeforeDissapear = 0.1f;
+        eb.dissapearDuration = 0.2f;
+        eb.Deactivate();
+        Assert.Equal(1, deactivated);
+        Seconds(0.2f);
+        Assert.InRange(barrier.GetComponent<SpriteRenderer>().color.a, 0.2f, 0.8f);
+        Seconds(0.2f);
+        Assert.True(barrier == null);
+        NoErrors();
+    }
+
+    [Fact]
+    public void RouterFillsEachEmptyRouteWithTheEnemiesOfTheAnarchyLevel()
+    {
+        Random.InitState(2);
+        Bank();
+        var cop = Foe("PatrolCop");
+        cop.gameObject.AddComponent<PatrolCar>();
+        var route = EnemiesTests.Route(new Vector2(10, 0), new Vector2(14, 0), new Vector2(14, 4), new Vector2(10, 4), new Vector2(12, 6));
+        route.routeId = 7;
+        var map = Asset<RouteMap>(m => m.maps = new[] { new RouteData { routeId = 7, patrolEnemyInfo = new[] {
+            new PatrolEnemyInfo { anarchyLevel = 0, spawnInfo = new[] { new EnemySpawnInfo { enemyPrefab = cop.gameObject } } },
+            new PatrolEnemyInfo { anarchyLevel = 1, spawnInfo = new[] { new EnemySpawnInfo { enemyPrefab = cop.gameObject }, new EnemySpawnInfo { enemyPrefab = cop.gameObject } } } } } });
+        var router = Build<Router>("Router", r => { r.normalRouteMap = r.hardcoreRouteMap = map; r.routs = new[] { route }; });
+        GamerController.Session.LifeLevels.SetNewCurrentLevel(1);
+        router.SendMessage("Init");
+        Seconds(0.9f);
+        Assert.Empty(Object.FindObjectsOfType<PatrolCar>());
+        Seconds(0.2f);
+        var cars = Object.FindObjectsOfType<PatrolCar>();
+        Assert.InRange(cars.Length, 1, 2);
+        Assert.All(cars, c => Assert.Same(route, c.patrolRoute));
+        Assert.All(cars, c => Assert.Contains(route.patrolPoints, p => Vector3.Distance(p.position, c.transform.position) < 0.5f));
+        Seconds(4f);
+        Assert.Equal(cars.Length, Object.FindObjectsOfType<PatrolCar>().Length);
+        foreach (var c in cars) c.GetComponent<Enemy>().makeDamage(10, hero, hero.transform.position);
+        Seconds(5f);
+        Assert.NotEmpty(Object.FindObjectsOfType<PatrolCar>());
+        NoErrors();
+    }
+
+    [Fact]
+    public void PatrolFlyerFliesItsRoutePointsInOrder()
+    {
+        Bank();
+        var route = EnemiesTests.Route(new Vector2(6, 0), new Vector2(6, 6), new Vector2(-6, 6), new Vector2(-6, 0));
+        GameManager.instance.patrolRouts = new[] { EnemiesTests.Route(Vector2.zero), route };
+        var ufo = Build<PatrolFlyer>("UFO", f => { f.patrolRouteId = 1; f.moveType = PatrolFlyer.MoveType.MOVE_TOWARDS; f.speed = 8; }, new Vector3(0, -3));
+        var seen = EnemiesTests.Visits(ufo.transform, route, 9f, ufo.pointRadius);
+        Assert.Equal(new[] { 0, 1, 2, 3, 0 }, seen.Take(5));
+        NoErrors();
+    }
+
+    [Fact]
+    public void RandomMoveWandersNearItsStartAndFacesWhereItGoes()
+    {
+        Random.InitState(4);
+        Bank();
+        var rm = Build<RandomMove>("Mob", r => { r.actorSprite = Child(r.gameObject, "Sprite", typeof(SpriteRenderer)); r.stayAtPointMinTime = 0.1f; r.stayAtPointMaxTime = 0.2f; }, new Vector3(3, 3));
+        GameObject mob = rm.gameObject, sprite = rm.actorSprite;
+        var spots = new HashSet<Vector3>();
+        bool flippedLeft = false;
+        for (int i = 0; i < 300; i++)
+        {
+            Frames(1);
+            Assert.True(Vector3.Distance(mob.transform.position, new Vector3(3, 3)) <= 3.01f);
+            spots.Add(mob.transform.position);
+            flippedLeft |= sprite.transform.localScale.x < 0;
+            Assert.Equal(rm.facingRight, sprite.transform.localScale.x > 0);
+        }
+        Assert.True(spots.Count > 30);
+        Assert.True(flippedLeft);
+        NoErrors();
+    }
+
+    // A flying enemy as the pool hands it out: made ahead (first enable), then spawned (re-enabled).
+    T Flyer<T>(Vector3 at, System.Action<T> setup) where T : MonoBehaviour
+    {
+        var prefab = Foe("Heli", 100);
+        prefab.attackRange = 0;
+        prefab.GetComponent<Rigidbody2D>().drag = 0;
+        setup(prefab.gameObject.AddComponent<T>());
+        return TrashMan.SafeSpawn(prefab.gameObject, at, Quaternion.identity, 1).GetComponent<T>();
+    }
+
+    [Fact]
+    public void AircraftChargesTheHeroOvershootsThenCurvesBack()
+    {
+        Bank();
+        var jet = Flyer<AircraftAI>(new Vector3(8, 0), a => { a.Speed = 6; a.turnDist = 4; a.rotateDamping = 4; });
+        var states = new List<AircraftAI.FlyState> { jet.flyState };
+        for (int i = 0; i < 360; i++)
+        {
+            Frames(1);
+            if (states[^1] != jet.flyState) states.Add(jet.flyState);
+        }
+        Assert.Equal(new[] { AircraftAI.FlyState.FLY_TOPLAYER, AircraftAI.FlyState.FLAY_FORWARD, AircraftAI.FlyState.FLAY_TURN, AircraftAI.FlyState.FLY_TOPLAYER }, states.Take(4));
+        NoErrors();
+    }
+
+    [Fact]
+    public void AircraftPlacedInTheSceneWaitsForItsFirstSpawn()
+    {
+        Bank();
+        var prefab = Foe("Jet", 100);
+        prefab.gameObject.AddComponent<AircraftAI>();
+        var jet = Object.Instantiate(prefab.gameObject, new Vector3(5, 0), Quaternion.identity);
+        Seconds(1f);
+        Assert.Equal(new Vector3(5, 0), jet.transform.position);
+    }
+
+    [Fact]
+    public void SupermanChasesTheHeroAfterItsSpawnRun()
+    {
+        Bank();
+        var hero0 = hero.transform.position;
+        var sm = Flyer<SupermanAI>(new Vector3(0, 10), s => { s.Speed = 2; s.rotateDamping = 10; });
+        Seconds(2f);
+        Assert.Equal(6f, Vector3.Distance(sm.transform.position, hero0), 1);
+        Assert.True(Vector3.Angle(sm.transform.right, Vector3.down) < 5f);
+        Seconds(2f);
+        Assert.Equal(SupermanAI.States.EXIT_AFTERSPAWN, sm.curstate);
+        Assert.Equal(2f, Vector3.Distance(sm.transform.position, hero0), 1);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TurnerHomesOnTheHero()
+    {
+        Bank();
+        var t = Make("Missile", new Vector3(6, 0), typeof(Rigidbody2D)).AddComponent<Turner>();
+        t.transform.rotation = Quaternion.Euler(0, 0, 90);
+        t.speed = 3;
+        Seconds(0.5f);
+        Assert.Equal(3f, t.GetComponent<Rigidbody2D>().velocity.magnitude, 2);
+        Assert.True(Vector3.Angle(t.transform.right, hero.transform.position - t.transform.position) < 20f);
+        Seconds(1f);
+        Assert.True(Vector3.Distance(t.transform.position, hero.transform.position) < 4f);
+        NoErrors();
+    }
+
+    [Fact]
+    public void DistanceTriggerGathersItsAreaAndSwitchesItByTheHero()
+    {
+        Bank();
+        var area = Make("Area1");
+        var props = Make("Props");
+        var tree = Child(props, "Tree1"); tree.transform.position = new Vector3(10, 1);
+        var far = Child(props, "Tree2"); far.transform.position = new Vector3(30, 0);
+        var car = Child(props, "Car1"); car.transform.position = new Vector3(10, -1);
+        var zone = Make("Zone", new Vector3(10, 0), typeof(BoxCollider2D));
+        zone.layer = 8;
+        zone.GetComponent<BoxCollider2D>().size = new Vector2(6, 6);
+        zone.GetComponent<BoxCollider2D>().isTrigger = true;
+        var dt = zone.AddComponent<DistanceTrigger>();
+        dt.area = area; dt.folders = new[] { props.transform }; dt.nameKeyWords = new[] { "Tree" }; dt.timeSpace = 0.1f;
+        dt.areaLayerMask = 1 << 8;
+        Frames(3);
+        Assert.Same(area.transform, tree.transform.parent);
+        Assert.Same(props.transform, far.transform.parent);
+        Assert.Same(props.transform, car.transform.parent);
+        Seconds(0.3f);
+        Assert.False(tree.activeSelf); // the hero is away and nothing else lies between
+        var between = Make("Area2Zone", new Vector3(4, 0), typeof(BoxCollider2D));
+        between.layer = 8;
+        between.GetComponent<BoxCollider2D>().isTrigger = true;
+        Seconds(0.3f);
+        Assert.True(tree.activeSelf);
+        Object.Destroy(between);
+        Seconds(0.3f);
+        Assert.False(tree.activeSelf);
+        hero.transform.position = new Vector3(9, 0);
+        Seconds(0.3f);
+        Assert.True(tree.activeSelf);
+        NoErrors();
+    }
 }
