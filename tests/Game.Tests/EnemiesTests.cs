@@ -917,4 +917,21 @@ public class EnemiesSceneTests : EngineTest
         Assert.True(tree.activeSelf);
         NoErrors();
     }
+
+    [Fact]
+    public void EnemyLeadsItsShotAheadOfTheRunningHero()
+    {
+        Bank();
+        var enemy = TrashMan.SafeSpawn(Foe("RiotCop", 50).gameObject, new Vector3(3, 0), Quaternion.Euler(0, 0, 180), 0).GetComponent<Enemy>();
+        Input.SetAxis("Vertical", 1);
+        Bullet shot = null;
+        for (int i = 0; i < 60 && shot == null; i++) { Frames(1); shot = Object.FindObjectsOfType<Bullet>().FirstOrDefault(); }
+        Vector2 heroPos = hero.transform.position, heroVel = hero.GetComponent<Rigidbody2D>().velocity;
+        Assert.True(heroVel.y > 1f);
+        var lead = heroPos + heroVel * (Vector2.Distance(heroPos, enemy.transform.position) / enemy.weapon.CurrentWeapon.speed);
+        Assert.True(Vector2.Distance(lead, enemy.weapon.smartPos) < 0.01f);
+        var v = shot.GetComponent<Rigidbody2D>().velocity;
+        Assert.True(Vector2.Angle(v, lead - (Vector2)enemy.transform.position) < 1f);
+        NoErrors();
+    }
 }
