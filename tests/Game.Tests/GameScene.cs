@@ -199,7 +199,7 @@ internal static class GameScene
         return go.AddComponent<UI_Messanger>();
     }
 
-    public static GameObject Hero(GlobalParams gp)
+    public static GameObject Hero(GlobalParams gp, Type controller = null)
     {
         var hero = new GameObject(gp.heroObjName);
         hero.SetActive(false);
@@ -210,9 +210,15 @@ internal static class GameScene
         Node(body.transform, "Legs", typeof(SpriteRenderer));
         Node(body.transform, "Gun");
         Node(body.transform, "SmokeSlot");
-        var hc = hero.AddComponent<HeroController>();
+        var car = Node(hero.transform, "Car", typeof(SpriteRenderer));
+        Node(car.transform, "TireSlot");
+        Node(car.transform, "carGun");
+        var hc = (HeroController)hero.AddComponent(controller ?? typeof(HeroController));
         hc.HeroSprite = body;
+        hc.CarSprite = car;
         hc.gunTransform = body.transform.Find("Gun");
+        hc.carGunTransform = car.transform.Find("carGun");
+        hero.AddComponent<HeroCar>();
         hero.AddComponent<HeroHealth>();
         hero.AddComponent<HeroWeapon>().weaponClass = gp.heroWeaponUpgradeManagerPrefab.upgradeSequence[0];
         hero.AddComponent<HeroPopup>();
@@ -226,7 +232,7 @@ internal static class GameScene
     /// Loads <see cref="Map"/> and builds its objects: camera, settings, sound, collections, the hero
     /// and the GameManager, whose Awake runs as the scene loads. Statics of earlier runs are reset.
     /// </summary>
-    public static GameManager Build(Action<GlobalParams> tune = null, Action<GameManager> setup = null)
+    public static GameManager Build(Action<GlobalParams> tune = null, Action<GameManager> setup = null, Type heroController = null)
     {
         SceneManager.LoadScene(Map);
         var gp = Params();
@@ -258,7 +264,7 @@ internal static class GameScene
         new GameObject("TrashMan").AddComponent<TrashMan>();
         var eg = new GameObject("EnemyGenerator");
         eg.AddComponent<EnemyGenerator>();
-        Hero(gp);
+        Hero(gp, heroController);
 
         var go = new GameObject("GameManager");
         go.SetActive(false);

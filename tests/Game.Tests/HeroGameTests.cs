@@ -228,7 +228,7 @@ public class HeroGameTests : EngineTest
         var s = new HeroScene();
         var hole = EngineLoop.NewPrefab("AcidHole");
         hole.AddComponent<CircleCollider2D>().isTrigger = true;
-        HeroScene.Set(hole.AddComponent<AcidSpot>(), "useGlobalDmgKoef", true);
+        GameScene.Set(hole.AddComponent<AcidSpot>(), "useGlobalDmgKoef", true);
         Equip(s, HeroScene.Gun(4, range: 3, bulletSetup: b => { b.dealSplashDamage = true; b.splashRadius = 1.5f; b.splashDamage = 3; b.holePrefab = hole; b.piersingEffect = true; }));
         var up = Target(new Vector3(3, 1.2f, 0), 10);
         var down = Target(new Vector3(3, -1.2f, 0), 10);
@@ -251,7 +251,7 @@ public class HeroGameTests : EngineTest
         Press(Fire, 20);
         var flying = Live("Bullet(Clone)").Where(b => b.activeSelf).ToArray();
         Assert.True(flying.Length >= 3);
-        s.gm.bulletCollection.GetComponent<BulletCollection>().clear();
+        s.gm.bulletCollection.AddComponent<BulletCollection>().clear();
         Assert.All(flying, b => Assert.False(b.activeSelf));
         NoErrors();
     }
