@@ -199,7 +199,7 @@ internal static class GameScene
         return go.AddComponent<UI_Messanger>();
     }
 
-    public static GameObject Hero(GlobalParams gp, Type controller = null)
+    public static GameObject Hero(GlobalParams gp, Type controller = null, Action<GameObject> heroSetup = null)
     {
         var hero = new GameObject(gp.heroObjName);
         hero.SetActive(false);
@@ -224,6 +224,7 @@ internal static class GameScene
         hero.AddComponent<HeroPopup>();
         hero.AddComponent<BaseHeroInputController>();
         hero.AddComponent<CarVersion7>();
+        heroSetup?.Invoke(hero);
         hero.SetActive(true);
         return hero;
     }
@@ -232,7 +233,7 @@ internal static class GameScene
     /// Loads <see cref="Map"/> and builds its objects: camera, settings, sound, collections, the hero
     /// and the GameManager, whose Awake runs as the scene loads. Statics of earlier runs are reset.
     /// </summary>
-    public static GameManager Build(Action<GlobalParams> tune = null, Action<GameManager> setup = null, Type heroController = null)
+    public static GameManager Build(Action<GlobalParams> tune = null, Action<GameManager> setup = null, Type heroController = null, Action<GameObject> heroSetup = null)
     {
         SceneManager.LoadScene(Map);
         var gp = Params();
@@ -264,7 +265,7 @@ internal static class GameScene
         new GameObject("TrashMan").AddComponent<TrashMan>();
         var eg = new GameObject("EnemyGenerator");
         eg.AddComponent<EnemyGenerator>();
-        Hero(gp, heroController);
+        Hero(gp, heroController, heroSetup);
 
         var go = new GameObject("GameManager");
         go.SetActive(false);

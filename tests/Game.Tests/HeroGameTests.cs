@@ -115,7 +115,7 @@ public class HeroGameTests : EngineTest
     {
         var s = new HeroScene();
         s.health.makeDamage(50);
-        var medkit = new GameObject("MedKit").AddComponent<Pickup>();
+        var medkit = Make<Pickup>("MedKit", new Vector3(9, 9, 0));
         medkit.attributeType = Pickup.AttributeType.HEALTH;
         medkit.minValue = medkit.maxValue = 20;
         medkit.bonus_exp = 10;
@@ -123,7 +123,7 @@ public class HeroGameTests : EngineTest
         Assert.Equal(70f, s.Attr(ERPGAttributeType.HP).CurValue);
         Assert.Equal(10, GamerController.Session.Exp);
 
-        var cash = new GameObject("Cash").AddComponent<Pickup>();
+        var cash = Make<Pickup>("Cash", new Vector3(9, 9, 0));
         cash.attributeType = Pickup.AttributeType.CURRENCY_1;
         cash.minValue = cash.maxValue = 100;
         float before = Singleton<GameSettings>.Instance.heroDollars;
@@ -337,6 +337,115 @@ public class HeroGameTests : EngineTest
         Seconds(0.7f);
         Assert.Equal(90f, s.Attr(ERPGAttributeType.HP).CurValue);
         Assert.False(bomb != null && bomb.gameObject.activeSelf);
+        NoErrors();
+    }
+
+    static string AltFire => JoystickManager.altFireButtonName;
+
+    static WeaponChance[] Chance(WeaponClass wc) => new[] { new WeaponChance { prefab = wc } };
+
+    [Fact]
+    public void Dual_wield_fires_the_stage_start_base_weapon_or_the_alt_one()
+    {
+        DualWieldController.ResetWeapons();
+        WeaponClass pistol = HeroScene.Gun(4), shotgun = HeroScene.Gun(9);
+        var s = new HeroScene(g =>
+        {
+            g.dualwield_feature = true;
+            g.stagesDataV2.stages[0].heroWeapon = new StagesDataV2.StageData.HeroWeapon { baseStartWeapons = Chance(pistol), altStartWeapons = Chance(shotgun) };
+        }, heroSetup: h => h.AddComponent<DualWieldController>());
+        Seconds(1);
+        Assert.Same(pistol, s.weapon.CurrentWeapon);
+        var barrel = Target(new Vector3(3, 0, 0), 20);
+        Press(AltFire);
+        Assert.Same(shotgun, s.weapon.CurrentWeapon);
+        Seconds(0.5f);
+        Assert.Equal(11f, barrel.GetCurHP());
+        Press(Fire);
+        Assert.Same(pistol, s.weapon.CurrentWeapon);
+        Seconds(0.5f);
+        Assert.Equal(7f, barrel.GetCurHP());
+        NoErrors();
+    }
+
+    [Fact]
+    public void Weapon_pickup_in_dual_wield_rolls_new_weapons_from_the_stage_drop_lists()
+    {
+        DualWieldController.ResetWeapons();
+        WeaponClass rifle = HeroScene.Gun(6), rocket = HeroScene.Gun(20);
+        var s = new HeroScene(g =>
+        {
+            g.dualwield_feature = true;
+            g.stagesDataV2.stages[0].heroWeapon = new StagesDataV2.StageData.HeroWeapon { baseStartWeapons = Chance(HeroScene.Gun(4)), altStartWeapons = new WeaponChance[0], baseDropWeapons = Chance(rifle), altDropWeapons = Chance(rocket) };
+        }, heroSetup: h => h.AddComponent<DualWieldController>());
+        Seconds(1.1f);
+        var drop = Make<Pickup>("WeaponDrop", new Vector3(9, 9, 0));
+        drop.attributeType = Pickup.AttributeType.WEAPON;
+        s.hc.ApplyPickup(drop);
+        Assert.Same(rifle, s.weapon.CurrentWeapon);
+        Input.SetButton(AltFire, true);
+        Frames(1);
+        Assert.Same(rocket, s.weapon.CurrentWeapon);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Upgrade_manager_equips_the_next_weapon_of_its_sequence_on_a_weapon_pickup()
+    {
+        var s = new HeroScene();
+        var upgrades = s.gm.heroWeaponUpgradeManager;
+        var icon = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        upgrades.upgradeSequence[1].w_uiSprite = icon;
+        upgrades.upgradeSequence[1].walkSpeed = 5;
+        // The stage's own weapon was set up at the start; requests wait out its 2 s lock.
+        Seconds(2);
+        var drop = Make<Pickup>("WeaponDrop", new Vector3(9, 9, 0));
+        drop.attributeType = Pickup.AttributeType.WEAPON;
+        s.hc.ApplyPickup(drop);
+        Assert.Same(upgrades.upgradeSequence[0], s.weapon.CurrentWeapon);
+        Seconds(0.3f);
+        Assert.Same(upgrades.upgradeSequence[1], s.weapon.CurrentWeapon);
+        Assert.Equal(1, Singleton<GameSettings>.Instance.currentWeaponIndex);
+        Assert.Equal(5f, s.hc.WalkSpeed);
+        Assert.Same(icon, s.gm.hud.transform.Find("HUDpanel/GunImage").GetComponent<UnityEngine.UI.Image>().overrideSprite);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Hero_weapon_adds_the_mods_bonuses_and_shows_its_ammo_on_a_bar_until_death()
+    {
+        var s = new HeroScene(g =>
+        {
+            g.showHeroAmmoBar = true;
+            g.weaponModsData.mods = new[] { new WeaponMods.WeaponMod { modType = WeaponMods.ModType.DAMAGE, levelValue = 50 },
+                new WeaponMods.WeaponMod { modType = WeaponMods.ModType.BULLET_SPEED, levelValue = 50 } };
+        });
+        foreach (var m in s.gp.weaponModsData.mods) m.level = 1;
+        var barrel = Target(new Vector3(3, 0, 0), 20);
+        Press(Fire);
+        var bullet = Live("Bullet(Clone)").Single(b => b.activeSelf);
+        Assert.Equal(18f, bullet.GetComponent<Rigidbody2D>().velocity.x, 2);
+        Seconds(0.5f);
+        Assert.Equal(14f, barrel.GetCurHP());
+        var bar = s.gm.hud.transform.Find("AmmoBar").GetComponent<UnityEngine.UI.Slider>();
+        Assert.True(bar.gameObject.activeSelf);
+        Assert.Equal((29f, 30f), (bar.value, bar.maxValue));
+        s.health.makeDamage(1000);
+        Assert.False(bar.gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Enemy_weapon_fires_at_the_hero_with_difficulty_scaled_damage_and_its_fire_animation()
+    {
+        var s = new HeroScene(g => g.easyLevelKoefs = new GlobalParams.LevelKoef { maxEnemiesKoef = 1, enemyDamageKoef = 2, enemyFireRateKoef = 1 });
+        var gun = HeroScene.Gun(5, fireRate: 1);
+        gun.shootAnimName = "Shoot";
+        var thug = Foe(new Vector3(3, 0, 0), 10, gun);
+        thug.transform.rotation = Quaternion.Euler(0, 0, 180);
+        Seconds(0.6f);
+        Assert.Equal(90f, s.Attr(ERPGAttributeType.HP).CurValue);
+        Assert.True(thug.GetComponent<Animator>().GetBool("Shoot"));
         NoErrors();
     }
 }

@@ -36,7 +36,7 @@ public class HeroScene
     }
 
     // settings(gp) runs before anything reads the settings.
-    public HeroScene(System.Action<GlobalParams> settings = null, System.Type controller = null)
+    public HeroScene(System.Action<GlobalParams> settings = null, System.Type controller = null, System.Action<GameObject> heroSetup = null)
     {
         Input.SetMousePosition(new Vector3(Screen.width, Screen.height / 2f, 0));
         gm = GameScene.Build(g =>
@@ -52,7 +52,7 @@ public class HeroScene
             g.HeroCarTirePrefab = EngineLoop.NewPrefab("Tire");
             g.HeroCarTirePrefab.AddComponent<SpriteRenderer>();
             settings?.Invoke(g);
-        }, m => Node(m.gameObject, "EmptyCarHint", typeof(EmptyCarHint)), controller);
+        }, m => Node(m.gameObject, "EmptyCarHint", typeof(EmptyCarHint)), controller, heroSetup);
         // The pool's own bins: the holes bullets ask for by name.
         foreach (var hole in new[] { "BulletHole", "SplashHole" })
             Object.FindObjectOfType<TrashMan>().recycleBinCollection.Add(new TrashManRecycleBin { prefab = EngineLoop.NewPrefab(hole) });
