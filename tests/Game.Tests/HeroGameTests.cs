@@ -417,10 +417,10 @@ public class HeroGameTests : EngineTest
         var s = new HeroScene(g =>
         {
             g.showHeroAmmoBar = true;
-            g.weaponModsData.mods = new[] { new WeaponMods.WeaponMod { modType = WeaponMods.ModType.DAMAGE, levelValue = 50 },
-                new WeaponMods.WeaponMod { modType = WeaponMods.ModType.BULLET_SPEED, levelValue = 50 } };
+            g.weaponModsData.mods = g.weaponModsData.mods.Concat(new[] { new WeaponMods.WeaponMod { modType = WeaponMods.ModType.DAMAGE, levelValue = 50 },
+                new WeaponMods.WeaponMod { modType = WeaponMods.ModType.BULLET_SPEED, levelValue = 50 } }).ToArray();
         });
-        foreach (var m in s.gp.weaponModsData.mods) m.level = 1;
+        foreach (var m in s.gp.weaponModsData.mods.Skip(1)) m.level = 1;
         var barrel = Target(new Vector3(3, 0, 0), 20);
         Press(Fire);
         var bullet = Live("Bullet(Clone)").Single(b => b.activeSelf);
@@ -446,6 +446,245 @@ public class HeroGameTests : EngineTest
         Seconds(0.6f);
         Assert.Equal(90f, s.Attr(ERPGAttributeType.HP).CurValue);
         Assert.True(thug.GetComponent<Animator>().GetBool("Shoot"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void Input_controller_drives_the_hero_only_while_it_is_alive()
+    {
+        var s = new HeroScene();
+        Assert.NotNull(s.hero.GetComponent<BaseHeroInputController>());
+        Input.SetAxis("Vertical", 1);
+        Input.SetButton(Fire, true);
+        Frames(2);
+        Assert.Equal(4f, s.hero.GetComponent<Rigidbody2D>().velocity.y);
+        Assert.Equal(29, s.weapon.currentBulletCount);
+        s.health.MakeHeroDmg(1000);
+        var at = s.hero.transform.position;
+        Seconds(0.5f);
+        Assert.Equal(29, s.weapon.currentBulletCount);
+        Assert.Equal(at, s.hero.transform.position);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Prototype_hero_walks_on_WASD_with_its_hero_motor_and_fires_on_Fire1()
+    {
+        var s = new HeroScene();
+        var proto = Make("Proto", new Vector3(0, -4, 0), typeof(Rigidbody2D));
+        Child(proto, "Gun", typeof(GunObject));
+        var heroMotor = Child(proto, "HeroMotor").AddComponent<HeroMotor>();
+        heroMotor.speed = 3;
+        heroMotor.sprite = Child(proto, "HeroSprite");
+        var carMotor = Child(proto, "CarMotor").AddComponent<Motor>();
+        carMotor.sprite = Child(proto, "CarSprite");
+        var pc = proto.AddComponent<Hero_Controller>();
+        pc.heroMotor = heroMotor; pc.carMotor = carMotor;
+        Frames(1);
+        Assert.True(heroMotor.sprite.activeSelf && !carMotor.sprite.activeSelf);
+        Input.SetKey(KeyCode.W, true);
+        Input.SetKey(KeyCode.S, true);
+        Frames(2);
+        Assert.Equal(new Vector2(0, 3), proto.GetComponent<Rigidbody2D>().velocity);
+        Input.SetKey(KeyCode.W, false); Input.SetKey(KeyCode.S, false);
+        var barrel = Target(new Vector3(4, -4, 0), 10);
+        Input.SetMousePosition(s.cam.WorldToScreenPoint(proto.transform.position) + Vector3.right * 300);
+        Frames(1);
+        Press("Fire1");
+        Seconds(0.5f);
+        Assert.Equal(6f, barrel.GetCurHP());
+        NoErrors();
+    }
+
+    [Fact]
+    public void Starship_controller_fires_the_current_weapon_down_its_ship()
+    {
+        var s = new HeroScene(heroSetup: h => h.AddComponent<HeroStarshipWeaponController>());
+        s.hc.enabled = false;
+        s.hero.transform.rotation = Quaternion.identity;
+        var below = Target(new Vector3(0, -3, 0), 10);
+        var right = Target(new Vector3(3, 0, 0), 10);
+        Press(Fire);
+        Seconds(0.5f);
+        Assert.Equal((6f, 10f), (below.GetCurHP(), right.GetCurHP()));
+        NoErrors();
+    }
+
+    [Fact]
+    public void Weapon_selector_sits_on_the_game_manager_and_changes_nothing()
+    {
+        var s = new HeroScene();
+        Assert.NotNull(s.gm.GetComponent<HeroWeaponSelector>());
+        var stageWeapon = s.weapon.CurrentWeapon;
+        Seconds(3);
+        Assert.Same(stageWeapon, s.weapon.CurrentWeapon);
+        NoErrors();
+    }
+
+    static void SpaceGuns(GameObject h)
+    {
+        var sc = h.GetComponent<SpaceHeroController>();
+        sc.weapon1 = HeroScene.Gun(5);
+        sc.weapon2 = HeroScene.Gun(9);
+    }
+
+    [Fact]
+    public void Space_hero_fires_base_and_alt_weapons_down_its_ship_and_a_stop_kills_the_pilot()
+    {
+        var s = new HeroScene(controller: typeof(SpaceHeroController), heroSetup: SpaceGuns);
+        Input.SetMousePosition(s.cam.WorldToScreenPoint(Vector3.zero) + Vector3.down * 200);
+        var below = Target(new Vector3(0, -3, 0), 20);
+        Press(Fire);
+        Seconds(0.5f);
+        Assert.Equal(15f, below.GetCurHP());
+        Press(AltFire);
+        Seconds(0.5f);
+        Assert.Equal(6f, below.GetCurHP());
+        s.hc.StopCar();
+        Assert.True(s.health.IsDead);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Hover_ship_detects_collisions_continuously_and_rams_only_enemies_not_on_its_list()
+    {
+        var s = new HeroScene(controller: typeof(HoverHeroController), heroSetup: h =>
+        {
+            SpaceGuns(h);
+            h.GetComponent<HoverHeroController>().taranIgnoreNames = new[] { "Friend" };
+        });
+        var rb = s.hero.GetComponent<Rigidbody2D>();
+        Assert.Equal(CollisionDetectionMode2D.Continuous, rb.collisionDetectionMode);
+        s.hc.CheckEnterCar(EmptyCarAt(Vector3.zero));
+        var thug = Foe(new Vector3(-0.6f, 1.2f, 0), 30, HeroScene.Gun(1), trigger: true);
+        var friend = Foe(new Vector3(0.6f, 1.2f, 0), 30, HeroScene.Gun(1), trigger: true, name: "Friend");
+        thug.attackRange = thug.hardcoreAttackRange = friend.attackRange = friend.hardcoreAttackRange = 0;
+        for (int i = 0; i < 20; i++) { rb.velocity = new Vector2(0, 6); Frames(1); }
+        Assert.Equal((20f, 30f), (thug.GetCurHP(), friend.GetCurHP()));
+        NoErrors();
+    }
+
+    static SimpleAI2D Brawler(Vector3 pos)
+    {
+        var thug = Foe(pos, 10, HeroScene.Gun(1));
+        thug.attackRange = thug.hardcoreAttackRange = 0;
+        var ai = thug.gameObject.AddComponent<SimpleAI2D>();
+        ai.SetCanUpdate(true);
+        return ai;
+    }
+
+    [Fact]
+    public void Karate_touch_hurts_stuns_and_pushes_a_filtered_enemy()
+    {
+        var s = new HeroScene();
+        s.Map();
+        TalentsManager2.Instance().KarateTalentLevel = 0;
+        TalentsManager2.Instance().ApplyTalents();
+        var ai = Brawler(new Vector3(0.9f, 0, 0));
+        Frames(2);
+        Assert.Equal(7f, ai.GetComponent<Enemy>().GetCurHP());
+        Assert.True(ai.IsDisabledAI());
+        Assert.True(ai.GetComponent<Rigidbody2D>().velocity.x > 0);
+        s.hero.transform.position = new Vector3(-6, 0, 0);
+        Seconds(0.6f);
+        Assert.False(ai.IsDisabledAI());
+        NoErrors();
+    }
+
+    [Fact]
+    public void Karate_bullet_stuns_and_pushes_the_filtered_enemy_it_hits()
+    {
+        var s = new HeroScene();
+        s.Map();
+        Equip(s, HeroScene.Gun(4, bulletSetup: b => { var k = b.gameObject.AddComponent<KarateSpecialEffect>(); k.enemyFilter = new[] { "Thug" }; k.stunningTime = 0.5f; }));
+        var ai = Brawler(new Vector3(3, 0, 0));
+        Press(Fire);
+        Seconds(0.3f);
+        Assert.Equal(6f, ai.GetComponent<Enemy>().GetCurHP());
+        Assert.True(ai.IsDisabledAI());
+        Seconds(0.5f);
+        Assert.False(ai.IsDisabledAI());
+        NoErrors();
+    }
+
+    static BoxCollider2D Wall(string tag, Vector3 pos)
+    {
+        var w = Make<BoxCollider2D>(tag, pos);
+        w.tag = tag;
+        return w;
+    }
+
+    [Fact]
+    public void No_ricochet_bullet_sparks_on_walls_and_fire_walls_and_flies_on()
+    {
+        var s = new HeroScene();
+        var spark = EngineLoop.NewPrefab("Spark");
+        Equip(s, HeroScene.Gun(4, bulletSetup: b => ((NoRicochetBullet)b).colisionEffectPrefab = spark, bulletType: typeof(NoRicochetBullet)));
+        Wall("FireWall", new Vector3(2, 0, 0));
+        Wall("Wall", new Vector3(5, 0, 0));
+        Press(Fire);
+        var bullet = Live("Bullet(Clone)").Single();
+        Seconds(0.5f);
+        var sparks = Live("Spark(Clone)").Select(x => x.transform.position.x).OrderBy(x => x).ToArray();
+        Assert.Equal(2, sparks.Length);
+        Assert.InRange(sparks[0], 1.3f, 1.7f);
+        Assert.InRange(sparks[1], 4.3f, 4.7f);
+        Assert.True(bullet.activeSelf && bullet.transform.position.x > 5.5f);
+        Assert.Equal(0f, bullet.GetComponent<Rigidbody2D>().angularVelocity);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Plain_bullet_turns_solid_on_a_fire_wall_and_dies_there_leaving_a_hole()
+    {
+        var s = new HeroScene();
+        Wall("FireWall", new Vector3(2, 0, 0));
+        Press(Fire);
+        var bullet = Live("Bullet(Clone)").Single();
+        Seconds(0.3f);
+        Assert.False(bullet.activeSelf);
+        Assert.True(bullet.GetComponent<Collider2D>().isTrigger);
+        Assert.InRange(Live("BulletHole(Clone)").Single().transform.position.x, 1.3f, 2.1f);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Physic_bullet_hurts_enemies_it_collides_with()
+    {
+        var s = new HeroScene();
+        Equip(s, HeroScene.Gun(4, bulletSetup: b => b.GetComponent<CircleCollider2D>().isTrigger = false, bulletType: typeof(PhysicBullet)));
+        var barrel = Target(new Vector3(3, 0, 0), 10);
+        Press(Fire);
+        Seconds(0.5f);
+        Assert.Equal(6f, barrel.GetCurHP());
+        NoErrors();
+    }
+
+    [Fact]
+    public void Rocket_speeds_up_along_its_curve_and_dies_at_its_range()
+    {
+        var s = new HeroScene();
+        var curve = new AnimationCurve(new Keyframe(0, 0.5f), new Keyframe(1, 1.5f));
+        Equip(s, HeroScene.Gun(4, range: 6, bulletSetup: b => ((RocketBullet)b).speedCoef = curve, bulletType: typeof(RocketBullet)));
+        Press(Fire);
+        var rocket = Live("Bullet(Clone)").Single();
+        Assert.InRange(rocket.GetComponent<Rigidbody2D>().velocity.x, 6f, 7f);
+        Seconds(0.5f);
+        Assert.InRange(rocket.GetComponent<Rigidbody2D>().velocity.x, 11f, 14f);
+        Seconds(0.5f);
+        Assert.False(rocket.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Advanced_shoot_test_predicts_where_the_hero_will_be()
+    {
+        var s = new HeroScene();
+        var test = Make<TestAdvancedShoot>("Predict");
+        Input.SetAxis("Horizontal", 1);
+        Seconds(1.3f);
+        var predicted = (Vector3)typeof(TestAdvancedShoot).GetField("calcPos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(test);
+        Assert.InRange(predicted.x - s.hero.transform.position.x, 7f, 9f);
         NoErrors();
     }
 }

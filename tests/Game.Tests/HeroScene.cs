@@ -39,6 +39,8 @@ public class HeroScene
     public HeroScene(System.Action<GlobalParams> settings = null, System.Type controller = null, System.Action<GameObject> heroSetup = null)
     {
         Input.SetMousePosition(new Vector3(Screen.width, Screen.height / 2f, 0));
+        // Crits are rolled (1 in 100 even with no crit bonus): a fixed seed keeps the damage known.
+        Random.InitState(7);
         gm = GameScene.Build(g =>
         {
             gp = g;
@@ -49,6 +51,7 @@ public class HeroScene
             Node(g.heroDataPrefab, "HeroRigidbody", typeof(Rigidbody2D)).GetComponent<Rigidbody2D>().mass = 1f;
             Node(g.heroDataPrefab, "CarRigidbody", typeof(Rigidbody2D)).GetComponent<Rigidbody2D>().mass = 3f;
             g.emptyCarPlan.profile = new[] { new EmptyCarProfile { levelAppearence = 1, hp = 40 } };
+            g.weaponModsData.mods = new[] { new WeaponMods.WeaponMod { modType = WeaponMods.ModType.CRIT, modValue1 = 2, modValue2 = 1 } };
             g.HeroCarTirePrefab = EngineLoop.NewPrefab("Tire");
             g.HeroCarTirePrefab.AddComponent<SpriteRenderer>();
             settings?.Invoke(g);
