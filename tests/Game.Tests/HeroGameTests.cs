@@ -687,4 +687,126 @@ public class HeroGameTests : EngineTest
         Assert.InRange(predicted.x - s.hero.transform.position.x, 7f, 9f);
         NoErrors();
     }
+
+    // ---- rules the jobs rest on ----
+
+    [Fact]
+    public void Damage_in_a_car_goes_to_the_car_and_a_wrecked_car_throws_the_hero_out()
+    {
+        var s = new HeroScene();
+        s.Map();
+        s.hc.CheckEnterCar(EmptyCarAt(Vector3.zero));
+        s.health.makeDamage(30);
+        Assert.Equal((20f, 100f), (s.Attr(ERPGAttributeType.CAR_HP).CurValue, s.Attr(ERPGAttributeType.HP).CurValue));
+        s.health.makeDamage(25);
+        Assert.False(s.hc.IsInCar);
+        Assert.Equal(100f, s.Attr(ERPGAttributeType.HP).CurValue);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Revived_hero_shrugs_off_damage_while_blinking_then_takes_it_again()
+    {
+        var s = new HeroScene(g => g.heroDieImagefadeInTime = 0.1f);
+        var status = GameSettings.gameStatus;
+        s.health.makeDamage(1000);
+        Assert.True(s.health.IsDead);
+        Assert.Equal(GameStatus.HERO_DEAD, GameSettings.gameStatus);
+        Assert.True(s.hc.HeroSprite.GetComponent<Animator>().GetBool("Death"));
+        Seconds(0.3f);
+
+        s.gm.hud.ReviveButton();
+        Assert.Equal(status, GameSettings.gameStatus);
+        var sprite = s.hc.HeroSprite.GetComponent<SpriteRenderer>();
+        bool blinked = false, warned = false;
+        for (int i = 0; i < 170; i++)
+        {
+            Frames(1);
+            blinked |= sprite.color.a < 0.5f;
+            warned |= sprite.color == s.gp.heroGoodTimeEndBlinkColor;
+        }
+        s.health.makeDamage(10);
+        Assert.Equal(100f, s.Attr(ERPGAttributeType.HP).CurValue);
+        Assert.True(blinked && warned);
+        Seconds(0.3f);
+        Assert.Equal(Color.white, sprite.color);
+        s.health.enabled = false;
+        s.health.makeDamage(10);
+        s.health.enabled = true;
+        s.health.makeDamage(10);
+        Assert.Equal(90f, s.Attr(ERPGAttributeType.HP).CurValue);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Weapon_fires_at_its_rate_from_a_magazine_that_refills_when_empty_or_on_release()
+    {
+        var s = new HeroScene();
+        var gun = HeroScene.Gun(1, fireRate: 10, ammo: 3);
+        gun.timeRecharge = 0.5f;
+        Equip(s, gun);
+        Input.SetButton(Fire, true);
+        Seconds(0.4f);
+        Assert.Equal(3, Live("Bullet(Clone)").Length);
+        Assert.Equal(0, s.weapon.currentBulletCount);
+        Seconds(0.4f);
+        Assert.Equal(2, s.weapon.currentBulletCount);
+        Input.SetButton(Fire, false);
+        Frames(1);
+        Press(Fire);
+        Assert.Equal(2, s.weapon.currentBulletCount);
+        Seconds(0.5f);
+        Assert.Equal(3, s.weapon.currentBulletCount);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Enemy_bullet_wounds_the_hero_then_leaves_spots_where_it_hit()
+    {
+        GameObject wound = EngineLoop.NewPrefab("Wound"), spots = EngineLoop.NewPrefab("Spots");
+        var s = new HeroScene(g => GameScene.Set(g, "heroWoundEffect", new GlobalParams.WoundEffect { doWoundEffect = true, woundEffectPrefab = wound, woundSpotsEffectPrefab = spots, spotEffectDelay = 0.3f }));
+        var thug = Foe(new Vector3(3, 0, 0), 10, HeroScene.Gun(5, fireRate: 1));
+        thug.transform.rotation = Quaternion.Euler(0, 0, 180);
+        for (int i = 0; i < 60 && s.Attr(ERPGAttributeType.HP).CurValue == 100f; i++) Frames(1);
+        Assert.Equal(95f, s.Attr(ERPGAttributeType.HP).CurValue);
+        Assert.InRange(Live("Wound(Clone)").Single().transform.position.x, 0.2f, 0.9f);
+        Assert.Empty(Live("Spots(Clone)"));
+        Seconds(0.35f);
+        Assert.InRange(Live("Spots(Clone)").Single().transform.position.x, 0.2f, 0.9f);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Empty_car_hint_shows_over_the_nearest_car_while_the_hero_walks_by()
+    {
+        var s = new HeroScene();
+        var hint = s.gm.transform.Find("EmptyCarHint");
+        var text = Child(hint.gameObject, "Text", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+        text.gameObject.SetActive(false);
+        EmptyCarAt(new Vector3(4, 0, 0));
+        var near = EmptyCarAt(new Vector3(1, 1, 0));
+        Frames(1);
+        Assert.Same(near, hint.GetComponent<EmptyCarHint>().NearestCar);
+        Assert.True(text.gameObject.activeSelf);
+        Assert.Equal("Press Space", text.text);
+        s.hero.transform.position = new Vector3(-5, 0, 0);
+        Frames(2);
+        Assert.Null(hint.GetComponent<EmptyCarHint>().NearestCar);
+        Assert.False(text.gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Hero_popup_message_rises_over_the_hero_for_its_time()
+    {
+        var s = new HeroScene(g => g.heroPopupHeight = 1f);
+        s.hero.GetComponent<HeroPopup>().PopupMsg("Hi!", 1f);
+        Frames(2);
+        var panel = s.gm.hud.transform.Cast<Transform>().Single(t => t.name == "MsgPanel(Clone)" && t.gameObject.activeSelf);
+        Assert.Equal("Hi!", panel.Find("Text").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(s.cam.WorldToScreenPoint(s.hero.transform.position + Vector3.up).y, panel.position.y, 1);
+        Seconds(1.1f);
+        Assert.False(panel.gameObject.activeSelf);
+        NoErrors();
+    }
 }
