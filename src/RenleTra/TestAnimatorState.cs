@@ -24,7 +24,7 @@ namespace RenleTra
 		public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 		{
 
-			animator.GetComponent<IChangeStateInfo>()?.ChangeAnimatorStateInfo(ChangeStateInfoType.STATE_ENTER, stateInfo);
+			animator.GetComponent<IChangeStateInfo>()?.ChangeAnimatorStateInfo(ChangeStateInfoType.STATE_EXIT, stateInfo);
 			eventsOnExit.Invoke();
 		}
 
