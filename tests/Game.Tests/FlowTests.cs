@@ -1,7 +1,10 @@
 using System;
-using System.Linq;
+using System.Collections.Generic;
 using RenleTra;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class FlowTests : EngineTest
@@ -20,6 +23,55 @@ public class FlowTests : EngineTest
         });
     }
 
+    static S State<S>(BaseFSM fsm) where S : GameState => (S)fsm.states.Find(s => s is S);
+
+    // The run's settings with the playing scene's settings asset (stage 0 lies on GameScene.Map).
+    static GameSettings Settings()
+    {
+        var gs = Singleton<GameSettings>.Instance;
+        gs.GlobalParams = GameScene.Params();
+        gs.local = GameScene.Asset<Localization>();
+        GamerController.Session = new GamerSession();
+        StageManager.SetCurrentStageId(0);
+        return gs;
+    }
+
+    // The start scene's GameManager: it skips the level set-up (HeroData and the message panel only).
+    static GameManager Manager() =>
+        Build<GameManager>("GameManager", gm => { gm.skipAllReferences = true; gm.musicsHolders = new GameObject[0]; });
+
+    static Camera MainCamera()
+    {
+        var cam = Make<Camera>("Main Camera");
+        cam.tag = "MainCamera";
+        cam.orthographicSize = 5f;
+        return cam;
+    }
+
+    // A sound manager prefab whose groups (with their own sources) play 1 s clips under these ids.
+    static GameObject SoundPrefab(params int[] ids)
+    {
+        var go = EngineLoop.NewPrefab("SoundManager");
+        var sm = go.AddComponent<SoundManager>();
+        foreach (int id in ids)
+            sm.sound_List.Add(new SoundManager.SoundGroup { sound_id = id, createSource = true, isMusic = true, audioClip = AudioClip.Create("s" + id, 1000, 1, 1000, false) });
+        return go;
+    }
+
+    static AudioClip Clip(float seconds) => AudioClip.Create("clip", (int)(seconds * 1000), 1, 1000, false);
+
+    static Image UiImage(string name) => Make<Image>(name);
+
+    // The title screen's parts, wired into the state as the inspector would.
+    static void Title(StartGameState s)
+    {
+        s.titleScreen = Make("TitleScreen", default, typeof(SpriteRenderer));
+        s.BtnStart = Make("BtnStart");
+        s.BtnExit = Make("BtnExit");
+        s.titleImage = UiImage("TitleImage");
+        s.fadeInTime = s.fadeOutTime = 0.5f;
+    }
+
     [Fact]
     public void AlienMapStart_finishes_at_once_and_the_machine_enters_the_next_state()
     {
@@ -31,5 +83,351 @@ public class FlowTests : EngineTest
         Frames(3);
         Assert.True(fsm.states[1].gameObject.activeSelf);
         NoErrors();
+    }
+
+    [Fact]
+    public void StartGameFSM_resets_the_settings_and_drops_a_leftover_HeroData()
+    {
+        var gs = Settings();
+        gs.GlobalParams.initDollarCount = 7;
+        gs.heroDollars = 500;
+        Make("HeroData");
+        var fsm = Machine<StartGameFSM>(typeof(EndGame));
+        Frames(2);
+        Assert.Null(GameObject.Find("HeroData"));
+        Assert.Equal(7, gs.heroDollars);
+        Assert.True(fsm.states[0].gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void StartGameState_shows_the_title_and_Begin_fades_out_to_the_next_state()
+    {
+        Settings();
+        GameSettings.gameStatus = GameStatus.BEFORE;
+        var fsm = Machine<StartGameFSM>(typeof(StartGameState), typeof(EndGame));
+        var title = State<StartGameState>(fsm);
+        Title(title);
+        Frames(1);
+        Assert.Equal(GameStatus.START_GAME, GameSettings.gameStatus);
+        Assert.True(title.BtnStart.activeSelf && title.BtnExit.activeSelf);
+        Seconds(1.1f);
+        Assert.Equal(1f, title.titleImage.color.a);
+        Assert.Equal(1f, title.titleScreen.GetComponent<SpriteRenderer>().color.a);
+
+        title.Begin();
+        Frames(1);
+        Assert.False(title.BtnStart.activeSelf || title.BtnExit.activeSelf);
+        Assert.True(title.gameObject.activeSelf);
+        Seconds(1.1f);
+        Assert.False(title.titleImage.gameObject.activeSelf);
+        Assert.False(title.gameObject.activeSelf);
+        Assert.True(fsm.states[1].gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void SelectGamePower_goes_back_on_Cancel_and_on_with_the_chosen_difficulty()
+    {
+        Settings();
+        GamerController.Session.SetDifficulty(GameSettings.EGameDifficulty.HARDCORE);
+        var fsm = Machine<StartGameFSM>(typeof(StartGameState), typeof(SelectGamePower), typeof(EndGame));
+        var title = State<StartGameState>(fsm);
+        Title(title);
+        var power = State<SelectGamePower>(fsm);
+        power.powerPanel = UiImage("PowerPanel").gameObject;
+        power.powerPanel.SetActive(false);
+        power.fadeInTime = power.fadeOutTime = 0.5f;
+        Seconds(1.1f);
+        title.Begin();
+        Seconds(1.1f);
+        Assert.True(power.powerPanel.activeSelf);
+
+        Input.SetButton(JoystickManager.pauseButtonName, true);
+        Frames(1);
+        Input.SetButton(JoystickManager.pauseButtonName, false);
+        Frames(2);
+        Assert.False(power.gameObject.activeSelf);
+        Assert.True(title.gameObject.activeSelf && title.BtnStart.activeSelf);
+
+        title.Begin();
+        Seconds(1.1f);
+        power.Power01();
+        Seconds(0.6f);
+        Assert.Equal(GameSettings.EGameDifficulty.NORMAL, GamerController.Session.Difficulty);
+        Assert.False(power.powerPanel.activeSelf);
+        Assert.True(fsm.states[2].gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void SelectStage_stores_the_pressed_stage_and_goes_back_with_minus_one()
+    {
+        Settings();
+        Manager();
+        var fsm = Machine<StartGameFSM>(typeof(AlienMapStart), typeof(SelectStage), typeof(EndGame));
+        var select = State<SelectStage>(fsm);
+        select.stagePanel = UiImage("StagePanel").gameObject;
+        select.stagePanel.SetActive(false);
+        Frames(2);
+        Assert.True(select.gameObject.activeSelf && select.stagePanel.activeSelf);
+        // Back returns to the previous state (which finishes at once, so the choice shows again).
+        select.PressBackButton();
+        Frames(1);
+        Assert.False(select.gameObject.activeSelf || select.stagePanel.activeSelf);
+        Frames(1);
+        Assert.True(select.gameObject.activeSelf && select.stagePanel.activeSelf);
+        select.PressStageButton(2);
+        Frames(1);
+        Assert.Equal(2, StageManager.CurrentStageId);
+        Assert.False(select.stagePanel.activeSelf);
+        Assert.True(fsm.states[2].gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void IntroPlayer_plays_the_intro_then_finishes_and_loads_the_current_stage()
+    {
+        var gs = Settings();
+        Manager();
+        var fsm = Machine<StartGameFSM>(typeof(IntroPlayer));
+        var intro = State<IntroPlayer>(fsm);
+        intro.mainmenuAnim = Make("MainMenuAnim");
+        intro.loadingImage = Make("Loading");
+        intro.intro = Make("Intro", default, typeof(AudioSource));
+        intro.intro.SetActive(false);
+        intro.intro.GetComponent<AudioSource>().clip = AudioClip.Create("intro", 44100, 1, 44100, false);
+        Frames(2);
+        Assert.False(intro.mainmenuAnim.activeSelf || intro.loadingImage.activeSelf);
+        Assert.True(intro.intro.GetComponent<AudioSource>().isPlaying);
+        gs.heroDollars = 50;
+        Seconds(1.1f);
+        // OnLeaveScene(0) reset the run; the stage loads after the music fade.
+        Assert.Equal(0, gs.heroDollars);
+        Assert.False(intro.gameObject.activeSelf);
+        Seconds(0.5f);
+        Assert.Equal(GameScene.Map, SceneManager.GetActiveScene().name);
+        NoErrors();
+    }
+
+    [Fact]
+    public void StartGame_power_choice_plays_the_intro_then_loads_the_global_map()
+    {
+        var gs = Settings();
+        int left = -1;
+        gs.OnLeaveScene = id => left = id;
+        var start = Build<StartGame>("StartGame", s =>
+        {
+            s.gameObject.AddComponent<AudioSource>().clip = AudioClip.Create("intro", 20 * 8000, 1, 8000, false);
+            s.BtnStart = Make("BtnStart");
+            s.BtnExit = Make("BtnExit");
+            s.Loading = Make("Loading", default, typeof(SpriteRenderer));
+            s.Intro = Make("Intro", default, typeof(SpriteRenderer));
+            s.loadingFadeOutTime = 0.5f;
+        });
+        start.Begin();
+        Assert.False(start.BtnStart.activeSelf || start.BtnExit.activeSelf);
+        start.Power01();
+        Seconds(0.6f);
+        Assert.Equal(0f, start.Loading.GetComponent<SpriteRenderer>().color.a);
+        Assert.True(start.GetComponent<AudioSource>().isPlaying);
+        Seconds(12f);
+        Assert.Equal(-1, left);
+        Seconds(0.8f);
+        Assert.Equal(0, left);
+        Assert.Equal("GlobalMap", SceneManager.GetActiveScene().name);
+        NoErrors();
+    }
+
+    [Fact]
+    public void StartGame_skip_key_leaves_with_1_once_the_intro_runs()
+    {
+        var gs = Settings();
+        int left = -1;
+        gs.OnLeaveScene = id => left = id;
+        var start = Build<StartGame>("StartGame", s => { s.Loading = Make("Loading"); s.gameObject.AddComponent<AudioSource>(); });
+        Input.SetKey(KeyCode.Space, true);
+        Frames(1);
+        Input.SetKey(KeyCode.Space, false);
+        Assert.Equal(-1, left);
+        start.Power02();
+        Input.SetKey(KeyCode.Space, true);
+        Frames(2);
+        Assert.Equal(1, left);
+        Assert.Equal("GlobalMap", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void Starter_spawns_the_start_prefabs_starts_music_then_adds_the_scene_prefabs()
+    {
+        var p = Settings().GlobalParams;
+        p.o_totalVolume = 0.3f;
+        p.o_musicVolume = 0.6f;
+        MainCamera();
+        var scenePrefab = EngineLoop.NewPrefab("ScenePrefab");
+        var ownPrefab = EngineLoop.NewPrefab("OwnPrefab");
+        p.scenesData = ScriptableObject.CreateInstance<ScenesData>();
+        p.scenesData.scenes = new[] { new ScenesData.SceneData { s_name = SceneManager.GetActiveScene().name, starterPrefabs = new[] { scenePrefab, ownPrefab } } };
+        var other = Make("Other");
+        other.SetActive(false);
+        var starter = Build<Starter>("Starter", s =>
+        {
+            s.startPrefabs = new[] { SoundPrefab(3) };
+            s.prefabs.Add(ownPrefab);
+            s.other = new[] { other };
+            s.musicId = 3;
+        }, new Vector3(4, 2, 0));
+        Assert.Equal(Vector3.zero, starter.transform.position);
+        Seconds(0.1f);
+        Assert.Same(starter.transform, SoundManager.instance.transform.parent);
+        Assert.Equal(0.3f, SoundManager.instance.volume);
+        Assert.Equal(0.6f, SoundManager.instance.musicVolume);
+        Assert.False(other.activeSelf);
+        Seconds(0.3f);
+        Assert.True(SoundManager.instance.sound_List[0].Source.isPlaying);
+        Assert.Equal(3, Singleton<GameSettings>.Instance.CurMusicId);
+        Assert.NotNull(starter.transform.Find("ScenePrefab(Clone)"));
+        Assert.Equal(3, starter.transform.childCount); // the sound manager and the two prefabs, OwnPrefab once
+        Assert.True(other.activeSelf);
+        NoErrors();
+    }
+
+    static ComicsSlide ComicsSlide(ComicsPlayer player, ComicsSlide.PlayType type)
+    {
+        var slide = Child(player.gameObject, type.ToString(), typeof(SpriteRenderer), typeof(AudioSource), typeof(ComicsSlide)).GetComponent<ComicsSlide>();
+        slide.playType = type;
+        slide.fadeOutTime = 0.5f;
+        return slide;
+    }
+
+    [Fact]
+    public void ComicsPlayer_plays_its_slides_in_turn_then_loads_the_start_scene()
+    {
+        var gs = Settings();
+        int left = -1;
+        gs.OnLeaveScene = id => left = id;
+        var music = Make<AudioSource>("Music");
+        ComicsSlide first = null, second = null;
+        Build<ComicsPlayer>("Comics", c =>
+        {
+            c.startScene = "Menu";
+            first = ComicsSlide(c, global::RenleTra.ComicsSlide.PlayType.EFFECTS);
+            first.effectsSoundSequence = new[] { Clip(0.5f) };
+            second = ComicsSlide(c, global::RenleTra.ComicsSlide.PlayType.START_MUSIC);
+            second.musicSource = music;
+            second.playSound = Clip(5f);
+            second.musicVolume = 0.7f;
+            second.fadingOut = false;
+            c.slides = new List<ComicsSlide> { first, second };
+        });
+        Seconds(0.3f);
+        Assert.True(first.GetComponent<AudioSource>().isPlaying);
+        Assert.False(music.isPlaying);
+        Seconds(0.95f);
+        Assert.True(first.GetComponent<SpriteRenderer>().color.a < 0.01f);
+        Assert.True(music.isPlaying);
+        Assert.Equal(0.7f, music.volume);
+        Assert.Equal(-1, left);
+        Seconds(0.6f);
+        Assert.Equal(9, left);
+        Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+        NoErrors();
+    }
+
+    [Fact]
+    public void ComicsPlayer2_builds_and_plays_its_slides_and_a_skip_fades_to_the_screen()
+    {
+        Settings();
+        Slide Show() => new Slide { slideType = Slide.SlideType.SHOW_SLIDE, startFadingColor = new Color(1f, 1f, 1f, 0f), endFadingColor = Color.white, fadingDuration = 0.5f };
+        var slides = new[] { Show(),
+            new Slide { slideType = Slide.SlideType.START_MUSIC, clip = Clip(10f), endVolume = 0.8f, fadingDuration = 0.5f },
+            new Slide { slideType = Slide.SlideType.WAIT, duration = 1f }, Show() };
+        var player = Build<ComicsPlayer2>("Comics", c => c.slides = slides);
+        var screen = player.transform.Find("Screen").GetComponent<SpriteRenderer>();
+        Seconds(0.7f);
+        Assert.Equal(Color.white, slides[0].go.GetComponent<SpriteRenderer>().color);
+        var music = slides[1].go.GetComponent<AudioSource>();
+        Assert.True(music.isPlaying && music.loop);
+        Seconds(0.6f);
+        Assert.Equal(0.8f, music.volume, 3);
+
+        Input.SetKey(KeyCode.Space, true);
+        Frames(1);
+        Input.SetKey(KeyCode.Space, false);
+        // The waiting slide plays out first; the skip fade runs after it.
+        Seconds(0.8f);
+        Assert.True(screen.color.a > 0.2f && screen.color.a < 0.8f);
+        Seconds(0.6f);
+        Assert.Equal(Color.black, screen.color);
+        Assert.False(slides[1].go.activeSelf);
+        Assert.Null(slides[3].go);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TestAnimatorState_runs_its_events_as_the_animator_enters_and_leaves_states()
+    {
+        var animator = Make<Animator>("Animated");
+        animator.gameObject.AddComponent<TestChangeState>();
+        var state = ScriptableObject.CreateInstance<TestAnimatorState>();
+        int enters = 0, exits = 0;
+        state.eventsOnEnter = new UnityEvent();
+        state.eventsOnEnter.AddListener(() => enters++);
+        state.eventsOnExit = new UnityEvent();
+        state.eventsOnExit.AddListener(() => exits++);
+        animator.AddBehaviour(state);
+        animator.Play("Idle");
+        Frames(1);
+        animator.Play("Run");
+        Assert.Equal(2, enters);
+        Assert.Equal(1, exits);
+        NoErrors();
+    }
+
+    [Fact]
+    public void MiniState_calls_the_callbacks_that_are_set()
+    {
+        var log = new List<string>();
+        var state = new MiniState { onEnterState = () => log.Add("enter"), onUpdateState = () => log.Add("update") };
+        state.EnterState();
+        state.UpdateState();
+        state.ExitState();
+        Assert.Equal(new[] { "enter", "update" }, log);
+    }
+
+    [Fact]
+    public void BonusCanvasManager_Init_caches_the_panels_and_hides_the_canvas()
+    {
+        var canvas = Make<Canvas>("BonusCanvas");
+        Child(canvas.gameObject, "TalentsPanel", typeof(Image));
+        var end = Child(canvas.gameObject, "LevelEndScreen", typeof(Image));
+        foreach (var t in new[] { "Text01", "Text02", "Text03" }) Child(end, t, typeof(Text));
+        Child(end, "Button", typeof(Button));
+        Child(canvas.gameObject, "WeaponModsPanel", typeof(Image));
+        var bcm = canvas.gameObject.AddComponent<BonusCanvasManager>();
+        bcm.Init();
+        Assert.Same(bcm, BonusCanvasManager.instance);
+        Assert.Same(canvas, bcm.Canvas);
+        Assert.Equal("Text03", bcm.Le_Text03.name);
+        Assert.Equal("Button", bcm.Le_CloseButton.name);
+        Assert.Equal("WeaponModsPanel", bcm.WeaponModsPanel.name);
+        Assert.Null(bcm.HardGameEndScreen);
+        Assert.Contains("HardGameEndScreen is not founded", Logs);
+        Assert.False(canvas.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TestMainMenu_does_nothing_by_itself()
+    {
+        var menu = Build<TestPrototips.TestMainMenu>("TestMainMenu", m =>
+        {
+            m.menu = Make("Menu");
+            m.scroll_List = Make("Scroll");
+            m.menu.SetActive(false);
+            m.scroll_List.SetActive(false);
+        });
+        Frames(5);
+        Assert.False(menu.menu.activeSelf || menu.scroll_List.activeSelf);
+        Assert.Empty(Logs);
     }
 }
