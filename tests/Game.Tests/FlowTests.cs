@@ -40,6 +40,15 @@ public class FlowTests : EngineTest
     static GameManager Manager() =>
         Build<GameManager>("GameManager", gm => { gm.skipAllReferences = true; gm.musicsHolders = new GameObject[0]; });
 
+    // The playing scene, run until GameManager is inited; its HUD also has the distance label.
+    static GameManager Playing(Action<GlobalParams> tune = null) => GameScene.Run(gp =>
+    {
+        Child(gp.newHudPrefab.gameObject, "ToBankDistText", typeof(Text)).SetActive(false);
+        tune?.Invoke(gp);
+    });
+
+    static Text DistText(GameManager gm) => gm.hud.FindPanel("ToBankDistText").GetComponent<Text>();
+
     static Camera MainCamera()
     {
         var cam = Make<Camera>("Main Camera");
@@ -429,5 +438,124 @@ public class FlowTests : EngineTest
         Frames(5);
         Assert.False(menu.menu.activeSelf || menu.scroll_List.activeSelf);
         Assert.Empty(Logs);
+    }
+
+    [Fact]
+    public void ArrowToTarget_points_an_arrow_and_the_distance_at_the_target_until_the_state_ends()
+    {
+        var gm = Playing();
+        var fsm = Machine<TutorialFSM>(typeof(ArrowToTarget));
+        var state = State<ArrowToTarget>(fsm);
+        state.arrowPrefab = EngineLoop.NewPrefab("Arrow");
+        state.Target = Make("Target", new Vector3(30, 0, 0)).transform;
+        Frames(1);
+        var arrow = GameObject.Find("Arrow(Clone)");
+        Assert.NotNull(arrow);
+        Assert.False(DistText(gm).gameObject.activeSelf);
+        Seconds(1.1f);
+        Assert.True(DistText(gm).gameObject.activeSelf);
+        Assert.Equal("30 m", DistText(gm).text);
+        Assert.InRange(arrow.transform.position.x, 5f, 30f);
+        Assert.Equal(0f, arrow.transform.position.y, 3);
+        state.StateFinish(0, string.Empty);
+        Frames(2);
+        Assert.True(arrow == null);
+        NoErrors();
+    }
+
+    [Fact]
+    public void StageTeleportation_moves_on_to_the_next_stage_scene()
+    {
+        Playing();
+        var fsm = Machine<TutorialFSM>(typeof(StageTeleportation));
+        Frames(1);
+        Assert.Equal(1, StageManager.CurrentStageId);
+        Assert.False(fsm.states[0].gameObject.activeSelf);
+        Seconds(0.6f);
+        Assert.Equal("Bank", SceneManager.GetActiveScene().name);
+        NoErrors();
+    }
+
+    [Fact]
+    public void BonusesGame_counts_up_kills_and_money_and_Continue_finishes_the_state()
+    {
+        Playing();
+        for (int i = 0; i < 30; i++) GamerController.Statistics.AddDead(KillsType.ENEMY);
+        Singleton<GameSettings>.Instance.heroDollars = 44.6f;
+        var fsm = Machine<TutorialFSM>(typeof(BonusesGame), typeof(EndGame));
+        var bcm = BonusCanvasManager.instance;
+        Frames(1);
+        Assert.False(bcm.gameObject.activeSelf || bcm.Le_CloseButton.gameObject.activeSelf);
+        Seconds(1.05f);
+        Assert.True(bcm.gameObject.activeSelf && bcm.LevelEndScreen.gameObject.activeSelf);
+        Assert.Equal("Stage 1 complete", bcm.Le_Text01.text);
+        Seconds(1.5f);
+        Assert.Equal("Kills: 30", bcm.Le_Text02.text);
+        Assert.Equal("Money: 45", bcm.Le_Text03.text);
+        Assert.True(bcm.Le_CloseButton.gameObject.activeSelf);
+
+        bcm.Le_CloseButton.onClick.Invoke();
+        Seconds(0.3f);
+        Assert.True(fsm.states[0].gameObject.activeSelf);
+        Seconds(0.3f);
+        Assert.False(bcm.gameObject.activeSelf || bcm.LevelEndScreen.gameObject.activeSelf);
+        Assert.True(Singleton<GameSettings>.Instance.levelEndPressContinue);
+        Assert.True(fsm.states[1].gameObject.activeSelf);
+        NoErrors();
+    }
+
+    // A boss as its prefab holds it: two gun slots, no attack phases, a dead body prefab.
+    static T BossObject<T>(string name, Vector3 pos, Action<T> setup = null) where T : Boss => Build<T>(name, b =>
+    {
+        b.gun1 = Child(b.gameObject, "Gun1").transform;
+        b.gun2 = Child(b.gameObject, "Gun2").transform;
+        b.attacks = new List<AttackTurn>();
+        b.lootInfos = new List<LootInfo>();
+        b.baseHealth = 50f;
+        b.deadBodyPrefab = EngineLoop.NewPrefab(name + "Body");
+        setup?.Invoke(b);
+    }, pos);
+
+    [Fact]
+    public void Generator_runs_its_death_events_once_when_destroyed()
+    {
+        Playing();
+        int deaths = 0;
+        var gen = BossObject<Generator>("Generator", new Vector3(3, 0, 0), g => { g.eventsAfterDeath = new UnityEvent(); g.eventsAfterDeath.AddListener(() => deaths++); });
+        Seconds(1f);
+        gen.makeDamage(20f, null, Vector3.zero);
+        Assert.Equal(0, deaths);
+        gen.makeDamage(40f, null, Vector3.zero);
+        Assert.True(gen.IsDead);
+        Assert.Equal(1, deaths);
+        gen.OnDead();
+        Assert.Equal(1, deaths);
+        NoErrors();
+    }
+
+    [Fact]
+    public void GeneratorsGame_marks_each_generator_and_finishes_when_all_are_destroyed()
+    {
+        var gm = Playing();
+        var fsm = Machine<TutorialFSM>(typeof(GeneratorsGame), typeof(EndGame));
+        var game = State<GeneratorsGame>(fsm);
+        game.generators = new[] { Make("GenA", new Vector3(10, 0, 0)), Make("GenB", new Vector3(0, -6, 0)) };
+        game.markerPrefab = EngineLoop.NewPrefab("Marker");
+        Frames(2);
+        var labels = DistText(gm).transform.parent.GetComponentsInChildren<Text>();
+        Assert.Contains(labels, t => t.text == "<color=yellow>10.0 m</color>");
+        Assert.Contains(labels, t => t.text == "<color=yellow>6.0 m</color>");
+        var marker = GameObject.Find("Marker(Clone)");
+        Assert.Equal(new Vector3(1.4f, 0, 0), marker.transform.position);
+
+        game.OnGeneratorDestroy(0);
+        Frames(2);
+        Assert.True(marker == null);
+        Assert.True(game.gameObject.activeSelf);
+        game.OnGeneratorDestroy(1);
+        Frames(1);
+        Assert.True(fsm.states[1].gameObject.activeSelf);
+        Assert.Null(GameObject.Find("Marker(Clone)"));
+        NoErrors();
     }
 }
