@@ -40,12 +40,7 @@ public class FlowTests : EngineTest
     static GameManager Manager() =>
         Build<GameManager>("GameManager", gm => { gm.skipAllReferences = true; gm.musicsHolders = new GameObject[0]; });
 
-    // The playing scene, run until GameManager is inited; its HUD also has the distance label.
-    static GameManager Playing(Action<GlobalParams> tune = null) => GameScene.Run(gp =>
-    {
-        Child(gp.newHudPrefab.gameObject, "ToBankDistText", typeof(Text)).SetActive(false);
-        tune?.Invoke(gp);
-    });
+    static GameManager Playing(Action<GlobalParams> tune = null) => GameScene.Run(tune);
 
     static Text DistText(GameManager gm) => gm.hud.FindPanel("ToBankDistText").GetComponent<Text>();
 
@@ -444,6 +439,7 @@ public class FlowTests : EngineTest
     public void ArrowToTarget_points_an_arrow_and_the_distance_at_the_target_until_the_state_ends()
     {
         var gm = Playing();
+        DistText(gm).gameObject.SetActive(false);
         var fsm = Machine<TutorialFSM>(typeof(ArrowToTarget));
         var state = State<ArrowToTarget>(fsm);
         state.arrowPrefab = EngineLoop.NewPrefab("Arrow");
@@ -504,24 +500,29 @@ public class FlowTests : EngineTest
         NoErrors();
     }
 
-    // A boss as its prefab holds it: two gun slots, no attack phases, a dead body prefab.
-    static T BossObject<T>(string name, Vector3 pos, Action<T> setup = null) where T : Boss => Build<T>(name, b =>
+    // A boss prefab: two gun slots, no attack phases, a dead body prefab, turned to the hero.
+    static T BossPrefab<T>(string name) where T : Boss
     {
-        b.gun1 = Child(b.gameObject, "Gun1").transform;
-        b.gun2 = Child(b.gameObject, "Gun2").transform;
+        var go = EngineLoop.NewPrefab(name);
+        go.AddComponent<TurnToTarget>();
+        var b = go.AddComponent<T>();
+        b.gun1 = Child(go, "Gun1").transform;
+        b.gun2 = Child(go, "Gun2").transform;
         b.attacks = new List<AttackTurn>();
         b.lootInfos = new List<LootInfo>();
         b.baseHealth = 50f;
         b.deadBodyPrefab = EngineLoop.NewPrefab(name + "Body");
-        setup?.Invoke(b);
-    }, pos);
+        return b;
+    }
 
     [Fact]
     public void Generator_runs_its_death_events_once_when_destroyed()
     {
         Playing();
         int deaths = 0;
-        var gen = BossObject<Generator>("Generator", new Vector3(3, 0, 0), g => { g.eventsAfterDeath = new UnityEvent(); g.eventsAfterDeath.AddListener(() => deaths++); });
+        var gen = UnityEngine.Object.Instantiate(BossPrefab<Generator>("Generator"));
+        gen.eventsAfterDeath = new UnityEvent();
+        gen.eventsAfterDeath.AddListener(() => deaths++);
         Seconds(1f);
         gen.makeDamage(20f, null, Vector3.zero);
         Assert.Equal(0, deaths);
@@ -556,6 +557,40 @@ public class FlowTests : EngineTest
         Frames(1);
         Assert.True(fsm.states[1].gameObject.activeSelf);
         Assert.Null(GameObject.Find("Marker(Clone)"));
+        NoErrors();
+    }
+
+    static GameObject Exit(string name, Vector3 pos)
+    {
+        var exit = Make(name, pos, typeof(BoxCollider2D));
+        exit.GetComponent<Collider2D>().isTrigger = true;
+        return exit;
+    }
+
+    [Fact]
+    public void TutorState03_points_at_the_mini_boss_closes_the_exits_and_ends_on_its_death()
+    {
+        var gm = Playing(gp => gp.stagesDataV2.stages[0].bossPrefab = BossPrefab<BankMiniBoss>("MBLvBoss"));
+        Build<MiniBossSpawner>("MiniBossSpawner", m => m.bankScene2Position = new Vector2(8, 0), new Vector3(5, 5, 0));
+        var exits = new[] { Exit("Exit1", new Vector3(-9, 0, 0)), Exit("Exit2", new Vector3(9, 9, 0)) };
+        Seconds(0.6f);
+        var boss = UnityEngine.Object.FindObjectOfType<BankMiniBoss>();
+        var fsm = Machine<TutorialFSM>(typeof(TutorState03), typeof(EndGame));
+        var state = State<TutorState03>(fsm);
+        state.arrow = Make("Arrow");
+        Seconds(0.6f);
+        Assert.Equal(new Vector3(5, 5, 0), Singleton<GameSettings>.Instance.uniqueDropPosition);
+        Assert.All(exits, e => Assert.False(e.GetComponent<Collider2D>().isTrigger));
+        Assert.True(state.arrow.activeSelf);
+        Assert.True(state.arrow.transform.position.x > 1f);
+
+        boss.makeDamage(100f, null, Vector3.zero);
+        Frames(4);
+        Assert.True(gm.Paused);
+        Assert.False(gm.GetHeroController().enabled || gm.hero.GetComponent<Collider2D>().enabled);
+        Assert.Equal(1, Singleton<GameSettings>.Instance.finishedBankCount);
+        Assert.False(state.arrow.activeSelf);
+        Assert.True(fsm.states[1].gameObject.activeSelf);
         NoErrors();
     }
 }
