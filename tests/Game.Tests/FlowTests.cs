@@ -593,4 +593,60 @@ public class FlowTests : EngineTest
         Assert.True(fsm.states[1].gameObject.activeSelf);
         NoErrors();
     }
+
+    [Fact]
+    public void TutorState03a_leads_to_the_drop_and_reopens_the_exits_when_the_hero_leaves_with_it()
+    {
+        var gm = Playing();
+        TutorState03.exit1 = Make("Exit1", default, typeof(BoxCollider2D));
+        TutorState03.exit2 = Make("Exit2", default, typeof(BoxCollider2D));
+        var drop = Make("Drop", new Vector3(4, 0, 0));
+        drop.tag = "UniqueDrop";
+        gm.hero.GetComponent<Collider2D>().enabled = false;
+        var fsm = Machine<TutorialFSM>(typeof(TutorState03a), typeof(EndGame));
+        var state = State<TutorState03a>(fsm);
+        state.arrow = Make("Arrow");
+        var zone = state.gameObject.AddComponent<BoxCollider2D>();
+        zone.isTrigger = true;
+        zone.size = new Vector2(6, 6);
+        Seconds(0.3f);
+        Assert.True(state.arrow.activeSelf);
+        Assert.Equal(new Vector3(1, 0, 0), state.arrow.transform.position);
+        Assert.True(gm.hero.GetComponent<Collider2D>().enabled);
+
+        gm.hero.transform.position = new Vector3(10, 0, 0);
+        Seconds(0.1f);
+        Assert.True(state.gameObject.activeSelf);
+        gm.hero.transform.position = Vector3.zero;
+        Seconds(0.1f);
+        GameEvents.PublishPickupWeapon();
+        gm.hero.transform.position = new Vector3(10, 0, 0);
+        Seconds(0.1f);
+        Assert.True(TutorState03.exit1.GetComponent<Collider2D>().isTrigger && TutorState03.exit2.GetComponent<Collider2D>().isTrigger);
+        Assert.True(fsm.states[1].gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TutorState04_shows_the_exit_arrow_near_an_exit_and_finishes_on_leaving()
+    {
+        var gm = Playing();
+        var near = Exit("Exit1", new Vector3(4, 0, 0)).AddComponent<ExitRoomTrigger>();
+        var far = Exit("Exit2", new Vector3(-30, 0, 0)).AddComponent<ExitRoomTrigger>();
+        var fsm = Machine<TutorialFSM>(typeof(TutorState04), typeof(EndGame));
+        var state = State<TutorState04>(fsm);
+        state.arrow = Make("Arrow");
+        Seconds(0.2f);
+        Assert.True(state.arrow.activeSelf);
+        Assert.True(state.arrow.transform.position.x > 0f);
+        Assert.NotNull(near.OnExit);
+
+        gm.hero.transform.position = new Vector3(4, 0, 0);
+        Seconds(0.1f);
+        Assert.True(Singleton<GameSettings>.Instance.tutorialFinished);
+        Assert.Null(near.OnExit);
+        Assert.Null(far.OnExit);
+        Assert.True(fsm.states[1].gameObject.activeSelf);
+        NoErrors();
+    }
 }
