@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using RenleTra;
 using UnityEngine;
 using UnityEngine.Events;
@@ -647,6 +648,53 @@ public class FlowTests : EngineTest
         Assert.Null(near.OnExit);
         Assert.Null(far.OnExit);
         Assert.True(fsm.states[1].gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TutorStateMods_shows_the_mods_panel_from_pause_and_unpauseState_resumes_the_game()
+    {
+        var gm = Playing();
+        gm.PauseGame(true);
+        gm.ShowMods();
+        Seconds(0.3f);
+        var panel = BonusCanvasManager.instance.WeaponModsPanel.GetComponent<WeaponModsPanelUI>();
+        Assert.True(panel.gameObject.activeInHierarchy);
+        Assert.False(panel.resetButton.gameObject.activeSelf);
+        Assert.False(gm.GetHeroController().enabled);
+        var fsm = GameObject.Find("xxxShowTalents").GetComponent<BaseFSM>();
+        Assert.Equal(new[] { "TutorMods", "unpause" }, fsm.states.Select(s => s.name));
+
+        panel.confirmButton.onClick.Invoke();
+        Seconds(0.3f);
+        Assert.False(panel.gameObject.activeInHierarchy);
+        Assert.True(gm.GetHeroController().enabled);
+        Assert.True(fsm.states[1].gameObject.activeSelf);
+        Assert.Contains("unpauseState StateEnter", Logs);
+        Assert.False(gm.Paused || Singleton<GameSettings>.Instance.IsPause);
+        Assert.Equal(1f, Time.timeScale);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TutorStateTalents_closed_without_confirming_the_pause_keeps_the_game_all_but_frozen()
+    {
+        var gm = Playing(gp => gp.comfirmClosePauseScreen = false);
+        gm.PauseGame(true);
+        Singleton<GameSettings>.Instance.SetPause(true);
+        gm.ShowTalents();
+        Seconds(0.3f);
+        var panel = BonusCanvasManager.instance.TalenstPanel.GetComponent<TalentsPanelUI2>();
+        Assert.True(panel.gameObject.activeInHierarchy);
+        Assert.Equal(0.0001f, Time.timeScale);
+
+        panel.confirmButton.onClick.Invoke();
+        Seconds(0.3f);
+        Assert.False(panel.gameObject.activeInHierarchy);
+        Assert.True(gm.GetHeroController().enabled);
+        Assert.Contains("unpauseState StateEnter", Logs);
+        Assert.True(gm.Paused && Singleton<GameSettings>.Instance.IsPause);
+        Assert.Equal(0.0001f, Time.timeScale);
         NoErrors();
     }
 }
