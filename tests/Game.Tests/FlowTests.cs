@@ -697,4 +697,64 @@ public class FlowTests : EngineTest
         Assert.Equal(0.0001f, Time.timeScale);
         NoErrors();
     }
+
+    [Fact]
+    public void TutorLevelEnd_runs_the_victory_scene_counts_the_stats_and_Continue_finishes()
+    {
+        var gm = Playing();
+        Make<Pathfinder2D>("Pathfinder");
+        var bankomat = Make("Bankomat", new Vector3(3, 0, 0), typeof(BoxCollider2D), typeof(SpriteRenderer));
+        for (int i = 0; i < 5; i++) GamerController.Statistics.AddDead(KillsType.ENEMY);
+        Singleton<GameSettings>.Instance.heroDollars = 12f;
+        var fsm = Machine<TutorialFSM>(typeof(TutorLevelEnd), typeof(EndGame));
+        var end = State<TutorLevelEnd>(fsm);
+        end.boomPrefab = EngineLoop.NewPrefab("Boom");
+        end.boomCount = 3;
+        end.boomIntervalMin = end.boomIntervalMax = end.ruinesDelay = end.popupDelay = 0.1f;
+        end.fadeInTime = end.fadeOutTime = end.delayBetweenStat = 0.1f;
+        end.bankomatRuines = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero);
+        Frames(2);
+        Assert.False(gm.GetHeroController().enabled);
+        Assert.False(BonusCanvasManager.instance.gameObject.activeSelf);
+        Seconds(2f);
+        Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name == "Boom"));
+        Assert.False(bankomat.GetComponent<Collider2D>().enabled);
+        Assert.Same(end.bankomatRuines, bankomat.GetComponent<SpriteRenderer>().sprite);
+        var bcm = BonusCanvasManager.instance;
+        Assert.True(bcm.LevelEndScreen.gameObject.activeInHierarchy && bcm.Le_CloseButton.gameObject.activeSelf);
+        Assert.Equal("Kills: 5", bcm.Le_Text02.text);
+        Assert.Equal("Money: 12", bcm.Le_Text03.text);
+
+        bcm.Le_CloseButton.onClick.Invoke();
+        Seconds(0.2f);
+        Assert.False(bcm.gameObject.activeSelf);
+        Assert.True(Singleton<GameSettings>.Instance.levelEndPressContinue);
+        Assert.True(fsm.states[1].gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TutorHardcoreSaluts_in_hardcore_shows_its_popup_and_Continue_ends_the_game_stage()
+    {
+        var gm = Playing();
+        GamerController.Session.SetDifficulty(GameSettings.EGameDifficulty.HARDCORE);
+        Singleton<GameSettings>.Instance.levelEndPressContinue = true;
+        var fsm = Machine<TutorialFSM>(typeof(TutorHardcoreSaluts), typeof(EndGame));
+        var salut = State<TutorHardcoreSaluts>(fsm);
+        salut.popupCanvas = Make<Canvas>("SalutCanvas");
+        salut.popupImage = Child(salut.popupCanvas.gameObject, "Popup", typeof(Image)).GetComponent<Image>();
+        salut.popupCanvas.gameObject.SetActive(false);
+        Seconds(0.6f);
+        Assert.True(salut.popupImage.gameObject.activeInHierarchy);
+        Assert.Equal(1f, salut.popupImage.color.a);
+        Assert.False(gm.GetHeroController().enabled || gm.hero.GetComponent<Collider2D>().enabled);
+        Assert.True(salut.gameObject.activeSelf);
+
+        salut.PressContinueButton();
+        Seconds(0.6f);
+        Assert.Equal(0f, salut.popupImage.color.a);
+        Assert.Equal(1, StageManager.CurrentStageId);
+        Assert.True(fsm.states[1].gameObject.activeSelf);
+        NoErrors();
+    }
 }
