@@ -759,7 +759,7 @@ public class EnemiesSceneTests : EngineTest
         Bank();
         var cop = Foe("PatrolCop");
         cop.gameObject.AddComponent<PatrolCar>();
-        var route = EnemiesTests.Route(new Vector2(10, 0), new Vector2(14, 0), new Vector2(14, 4), new Vector2(10, 4), new Vector2(12, 6));
+        var route = EnemiesTests.Route(Enumerable.Range(0, 8).Select(i => new Vector2(10 + i, i % 2 * 3)).ToArray());
         route.routeId = 7;
         var map = Asset<RouteMap>(m => m.maps = new[] { new RouteData { routeId = 7, patrolEnemyInfo = new[] {
             new PatrolEnemyInfo { anarchyLevel = 0, spawnInfo = new[] { new EnemySpawnInfo { enemyPrefab = cop.gameObject } } },
@@ -771,7 +771,7 @@ public class EnemiesSceneTests : EngineTest
         Assert.Empty(Object.FindObjectsOfType<PatrolCar>());
         Seconds(0.2f);
         var cars = Object.FindObjectsOfType<PatrolCar>();
-        Assert.InRange(cars.Length, 1, 2);
+        Assert.Equal(2, cars.Length); // level 1's entry, on two consecutive points
         Assert.All(cars, c => Assert.Same(route, c.patrolRoute));
         Assert.All(cars, c => Assert.Contains(route.patrolPoints, p => Vector3.Distance(p.position, c.transform.position) < 0.5f));
         Seconds(4f);
@@ -933,5 +933,53 @@ public class EnemiesSceneTests : EngineTest
         var v = shot.GetComponent<Rigidbody2D>().velocity;
         Assert.True(Vector2.Angle(v, lead - (Vector2)enemy.transform.position) < 1f);
         NoErrors();
+    }
+
+    [Fact]
+    public void HoverShipStopsMeetingAnObjectMarkedToIgnoreIt()
+    {
+        var s = new HeroScene(controller: typeof(HoverHeroController), heroSetup: h =>
+        {
+            h.GetComponent<SpaceHeroController>().weapon1 = h.GetComponent<SpaceHeroController>().weapon2 = HeroScene.Gun(1);
+            h.GetComponent<HoverHeroController>().taranIgnoreNames = new string[0];
+        });
+        var car = new GameObject("EmptyCar", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(EmptyCar));
+        car.tag = "EmptyCar";
+        s.hc.CheckEnterCar(car);
+        GameObject Wall(string name, float x, bool marked)
+        {
+            var w = Make(name, new Vector3(x, 0), typeof(BoxCollider2D));
+            w.AddComponent<EnemyBarier>().damage = 5;
+            if (marked) w.AddComponent<IgnoreCollisionFor>().forHoverHero = true;
+            return w;
+        }
+        Wall("Plain", 3, false);
+        Wall("Marked", -3, true);
+        var carHp = s.Attr(ERPGAttributeType.CAR_HP);
+        float Bump(float x)
+        {
+            float before = carHp.CurValue;
+            s.hero.transform.position = new Vector3(x, 0); Frames(2);
+            s.hero.transform.position = Vector3.zero; Frames(2);
+            return before - carHp.CurValue;
+        }
+        Frames(2);
+        Assert.Equal((5f, 5f), (Bump(2.5f), Bump(-2.5f)));
+        Assert.Equal((5f, 0f), (Bump(2.5f), Bump(-2.5f)));
+        NoErrors();
+    }
+
+    [Fact]
+    public void GeneratorSpawnsNothingWhileTheNoEnemiesCheatIsOn()
+    {
+        var riot = Foe("RiotCop");
+        Bank(Level(3, 0.1f, riot), eg => { eg.enemySpawnHorDistMin = 6; eg.enemySpawnHorDistMax = 8; });
+        Pool(riot);
+        Singleton<GameSettings>.Instance.cheat_codes.easy_enemies = GameSettings.CheatCodes.EasyEnemyType.NO;
+        Seconds(1f);
+        Assert.Empty(Active<Enemy>());
+        Singleton<GameSettings>.Instance.cheat_codes.easy_enemies = GameSettings.CheatCodes.EasyEnemyType.OFF;
+        Seconds(1f);
+        Assert.Equal(3, Active<Enemy>().Length);
     }
 }
