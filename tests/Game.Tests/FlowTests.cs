@@ -516,6 +516,13 @@ public class FlowTests : EngineTest
         return b;
     }
 
+    // The scene's path grid (kept small) and its spawn check.
+    static void Grid()
+    {
+        var grid = Build<Pathfinder2D>("Pathfinder", p => { p.MapStartPosition = new Vector2(-15, -15); p.MapEndPosition = new Vector2(15, 15); });
+        Build<PathAdapter>("PathAdapter", a => a.pathfinder = grid);
+    }
+
     [Fact]
     public void Generator_runs_its_death_events_once_when_destroyed()
     {
@@ -702,7 +709,7 @@ public class FlowTests : EngineTest
     public void TutorLevelEnd_runs_the_victory_scene_counts_the_stats_and_Continue_finishes()
     {
         var gm = Playing();
-        Make<Pathfinder2D>("Pathfinder");
+        Grid();
         var bankomat = Make("Bankomat", new Vector3(3, 0, 0), typeof(BoxCollider2D), typeof(SpriteRenderer));
         for (int i = 0; i < 5; i++) GamerController.Statistics.AddDead(KillsType.ENEMY);
         Singleton<GameSettings>.Instance.heroDollars = 12f;
@@ -754,6 +761,58 @@ public class FlowTests : EngineTest
         Seconds(0.6f);
         Assert.Equal(0f, salut.popupImage.color.a);
         Assert.Equal(1, StageManager.CurrentStageId);
+        Assert.True(fsm.states[1].gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void WinBossGame_freezes_the_hero_drops_the_boss_loot_and_sets_off_explosions()
+    {
+        var gm = Playing();
+        Grid();
+        BossLootTable.deadBodyBoss = null;
+        var prefab = BossPrefab<Boss>("Boss");
+        var table = prefab.deadBodyPrefab.AddComponent<BossLootTable>();
+        table.ignorePathFinder = true;
+        table.lootInfos = new List<LootInfo> { new LootInfo(EngineLoop.NewPrefab("Loot"), 100f) };
+        var boss = UnityEngine.Object.Instantiate(prefab, new Vector3(6, 0, 0), Quaternion.identity);
+        Frames(2);
+        boss.makeDamage(100f, null, Vector3.zero);
+        var fsm = Machine<TutorialFSM>(typeof(WinBossGame), typeof(EndGame));
+        var win = State<WinBossGame>(fsm);
+        win.boomPrefab = EngineLoop.NewPrefab("Boom");
+        win.boomCount = 3;
+        win.boomDelay = win.boomIntervalMin = win.boomIntervalMax = 0.1f;
+        Frames(2);
+        Assert.True(gm.Paused);
+        Assert.False(gm.GetHeroController().enabled);
+        Seconds(0.6f);
+        var loot = gm.pickupCollection.transform.Find("Loot(Clone)");
+        Assert.Equal(new Vector3(6, 0, 0), loot.position);
+        Assert.Equal(3, gm.bulletCollection.GetComponentsInChildren<Transform>().Count(t => t.name == "Boom"));
+        Assert.True(fsm.states[1].gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void SpaceMapBossGame_spawns_the_boss_tracks_it_and_finishes_on_its_death()
+    {
+        var gm = Playing(gp => gp.spaceArrowPrefab = EngineLoop.NewPrefab("Arrow"));
+        Grid();
+        var spawner = Build<BossSpawner>("BossSpawner", b => { b.bossPrefab = BossPrefab<Boss>("SpaceBoss"); b.availableEnemies = new List<BaseEnemy>(); }, new Vector3(12, 0, 0));
+        var fsm = Machine<TutorialFSM>(typeof(SpaceMapBossGame), typeof(EndGame));
+        State<SpaceMapBossGame>(fsm).bossSpawner = spawner.gameObject;
+        Seconds(0.4f);
+        var boss = (Boss)spawner.availableEnemies[0];
+        Assert.Equal(12f, boss.transform.position.x, 1);
+        Assert.Same(gm.FindHudSlider("MiniBossHealthBar"), boss.health.GetValueBar());
+        var arrow = GameObject.Find("Space Arrow");
+        Assert.True(arrow.activeSelf && DistText(gm).gameObject.activeSelf);
+        Assert.Equal("12 m", DistText(gm).text);
+
+        boss.makeDamage(100f, null, Vector3.zero);
+        Frames(3);
+        Assert.False(arrow.activeSelf || DistText(gm).gameObject.activeSelf);
         Assert.True(fsm.states[1].gameObject.activeSelf);
         NoErrors();
     }
