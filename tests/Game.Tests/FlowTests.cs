@@ -816,4 +816,37 @@ public class FlowTests : EngineTest
         Assert.True(fsm.states[1].gameObject.activeSelf);
         NoErrors();
     }
+
+    [Fact]
+    public void UFOStartState_spawns_the_UFO_on_its_route_tracks_it_and_finishes_on_its_death()
+    {
+        var gm = Playing();
+        var route = Make<PatrolRoute>("Route");
+        route.patrolPoints.Add(Make("P0", new Vector3(0, 10, 0)).transform);
+        gm.patrolRouts = new[] { null, route };
+        var ufo = BossPrefab<Boss>("UFO");
+        ufo.gameObject.AddComponent<PatrolFlyer>().moveType = PatrolFlyer.MoveType.MOVE_TOWARDS;
+        var fsm = Machine<TutorialFSM>(typeof(UFOStartState), typeof(EndGame));
+        var state = State<UFOStartState>(fsm);
+        state.ufoPrefab = ufo.gameObject;
+        state.ufoSpawnPos = Make("UFOSpawn", new Vector3(-10, 0, 0)).transform;
+        state.routeId = 1;
+        state.arrow = Make("Arrow");
+        state.delaySound = state.delaySpawnBoss = 0.5f;
+        Seconds(0.9f);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<Boss>());
+        Seconds(0.2f);
+        var boss = UnityEngine.Object.FindObjectOfType<Boss>();
+        Assert.Equal(1, boss.GetComponent<PatrolFlyer>().patrolRouteId);
+        Assert.Same(gm.FindHudSlider("MiniBossHealthBar"), boss.health.GetValueBar());
+        Assert.Equal("dist 10 m", DistText(gm).text);
+        Seconds(0.5f);
+        Assert.True(boss.transform.position.y > 1f);
+
+        boss.makeDamage(100f, null, Vector3.zero);
+        Frames(3);
+        Assert.False(state.arrow.activeSelf || DistText(gm).gameObject.activeSelf);
+        Assert.True(fsm.states[1].gameObject.activeSelf);
+        NoErrors();
+    }
 }
