@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using RenleTra;
 using UnityEngine;
 using UnityEngine.Events;
@@ -78,7 +79,7 @@ public class FlowTests : EngineTest
     }
 
     [Fact]
-    public void AlienMapStart_finishes_at_once_and_the_machine_enters_the_next_state()
+    public void AlienMapStart_finishes_at_once_and_the_machine_stays_in_EndGame()
     {
         var fsm = Machine<TutorialFSM>(typeof(AlienMapStart), typeof(EndGame));
         // Start enters it, it finishes inside StateEnter, and the same frame's Update moves on.
@@ -847,6 +848,120 @@ public class FlowTests : EngineTest
         Frames(3);
         Assert.False(state.arrow.activeSelf || DistText(gm).gameObject.activeSelf);
         Assert.True(fsm.states[1].gameObject.activeSelf);
+        NoErrors();
+    }
+
+    static GameObject EmptyCarAt(Vector3 pos)
+    {
+        var car = Make("EmptyCar", pos, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(EmptyCar));
+        car.tag = "EmptyCar";
+        return car;
+    }
+
+    static bool Shown(string text) => UnityEngine.Object.FindObjectsOfType<Text>().Any(t => t.text == text);
+
+    [Fact]
+    public void SpaceStart_boards_the_starship_shows_the_weapon_hint_and_finishes()
+    {
+        var gm = Playing();
+        var ship = EmptyCarAt(new Vector3(2, 0, 0));
+        var fsm = Machine<TutorialFSM>(typeof(SpaceStart), typeof(EndGame));
+        State<SpaceStart>(fsm).starShip = ship;
+        Frames(1);
+        Assert.False(Singleton<RageManager>.Instance.RageEnabled);
+        Assert.False(gm.GetHeroController().IsInCar);
+        Seconds(0.5f);
+        Assert.True(gm.GetHeroController().IsInCar);
+        Assert.True(ship == null);
+        Assert.Equal(new Vector3(2, 0, 0), gm.hero.transform.position);
+        Assert.True(Shown("Right mouse button: special weapon"));
+        Assert.True(fsm.states[1].gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TutorState01_on_the_first_stage_points_at_the_nearest_allowed_car_until_the_hero_drives()
+    {
+        var gm = Playing();
+        typeof(TutorState01).GetField("first", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+        EmptyCarAt(new Vector3(2, 0, 0)).GetComponent<EmptyCar>().levelAppearence = 3;
+        var car = EmptyCarAt(new Vector3(0, -6, 0));
+        var fsm = Machine<TutorialFSM>(typeof(TutorState01), typeof(EndGame));
+        var state = State<TutorState01>(fsm);
+        state.arrow = Make("Arrow");
+        Seconds(0.5f);
+        Assert.False(state.arrow.activeSelf);
+        Assert.Equal(new Vector3(0, -2, 0), state.arrow.transform.position);
+        Seconds(0.6f);
+        Assert.True(Shown("I need a car!"));
+
+        gm.GetHeroController().CheckEnterCar(car);
+        Frames(2);
+        Assert.True(fsm.states[1].gameObject.activeSelf);
+
+        // Once per run: entered again, the step finishes at once.
+        var again = Machine<TutorialFSM>(typeof(TutorState01), typeof(EndGame));
+        Frames(1);
+        Assert.True(again.states[1].gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void BaseFSM_goes_to_a_named_state_and_stops_after_the_last_one()
+    {
+        var fsm = Machine<TutorialFSM>(typeof(EndGame), typeof(AlienMapStart), typeof(EndGame));
+        fsm.states[2].name = "Last";
+        Frames(1);
+        Assert.True(fsm.states[0].gameObject.activeSelf);
+        fsm.states[0].StateFinish(0, "Last");
+        Frames(1);
+        Assert.True(fsm.states[2].gameObject.activeSelf);
+        Assert.False(fsm.states[0].gameObject.activeSelf || fsm.states[1].gameObject.activeSelf);
+        fsm.states[2].StateFinish(0, string.Empty);
+        Frames(2);
+        Assert.All(fsm.states, s => Assert.False(s.gameObject.activeSelf));
+        NoErrors();
+    }
+
+    [Fact]
+    public void Hardcore_power_starts_from_stage_0_and_stage_selection_passes_at_once()
+    {
+        Settings();
+        Manager();
+        StageManager.SetCurrentStageId(3);
+        var fsm = Machine<StartGameFSM>(typeof(SelectGamePower), typeof(SelectStage), typeof(EndGame));
+        var power = State<SelectGamePower>(fsm);
+        power.powerPanel = UiImage("PowerPanel").gameObject;
+        power.fadeOutTime = 0.2f;
+        var select = State<SelectStage>(fsm);
+        select.stagePanel = UiImage("StagePanel").gameObject;
+        select.stagePanel.SetActive(false);
+        Frames(1);
+        power.Power02();
+        Seconds(0.3f);
+        Assert.Equal(GameSettings.EGameDifficulty.HARDCORE, GamerController.Session.Difficulty);
+        Assert.Equal(0, StageManager.CurrentStageId);
+        Assert.False(select.stagePanel.activeSelf);
+        Assert.True(fsm.states[2].gameObject.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Despawner_added_by_a_barrier_waits_fades_its_sprites_then_destroys_it()
+    {
+        Settings();
+        var barrier = Make("Barrier", default, typeof(SpriteRenderer), typeof(BoxCollider2D)).AddComponent<EnemyBarier>();
+        barrier.OnDeactivate = new UnityEvent();
+        barrier.secBeforeDissapear = 0.5f;
+        barrier.dissapearDuration = 1f;
+        barrier.Deactivate();
+        var sprite = barrier.GetComponent<SpriteRenderer>();
+        Seconds(0.45f);
+        Assert.Equal(1f, sprite.color.a);
+        Seconds(0.5f);
+        Assert.InRange(sprite.color.a, 0.4f, 0.6f);
+        Seconds(0.6f);
+        Assert.True(barrier == null);
         NoErrors();
     }
 }
