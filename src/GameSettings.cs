@@ -17,7 +17,7 @@ public class GameSettings : Singleton<GameSettings>
     [Serializable]
     public class CheatCodes
     {
-        public enum EasyEnemyType { NO, FEW }
+        public enum EasyEnemyType { OFF, NO, FEW }
 
         public EasyEnemyType easy_enemies;
         public bool next_anarchy_level;

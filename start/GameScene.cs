@@ -1,29 +1,54 @@
 // The playing scene, built as the real one is: GameSettings with its GlobalParams, the HUD prefab with
-// the children the game looks up, the hero, the level prefab and the scene's collections. Shared by the tests.
+// the children the game looks up, the hero, the level prefab and the scene's collections. Shared by the start and the tests.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using RenleTra;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-internal static class GameScene
+public static class GameScene
 {
     public const string Map = "GlobalMap";
 
-    internal static void Set(object o, string field, object value) =>
+    public static void Set(object o, string field, object value) =>
         o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
 
-    internal static T Asset<T>(Action<T> setup = null) where T : ScriptableObject
+    public static T Asset<T>(Action<T> setup = null) where T : ScriptableObject
     {
         var a = ScriptableObject.CreateInstance<T>();
         a.name = typeof(T).Name;
+        Serialized(a);
         setup?.Invoke(a);
         return a;
     }
 
-    static GameObject Node(Transform parent, string path, params Type[] components)
+    /// <summary>
+    /// As Unity's serializer leaves a loaded asset: no serialized string, array, list or [Serializable]
+    /// class field is null (empty ones instead, nested ones filled too).
+    /// </summary>
+    public static void Serialized(object o, int depth = 0)
+    {
+        for (var t = o.GetType(); t != null && t != typeof(ScriptableObject) && t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(o) != null) continue;
+                var ft = f.FieldType;
+                if (ft == typeof(string)) f.SetValue(o, "");
+                else if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
+                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
+                else if (depth < 7 && ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    var v = Activator.CreateInstance(ft);
+                    Serialized(v, depth + 1);
+                    f.SetValue(o, v);
+                }
+            }
+    }
+
+    public static GameObject Node(Transform parent, string path, params Type[] components)
     {
         Transform t = parent;
         foreach (var part in path.Split('/'))
@@ -85,10 +110,23 @@ internal static class GameScene
         return hud.AddComponent<HUD>();
     }
 
-    static WeaponClass Gun(string name, int popupId) => Asset<WeaponClass>(w =>
+    public static GameObject BulletPrefab()
+    {
+        var b = EngineLoop.NewPrefab("Bullet");
+        b.AddComponent<SpriteRenderer>();
+        b.AddComponent<Rigidbody2D>();
+        b.AddComponent<CircleCollider2D>().isTrigger = true;
+        b.AddComponent<Bullet>();
+        return b;
+    }
+
+    public static WeaponClass Gun(string name, int popupId, GameObject bullet) => Asset<WeaponClass>(w =>
     {
         w.name = name; w.heropopup_id = popupId; w.walkSpeed = 3f; w.damage = 10f; w.fireRate = 4f; w.ammoCount = 12; w.speed = 10f; w.pathLength = 8f;
+        w.timeRecharge = 1f; w.bulletPrefab = bullet;
     });
+
+    static WeaponChance[] Chance(params WeaponClass[] guns) => Array.ConvertAll(guns, g => new WeaponChance { prefab = g });
 
     static RPGAttributeTable Table(float start) => Asset<RPGAttributeTable>(t => { Set(t, "startValue", start); Set(t, "stepValue", 0f); });
 
@@ -106,7 +144,7 @@ internal static class GameScene
         return l;
     }
 
-    static T PrefabWith<T>(string name) where T : Component => EngineLoop.NewPrefab(name).AddComponent<T>();
+    public static T PrefabWith<T>(string name) where T : Component => EngineLoop.NewPrefab(name).AddComponent<T>();
 
     static BonusCanvasManager BonusCanvasPrefab()
     {
@@ -126,7 +164,10 @@ internal static class GameScene
     {
         var debug = Asset<DebugInfo>(d => d.debugLines = new List<DebugInfo.DebugLine>());
         var upgrades = PrefabWith<HeroWeaponUpgradeManager>("HeroWeaponUpgradeManager");
-        upgrades.upgradeSequence = new List<WeaponClass> { Gun("Pistol", 0), Gun("Uzi", 1) };
+        var bullet = BulletPrefab();
+        var pistol = Gun("Pistol", 0, bullet);
+        upgrades.upgradeSequence = new List<WeaponClass> { pistol, Gun("Uzi", 1, bullet) };
+        var startGun = new StagesDataV2.StageData.HeroWeapon { baseStartWeapons = Chance(pistol), altStartWeapons = Chance(), baseDropWeapons = Chance(), altDropWeapons = Chance() };
         return Asset<GlobalParams>(g =>
         {
             g.newHudPrefab = HudPrefab();
@@ -137,14 +178,15 @@ internal static class GameScene
             g.GlobalMapEasyPrefab = g.GlobalMapHardPrefab = LevelsPrefab();
             g.scenesData = Asset<ScenesData>(s => s.scenes = new[] { new ScenesData.SceneData { s_name = Map, s_type = ScenesData.SceneData.SceneType.GLOBAL_MAP } });
             g.stagesDataV2 = Asset<StagesDataV2>(s => s.stages = new[] {
-                new StagesDataV2.StageData { stageName = "First", location = Map, enableRage = true },
-                new StagesDataV2.StageData { stageName = "Second", location = "Bank" } });
+                new StagesDataV2.StageData { stageName = "First", location = Map, enableRage = true, heroWeapon = startGun },
+                new StagesDataV2.StageData { stageName = "Second", location = "Bank", heroWeapon = startGun } });
             g.normalDifficultyOptions = Asset<DifficultyOptions>();
             g.hardcoreDifficultyOptions = Asset<DifficultyOptions>();
             g.hpTable = Table(100); g.speedTable = Table(4); g.carHpTable = Table(50);
             g.easyXpTable = g.hardXpTable = Asset<LevelUpTable>(t => Set(t, "table", new[] { 0, 100, 200, 300, 400 }));
-            g.talentsData2 = Asset<TalentsData2>(d => { d.pointLevels = new[] { 2, 3 }; d.talents = new BaseTalent[0]; });
-            g.weaponModsData = Asset<WeaponMods>(m => m.mods = new WeaponMods.WeaponMod[0]);
+            g.talentsData2 = Asset<TalentsData2>(d => { d.pointLevels = new[] { 2, 3 }; d.talents = new BaseTalent[] { Asset<KarateTalent>() }; });
+            g.weaponModsData = Asset<WeaponMods>(m => m.mods = new[] {
+                new WeaponMods.WeaponMod { modType = WeaponMods.ModType.CRIT, modName_id = "mod_crit", baseCost = 100, costStep = 50, levelValue = 5, modValue1 = 2 } });
             g.rageLevels = Asset<RageLevels>(r => r.levels = new RageLevels.RageLevel[0]);
             g.aimCursor = new Texture2D(32, 32);
             g.messangerPrefab = UiMessangerPrefab();
@@ -187,19 +229,14 @@ internal static class GameScene
         hero.AddComponent<HeroWeapon>();
         hero.AddComponent<HeroPopup>();
         hero.AddComponent<BaseHeroInputController>();
+        hero.AddComponent<DualWieldController>();
         hero.SetActive(true);
         return hero;
     }
 
-    /// <summary>
-    /// Loads <see cref="Map"/> and builds its objects: camera, settings, sound, collections, the hero
-    /// and the GameManager, whose Awake runs as the scene loads. Statics of earlier runs are reset.
-    /// </summary>
-    public static GameManager Build(Action<GlobalParams> tune = null)
+    /// <summary>A new run's statics, as the start menu leaves them: settings reset, a fresh session on stage 0.</summary>
+    public static void NewRun(GlobalParams gp)
     {
-        SceneManager.LoadScene(Map);
-        var gp = Params();
-        tune?.Invoke(gp);
         GameSettings.gameStatus = GameStatus.BEFORE;
         GameSettings.PrevGameStatus = GameStatus.BEFORE;
         var gs = Singleton<GameSettings>.Instance;
@@ -214,7 +251,14 @@ internal static class GameScene
         TalentsManager2.Instance().ResetData();
         WeaponModsManager.Instance().ResetData(false);
         Singleton<RageManager>.Instance.Reset();
+    }
 
+    /// <summary>
+    /// The objects of a playing scene (the global map or a bank): camera, sound, collections, the hero
+    /// and the GameManager, whose Awake runs as the scene loads.
+    /// </summary>
+    public static GameManager Objects(GlobalParams gp, GameManager.SceneType type = GameManager.SceneType.GLOBAL_MAP)
+    {
         var cam = new GameObject("Main Camera");
         cam.tag = "MainCamera";
         cam.transform.position = new Vector3(0, 0, -10);
@@ -224,17 +268,38 @@ internal static class GameScene
         new GameObject("SoundManager").AddComponent<SoundManager>();
         foreach (var name in new[] { "BulletCollection", "EnemyCollection", "PickupCollection", "DespawnerCollection" })
             new GameObject(name);
-        new GameObject("TrashMan").AddComponent<TrashMan>();
         var eg = new GameObject("EnemyGenerator");
         eg.AddComponent<EnemyGenerator>();
+        var grid = new GameObject("Pathfinder", typeof(Pathfinder2D), typeof(PathAdapter));
+        grid.GetComponent<PathAdapter>().pathfinder = grid.GetComponent<Pathfinder2D>();
         Hero(gp);
 
         var go = new GameObject("GameManager");
         go.SetActive(false);
         var gm = go.AddComponent<GameManager>();
+        gm.sceneType = type;
+        gm.debugInfoType = type == GameManager.SceneType.BANK ? GameManager.DebugInfoType.BANK_INFO : GameManager.DebugInfoType.GLOBAL_MAP_INFO;
         gm.musicsHolders = new GameObject[0];
         go.SetActive(true);
+        // The pool holds a bin for each enemy the scene's levels spawn by name.
+        var tm = new GameObject("TrashMan");
+        tm.SetActive(false);
+        var levels = type == GameManager.SceneType.BANK ? new[] { gp.BankEasyPrefab, gp.BankHardPrefab } : new[] { gp.GlobalMapEasyPrefab, gp.GlobalMapHardPrefab };
+        var pool = tm.AddComponent<TrashMan>();
+        foreach (var enemy in levels.Where(l => l != null).SelectMany(l => l.levels).SelectMany(l => l.enemyInfos).Select(i => i.enemyPrefab).Distinct())
+            pool.recycleBinCollection.Add(new TrashManRecycleBin { prefab = enemy, instancesToPreallocate = 2 });
+        tm.SetActive(true);
         return gm;
+    }
+
+    /// <summary>Loads <see cref="Map"/> and builds its objects; statics of earlier runs are reset.</summary>
+    public static GameManager Build(Action<GlobalParams> tune = null)
+    {
+        SceneManager.LoadScene(Map);
+        var gp = Params();
+        tune?.Invoke(gp);
+        NewRun(gp);
+        return Objects(gp);
     }
 
     /// <summary>Builds the scene and steps frames until GameManager is inited (Start1 waits 0.2 s).</summary>

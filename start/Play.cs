@@ -1,0 +1,152 @@
+// The host's part of a run: the game's data, the scene each load names, and a scripted player who
+// starts a new game from the menu, walks the map, aims at the nearest enemy and fires.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using RenleTra;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public class Play : IDisposable
+{
+    public const float Frame = 1f / 60f;
+    public static readonly string[] BuildScenes = { StartScene.Name, GameScene.Map, Bank };
+    public const string Bank = "Bank1";
+
+    public readonly GlobalParams gp;
+    public readonly List<string> loaded = new List<string>();
+    public bool menuStarted, heroMoved, enemyDamaged;
+    public int kills, exp;
+    public float money, startMoney;
+    StartScene.Menu menu;
+    Vector3? heroStart;
+    float sceneTime;
+
+    public Play()
+    {
+        gp = Params();
+        SceneManager.SetBuildScenes(BuildScenes);
+        SceneManager.sceneLoaded += OnSceneLoaded;
+        SceneManager.LoadScene(StartScene.Name);
+    }
+
+    public void Dispose() => SceneManager.sceneLoaded -= OnSceneLoaded;
+
+    public string Scene => SceneManager.GetActiveScene().name;
+
+    // The settings asset: the playing scene's (GameScene) plus what the start adds: the scenes of the
+    // build, the sound manager the starter spawns, and the enemies the map's levels spawn.
+    public static GlobalParams Params()
+    {
+        var gp = GameScene.Params();
+        gp.scenesData.scenes = new[] {
+            new ScenesData.SceneData { s_name = StartScene.Name, s_type = ScenesData.SceneData.SceneType.START_SCENE, starterPrefabs = new GameObject[0] },
+            new ScenesData.SceneData { s_name = GameScene.Map, s_type = ScenesData.SceneData.SceneType.GLOBAL_MAP },
+            new ScenesData.SceneData { s_name = Bank, s_type = ScenesData.SceneData.SceneType.BANK } };
+        gp.soundManagerPrefab = GameScene.PrefabWith<SoundManager>("SoundManager");
+        gp.easyLevelKoefs = gp.hardcoreLevelKoefs = new GlobalParams.LevelKoef { maxEnemiesKoef = 1, respTimeKoef = 1, idleTimeKoef = 1, durationKoef = 1, hpKoef = 1, damageKoef = 1, enemyDamageKoef = 1, enemyFireRateKoef = 1 };
+        var cop = EnemyPrefab("RiotCop", GameScene.Gun("Baton", 0, GameScene.BulletPrefab()));
+        foreach (var level in gp.GlobalMapEasyPrefab.levels)
+            level.enemyInfos.Add(new EnemySpawnInfo { enemyPrefab = cop.gameObject });
+        return gp;
+    }
+
+    // An enemy as the game's prefabs are made: body, collider, its weapon, gun spot and dead body.
+    static Enemy EnemyPrefab(string name, WeaponClass gun)
+    {
+        var go = EngineLoop.NewPrefab(name);
+        go.tag = "Enemy";
+        go.AddComponent<SpriteRenderer>();
+        go.AddComponent<Rigidbody2D>();
+        go.AddComponent<BoxCollider2D>();
+        GameScene.Node(go.transform, "Gun", typeof(GunObject));
+        gun.damage = 1f; gun.fireRate = 0.5f;
+        go.AddComponent<EnemyWeapon>().weaponClass = gun;
+        var e = go.AddComponent<Enemy>();
+        e.health = 20f;
+        e.deadBodyPrefab = EngineLoop.NewPrefab(name + "Dead");
+        e.deadBodyPrefab.AddComponent<SpriteRenderer>();
+        e.lootInfos = new List<LootInfo>();
+        return e;
+    }
+
+    void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+    {
+        loaded.Add(scene.name);
+        sceneTime = 0;
+        Console.WriteLine("[host] scene loaded: " + scene.name);
+        if (scene.name == StartScene.Name) menu = StartScene.Build(gp);
+        else if (scene.name == GameScene.Map) GameScene.Objects(gp);
+        else if (scene.name == Bank) GameScene.Objects(gp, GameManager.SceneType.BANK);
+    }
+
+    readonly HashSet<Button> clicked = new HashSet<Button>();
+
+    // A left click on a button the player sees and has not pressed yet, as the EventSystem sends it.
+    bool Click(Button b)
+    {
+        if (!b.gameObject.activeInHierarchy || !b.interactable || !clicked.Add(b)) return false;
+        Console.WriteLine("[player] clicks " + b.name);
+        ExecuteEvents.Execute(b.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        return true;
+    }
+
+    /// <summary>Sets the player's input for this frame and runs it.</summary>
+    public void Step()
+    {
+        sceneTime += Frame;
+        Input.SetKey(KeyCode.Space, false);
+        if (Scene == StartScene.Name) Menu();
+        else if (GameManager.instance != null && GameManager.instance.Inited) Fight(GameManager.instance);
+        EngineLoop.Step(Frame);
+        Watch();
+    }
+
+    // The menu: Start, then the normal power, then the first stage; the intro is skipped with Space.
+    void Menu()
+    {
+        if (sceneTime < 1.5f || menu == null) return;
+        if (Click(menu.start)) menuStarted = true;
+        else if (Click(menu.normal) || Click(menu.stage)) sceneTime = 1.5f;
+        else if (clicked.Contains(menu.stage) && sceneTime >= 3f && clicked.Add(null)) { Console.WriteLine("[player] skips the intro"); Input.SetKey(KeyCode.Space, true); }
+    }
+
+    // On the map: walks right, then aims at the nearest enemy and holds fire, walking on while none is near.
+    void Fight(GameManager gm)
+    {
+        var hero = gm.hero.transform.position;
+        heroStart ??= hero;
+        var enemy = UnityEngine.Object.FindObjectsOfType<BaseEnemy>().Where(e => !e.IsDead)
+            .OrderBy(e => Vector2.Distance(e.transform.position, hero)).FirstOrDefault();
+        bool near = enemy != null && Vector2.Distance(enemy.transform.position, hero) < 6f;
+        Input.SetAxis("Horizontal", near ? 0f : Mathf.Sign(Mathf.Sin(sceneTime * 0.5f) + 0.1f));
+        Input.SetAxis("Vertical", near ? 0f : Mathf.Cos(sceneTime));
+        if (enemy != null) Input.SetMousePosition(Camera.main.WorldToScreenPoint(enemy.transform.position));
+        Input.SetButton(JoystickManager.fireButtonName, near);
+    }
+
+    void Watch()
+    {
+        var gm = GameManager.instance;
+        if (gm == null || !gm.Inited || gm.hero == null) return;
+        if (startMoney == 0) startMoney = Singleton<GameSettings>.Instance.heroRubles;
+        heroMoved |= heroStart.HasValue && Vector2.Distance(gm.hero.transform.position, heroStart.Value) > 1f;
+        enemyDamaged |= UnityEngine.Object.FindObjectsOfType<BaseEnemy>().Any(e => e.GetCurHP() < e.GetMaxHP());
+        kills = GamerController.Statistics.GetTotalKills();
+        exp = GamerController.Session.Exp;
+        money = Singleton<GameSettings>.Instance.heroRubles;
+    }
+
+    /// <summary>The HUD's values: level and life, experience bar, kills; and the money they count.</summary>
+    public string Hud()
+    {
+        var gm = GameManager.instance;
+        if (gm == null || !gm.Inited) return null;
+        var p = gm.hud.hudPanel;
+        return string.Format("[HUD] {0} | exp {1}/{2} | {3} | money {4}", p.leftText.text.Trim(), p.leftSlider.value, p.leftSlider.maxValue, p.rightText.text.Trim(), Singleton<GameSettings>.Instance.heroRubles);
+    }
+
+    public bool Done => kills >= 3 && exp > 0 && money > startMoney;
+}
