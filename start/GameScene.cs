@@ -20,32 +20,8 @@ public static class GameScene
     {
         var a = ScriptableObject.CreateInstance<T>();
         a.name = typeof(T).Name;
-        Serialized(a);
         setup?.Invoke(a);
         return a;
-    }
-
-    /// <summary>
-    /// As Unity's serializer leaves a loaded asset: no serialized string, array, list or [Serializable]
-    /// class field is null (empty ones instead, nested ones filled too).
-    /// </summary>
-    public static void Serialized(object o, int depth = 0)
-    {
-        for (var t = o.GetType(); t != null && t != typeof(ScriptableObject) && t != typeof(MonoBehaviour); t = t.BaseType)
-            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(o) != null) continue;
-                var ft = f.FieldType;
-                if (ft == typeof(string)) f.SetValue(o, "");
-                else if (ft.IsArray) f.SetValue(o, Array.CreateInstance(ft.GetElementType(), 0));
-                else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(o, Activator.CreateInstance(ft));
-                else if (depth < 7 && ft.IsClass && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
-                {
-                    var v = Activator.CreateInstance(ft);
-                    Serialized(v, depth + 1);
-                    f.SetValue(o, v);
-                }
-            }
     }
 
     public static GameObject Node(Transform parent, string path, params Type[] components)
@@ -107,6 +83,7 @@ public static class GameScene
         Node(t, "DebugPanel/Text", typeof(Text));
         Node(t, "DieHeroImage", typeof(Image));
         Node(t, "DamageImage", typeof(Image));
+        Node(t, "ToBankDistText", typeof(Text));
         return hud.AddComponent<HUD>();
     }
 
@@ -123,7 +100,7 @@ public static class GameScene
     public static WeaponClass Gun(string name, int popupId, GameObject bullet) => Asset<WeaponClass>(w =>
     {
         w.name = name; w.heropopup_id = popupId; w.walkSpeed = 3f; w.damage = 10f; w.fireRate = 4f; w.ammoCount = 12; w.speed = 10f; w.pathLength = 8f;
-        w.timeRecharge = 1f; w.bulletPrefab = bullet;
+        w.bulletPrefab = bullet;
     });
 
     static WeaponChance[] Chance(params WeaponClass[] guns) => Array.ConvertAll(guns, g => new WeaponChance { prefab = g });
@@ -150,8 +127,17 @@ public static class GameScene
     {
         var go = EngineLoop.NewPrefab("BonusCanvas");
         go.AddComponent<Canvas>();
-        Node(go.transform, "TalentsPanel", typeof(Image));
-        Node(go.transform, "WeaponModsPanel", typeof(Image));
+        var talents = Node(go.transform, "TalentsPanel", typeof(Image), typeof(TalentsPanelUI2)).GetComponent<TalentsPanelUI2>();
+        talents.talentButtons = new Button[0];
+        talents.pointsText = Node(talents.transform, "Points", typeof(Text)).GetComponent<Text>();
+        talents.nextPointsText = Node(talents.transform, "NextPoints", typeof(Text)).GetComponent<Text>();
+        talents.confirmButton = Node(talents.transform, "Confirm", typeof(Image), typeof(Button)).GetComponent<Button>();
+        talents.resetButton = Node(talents.transform, "Reset", typeof(Image), typeof(Button)).GetComponent<Button>();
+        var mods = Node(go.transform, "WeaponModsPanel", typeof(Image), typeof(WeaponModsPanelUI)).GetComponent<WeaponModsPanelUI>();
+        mods.modButtons = new Button[0];
+        mods.moneyText = Node(mods.transform, "Money", typeof(Text)).GetComponent<Text>();
+        mods.confirmButton = Node(mods.transform, "Confirm", typeof(Image), typeof(Button)).GetComponent<Button>();
+        mods.resetButton = Node(mods.transform, "Reset", typeof(Image), typeof(Button)).GetComponent<Button>();
         Node(go.transform, "HardGameEndScreen", typeof(Image));
         Node(go.transform, "LevelEndScreen", typeof(Image));
         foreach (var t in new[] { "Text01", "Text02", "Text03" }) Node(go.transform, "LevelEndScreen/" + t, typeof(Text));
@@ -189,9 +175,29 @@ public static class GameScene
                 new WeaponMods.WeaponMod { modType = WeaponMods.ModType.CRIT, modName_id = "mod_crit", baseCost = 100, costStep = 50, levelValue = 5, modValue1 = 2 } });
             g.rageLevels = Asset<RageLevels>(r => r.levels = new RageLevels.RageLevel[0]);
             g.aimCursor = new Texture2D(32, 32);
+            g.enemyDmgEffect = new GlobalParams.DamageHealEffect(); g.heroDmgEffect = new GlobalParams.DamageHealEffect(); g.heroHealEffect = new GlobalParams.DamageHealEffect();
+            Set(g, "enemyDmgTintEffect", new GlobalParams.DamageTintEffect());
+            Set(g, "heroWoundEffect", new GlobalParams.WoundEffect());
+            Set(g, "enemyDefaultWoundEffect", new GlobalParams.WoundEffect());
             g.messangerPrefab = UiMessangerPrefab();
             g.msgPanelPrefab = MsgPanelPrefab();
+            g.bankArrowPrefab = EngineLoop.NewPrefab("BankArrow");
+            g.bankTutorFSMPrefab = TutorFsmPrefab();
+            g.emptyCarPlan = Asset<EmptyCarPlan>(p => p.profile = new[] { new EmptyCarProfile { levelAppearence = 2, hp = 40 } });
         });
+    }
+
+    // The pause-menu screens' machine: its talents and mods states (no popup delay or fade-in, as the
+    // screens run at time scale 0.0001).
+    static GameObject TutorFsmPrefab()
+    {
+        var go = EngineLoop.NewPrefab("BankTutorFSM");
+        go.AddComponent<BaseFSM>();
+        var talents = Node(go.transform, "TutorTalents", typeof(TutorStateTalents)).GetComponent<TutorStateTalents>();
+        talents.popupDelay = talents.fadeInTime = 0f; talents.fadeOutTime = 0.1f;
+        var mods = Node(go.transform, "TutorMods", typeof(TutorStateMods)).GetComponent<TutorStateMods>();
+        mods.popupDelay = mods.fadeInTime = 0f; mods.fadeOutTime = 0.1f;
+        return go;
     }
 
     static GameObject MsgPanelPrefab()
@@ -226,9 +232,10 @@ public static class GameScene
         hc.HeroSprite = body;
         hc.gunTransform = body.transform.Find("Gun");
         hero.AddComponent<HeroHealth>();
-        hero.AddComponent<HeroWeapon>();
+        hero.AddComponent<HeroWeapon>().weaponClass = gp.heroWeaponUpgradeManagerPrefab.upgradeSequence[0];
         hero.AddComponent<HeroPopup>();
         hero.AddComponent<BaseHeroInputController>();
+        hero.AddComponent<CarVersion7>();
         hero.AddComponent<DualWieldController>();
         hero.SetActive(true);
         return hero;
@@ -254,10 +261,10 @@ public static class GameScene
     }
 
     /// <summary>
-    /// The objects of a playing scene (the global map or a bank): camera, sound, collections, the hero
-    /// and the GameManager, whose Awake runs as the scene loads.
+    /// The objects of a playing scene (the global map or a bank): camera, sound, collections, path grid,
+    /// the hero, the GameManager (whose Awake runs as the scene loads) and the pool of the levels' enemies.
     /// </summary>
-    public static GameManager Objects(GlobalParams gp, GameManager.SceneType type = GameManager.SceneType.GLOBAL_MAP)
+    public static GameManager Objects(GlobalParams gp, GameManager.SceneType type = GameManager.SceneType.GLOBAL_MAP, Action<GameManager> setup = null)
     {
         var cam = new GameObject("Main Camera");
         cam.tag = "MainCamera";
@@ -280,7 +287,9 @@ public static class GameScene
         gm.sceneType = type;
         gm.debugInfoType = type == GameManager.SceneType.BANK ? GameManager.DebugInfoType.BANK_INFO : GameManager.DebugInfoType.GLOBAL_MAP_INFO;
         gm.musicsHolders = new GameObject[0];
+        setup?.Invoke(gm);
         go.SetActive(true);
+
         // The pool holds a bin for each enemy the scene's levels spawn by name.
         var tm = new GameObject("TrashMan");
         tm.SetActive(false);
@@ -293,20 +302,22 @@ public static class GameScene
     }
 
     /// <summary>Loads <see cref="Map"/> and builds its objects; statics of earlier runs are reset.</summary>
-    public static GameManager Build(Action<GlobalParams> tune = null)
+    public static GameManager Build(Action<GlobalParams> tune = null, Action<GameManager> setup = null)
     {
         SceneManager.LoadScene(Map);
         var gp = Params();
         tune?.Invoke(gp);
         NewRun(gp);
-        return Objects(gp);
+        return Objects(gp, GameManager.SceneType.GLOBAL_MAP, setup);
     }
 
-    /// <summary>Builds the scene and steps frames until GameManager is inited (Start1 waits 0.2 s).</summary>
-    public static GameManager Run(Action<GlobalParams> tune = null)
+    /// <summary>Steps frames until GameManager is inited (Start1 waits 0.2 s), then one more.</summary>
+    public static GameManager Start(GameManager gm)
     {
-        var gm = Build(tune);
         for (int i = 0; i < 120 && !gm.Inited; i++) EngineLoop.Step(1f / 60f);
+        EngineLoop.Step(1f / 60f);
         return gm;
     }
+
+    public static GameManager Run(Action<GlobalParams> tune = null) => Start(Build(tune));
 }

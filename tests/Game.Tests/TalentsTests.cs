@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using RenleTra;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,16 +8,8 @@ public class TalentsTests : EngineTest
 {
     GlobalParams gp;
 
-    static void Set(object o, string field, object value) =>
-        o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
-
-    static T Asset<T>(System.Action<T> setup = null) where T : ScriptableObject
-    {
-        var a = ScriptableObject.CreateInstance<T>();
-        a.name = typeof(T).Name;
-        setup?.Invoke(a);
-        return a;
-    }
+    static void Set(object o, string field, object value) => GameScene.Set(o, field, value);
+    static T Asset<T>(System.Action<T> setup = null) where T : ScriptableObject => GameScene.Asset(setup);
 
     static RPGAttributeTable Table(float start) => Asset<RPGAttributeTable>(t => { Set(t, "startValue", start); Set(t, "stepValue", 0f); });
 
@@ -29,6 +20,15 @@ public class TalentsTests : EngineTest
     static WeaponMods.WeaponMod Mod(WeaponMods.ModType type, float perLevel, float v1 = 0, float v2 = 0) =>
         new WeaponMods.WeaponMod { modType = type, modName_id = "mod_damage", baseCost = 100, costStep = 50, levelValue = perLevel, modValue1 = v1, modValue2 = v2 };
 
+    // The six talents; a point at each of the given hero levels.
+    static TalentsData2 Talents(params int[] pointLevels) => Asset<TalentsData2>(d =>
+    {
+        d.pointLevels = pointLevels;
+        d.talents = new BaseTalent[] { NewTalent<AddHPTalent>(20, 0, 50, 0), NewTalent<AddSpeedTalent>(25, 0), NewTalent<AddRageLevelTalent>(1, 0, 2, 0),
+            NewTalent<BloodlustTalent>(5, 100), Asset<KarateTalent>(k => { k.levels = NewTalent<KarateTalent>(7, 3).levels; k.enemyFilter = new[] { "Zombie" }; k.stunningTime = 0.5f; }),
+            Asset<RegenHPTalent>(r => { r.levels = NewTalent<RegenHPTalent>(2, 0).levels; r.regenInterval = 0.45f; }) };
+    });
+
     // The game's settings asset with the talent and mod tables, the hero at the shown level
     // (session level + 1), talents and mods reset, localization loaded.
     void Game(int shownLevel, params int[] pointLevels)
@@ -37,12 +37,7 @@ public class TalentsTests : EngineTest
         {
             g.hpTable = Table(100); g.speedTable = Table(4); g.carHpTable = Table(50);
             g.easyXpTable = Asset<LevelUpTable>(t => Set(t, "table", new[] { 0, 100, 200, 300, 400 }));
-            g.talentsData2 = Asset<TalentsData2>(d =>
-            {
-                d.pointLevels = pointLevels;
-                d.talents = new BaseTalent[] { NewTalent<AddHPTalent>(20, 0, 50, 0), NewTalent<AddSpeedTalent>(25, 0), NewTalent<AddRageLevelTalent>(1, 0, 2, 0),
-                    NewTalent<BloodlustTalent>(5, 30), NewTalent<KarateTalent>(7, 3), Asset<RegenHPTalent>(r => { r.levels = NewTalent<RegenHPTalent>(2, 0).levels; r.regenInterval = 0.45f; }) };
-            });
+            g.talentsData2 = Talents(pointLevels);
             g.weaponModsData = Asset<WeaponMods>(m => m.mods = new[] { Mod(WeaponMods.ModType.DAMAGE, 10), Mod(WeaponMods.ModType.FIRE_RATE, -5),
                 Mod(WeaponMods.ModType.CRIT, 4, 2, 3), Mod(WeaponMods.ModType.RANGE, 20), Mod(WeaponMods.ModType.BULLET_SPEED, 50) });
             g.maxModLevel = 2;
@@ -59,15 +54,6 @@ public class TalentsTests : EngineTest
     static T Talent<T>() where T : BaseTalent => (T)TalentsManager2.Instance().FindTalent<T>();
     static RPGAttribute Attr(ERPGAttributeType type) => GamerController.Session.AttributeByType(type);
 
-    static Button UIButton(GameObject parent, string name)
-    {
-        var go = Child(parent, name, typeof(Image), typeof(Button));
-        Child(go, "Text", typeof(Text));
-        return go.GetComponent<Button>();
-    }
-
-    static Text UIText(GameObject parent, string name) => Child(parent, name, typeof(Text)).GetComponent<Text>();
-
     // Bought, saved to the prefs file, forgotten, then read back as a new run would.
     static void SaveAndReload(System.Action save, System.Action reset, System.Action load)
     {
@@ -82,14 +68,7 @@ public class TalentsTests : EngineTest
     public void HP_talent_learned_on_the_panel_spends_a_point_raises_max_hp_and_survives_a_save_and_load()
     {
         Game(2, 1, 5);
-        var panel = Build<TalentsPanelUI2>("TalentsPanel", p =>
-        {
-            p.talentButtons = gp.talentsData2.talents.Select((t, i) => UIButton(p.gameObject, "Talent" + i)).ToArray();
-            p.pointsText = UIText(p.gameObject, "Points");
-            p.nextPointsText = UIText(p.gameObject, "NextPoints");
-            p.confirmButton = UIButton(p.gameObject, "Confirm");
-            p.resetButton = UIButton(p.gameObject, "Reset");
-        });
+        var panel = TalentsUI.TalentsPanel(Make("TalentsPanel", default, typeof(Image)), 6);
         bool confirmed = false;
         panel.Init(1f, false);
         panel.onPressConfirm = () => confirmed = true;
@@ -176,16 +155,56 @@ public class TalentsTests : EngineTest
     }
 
     [Fact]
-    public void Regen_talent_heals_hp_once_per_interval_while_bought()
+    public void Regen_talent_heals_the_hero_each_interval_in_the_running_game()
     {
-        Game(1, 1);
-        Attr(ERPGAttributeType.HP).ApplyDamage(50);
-        for (int i = 0; i < 60; i++) { Frames(1); TalentsManager2.Instance().Update(); }
-        Assert.Equal(50f, Attr(ERPGAttributeType.HP).CurValue);
-
+        GameScene.Run(g => g.talentsData2 = Talents(1));
+        var hp = Attr(ERPGAttributeType.HP);
+        hp.ApplyDamage(50);
+        Frames(60);
+        Assert.Equal(50f, hp.CurValue);
         TalentsManager2.Instance().LearnTalent(Talent<RegenHPTalent>());
-        for (int i = 0; i < 70; i++) { Frames(1); TalentsManager2.Instance().Update(); }
-        Assert.Equal(54f, Attr(ERPGAttributeType.HP).CurValue);
+        Frames(70);
+        Assert.Equal(54f, hp.CurValue);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Bloodlust_talent_heals_the_hero_on_each_kill()
+    {
+        // As Unity's serializer would, the heal effect settings exist (effect off).
+        GameScene.Run(g => { g.talentsData2 = Talents(1); g.heroHealEffect = new GlobalParams.DamageHealEffect(); });
+        var hp = Attr(ERPGAttributeType.HP);
+        hp.ApplyDamage(50);
+        SceneEvents.PublisOnEnemyDeaded(new GameObject("Zombie"));
+        Assert.Equal(50f, hp.CurValue);
+        TalentsManager2.Instance().LearnTalent(Talent<BloodlustTalent>());
+        SceneEvents.PublisOnEnemyDeaded(new GameObject("Zombie"));
+        Assert.Equal(55f, hp.CurValue);
+        NoErrors();
+    }
+
+    [Fact]
+    public void Karate_talent_hits_a_touching_enemy_once_per_stun_and_pushes_it_away()
+    {
+        var gm = GameScene.Run(g => g.talentsData2 = Talents(1));
+        TalentsManager2.Instance().LearnTalent(Talent<KarateTalent>());
+        SimpleAI2D ai = null;
+        var enemy = Build<ObjectWithHP>("Zombie", e =>
+        {
+            e.health = 20;
+            e.tag = "Enemy";
+            e.gameObject.AddComponent<Rigidbody2D>();
+            e.gameObject.AddComponent<CircleCollider2D>();
+            ai = e.gameObject.AddComponent<SimpleAI2D>();
+        }, gm.hero.transform.position + Vector3.right * 0.6f);
+        ai.SetCanUpdate(true);
+        Frames(3);
+        Assert.Equal(13f, enemy.GetCurHP());
+        Assert.True(ai.IsDisabledAI());
+        Assert.True(enemy.GetComponent<Rigidbody2D>().velocity.x > 0f);
+        Seconds(0.6f);
+        Assert.Equal(6f, enemy.GetCurHP());
+        NoErrors();
     }
 
     [Fact]
@@ -194,7 +213,7 @@ public class TalentsTests : EngineTest
         Game(2, 1, 2);
         TalentsManager2.Instance().LearnTalent(Talent<BloodlustTalent>());
         TalentsManager2.Instance().LearnTalent(Talent<KarateTalent>());
-        Assert.Equal((5f, 30f), (TalentsManager2.Instance().bloodlustValue, TalentsManager2.Instance().bloodlustChance));
+        Assert.Equal((5f, 100f), (TalentsManager2.Instance().bloodlustValue, TalentsManager2.Instance().bloodlustChance));
         Assert.Equal((7f, 3f), (TalentsManager2.Instance().karateDamage, TalentsManager2.Instance().karateImpulse));
         SaveAndReload(TalentsManager2.Instance().SaveTalents, TalentsManager2.Instance().ResetData, TalentsManager2.Instance().LoadTalents);
         Assert.Equal(0, TalentsManager2.Instance().KarateTalentLevel);
@@ -228,13 +247,7 @@ public class TalentsTests : EngineTest
     {
         Game(1);
         Singleton<GameSettings>.Instance.heroDollars = 260;
-        var panel = Build<WeaponModsPanelUI>("WeaponModsPanel", p =>
-        {
-            p.modButtons = gp.weaponModsData.mods.Select((m, i) => UIButton(p.gameObject, "Mod" + i)).ToArray();
-            p.moneyText = UIText(p.gameObject, "Money");
-            p.confirmButton = UIButton(p.gameObject, "Confirm");
-            p.resetButton = UIButton(p.gameObject, "Reset");
-        });
+        var panel = TalentsUI.ModsPanel(Make("WeaponModsPanel", default, typeof(Image)), 5);
         panel.Init(1f);
         panel.modButtons[0].onClick.Invoke();
         panel.modButtons[0].onClick.Invoke();
@@ -267,5 +280,48 @@ public class TalentsTests : EngineTest
         Assert.Equal(14f, BonusManager.Instance().GetHeroWeaponRange(10));
         Assert.Equal(20f, BonusManager.Instance().GetHeroWeaponBulletSpeed(10));
         Assert.Equal(10000 - 5 * 250, Singleton<GameSettings>.Instance.heroDollars);
+    }
+}
+
+/// <summary>The talents and weapon-mods screens as their prefabs hold them (one button per talent or
+/// mod, in the data's order); for any test that opens them.</summary>
+internal static class TalentsUI
+{
+    static GameObject Node(GameObject parent, string name, params System.Type[] components)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        foreach (var t in components) go.AddComponent(t);
+        return go;
+    }
+
+    static Button UIButton(GameObject parent, string name)
+    {
+        var go = Node(parent, name, typeof(Image), typeof(Button));
+        Node(go, "Text", typeof(Text));
+        return go.GetComponent<Button>();
+    }
+
+    static Text UIText(GameObject parent, string name) => Node(parent, name, typeof(Text)).GetComponent<Text>();
+
+    public static TalentsPanelUI2 TalentsPanel(GameObject panel, int talents)
+    {
+        var p = panel.AddComponent<TalentsPanelUI2>();
+        p.talentButtons = Enumerable.Range(0, talents).Select(i => UIButton(panel, "Talent" + i)).ToArray();
+        p.pointsText = UIText(panel, "Points");
+        p.nextPointsText = UIText(panel, "NextPoints");
+        p.confirmButton = UIButton(panel, "Confirm");
+        p.resetButton = UIButton(panel, "Reset");
+        return p;
+    }
+
+    public static WeaponModsPanelUI ModsPanel(GameObject panel, int mods)
+    {
+        var p = panel.AddComponent<WeaponModsPanelUI>();
+        p.modButtons = Enumerable.Range(0, mods).Select(i => UIButton(panel, "Mod" + i)).ToArray();
+        p.moneyText = UIText(panel, "Money");
+        p.confirmButton = UIButton(panel, "Confirm");
+        p.resetButton = UIButton(panel, "Reset");
+        return p;
     }
 }
