@@ -22,6 +22,7 @@ public class Play : IDisposable
     public float money, startMoney;
     StartScene.Menu menu;
     Vector3? heroStart;
+    BaseEnemy target;
     float sceneTime;
 
     public Play()
@@ -124,16 +125,33 @@ public class Play : IDisposable
         Input.SetAxis("Horizontal", near ? 0f : Mathf.Sign(Mathf.Sin(sceneTime * 0.5f) + 0.1f));
         Input.SetAxis("Vertical", near ? 0f : Mathf.Cos(sceneTime));
         if (enemy != null) Input.SetMousePosition(Camera.main.WorldToScreenPoint(enemy.transform.position));
+        if (near && enemy != target) Console.WriteLine("[player] aims at {0} at {1} and fires", enemy.name, enemy.transform.position);
+        target = near ? enemy : null;
         Input.SetButton(JoystickManager.fireButtonName, near);
     }
 
+    readonly Dictionary<BaseEnemy, float> hp = new Dictionary<BaseEnemy, float>();
+
+    // What the player sees happen, told once: the hero walking, enemies hit and killed.
     void Watch()
     {
         var gm = GameManager.instance;
         if (gm == null || !gm.Inited || gm.hero == null) return;
         if (startMoney == 0) startMoney = Singleton<GameSettings>.Instance.heroRubles;
-        heroMoved |= heroStart.HasValue && Vector2.Distance(gm.hero.transform.position, heroStart.Value) > 1f;
-        enemyDamaged |= UnityEngine.Object.FindObjectsOfType<BaseEnemy>().Any(e => e.GetCurHP() < e.GetMaxHP());
+        var at = gm.hero.transform.position;
+        if (!heroMoved && heroStart.HasValue && Vector2.Distance(at, heroStart.Value) > 1f)
+            Console.WriteLine("[host] the hero walks from {0} to {1}", heroStart.Value, at);
+        heroMoved |= heroStart.HasValue && Vector2.Distance(at, heroStart.Value) > 1f;
+        // Known enemies too: a killed one leaves the scene for the pool in the same frame.
+        foreach (var e in UnityEngine.Object.FindObjectsOfType<BaseEnemy>().Union(hp.Keys).ToList())
+        {
+            if (hp.TryGetValue(e, out float was) && e.GetCurHP() < was)
+            {
+                enemyDamaged = true;
+                Console.WriteLine("[host] {0} is hit: {1}/{2} HP{3}", e.name, Mathf.Max(0f, e.GetCurHP()), e.GetMaxHP(), e.IsDead ? ", dies" : "");
+            }
+            hp[e] = e.GetCurHP();
+        }
         kills = GamerController.Statistics.GetTotalKills();
         exp = GamerController.Session.Exp;
         money = Singleton<GameSettings>.Instance.heroRubles;
@@ -148,5 +166,6 @@ public class Play : IDisposable
         return string.Format("[HUD] {0} | exp {1}/{2} | {3} | money {4}", p.leftText.text.Trim(), p.leftSlider.value, p.leftSlider.maxValue, p.rightText.text.Trim(), Singleton<GameSettings>.Instance.heroRubles);
     }
 
-    public bool Done => kills >= 3 && exp > 0 && money > startMoney;
+    /// <summary>Ten kills: the hero has gone up a level.</summary>
+    public bool Done => kills >= 10 && GamerController.Session.Level > 0;
 }

@@ -1,4 +1,3 @@
-using System.Linq;
 using RenleTra;
 using UnityEngine;
 using Xunit;
@@ -21,11 +20,15 @@ public class StartTests : EngineTest
         Assert.Equal(GameSettings.EGameDifficulty.NORMAL, GamerController.Session.Difficulty);
         Assert.True(play.heroMoved);
         Assert.True(play.enemyDamaged);
-        Assert.True(play.kills >= 3);
-        Assert.Equal(play.kills * 10, GamerController.Session.Exp);
+        Assert.True(play.Done);
+        // 10 experience and the reward a kill; at 100 the hero is on level 2 (the HUD counts from 1).
+        var hud = GameManager.instance.hud.hudPanel;
+        Assert.True(play.kills >= 10);
+        Assert.Equal(play.kills * 10, play.exp);
+        Assert.StartsWith("Level  2", hud.leftText.text);
+        Assert.Contains("Kills     " + play.kills, hud.rightText.text);
+        Assert.Equal(play.exp - 100, hud.leftSlider.value);
         Assert.Equal(play.startMoney + play.kills * play.gp.rewardForEnemy, play.money);
-        Assert.Contains("Kills      " + play.kills, GameManager.instance.hud.hudPanel.rightText.text);
-        Assert.Equal(play.kills * 10, GameManager.instance.hud.hudPanel.leftSlider.value);
         NoErrors();
     }
 }
