@@ -107,9 +107,9 @@ public static class GameScene
 
     static RPGAttributeTable Table(float start) => Asset<RPGAttributeTable>(t => { Set(t, "startValue", start); Set(t, "stepValue", 0f); });
 
-    static LifeLevels LevelsPrefab()
+    public static LifeLevels LevelsPrefab(string name = "GlobalMapEasyLevels")
     {
-        var go = EngineLoop.NewPrefab("GlobalMapEasyLevels");
+        var go = EngineLoop.NewPrefab(name);
         var l = go.AddComponent<LifeLevels>();
         l.levels = new List<LifeLevel>();
         for (int i = 0; i < 2; i++)

@@ -38,7 +38,7 @@ public class Play : IDisposable
     public string Scene => SceneManager.GetActiveScene().name;
 
     // The settings asset: the playing scene's (GameScene) plus what the start adds: the scenes of the
-    // build, the sound manager the starter spawns, and the enemies the map's levels spawn.
+    // build, the sound manager the starter spawns, the bank's levels, and the enemies the levels spawn.
     public static GlobalParams Params()
     {
         var gp = GameScene.Params();
@@ -48,8 +48,10 @@ public class Play : IDisposable
             new ScenesData.SceneData { s_name = Bank, s_type = ScenesData.SceneData.SceneType.BANK } };
         gp.soundManagerPrefab = GameScene.PrefabWith<SoundManager>("SoundManager");
         gp.easyLevelKoefs = gp.hardcoreLevelKoefs = new GlobalParams.LevelKoef { maxEnemiesKoef = 1, respTimeKoef = 1, idleTimeKoef = 1, durationKoef = 1, hpKoef = 1, damageKoef = 1, enemyDamageKoef = 1, enemyFireRateKoef = 1 };
+        gp.stagesDataV2.stages[1].location = GameScene.Map;
+        gp.BankEasyPrefab = gp.BankHardPrefab = GameScene.LevelsPrefab("BankEasyLevels");
         var cop = EnemyPrefab("RiotCop", GameScene.Gun("Baton", 0, GameScene.BulletPrefab()));
-        foreach (var level in gp.GlobalMapEasyPrefab.levels)
+        foreach (var level in gp.GlobalMapEasyPrefab.levels.Concat(gp.BankEasyPrefab.levels))
             level.enemyInfos.Add(new EnemySpawnInfo { enemyPrefab = cop.gameObject });
         return gp;
     }
@@ -79,8 +81,38 @@ public class Play : IDisposable
         sceneTime = 0;
         Console.WriteLine("[host] scene loaded: " + scene.name);
         if (scene.name == StartScene.Name) menu = StartScene.Build(gp);
-        else if (scene.name == GameScene.Map) GameScene.Objects(gp);
-        else if (scene.name == Bank) GameScene.Objects(gp, GameManager.SceneType.BANK);
+        else if (scene.name == GameScene.Map) { GameScene.Objects(gp); MapBanks(); }
+        else if (scene.name == Bank)
+        {
+            GameScene.Objects(gp, GameManager.SceneType.BANK);
+            Trigger(new GameObject("ExitRoom"), new Vector3(0, -8)).AddComponent<ExitRoomTrigger>();
+        }
+    }
+
+    static GameObject Trigger(GameObject go, Vector3 at)
+    {
+        go.transform.position = at;
+        go.AddComponent<BoxCollider2D>().isTrigger = true;
+        return go;
+    }
+
+    // The map's banks: a site whose door loads the bank room once Banks has opened it.
+    static void MapBanks()
+    {
+        var banks = new GameObject("Banks", typeof(Banks));
+        var site = new GameObject("Bank");
+        site.SetActive(false);
+        site.transform.SetParent(banks.transform, false);
+        site.transform.position = new Vector3(0, 12);
+        var body = GameScene.Node(site.transform, "horiz_body");
+        foreach (var n in new[] { "1", "2" })
+            GameScene.Node(body.transform, "enter" + n + "/exit" + n).transform.localPosition = new Vector3(0, n == "1" ? -2 : 2);
+        GameScene.Node(body.transform, "close");
+        GameScene.Node(body.transform, "open");
+        var enter = Trigger(body.transform.Find("enter1").gameObject, site.transform.position + Vector3.down);
+        enter.AddComponent<EnterRoomTrigger>().exitPoint = enter.transform.Find("exit1");
+        site.AddComponent<GlobalMapBank>().SceneName = Bank;
+        site.SetActive(true);
     }
 
     readonly HashSet<Button> clicked = new HashSet<Button>();
