@@ -17,6 +17,7 @@ public class GameSettings : Singleton<GameSettings>
     [Serializable]
     public class CheatCodes
     {
+        // OFF (the default) leaves enemies as the levels set them; NO stops generation, FEW thins it.
         public enum EasyEnemyType { OFF, NO, FEW }
 
         public EasyEnemyType easy_enemies;

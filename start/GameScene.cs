@@ -217,7 +217,7 @@ public static class GameScene
         return go.AddComponent<UI_Messanger>();
     }
 
-    public static GameObject Hero(GlobalParams gp)
+    public static GameObject Hero(GlobalParams gp, Type controller = null, Action<GameObject> heroSetup = null)
     {
         var hero = new GameObject(gp.heroObjName);
         hero.SetActive(false);
@@ -228,15 +228,21 @@ public static class GameScene
         Node(body.transform, "Legs", typeof(SpriteRenderer));
         Node(body.transform, "Gun");
         Node(body.transform, "SmokeSlot");
-        var hc = hero.AddComponent<HeroController>();
+        var car = Node(hero.transform, "Car", typeof(SpriteRenderer));
+        Node(car.transform, "TireSlot");
+        Node(car.transform, "carGun");
+        var hc = (HeroController)hero.AddComponent(controller ?? typeof(HeroController));
         hc.HeroSprite = body;
+        hc.CarSprite = car;
         hc.gunTransform = body.transform.Find("Gun");
+        hc.carGunTransform = car.transform.Find("carGun");
+        hero.AddComponent<HeroCar>();
         hero.AddComponent<HeroHealth>();
         hero.AddComponent<HeroWeapon>().weaponClass = gp.heroWeaponUpgradeManagerPrefab.upgradeSequence[0];
         hero.AddComponent<HeroPopup>();
         hero.AddComponent<BaseHeroInputController>();
         hero.AddComponent<CarVersion7>();
-        hero.AddComponent<DualWieldController>();
+        heroSetup?.Invoke(hero);
         hero.SetActive(true);
         return hero;
     }
@@ -264,7 +270,7 @@ public static class GameScene
     /// The objects of a playing scene (the global map or a bank): camera, sound, collections, path grid,
     /// the hero, the GameManager (whose Awake runs as the scene loads) and the pool of the levels' enemies.
     /// </summary>
-    public static GameManager Objects(GlobalParams gp, GameManager.SceneType type = GameManager.SceneType.GLOBAL_MAP, Action<GameManager> setup = null)
+    public static GameManager Objects(GlobalParams gp, GameManager.SceneType type = GameManager.SceneType.GLOBAL_MAP, Action<GameManager> setup = null, Type heroController = null, Action<GameObject> heroSetup = null)
     {
         var cam = new GameObject("Main Camera");
         cam.tag = "MainCamera";
@@ -279,7 +285,7 @@ public static class GameScene
         eg.AddComponent<EnemyGenerator>();
         var grid = new GameObject("Pathfinder", typeof(Pathfinder2D), typeof(PathAdapter));
         grid.GetComponent<PathAdapter>().pathfinder = grid.GetComponent<Pathfinder2D>();
-        Hero(gp);
+        Hero(gp, heroController, heroSetup);
 
         var go = new GameObject("GameManager");
         go.SetActive(false);
@@ -302,13 +308,13 @@ public static class GameScene
     }
 
     /// <summary>Loads <see cref="Map"/> and builds its objects; statics of earlier runs are reset.</summary>
-    public static GameManager Build(Action<GlobalParams> tune = null, Action<GameManager> setup = null)
+    public static GameManager Build(Action<GlobalParams> tune = null, Action<GameManager> setup = null, Type heroController = null, Action<GameObject> heroSetup = null)
     {
         SceneManager.LoadScene(Map);
         var gp = Params();
         tune?.Invoke(gp);
         NewRun(gp);
-        return Objects(gp, GameManager.SceneType.GLOBAL_MAP, setup);
+        return Objects(gp, GameManager.SceneType.GLOBAL_MAP, setup, heroController, heroSetup);
     }
 
     /// <summary>Steps frames until GameManager is inited (Start1 waits 0.2 s), then one more.</summary>

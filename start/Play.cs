@@ -81,13 +81,16 @@ public class Play : IDisposable
         sceneTime = 0;
         Console.WriteLine("[host] scene loaded: " + scene.name);
         if (scene.name == StartScene.Name) menu = StartScene.Build(gp);
-        else if (scene.name == GameScene.Map) { GameScene.Objects(gp); MapBanks(); }
+        else if (scene.name == GameScene.Map) { GameScene.Objects(gp, heroSetup: DualWield); MapBanks(); }
         else if (scene.name == Bank)
         {
-            GameScene.Objects(gp, GameManager.SceneType.BANK);
+            GameScene.Objects(gp, GameManager.SceneType.BANK, heroSetup: DualWield);
             Trigger(new GameObject("ExitRoom"), new Vector3(0, -8)).AddComponent<ExitRoomTrigger>();
         }
     }
+
+    // The hero of the dual-wield game (GlobalParams.dualwield_feature): its fire and alt-fire weapons.
+    static void DualWield(GameObject hero) => hero.AddComponent<DualWieldController>();
 
     static GameObject Trigger(GameObject go, Vector3 at)
     {
