@@ -21,6 +21,8 @@ public class Play : IDisposable
     public int kills, exp;
     public float money, startMoney;
     StartScene.Menu menu;
+    float clickedAt;
+    bool introSkipped;
     Vector3? heroStart;
     BaseEnemy target;
     float sceneTime;
@@ -71,7 +73,6 @@ public class Play : IDisposable
         e.health = 20f;
         e.deadBodyPrefab = EngineLoop.NewPrefab(name + "Dead");
         e.deadBodyPrefab.AddComponent<SpriteRenderer>();
-        e.lootInfos = new List<LootInfo>();
         return e;
     }
 
@@ -79,6 +80,7 @@ public class Play : IDisposable
     {
         loaded.Add(scene.name);
         sceneTime = 0;
+        hp.Clear();
         Console.WriteLine("[host] scene loaded: " + scene.name);
         if (scene.name == StartScene.Name) menu = StartScene.Build(gp);
         else if (scene.name == GameScene.Map) { GameScene.Objects(gp, heroSetup: DualWield); MapBanks(); }
@@ -140,16 +142,22 @@ public class Play : IDisposable
         Watch();
     }
 
-    // The menu: Start, then the normal power, then the first stage; the intro is skipped with Space.
+    // The menu, once the title has faded in: Start, then the normal power, then the first stage; the
+    // intro is skipped with Space after a moment.
     void Menu()
     {
         if (sceneTime < 1.5f || menu == null) return;
         if (Click(menu.start)) menuStarted = true;
-        else if (Click(menu.normal) || Click(menu.stage)) sceneTime = 1.5f;
-        else if (clicked.Contains(menu.stage) && sceneTime >= 3f && clicked.Add(null)) { Console.WriteLine("[player] skips the intro"); Input.SetKey(KeyCode.Space, true); }
+        else if (Click(menu.normal) || Click(menu.stage)) clickedAt = sceneTime;
+        else if (clicked.Contains(menu.stage) && !introSkipped && sceneTime > clickedAt + 1.5f)
+        {
+            introSkipped = true;
+            Console.WriteLine("[player] skips the intro");
+            Input.SetKey(KeyCode.Space, true);
+        }
     }
 
-    // On the map: walks right, then aims at the nearest enemy and holds fire, walking on while none is near.
+    // In a playing scene: walks about while no enemy is near, else stands, aims at the nearest and holds fire.
     void Fight(GameManager gm)
     {
         var hero = gm.hero.transform.position;

@@ -46,14 +46,12 @@ public static class StartScene
         var gm = gmGo.AddComponent<GameManager>();
         gm.skipAllReferences = true;
         gm.debugInfoType = GameManager.DebugInfoType.START_INFO;
-        gm.musicsHolders = new GameObject[0];
         gmGo.SetActive(true);
 
         var starterGo = new GameObject("Starter");
         starterGo.SetActive(false);
         var starter = starterGo.AddComponent<Starter>();
         starter.startPrefabs = new GameObject[] { gp.soundManagerPrefab.gameObject };
-        starter.other = new GameObject[0];
         starterGo.SetActive(true);
 
         // Sprites of the title, the loading screen and the intro; the intro's sound runs its length.
