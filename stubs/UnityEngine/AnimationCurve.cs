@@ -57,10 +57,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => m_Keys.Length;
-
-        public Keyframe this[int index] => m_Keys[index];
-
         // The curve's value at time: the first key's value before it, the last key's value after
         // it, and between two keys the cubic Hermite spline through their values with the first
         // key's outTangent and the second key's inTangent (a step when either is infinite).
@@ -107,12 +103,6 @@ namespace UnityEngine
             return new AnimationCurve(
                 new Keyframe(timeStart, valueStart, 0f, 0f),
                 new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        // The same value everywhere between the two times (and, clamped, outside them).
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return Linear(timeStart, value, timeEnd, value);
         }
     }
 }

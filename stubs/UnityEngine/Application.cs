@@ -8,12 +8,6 @@ namespace UnityEngine
 {
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
 
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
-    }
-
     public enum SystemLanguage
     {
         Afrikaans = 0, Arabic = 1, Basque = 2, Belarusian = 3, Bulgarian = 4, Catalan = 5, Chinese = 6, Czech = 7, Danish = 8,
@@ -33,8 +27,6 @@ namespace UnityEngine
         /// <summary>The StreamingAssets folder beside the program.</summary>
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
-        public static string dataPath => AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
-
         public static string persistentDataPath
         {
             get
@@ -46,22 +38,14 @@ namespace UnityEngine
         }
 
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static string version => "1.0";
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
-
-        public static RuntimePlatform platform =>
-            RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer :
-            RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 
         /// <summary>The user's language, from the system culture; the host may set it.</summary>
         public static SystemLanguage systemLanguage { get; set; } = DetectLanguage();
 
         /// <summary>Host-facing: true once Quit was called.</summary>
         public static bool QuitRequested { get; private set; }
-
-        public static void OpenURL(string url) { }
 
         /// <summary>Sends OnApplicationQuit to the behaviours of active objects, saves PlayerPrefs and sets QuitRequested.</summary>
         public static void Quit()

@@ -67,7 +67,6 @@ namespace UnityEngine
         public bool isDone { get; private set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
 
         internal void Complete()
@@ -248,9 +247,6 @@ namespace UnityEngine
 
         internal static void CancelInvokes(MonoBehaviour owner, string name) =>
             s_timers.RemoveAll(t => ReferenceEquals(t.owner, owner) && (name == null || t.name == name));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string name) =>
-            s_timers.Any(t => ReferenceEquals(t.owner, owner) && (name == null || t.name == name));
 
         // The timers due by now call their method (even on a disabled behaviour, as in Unity).
         internal static void RunInvokes()

@@ -38,8 +38,6 @@ namespace UnityEngine
             public bool Held(T key) => held.Contains(key);
             public bool Down(T key) => down.Contains(key);
             public bool Up(T key) => up.Contains(key);
-            public bool AnyHeld => held.Count > 0;
-            public bool AnyDown => down.Count > 0;
             public void Latch() { down.Clear(); up.Clear(); }
             public void Clear() { held.Clear(); Latch(); }
         }
@@ -83,24 +81,17 @@ namespace UnityEngine
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
         public static bool GetButton(string buttonName) => s_buttons.Held(buttonName);
-        public static bool GetButtonDown(string buttonName) => s_buttons.Down(buttonName);
         public static bool GetButtonUp(string buttonName) => s_buttons.Up(buttonName);
 
         public static bool GetKey(KeyCode key) => s_keys.Held(key);
         public static bool GetKeyDown(KeyCode key) => s_keys.Down(key);
-        public static bool GetKeyUp(KeyCode key) => s_keys.Up(key);
         public static bool GetKey(string name) => GetKey(KeyNamed(name));
         public static bool GetKeyDown(string name) => GetKeyDown(KeyNamed(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(KeyNamed(name));
 
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
         public static Vector3 mousePosition => s_mousePosition;
-
-        public static bool anyKey => s_keys.AnyHeld || s_buttons.AnyHeld;
-        public static bool anyKeyDown => s_keys.AnyDown || s_buttons.AnyDown;
 
         public static string[] GetJoystickNames() => s_joysticks.ToArray();
 
@@ -109,7 +100,6 @@ namespace UnityEngine
         public static void SetAxis(string axisName, float value) => s_axes[axisName] = value;
         public static void SetButton(string buttonName, bool pressed) => s_buttons.Set(buttonName, pressed);
         public static void SetKey(KeyCode key, bool pressed) => s_keys.Set(key, pressed);
-        public static void SetMouseButton(int button, bool pressed) => s_keys.Set(KeyCode.Mouse0 + button, pressed);
         public static void SetMousePosition(Vector3 position) => s_mousePosition = position;
         public static void SetJoystickNames(params string[] names) => s_joysticks = names?.ToArray() ?? new string[0];
 

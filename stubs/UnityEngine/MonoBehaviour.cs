@@ -33,8 +33,6 @@ namespace UnityEngine
     {
         internal bool m_awoken, m_enableCalled, m_started, m_destroyCalled;
 
-        public bool useGUILayout { get; set; } = true;
-
         public static void print(object message) => Debug.Log(message);
 
         // ---- lifecycle calls (flags first, so a message that changes state sees it) ----
@@ -81,22 +79,6 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Begin(routine, null);
 
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = Messages.Pick(GetType(), methodName, value);
-            if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
-            {
-                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-                return null;
-            }
-            IEnumerator routine;
-            try { routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
-            return Begin(routine, methodName);
-        }
-
         Coroutine Begin(IEnumerator routine, string methodName)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -106,11 +88,6 @@ namespace UnityEngine
                 return null;
             }
             return Scheduler.Start(this, routine, methodName);
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            if (routine != null) Scheduler.StopCoroutines(this, c => ReferenceEquals(c.m_routine, routine));
         }
 
         public void StopCoroutine(Coroutine routine)
@@ -126,16 +103,6 @@ namespace UnityEngine
         // ---- invoke ----
 
         public void Invoke(string methodName, float time) => Scheduler.AddInvoke(this, methodName, time, -1f);
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Scheduler.AddInvoke(this, methodName, time, repeatRate);
-
-        public void CancelInvoke() => Scheduler.CancelInvokes(this, null);
-
-        public void CancelInvoke(string methodName) => Scheduler.CancelInvokes(this, methodName);
-
-        public bool IsInvoking() => Scheduler.IsInvoking(this, null);
-
-        public bool IsInvoking(string methodName) => Scheduler.IsInvoking(this, methodName);
     }
 
     // Finds and calls messages (Awake, Update, SendMessage targets...) by name on the game's classes, with the lookups cached per type.

@@ -24,25 +24,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneRecord record) { m_record = record; }
 
         public string name => m_record?.name;
-        public int buildIndex => m_record?.buildIndex ?? -1;
-        public bool isLoaded => m_record != null && m_record.loaded;
-        public int handle => m_record?.handle ?? 0;
-        public bool IsValid() => m_record != null;
-
-        public int rootCount => GetRootGameObjects().Length;
-
-        /// <summary>The scene's root objects, inactive ones too.</summary>
-        public GameObject[] GetRootGameObjects()
-        {
-            SceneRecord r = m_record;
-            if (r == null) return new GameObject[0];
-            return EngineLoop.s_gameObjects.Where(go => !go.m_destroyed && go.m_transform.m_parent is null && go.m_scene == r).ToArray();
-        }
-
-        public static bool operator ==(Scene lhs, Scene rhs) => lhs.m_record == rhs.m_record;
-        public static bool operator !=(Scene lhs, Scene rhs) => lhs.m_record != rhs.m_record;
-        public override bool Equals(object other) => other is Scene s && s == this;
-        public override int GetHashCode() => handle;
     }
 
     public static class SceneManager
@@ -69,26 +50,12 @@ namespace UnityEngine.SceneManagement
             s_buildScenes.AddRange(names ?? new string[0]);
         }
 
-        public static int sceneCount => s_loaded.Count;
-        public static int sceneCountInBuildSettings => s_buildScenes.Count;
-
         public static Scene GetActiveScene() => new Scene(s_activeScene);
 
-        public static Scene GetSceneByName(string name)
-        {
-            SceneRecord r = s_loaded.FirstOrDefault(s => s.name == name);
-            return r == null ? default(Scene) : new Scene(r);
-        }
-
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Request(sceneName, -1, mode, null);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Request(null, sceneBuildIndex, mode, null);
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Request(sceneName, -1, mode, new AsyncOperation());
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => Request(null, sceneBuildIndex, mode, new AsyncOperation());
 
         // A load asked for inside a frame happens at the frame's end; outside a frame a plain LoadScene happens at once.
         static AsyncOperation Request(string name, int index, LoadSceneMode mode, AsyncOperation op)

@@ -17,8 +17,6 @@ namespace UnityEngine
         public static float unscaledTime => s_unscaledTime;
         public static float unscaledDeltaTime => s_unscaledDeltaTime;
         public static float realtimeSinceStartup => s_unscaledTime;
-        public static float fixedTime => s_fixedTime;
-        public static float timeSinceLevelLoad => time - s_levelLoadTime;
         public static int frameCount => s_frameCount;
 
         public static float fixedDeltaTime

@@ -1,4 +1,4 @@
-// Stand-in for Unity's selectable UI controls (UnityEngine.UI Selectable, Button, Toggle, Slider, InputField, ColorBlock; the Unity engine is not here): pointer and selection state tint the target graphic; a click or submit invokes Button.onClick.
+// Stand-in for Unity's selectable UI controls (UnityEngine.UI Selectable, Button, Toggle, Slider, InputField, ColorBlock; the Unity engine is not here): pointer and selection state tint the target graphic; a click invokes Button.onClick.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -25,12 +25,12 @@ namespace UnityEngine.UI
         };
     }
 
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
         ColorBlock _colors = ColorBlock.defaultColorBlock;
         Graphic _targetGraphic;
         bool _interactable = true;
-        bool _pointerInside, _pointerDown, _hasSelection;
+        bool _pointerInside, _hasSelection;
 
         public ColorBlock colors { get => _colors; set { _colors = value; Transition(false); } }
         public Graphic targetGraphic { get => _targetGraphic; set { _targetGraphic = value; Transition(true); } }
@@ -65,34 +65,18 @@ namespace UnityEngine.UI
 
         protected override void OnDisable()
         {
-            _pointerInside = _pointerDown = _hasSelection = false;
+            _pointerInside = _hasSelection = false;
             base.OnDisable();
         }
 
-        // Colour tint: disabled, pressed, highlighted (pointer over or selected) or normal.
+        // Colour tint: disabled, highlighted (pointer over or selected) or normal.
         void Transition(bool instant)
         {
             if (!IsActive() || _targetGraphic == null) return;
             Color c = !IsInteractable() ? _colors.disabledColor
-                : _pointerDown && _pointerInside ? _colors.pressedColor
                 : _pointerInside || _hasSelection ? _colors.highlightedColor
                 : _colors.normalColor;
             _targetGraphic.CrossFadeColor(c * _colors.colorMultiplier, instant ? 0f : _colors.fadeDuration, true, true);
-        }
-
-        public virtual void OnPointerDown(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            if (IsInteractable() && EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-            _pointerDown = true;
-            Transition(false);
-        }
-
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            _pointerDown = false;
-            Transition(false);
         }
 
         public virtual void OnPointerEnter(PointerEventData eventData)
@@ -120,7 +104,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
@@ -138,8 +122,6 @@ namespace UnityEngine.UI
         {
             if (eventData.button == PointerEventData.InputButton.Left) Press();
         }
-
-        public virtual void OnSubmit(BaseEventData eventData) => Press();
     }
 
     public class Toggle : Selectable
