@@ -47,23 +47,14 @@ namespace UnityEngine
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-            new AnimatorStateInfo(_state ?? "", _state == null ? 0f : (Time.time - _stateStart) / StateLength);
+            new AnimatorStateInfo(_state == null ? 0f : (Time.time - _stateStart) / StateLength);
     }
 
     public struct AnimatorStateInfo
     {
-        readonly string _name;
-
-        internal AnimatorStateInfo(string name, float normalizedTime)
-        {
-            _name = name;
-            this.normalizedTime = normalizedTime;
-        }
+        internal AnimatorStateInfo(float normalizedTime) { this.normalizedTime = normalizedTime; }
 
         public float normalizedTime { get; }
-
-        // The state's name, or its path under the base layer.
-        public bool IsName(string name) => name == _name || name == "Base Layer." + _name;
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject

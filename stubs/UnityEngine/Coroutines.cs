@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -85,8 +84,6 @@ namespace UnityEngine
         internal enum Wait { None, NextFrame, Seconds, EndOfFrame, Fixed, Routine, Async }
 
         internal MonoBehaviour m_owner;
-        internal IEnumerator m_routine;
-        internal string m_methodName;
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal readonly List<Coroutine> m_waiters = new List<Coroutine>();
         internal Wait m_wait;
@@ -121,9 +118,9 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { m_owner = owner, m_routine = routine, m_methodName = methodName };
+            var co = new Coroutine { m_owner = owner };
             co.m_stack.Push(routine);
             s_running.Add(co);
             Advance(co);   // the first part runs at once

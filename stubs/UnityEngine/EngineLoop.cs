@@ -105,7 +105,6 @@ namespace UnityEngine
             Input.Reset();
             Screen.Reset();
             PlayerPrefs.Reset();
-            Resources.Reset();
         }
 
         internal static void QueueDestroy(Object obj, float t)

@@ -15,5 +15,5 @@ namespace UnityEngine
     {
     }
 
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { Normal }
 }

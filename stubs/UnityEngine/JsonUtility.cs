@@ -9,13 +9,9 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
-        static readonly JsonSerializerOptions s_compact = Options(false), s_pretty = Options(true);
-
-        static JsonSerializerOptions Options(bool indented) => new JsonSerializerOptions
+        static readonly JsonSerializerOptions s_compact = new JsonSerializerOptions
         {
             IncludeFields = true,
-            WriteIndented = indented,
-            IndentSize = 4,
             AllowTrailingCommas = true,
             ReadCommentHandling = JsonCommentHandling.Skip,
             NumberHandling = System.Text.Json.Serialization.JsonNumberHandling.AllowNamedFloatingPointLiterals,

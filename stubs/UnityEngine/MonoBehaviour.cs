@@ -77,9 +77,7 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        public Coroutine StartCoroutine(IEnumerator routine) => Begin(routine, null);
-
-        Coroutine Begin(IEnumerator routine, string methodName)
+        public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
             if (m_gameObject is null || m_destroyed || !m_gameObject.activeInHierarchy || m_gameObject.IsAsset)
@@ -87,7 +85,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            return Scheduler.Start(this, routine, methodName);
+            return Scheduler.Start(this, routine);
         }
 
         public void StopCoroutine(Coroutine routine)
@@ -95,8 +93,8 @@ namespace UnityEngine
             if (routine != null) Scheduler.StopCoroutines(this, c => ReferenceEquals(c, routine));
         }
 
-        // Stops the coroutines this behaviour started by that method name (Unity: only the string overload's).
-        public void StopCoroutine(string methodName) => Scheduler.StopCoroutines(this, c => c.m_methodName == methodName);
+        // Unity stops only the coroutines started by that method name (StartCoroutine(string)), and nothing here starts one so.
+        public void StopCoroutine(string methodName) { }
 
         public void StopAllCoroutines() => Scheduler.StopCoroutines(this, c => true);
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity's PlayerPrefs (the Unity engine is not here): int, float and string values kept in memory, read from and saved to a JSON file at PlayerPrefs.FilePath.
+// Stand-in for Unity's PlayerPrefs (the Unity engine is not here): int and string values kept in memory, read from and saved to a JSON file at PlayerPrefs.FilePath.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +11,6 @@ namespace UnityEngine
         sealed class Stored
         {
             public Dictionary<string, int> ints = new Dictionary<string, int>();
-            public Dictionary<string, float> floats = new Dictionary<string, float>();
             public Dictionary<string, string> strings = new Dictionary<string, string>();
         }
 
@@ -41,7 +40,6 @@ namespace UnityEngine
                     if (!File.Exists(FilePath)) return s_values;
                     Stored stored = JsonSerializer.Deserialize<Stored>(File.ReadAllText(FilePath), s_json) ?? new Stored();
                     foreach (var kv in stored.ints ?? new Dictionary<string, int>()) s_values[kv.Key] = kv.Value;
-                    foreach (var kv in stored.floats ?? new Dictionary<string, float>()) s_values[kv.Key] = kv.Value;
                     foreach (var kv in stored.strings ?? new Dictionary<string, string>()) s_values[kv.Key] = kv.Value;
                 }
                 catch (Exception e) when (e is IOException || e is JsonException || e is UnauthorizedAccessException)
@@ -66,7 +64,6 @@ namespace UnityEngine
             foreach (var kv in Values)
             {
                 if (kv.Value is int i) stored.ints[kv.Key] = i;
-                else if (kv.Value is float f) stored.floats[kv.Key] = f;
                 else stored.strings[kv.Key] = (string)kv.Value;
             }
             try

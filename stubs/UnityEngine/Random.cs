@@ -1,5 +1,4 @@
 // Stand-in for Unity's Random (the Unity engine is not here): seedable random numbers from one generator.
-using System;
 
 namespace UnityEngine
 {

@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public enum CursorMode { Auto = 0, ForceSoftware = 1 }
 
-    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
+    public enum CursorLockMode { None = 0 }
 
     public static class Screen
     {
