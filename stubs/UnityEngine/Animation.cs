@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator and state machine behaviours (the Unity engine is not here): parameters held by name, and a current state set by Play whose time runs at 1 second a loop; nothing is animated.
+// Stand-in for Unity's Animator and state machine behaviours (the Unity engine is not here): parameters held by name, and a current state set by Play; nothing is animated.
 using System;
 using System.Collections.Generic;
 
@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        const float StateLength = 1f;
-
         // Parameter values and behaviours belong to the running animator: a copy starts without them.
         [NonSerialized] Dictionary<string, float> _floats;
         [NonSerialized] Dictionary<string, bool> _bools;
@@ -16,7 +14,6 @@ namespace UnityEngine
         Dictionary<string, bool> bools => _bools ??= new Dictionary<string, bool>();
 
         string _state;
-        float _stateStart;
 
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0f;
@@ -36,7 +33,6 @@ namespace UnityEngine
             AnimatorStateInfo old = GetCurrentAnimatorStateInfo(0);
             bool had = _state != null;
             _state = stateName;
-            _stateStart = Time.time - (float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * StateLength);
             if (_behaviours == null) return;
             if (had)
                 foreach (StateMachineBehaviour b in _behaviours.ToArray())
@@ -46,15 +42,11 @@ namespace UnityEngine
                 b.OnStateEnter(this, now, 0);
         }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-            new AnimatorStateInfo(_state == null ? 0f : (Time.time - _stateStart) / StateLength);
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
     }
 
     public struct AnimatorStateInfo
     {
-        internal AnimatorStateInfo(float normalizedTime) { this.normalizedTime = normalizedTime; }
-
-        public float normalizedTime { get; }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject

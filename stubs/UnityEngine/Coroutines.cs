@@ -64,14 +64,12 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
-        public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
 
         internal void Complete()
         {
             isDone = true;
-            progress = 1f;
             Action<AsyncOperation> handler = completed;
             if (handler == null) return;
             try { handler(this); }

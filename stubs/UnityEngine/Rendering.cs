@@ -9,7 +9,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
-        public bool isVisible { get; private set; }
 
         Material _material;
 
@@ -73,13 +72,11 @@ namespace UnityEngine
             foreach (Renderer r in before)
             {
                 if (now.Contains(r) || r == null) continue;
-                r.isVisible = false;
                 r.gameObject.SendMessage("OnBecameInvisible", null, SendMessageOptions.DontRequireReceiver);
             }
             foreach (Renderer r in now)
             {
                 if (before.Contains(r) || r == null) continue;
-                r.isVisible = true;
                 r.gameObject.SendMessage("OnBecameVisible", null, SendMessageOptions.DontRequireReceiver);
             }
         }
@@ -135,13 +132,12 @@ namespace UnityEngine
         }
     }
 
-    // Old Unity's video texture: play state only.
+    // Old Unity's video texture: nothing plays here.
     public class MovieTexture : Texture
     {
         public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
+        public void Stop() { }
     }
 
     public class Shader : Object

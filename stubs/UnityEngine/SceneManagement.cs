@@ -10,10 +10,7 @@ namespace UnityEngine.SceneManagement
 
     internal sealed class SceneRecord
     {
-        internal int handle;
         internal string name;
-        internal int buildIndex = -1;
-        internal bool loaded;
         internal bool isAsset;
     }
 
@@ -28,20 +25,18 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        static int s_nextHandle;
-        internal static SceneRecord s_activeScene = NewRecord("", -1);
-        internal static readonly SceneRecord s_dontDestroyScene = NewRecord("DontDestroyOnLoad", -1);
+        internal static SceneRecord s_activeScene = NewRecord("");
+        internal static readonly SceneRecord s_dontDestroyScene = NewRecord("DontDestroyOnLoad");
         internal static readonly SceneRecord s_assetScene = new SceneRecord { name = "", isAsset = true };
         static readonly List<SceneRecord> s_loaded = new List<SceneRecord> { s_activeScene };
         static readonly List<string> s_buildScenes = new List<string>();
-        static readonly List<(string name, int index, LoadSceneMode mode, AsyncOperation op)> s_pending = new List<(string, int, LoadSceneMode, AsyncOperation)>();
+        static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> s_pending = new List<(string, LoadSceneMode, AsyncOperation)>();
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
         public static event Action<Scene, Scene> activeSceneChanged;
 
-        static SceneRecord NewRecord(string name, int buildIndex) =>
-            new SceneRecord { handle = ++s_nextHandle, name = name, buildIndex = buildIndex, loaded = true };
+        static SceneRecord NewRecord(string name) => new SceneRecord { name = name };
 
         /// <summary>Host-facing: the scenes of the build settings, in build-index order. While none are set, any name loads.</summary>
         public static void SetBuildScenes(params string[] names)
@@ -53,30 +48,24 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => new Scene(s_activeScene);
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Request(sceneName, -1, mode, null);
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => Request(sceneName, mode, null);
 
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Request(sceneName, -1, mode, new AsyncOperation());
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Request(sceneName, mode, new AsyncOperation());
 
         // A load asked for inside a frame happens at the frame's end; outside a frame a plain LoadScene happens at once.
-        static AsyncOperation Request(string name, int index, LoadSceneMode mode, AsyncOperation op)
+        static AsyncOperation Request(string name, LoadSceneMode mode, AsyncOperation op)
         {
-            if (!Resolve(ref name, ref index)) return null;
-            if (op == null && !EngineLoop.s_inFrame) Load(name, index, mode);
-            else s_pending.Add((name, index, mode, op));
+            if (!Resolve(ref name)) return null;
+            if (op == null && !EngineLoop.s_inFrame) Load(name, mode);
+            else s_pending.Add((name, mode, op));
             return op;
         }
 
-        // The name and build index of a scene that can be loaded; an error when it is not in the build settings.
-        static bool Resolve(ref string name, ref int index)
+        // The name of a scene that can be loaded; an error when it is not in the build settings.
+        static bool Resolve(ref string name)
         {
-            if (name == null)
-            {
-                if (index >= 0 && index < s_buildScenes.Count) { name = s_buildScenes[index]; return true; }
-                Debug.LogError("Cannot load scene: Invalid scene with build index " + index + ": scene is not in the build settings.");
-                return false;
-            }
             string wanted = name;
-            index = s_buildScenes.FindIndex(s => s == wanted || System.IO.Path.GetFileNameWithoutExtension(s) == wanted);
+            int index = s_buildScenes.FindIndex(s => s == wanted || System.IO.Path.GetFileNameWithoutExtension(s) == wanted);
             if (index >= 0) { name = System.IO.Path.GetFileNameWithoutExtension(s_buildScenes[index]); return true; }
             if (s_buildScenes.Count == 0) return true;
             Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
@@ -87,17 +76,17 @@ namespace UnityEngine.SceneManagement
         {
             while (s_pending.Count > 0)
             {
-                var (name, index, mode, op) = s_pending[0];
-                if (op != null && !op.allowSceneActivation) { op.progress = 0.9f; return; }
+                var (name, mode, op) = s_pending[0];
+                if (op != null && !op.allowSceneActivation) return;
                 s_pending.RemoveAt(0);
-                Load(name, index, mode);
+                Load(name, mode);
                 op?.Complete();
             }
         }
 
-        static void Load(string name, int index, LoadSceneMode mode)
+        static void Load(string name, LoadSceneMode mode)
         {
-            var scene = NewRecord(name, index);
+            var scene = NewRecord(name);
             if (mode == LoadSceneMode.Additive)
             {
                 s_loaded.Add(scene);
@@ -107,12 +96,10 @@ namespace UnityEngine.SceneManagement
             List<SceneRecord> old = s_loaded.ToList();
             foreach (GameObject go in EngineLoop.s_gameObjects.ToArray())
                 if (!go.m_destroyed && go.m_transform.m_parent is null && old.Contains(go.m_scene)) go.DestroyTree();
-            foreach (SceneRecord r in old) r.loaded = false;
             SceneRecord previous = s_activeScene;
             s_loaded.Clear();
             s_loaded.Add(scene);
             s_activeScene = scene;
-            Time.LevelLoaded();
             foreach (SceneRecord r in old) Raise(sceneUnloaded, new Scene(r));
             Raise(activeSceneChanged, new Scene(previous), new Scene(scene));
             Raise(sceneLoaded, new Scene(scene), mode);
@@ -137,7 +124,7 @@ namespace UnityEngine.SceneManagement
             s_pending.Clear();
             s_buildScenes.Clear();
             s_loaded.Clear();
-            s_activeScene = NewRecord("", -1);
+            s_activeScene = NewRecord("");
             s_loaded.Add(s_activeScene);
         }
     }

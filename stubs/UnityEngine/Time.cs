@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static float s_time, s_deltaTime, s_unscaledTime, s_unscaledDeltaTime, s_fixedTime, s_levelLoadTime;
+        static float s_time, s_deltaTime, s_unscaledTime, s_unscaledDeltaTime, s_fixedTime;
         static float s_timeScale = 1f, s_fixedDeltaTime = 0.02f;
         static int s_frameCount;
         static bool s_inFixed;
@@ -56,11 +56,9 @@ namespace UnityEngine
 
         internal static void EndFixed() => s_inFixed = false;
 
-        internal static void LevelLoaded() => s_levelLoadTime = s_time;
-
         internal static void Reset()
         {
-            s_time = s_deltaTime = s_unscaledTime = s_unscaledDeltaTime = s_fixedTime = s_levelLoadTime = 0f;
+            s_time = s_deltaTime = s_unscaledTime = s_unscaledDeltaTime = s_fixedTime = 0f;
             s_timeScale = 1f;
             s_fixedDeltaTime = 0.02f;
             s_frameCount = 0;
