@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -8,63 +7,17 @@ namespace RenleTra
     /// Talents screen: one button per TalentsData2 talent (same order) learns its next level for a
     /// point; shows the free points and the level of the next point; reset and confirm buttons.
     /// </summary>
-    public class TalentsPanelUI2 : MonoBehaviour
+    public class TalentsPanelUI2 : UpgradePanelUI
     {
         public Button[] talentButtons;
         public Text pointsText;
         public Text nextPointsText;
-        public Button confirmButton;
-        public Button resetButton;
 
-        public Action onPressConfirm;
+        protected override Button[] ItemButtons => talentButtons;
 
-        bool _canTooltip;
-        bool _listened;
+        public void Init(float fadeTime, bool canTooltip) => Open(fadeTime, canTooltip);
 
-        /// <summary>Fills the screen and fades its items in over fadeTime (real time).</summary>
-        public void Init(float fadeTime, bool canTooltip)
-        {
-            _canTooltip = canTooltip;
-            if (!_listened)
-            {
-                _listened = true;
-                for (int i = 0; i < talentButtons.Length; i++)
-                {
-                    int id = i;
-                    talentButtons[i].onClick.AddListener(() => OnPressTalent(id));
-                    var tooltip = talentButtons[i].GetComponent<TooltipElement>();
-                    if (tooltip != null)
-                    {
-                        tooltip.elementId = i;
-                        tooltip.onPointerEnter = OnTalentTooltip;
-                    }
-                }
-                resetButton.onClick.AddListener(OnPressReset);
-                confirmButton.onClick.AddListener(OnPressConfirm);
-            }
-
-            UpdateView();
-
-            foreach (var g in GetComponentsInChildren<Graphic>())
-            {
-                if (g.gameObject == gameObject) continue;
-                g.CrossFadeAlpha(0f, 0f, true);
-                g.CrossFadeAlpha(1f, fadeTime, true);
-            }
-        }
-
-        public void SetCanTooltip()
-        {
-            _canTooltip = true;
-        }
-
-        public void CenterConfirmButton()
-        {
-            var rt = (RectTransform)confirmButton.transform;
-            rt.anchoredPosition = new Vector2(0f, rt.anchoredPosition.y);
-        }
-
-        void UpdateView()
+        protected override void UpdateView()
         {
             var tm = TalentsManager2.Instance();
             var talents = tm.Talents;
@@ -88,13 +41,13 @@ namespace RenleTra
             nextPointsText.text = next < 0 ? string.Empty : string.Format(loc.GetLocalizedValue(LocalizManager.NEXT_TALENT_POINTS_LEVEL), next);
         }
 
-        void OnPressTalent(int id)
+        protected override void OnPressItem(int id)
         {
             if (TalentsManager2.Instance().LearnTalent(TalentsManager2.Instance().Talents[id]))
                 UpdateView();
         }
 
-        void OnTalentTooltip(int id)
+        protected override void OnItemTooltip(int id)
         {
             if (!_canTooltip) return;
 
@@ -104,16 +57,10 @@ namespace RenleTra
                 talentButtons[id].GetComponent<TooltipElement>().SetTooltipText(level.Description);
         }
 
-        void OnPressReset()
+        protected override void OnPressReset()
         {
             TalentsManager2.Instance().ResetData();
             UpdateView();
-        }
-
-        void OnPressConfirm()
-        {
-            if (onPressConfirm != null)
-                onPressConfirm();
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -8,62 +7,16 @@ namespace RenleTra
     /// Weapon mods screen: one button per WeaponMods mod (same order) buys its next level with
     /// dollars; shows the money left; reset (refunds the mods) and confirm buttons.
     /// </summary>
-    public class WeaponModsPanelUI : MonoBehaviour
+    public class WeaponModsPanelUI : UpgradePanelUI
     {
         public Button[] modButtons;
         public Text moneyText;
-        public Button confirmButton;
-        public Button resetButton;
 
-        public Action onPressConfirm;
+        protected override Button[] ItemButtons => modButtons;
 
-        bool _canTooltip;
-        bool _listened;
+        public void Init(float fadeTime) => Open(fadeTime, false);
 
-        /// <summary>Fills the screen and fades its items in over fadeTime (real time).</summary>
-        public void Init(float fadeTime)
-        {
-            _canTooltip = false;
-            if (!_listened)
-            {
-                _listened = true;
-                for (int i = 0; i < modButtons.Length; i++)
-                {
-                    int id = i;
-                    modButtons[i].onClick.AddListener(() => OnPressMod(id));
-                    var tooltip = modButtons[i].GetComponent<TooltipElement>();
-                    if (tooltip != null)
-                    {
-                        tooltip.elementId = i;
-                        tooltip.onPointerEnter = OnModTooltip;
-                    }
-                }
-                resetButton.onClick.AddListener(OnPressReset);
-                confirmButton.onClick.AddListener(OnPressConfirm);
-            }
-
-            UpdateView();
-
-            foreach (var g in GetComponentsInChildren<Graphic>())
-            {
-                if (g.gameObject == gameObject) continue;
-                g.CrossFadeAlpha(0f, 0f, true);
-                g.CrossFadeAlpha(1f, fadeTime, true);
-            }
-        }
-
-        public void SetCanTooltip()
-        {
-            _canTooltip = true;
-        }
-
-        public void CenterConfirmButton()
-        {
-            var rt = (RectTransform)confirmButton.transform;
-            rt.anchoredPosition = new Vector2(0f, rt.anchoredPosition.y);
-        }
-
-        void UpdateView()
+        protected override void UpdateView()
         {
             var mm = WeaponModsManager.Instance();
             var mods = mm.Mods;
@@ -81,7 +34,7 @@ namespace RenleTra
                 Mathf.RoundToInt(Singleton<GameSettings>.Instance.heroDollars));
         }
 
-        void OnPressMod(int id)
+        protected override void OnPressItem(int id)
         {
             if (!WeaponModsManager.Instance().BuyMod(WeaponModsManager.Instance().Mods[id]))
                 return;
@@ -92,7 +45,7 @@ namespace RenleTra
             UpdateView();
         }
 
-        void OnModTooltip(int id)
+        protected override void OnItemTooltip(int id)
         {
             if (!_canTooltip) return;
 
@@ -101,16 +54,10 @@ namespace RenleTra
                 string.Format(LocalizManager.Instance.GetLocalizedValue(LocalizManager.NEXT_LEVEL_MOD_COST), m.NextLevelCost));
         }
 
-        void OnPressReset()
+        protected override void OnPressReset()
         {
             WeaponModsManager.Instance().ResetData(true);
             UpdateView();
-        }
-
-        void OnPressConfirm()
-        {
-            if (onPressConfirm != null)
-                onPressConfirm();
         }
     }
 }
