@@ -93,7 +93,7 @@ namespace UnityEngine
         internal Coroutine() { }
     }
 
-    // Runs the coroutines and the Invoke/InvokeRepeating timers.
+    // Runs the coroutines and the Invoke timers.
     internal static class Scheduler
     {
         static readonly List<Coroutine> s_running = new List<Coroutine>();
@@ -102,7 +102,7 @@ namespace UnityEngine
         {
             public MonoBehaviour owner;
             public string name;
-            public float due, rate;
+            public float due;
         }
 
         static readonly List<Timer> s_timers = new List<Timer>();
@@ -233,15 +233,14 @@ namespace UnityEngine
 
         internal static void ResumeEndOfFrame() => Resume(co => co.m_wait == Coroutine.Wait.EndOfFrame);
 
-        // ---- Invoke / InvokeRepeating ----
+        // ---- Invoke ----
 
-        internal static void AddInvoke(MonoBehaviour owner, string name, float time, float rate)
+        internal static void AddInvoke(MonoBehaviour owner, string name, float time)
         {
-            s_timers.Add(new Timer { owner = owner, name = name, due = Time.time + Math.Max(0f, time), rate = rate });
+            s_timers.Add(new Timer { owner = owner, name = name, due = Time.time + Math.Max(0f, time) });
         }
 
-        internal static void CancelInvokes(MonoBehaviour owner, string name) =>
-            s_timers.RemoveAll(t => ReferenceEquals(t.owner, owner) && (name == null || t.name == name));
+        internal static void CancelInvokes(MonoBehaviour owner) => s_timers.RemoveAll(t => ReferenceEquals(t.owner, owner));
 
         // The timers due by now call their method (even on a disabled behaviour, as in Unity).
         internal static void RunInvokes()
@@ -253,8 +252,7 @@ namespace UnityEngine
                 MonoBehaviour mb = t.owner;
                 if (mb.m_destroyed || mb.m_gameObject is null || !mb.m_gameObject.activeInHierarchy) { s_timers.Remove(t); continue; }
                 if (now < t.due) continue;
-                if (t.rate > 0f) t.due += t.rate;
-                else s_timers.Remove(t);
+                s_timers.Remove(t);
                 if (Messages.Find(mb.GetType(), t.name) == null)
                     Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + t.name + " couldn't be called.");
                 else

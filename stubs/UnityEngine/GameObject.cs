@@ -176,12 +176,12 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>()
         {
-            foreach (Component c in InParents(false))
+            foreach (Component c in InParents())
                 if (c is T t) return t;
             return default(T);
         }
 
-        public Component GetComponentInParent(Type type) => InParents(false).FirstOrDefault(type.IsInstanceOfType);
+        public Component GetComponentInParent(Type type) => InParents().FirstOrDefault(type.IsInstanceOfType);
 
         // Components of this object and its descendants, depth first; inactive objects only when asked.
         IEnumerable<Component> InChildren(bool includeInactive)
@@ -194,12 +194,12 @@ namespace UnityEngine
                     yield return c;
         }
 
-        IEnumerable<Component> InParents(bool includeInactive)
+        IEnumerable<Component> InParents()
         {
             for (Transform t = m_transform; t is not null; t = t.m_parent)
             {
                 GameObject go = t.m_gameObject;
-                if (!includeInactive && !go.activeInHierarchy) continue;
+                if (!go.activeInHierarchy) continue;
                 foreach (Component c in go.m_components.ToArray())
                     if (!c.m_destroyed) yield return c;
             }

@@ -72,7 +72,7 @@ namespace UnityEngine
         internal void StopEverything()
         {
             Scheduler.StopCoroutines(this, c => true);
-            Scheduler.CancelInvokes(this, null);
+            Scheduler.CancelInvokes(this);
         }
 
         // ---- coroutines ----
@@ -100,7 +100,7 @@ namespace UnityEngine
 
         // ---- invoke ----
 
-        public void Invoke(string methodName, float time) => Scheduler.AddInvoke(this, methodName, time, -1f);
+        public void Invoke(string methodName, float time) => Scheduler.AddInvoke(this, methodName, time);
     }
 
     // Finds and calls messages (Awake, Update, SendMessage targets...) by name on the game's classes, with the lookups cached per type.

@@ -149,8 +149,8 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, position, rotation);
+        public static Object Instantiate(Object original) => Cloner.Clone(original, null, null);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, position, rotation);
 
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
@@ -333,7 +333,7 @@ namespace UnityEngine
     // Instantiate: the copy of a GameObject hierarchy (or a ScriptableObject / other asset), as Unity makes it.
     internal static class Cloner
     {
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)
+        internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {
             if (original is null || original.m_destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -358,18 +358,9 @@ namespace UnityEngine
             root.name = source.name + "(Clone)";
 
             Transform st = source.transform, rt = root.transform;
-            if (parent is null || parent.m_destroyed)
-            {
-                rt.m_localPosition = position ?? st.position;
-                rt.m_localRotation = rotation ?? st.rotation;
-                rt.m_localScale = st.m_localScale;
-            }
-            else
-            {
-                rt.AttachTo(parent);
-                if (position.HasValue) { rt.position = position.Value; rt.rotation = rotation.Value; }
-                else if (worldStays) { rt.position = st.position; rt.rotation = st.rotation; rt.SetLossyScale(st.lossyScale); }
-            }
+            rt.m_localPosition = position ?? st.position;
+            rt.m_localRotation = rotation ?? st.rotation;
+            rt.m_localScale = st.m_localScale;
             if (root.activeInHierarchy && !root.IsAsset) root.ActivateTree();
             return original is Component c ? (Object)map[c] : root;
         }

@@ -8,7 +8,7 @@ namespace UnityEngine
         static int s_frameCount;
         static bool s_inFixed;
 
-        /// <summary>Scaled time at the start of this frame (Time.fixedTime inside FixedUpdate).</summary>
+        /// <summary>Scaled time at the start of this frame (the fixed step's time inside FixedUpdate).</summary>
         public static float time => s_inFixed ? s_fixedTime : s_time;
 
         /// <summary>This frame's scaled length (Time.fixedDeltaTime inside FixedUpdate).</summary>
