@@ -80,12 +80,16 @@ public class HeroGameTests : EngineTest
     [Fact]
     public void Hero_gets_into_the_nearest_empty_car_and_out_beside_it()
     {
-        var s = new HeroScene(g => g.enterCarCooldown = 0.5f);
+        var s = new HeroScene(g => { g.enterCarCooldown = 0.5f; g.scenesData.scenes[0].checkCarPivot = true; });
         s.Map();
+        s.hc.carCamera = GameScene.Asset<CameraData>(c => { c.size = 8; c.m_marginX = 3; });
+        s.hc.cameraPivot = Child(s.hero, "Pivot");
+        s.cam.GetComponent<APCamera>().player = s.hero.transform;
         var car = EmptyCarAt(new Vector3(1, 0, 0));
         Frames(2);
         Press(JoystickManager.submitButtonName);
         Assert.True(s.hc.IsInCar);
+        Assert.Equal((8f, 3f), (s.cam.orthographicSize, s.cam.GetComponent<APCamera>().m_marginX));
         Assert.True(car == null);
         Assert.Equal(new Vector3(1, 0, 0), s.hero.transform.position);
         Assert.True(s.hc.CarSprite.activeSelf && !s.hc.HeroSprite.activeSelf);
@@ -96,6 +100,7 @@ public class HeroGameTests : EngineTest
         Seconds(0.6f);
         Press(JoystickManager.submitButtonName);
         Assert.False(s.hc.IsInCar);
+        Assert.Equal((5f, 1f), (s.cam.orthographicSize, s.cam.GetComponent<APCamera>().m_marginX));
         Assert.Equal(1f, Vector2.Distance(s.hero.transform.position, new Vector2(1, 0)), 2);
         Assert.Equal(1f, s.hero.GetComponent<Rigidbody2D>().mass);
         var left = GameObject.FindGameObjectsWithTag("EmptyCar").Single();

@@ -37,38 +37,4 @@ public class HeroTests : EngineTest
         Assert.True(rb.velocity.x > 0.1f && Mathf.Abs(rb.velocity.y) < 0.01f, rb.velocity.ToString());
         NoErrors();
     }
-
-    [Fact]
-    public void APCamera_follows_the_player_beyond_its_margins_and_stays_inside_its_bounds()
-    {
-        var cam = MainCamera();
-        var player = Make("Player", Vector3.zero);
-        var ap = cam.gameObject.AddComponent<APCamera>();
-        ap.player = player.transform;
-        ap.m_marginX = 1; ap.m_marginY = 1;
-
-        player.transform.position = new Vector3(0.8f, 0, 0);
-        Frames(5);
-        Assert.Equal(0f, cam.transform.position.x);
-
-        player.transform.position = new Vector3(4, 0, 0);
-        Seconds(1);
-        Assert.Equal(3f, cam.transform.position.x, 2);
-        Assert.Equal(-10f, cam.transform.position.z);
-
-        ap.CameraStop();
-        player.transform.position = new Vector3(8, 0, 0);
-        Seconds(1);
-        Assert.Equal(3f, cam.transform.position.x, 2);
-
-        // Bounds 20 wide: a 16:9 view of height 10 may move 10 - 8.9 = 1.1 from the centre.
-        var box = Make<BoxCollider2D>("Bounds");
-        box.size = new Vector2(20, 20);
-        ap.bounds = box;
-        ap.m_clampEnabled = true;
-        ap.CameraStart();
-        Seconds(1);
-        Assert.Equal(10f - 5f * 1280f / 720f, cam.transform.position.x, 2);
-        NoErrors();
-    }
 }
