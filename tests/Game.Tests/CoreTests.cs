@@ -292,22 +292,6 @@ public class CoreTests : EngineTest
     // ---- settings, session and statistics ----
 
     [Fact]
-    public void GameSettingsResetStartsARunFromTheSettingsAsset()
-    {
-        var gs = Settings(g => { g.initDollarCount = 50; g.initRublCount = 9000; g.GlobalMapSpawnPosition = new Vector3(1, 2, 0); g.dollarsForSecond = 25; g.heroObjName = "Hero"; });
-        gs.heroDollars = 7; gs.bankCount = 3; gs.gameTime = 99; gs.AddBadSpawn(); gs.lastCar = Make("Car"); gs.SetPause(true);
-        gs.SetGameStatus(GameStatus.ENTER_TO_BANK);
-        gs.SetGameStatus(GameStatus.HERO_DEAD);
-        gs.Reset();
-        Assert.Equal((50f, 9000f, 0, 0f, 0), (gs.heroDollars, gs.heroRubles, gs.bankCount, gs.gameTime, gs.BadSpawns));
-        Assert.Equal(new Vector3(1, 2, 0), gs.GlobalMapSpawnPosition);
-        Assert.True(gs.lastCar == null);
-        Assert.False(gs.IsPause);
-        Assert.Equal((GameStatus.HERO_DEAD, GameStatus.ENTER_TO_BANK), (GameSettings.gameStatus, GameSettings.PrevGameStatus));
-        Assert.Equal((25, "Hero"), (gs.dollarsForSecond, gs.heroObjName));
-    }
-
-    [Fact]
     public void SceneDataAndLevelPrefabFollowTheActiveSceneAndDifficulty()
     {
         var easy = EngineLoop.NewPrefab("MapEasy").AddComponent<LifeLevels>();

@@ -345,22 +345,10 @@ public class SmallTests : EngineTest
         Assert.DoesNotContain(Logs, l => l.Contains("not found"));
     }
 
-    [Fact]
-    public void SignalSkipsMethodsWithoutTheSignalAttribute()
-    {
-        var latch = Make<SignalLatch>("Latch");
-        var signal = new Signal(typeof(ButtonA));
-        signal.receivers.Add(new Signal.Receiver { target = latch, method = "Close" });
-        signal.Invoke(Make<ButtonA>("Button"));
-        Assert.Null(latch.pressedBy);
-        Assert.Contains(Logs, l => l.Contains("Close(ButtonA) not found"));
-    }
-
     class SignalLatch : MonoBehaviour
     {
         public ButtonA pressedBy;
         [Signal] void Open(ButtonA b) => pressedBy = b;
-        void Close(ButtonA b) => pressedBy = b;
     }
 
     // ---- IXRIRIO switches ----

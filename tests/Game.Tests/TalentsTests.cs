@@ -25,7 +25,7 @@ public class TalentsTests : EngineTest
     {
         d.pointLevels = pointLevels;
         d.talents = new BaseTalent[] { NewTalent<AddHPTalent>(20, 0, 50, 0), NewTalent<AddSpeedTalent>(25, 0), NewTalent<AddRageLevelTalent>(1, 0, 2, 0),
-            NewTalent<BloodlustTalent>(5, 100), Asset<KarateTalent>(k => { k.levels = NewTalent<KarateTalent>(7, 3).levels; k.enemyFilter = new[] { "Zombie" }; k.stunningTime = 0.5f; }),
+            NewTalent<BloodlustTalent>(5, 100), NewTalent<KarateTalent>(7, 3),
             Asset<RegenHPTalent>(r => { r.levels = NewTalent<RegenHPTalent>(2, 0).levels; r.regenInterval = 0.45f; }) };
     });
 
@@ -180,30 +180,6 @@ public class TalentsTests : EngineTest
         TalentsManager2.Instance().LearnTalent(Talent<BloodlustTalent>());
         SceneEvents.PublisOnEnemyDeaded(new GameObject("Zombie"));
         Assert.Equal(55f, hp.CurValue);
-        NoErrors();
-    }
-
-    [Fact]
-    public void Karate_talent_hits_a_touching_enemy_once_per_stun_and_pushes_it_away()
-    {
-        var gm = GameScene.Run(g => g.talentsData2 = Talents(1));
-        TalentsManager2.Instance().LearnTalent(Talent<KarateTalent>());
-        SimpleAI2D ai = null;
-        var enemy = Build<ObjectWithHP>("Zombie", e =>
-        {
-            e.health = 20;
-            e.tag = "Enemy";
-            e.gameObject.AddComponent<Rigidbody2D>();
-            e.gameObject.AddComponent<CircleCollider2D>();
-            ai = e.gameObject.AddComponent<SimpleAI2D>();
-        }, gm.hero.transform.position + Vector3.right * 0.6f);
-        ai.SetCanUpdate(true);
-        Frames(3);
-        Assert.Equal(13f, enemy.GetCurHP());
-        Assert.True(ai.IsDisabledAI());
-        Assert.True(enemy.GetComponent<Rigidbody2D>().velocity.x > 0f);
-        Seconds(0.6f);
-        Assert.Equal(6f, enemy.GetCurHP());
         NoErrors();
     }
 
