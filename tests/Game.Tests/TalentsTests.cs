@@ -64,11 +64,37 @@ public class TalentsTests : EngineTest
         load();
     }
 
+    // The talents and weapon-mods screens as their prefabs hold them: one button per talent or mod, in the data's order.
+    static Button UIButton(Component panel, string name)
+    {
+        var go = Child(panel.gameObject, name, typeof(Image), typeof(Button));
+        Child(go, "Text", typeof(Text));
+        return go.GetComponent<Button>();
+    }
+
+    static Text UIText(Component panel, string name) => Child(panel.gameObject, name, typeof(Text)).GetComponent<Text>();
+
+    static TalentsPanelUI2 TalentsPanel()
+    {
+        var p = Make("TalentsPanel", default, typeof(Image)).AddComponent<TalentsPanelUI2>();
+        p.talentButtons = Enumerable.Range(0, 6).Select(i => UIButton(p, "Talent" + i)).ToArray();
+        (p.pointsText, p.nextPointsText, p.confirmButton, p.resetButton) = (UIText(p, "Points"), UIText(p, "NextPoints"), UIButton(p, "Confirm"), UIButton(p, "Reset"));
+        return p;
+    }
+
+    static WeaponModsPanelUI ModsPanel()
+    {
+        var p = Make("WeaponModsPanel", default, typeof(Image)).AddComponent<WeaponModsPanelUI>();
+        p.modButtons = Enumerable.Range(0, 5).Select(i => UIButton(p, "Mod" + i)).ToArray();
+        (p.moneyText, p.confirmButton, p.resetButton) = (UIText(p, "Money"), UIButton(p, "Confirm"), UIButton(p, "Reset"));
+        return p;
+    }
+
     [Fact]
     public void HP_talent_learned_on_the_panel_spends_a_point_raises_max_hp_and_survives_a_save_and_load()
     {
         Game(2, 1, 5);
-        var panel = TalentsUI.TalentsPanel(Make("TalentsPanel", default, typeof(Image)), 6);
+        var panel = TalentsPanel();
         bool confirmed = false;
         panel.Init(1f, false);
         panel.onPressConfirm = () => confirmed = true;
@@ -223,7 +249,7 @@ public class TalentsTests : EngineTest
     {
         Game(1);
         Singleton<GameSettings>.Instance.heroDollars = 260;
-        var panel = TalentsUI.ModsPanel(Make("WeaponModsPanel", default, typeof(Image)), 5);
+        var panel = ModsPanel();
         panel.Init(1f);
         panel.modButtons[0].onClick.Invoke();
         panel.modButtons[0].onClick.Invoke();
@@ -256,48 +282,5 @@ public class TalentsTests : EngineTest
         Assert.Equal(14f, BonusManager.Instance().GetHeroWeaponRange(10));
         Assert.Equal(20f, BonusManager.Instance().GetHeroWeaponBulletSpeed(10));
         Assert.Equal(10000 - 5 * 250, Singleton<GameSettings>.Instance.heroDollars);
-    }
-}
-
-/// <summary>The talents and weapon-mods screens as their prefabs hold them (one button per talent or
-/// mod, in the data's order); for any test that opens them.</summary>
-internal static class TalentsUI
-{
-    static GameObject Node(GameObject parent, string name, params System.Type[] components)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        foreach (var t in components) go.AddComponent(t);
-        return go;
-    }
-
-    static Button UIButton(GameObject parent, string name)
-    {
-        var go = Node(parent, name, typeof(Image), typeof(Button));
-        Node(go, "Text", typeof(Text));
-        return go.GetComponent<Button>();
-    }
-
-    static Text UIText(GameObject parent, string name) => Node(parent, name, typeof(Text)).GetComponent<Text>();
-
-    public static TalentsPanelUI2 TalentsPanel(GameObject panel, int talents)
-    {
-        var p = panel.AddComponent<TalentsPanelUI2>();
-        p.talentButtons = Enumerable.Range(0, talents).Select(i => UIButton(panel, "Talent" + i)).ToArray();
-        p.pointsText = UIText(panel, "Points");
-        p.nextPointsText = UIText(panel, "NextPoints");
-        p.confirmButton = UIButton(panel, "Confirm");
-        p.resetButton = UIButton(panel, "Reset");
-        return p;
-    }
-
-    public static WeaponModsPanelUI ModsPanel(GameObject panel, int mods)
-    {
-        var p = panel.AddComponent<WeaponModsPanelUI>();
-        p.modButtons = Enumerable.Range(0, mods).Select(i => UIButton(panel, "Mod" + i)).ToArray();
-        p.moneyText = UIText(panel, "Money");
-        p.confirmButton = UIButton(panel, "Confirm");
-        p.resetButton = UIButton(panel, "Reset");
-        return p;
     }
 }
