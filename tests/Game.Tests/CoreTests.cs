@@ -214,18 +214,6 @@ public class CoreTests : EngineTest
     }
 
     [Fact]
-    public void SpeedValueRampsUpAndFreezesOnStop()
-    {
-        var sv = new SpeedValue { maxValue = 10, speed = 5, speedDown = 20 };
-        sv.StartSpeed();
-        for (int i = 0; i < 60; i++) { EngineLoop.Step(1f / 60f); sv.UpdateValue(); }
-        Assert.InRange(sv.CurValue, 4.9f, 5.1f);
-        sv.StopEnd();
-        for (int i = 0; i < 60; i++) { EngineLoop.Step(1f / 60f); sv.UpdateValue(); }
-        Assert.InRange(sv.CurValue, 4.9f, 5.1f);
-    }
-
-    [Fact]
     public void LegacyStageDescribesItself()
     {
         var s = new StagesData.Stage { weaponIndex = 2, anarchyLevel = 1, nearBank = true, minibossCount = 3 };

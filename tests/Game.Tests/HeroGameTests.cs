@@ -155,11 +155,11 @@ public class HeroGameTests : EngineTest
         Assert.Equal(10, GamerController.Session.Exp);
 
         var cash = Make<Pickup>("Cash", new Vector3(9, 9, 0));
-        cash.attributeType = Pickup.AttributeType.CURRENCY_1;
+        cash.attributeType = Pickup.AttributeType.CURRENCY_2;
         cash.minValue = cash.maxValue = 100;
-        float before = Singleton<GameSettings>.Instance.heroDollars;
+        float before = Singleton<GameSettings>.Instance.heroRubles;
         s.hc.ApplyPickup(cash);
-        Assert.Equal(before + 100, Singleton<GameSettings>.Instance.heroDollars);
+        Assert.Equal(before + 100, Singleton<GameSettings>.Instance.heroRubles);
         Frames(1);
         Assert.True(medkit == null || !medkit.gameObject.activeSelf);
         NoErrors();
