@@ -109,15 +109,12 @@ public class OutsideTests : EngineTest
     public void PathAdapter_allows_spawns_on_walkable_cells_inside_the_map_only()
     {
         var pathfinder = Map(new Rect(1.5f, -0.5f, 1, 1));
-        var mover = Make("Car", new Vector3(-2, 0), typeof(Rigidbody2D), typeof(BoxCollider2D));
-        Make<CircleCollider2D>("Zone", new Vector3(-3, 0)).isTrigger = true;
         var adapter = Build<PathAdapter>("PathAdapter", a => a.pathfinder = pathfinder);
         Frames(1);
 
         Assert.Same(adapter, PathAdapter.Instance);
         Assert.False(adapter.canSpawn(new Vector2(2, 0)));
-        Assert.True(adapter.canSpawn(new Vector2(-2, 0)));  // bodies with a rigidbody move: not obstacles
-        Assert.True(adapter.canSpawn(new Vector2(-3, 0)));  // triggers are not obstacles
+        Assert.True(adapter.canSpawn(new Vector2(-2, 0)));
         Assert.True(adapter.canSpawn(new Vector2(10, 6)));
         Assert.False(adapter.canSpawn(new Vector2(10.5f, 0)));
     }

@@ -64,6 +64,8 @@ public class TalentsTests : EngineTest
         load();
     }
 
+    static void ReloadTalents() => SaveAndReload(TalentsManager2.Instance().SaveTalents, TalentsManager2.Instance().ResetData, TalentsManager2.Instance().LoadTalents);
+
     // The talents and weapon-mods screens as their prefabs hold them: one button per talent or mod, in the data's order.
     static Button UIButton(Component panel, string name)
     {
@@ -111,7 +113,7 @@ public class TalentsTests : EngineTest
         panel.confirmButton.onClick.Invoke();
         Assert.True(confirmed);
 
-        SaveAndReload(TalentsManager2.Instance().SaveTalents, TalentsManager2.Instance().ResetData, TalentsManager2.Instance().LoadTalents);
+        ReloadTalents();
         Assert.Equal(0, TalentsManager2.Instance().AddHPTalentLevel);
         Assert.Equal(120f, Attr(ERPGAttributeType.HP).BaseValue);
 
@@ -175,7 +177,7 @@ public class TalentsTests : EngineTest
         Game(1, 1);
         TalentsManager2.Instance().LearnTalent(Talent<AddSpeedTalent>());
         Assert.Equal(5f, Attr(ERPGAttributeType.SPEED).BaseValue);
-        SaveAndReload(TalentsManager2.Instance().SaveTalents, TalentsManager2.Instance().ResetData, TalentsManager2.Instance().LoadTalents);
+        ReloadTalents();
         Assert.Equal(0, TalentsManager2.Instance().AddSpeedTalentLevel);
         Assert.Equal(5f, Attr(ERPGAttributeType.SPEED).BaseValue);
     }
@@ -217,7 +219,7 @@ public class TalentsTests : EngineTest
         TalentsManager2.Instance().LearnTalent(Talent<KarateTalent>());
         Assert.Equal((5f, 100f), (TalentsManager2.Instance().bloodlustValue, TalentsManager2.Instance().bloodlustChance));
         Assert.Equal((7f, 3f), (TalentsManager2.Instance().karateDamage, TalentsManager2.Instance().karateImpulse));
-        SaveAndReload(TalentsManager2.Instance().SaveTalents, TalentsManager2.Instance().ResetData, TalentsManager2.Instance().LoadTalents);
+        ReloadTalents();
         Assert.Equal(0, TalentsManager2.Instance().KarateTalentLevel);
         Assert.Equal(7f, TalentsManager2.Instance().karateDamage);
         TalentsManager2.Instance().ResetData();
