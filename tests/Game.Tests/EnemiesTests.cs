@@ -7,7 +7,7 @@ using Xunit;
 
 public class EnemiesTests : EngineTest
 {
-    static PatrolRoute Route(params Vector2[] points)
+    internal static PatrolRoute Route(params Vector2[] points)
     {
         var route = Make<PatrolRoute>("Route");
         foreach (var p in points) route.patrolPoints.Add(Child(route.gameObject, "Point").transform);
@@ -16,7 +16,7 @@ public class EnemiesTests : EngineTest
     }
 
     // The route indexes the body passes within radius of, in the order it reaches them.
-    static List<int> Visits(Transform body, PatrolRoute route, float seconds, float radius)
+    internal static List<int> Visits(Transform body, PatrolRoute route, float seconds, float radius)
     {
         var seen = new List<int>();
         for (float t = 0; t < seconds; t += 1f / 60f)
@@ -115,6 +115,104 @@ public class EnemiesTests : EngineTest
         Assert.True(inside.GetComponent<BoxCollider2D>() == null && inside.GetComponent<Rigidbody2D>() == null);
         Assert.True(outside.GetComponent<BoxCollider2D>() != null);
         Assert.True(border.GetComponent<PolygonCollider2D>() != null);
+    }
+
+    [Fact]
+    public void CreatePrefabSpawnsOnAwakeOnEnableOrOnlyOnReEnable()
+    {
+        GameObject Maker(string name, CreatePrefab.CreateType type) =>
+            Build<CreatePrefab>(name, c => { c.prefab = EngineLoop.NewPrefab(name + "Smoke"); c.createType = type; }, new Vector3(2, 1)).gameObject;
+        int Count(string name) => Object.FindObjectsOfType<Transform>().Count(t => t.name == name + "Smoke(Clone)");
+        var awake = Maker("A", CreatePrefab.CreateType.ON_AWAKE);
+        var enable = Maker("E", CreatePrefab.CreateType.ON_ENABLE);
+        var second = Maker("S", CreatePrefab.CreateType.ON_SECONDENABLE);
+        Assert.Equal(1, Count("A"));
+        Assert.Equal(0, Count("E"));
+        Seconds(0.1f);
+        Assert.Equal(1, Count("E"));
+        Assert.Equal(0, Count("S"));
+        foreach (var go in new[] { awake, enable, second }) { go.SetActive(false); go.SetActive(true); }
+        Seconds(0.1f);
+        Assert.Equal(new[] { 1, 2, 1 }, new[] { Count("A"), Count("E"), Count("S") });
+        Assert.Equal(new Vector3(2, 1), GameObject.Find("SSmoke(Clone)").transform.position);
+        NoErrors();
+    }
+
+    [Fact]
+    public void EnemyAIStateMachineStaysIdle()
+    {
+        var ai = Make<EnemyAI>("Drone", new Vector3(1, 2));
+        Seconds(2f);
+        Assert.Equal(new Vector3(1, 2), ai.transform.position);
+        Assert.Empty(ai.Path);
+        ai.enabled = false;
+        Frames(2);
+        NoErrors();
+    }
+
+    static GameObject Fader(string name, float wait, float fade, bool drop = false)
+    {
+        var prefab = EngineLoop.NewPrefab(name);
+        var sr = prefab.AddComponent<SpriteRenderer>();
+        var d = prefab.AddComponent<Despawner>();
+        d.secBeforeDissapear = wait;
+        d.dissapearDuration = fade;
+        typeof(OnlyFading).GetField("_isDrop", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(d, drop);
+        return prefab;
+    }
+
+    [Fact]
+    public void DespawnerFadesAPooledObjectBackIntoThePool()
+    {
+        var prefab = Fader("Smoke", 0.2f, 0.2f);
+        var smoke = TrashMan.SafeSpawn(prefab, Vector3.zero, Quaternion.identity, 1);
+        var sr = smoke.GetComponent<SpriteRenderer>();
+        Seconds(0.3f);
+        Assert.InRange(sr.color.a, 0.3f, 0.7f);
+        Seconds(0.2f);
+        Assert.True(smoke != null && !smoke.activeSelf);
+        Assert.Equal(1f, sr.color.a);
+        Assert.Same(smoke, TrashMan.SafeSpawn(prefab, Vector3.zero, Quaternion.identity, 1));
+        Seconds(0.5f);
+        Assert.False(smoke.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void DespawnerLeavesADropAloneWhileTheGameIsPaused()
+    {
+        Singleton<GameSettings>.Instance.SetPause(true);
+        var drop = Object.Instantiate(Fader("Coin", 0.1f, 0.1f, drop: true));
+        drop.GetComponent<Despawner>().useObjectPool = false;
+        Seconds(0.5f);
+        Assert.True(drop != null && drop.activeSelf);
+        Singleton<GameSettings>.Instance.SetPause(false);
+        var later = Object.Instantiate(Fader("Coin", 0.1f, 0.1f, drop: true));
+        later.GetComponent<Despawner>().useObjectPool = false;
+        Seconds(0.5f);
+        Assert.True(later == null);
+    }
+
+    [Fact]
+    public void PatrolCarAIFindsPathsToItsPointsAndPingPongs()
+    {
+        var grid = Make<Pathfinder2D>("Pathfinder");
+        grid.MapStartPosition = new Vector2(-5, -5);
+        grid.MapEndPosition = new Vector2(15, 15);
+        Make("Block", new Vector3(5, 0), typeof(BoxCollider2D));
+        var route = Route(new Vector2(0, 0), new Vector2(10, 0), new Vector2(10, 8));
+        route.pingPong = true;
+        var car = Make("PatrolCar", new Vector3(-1, -1), typeof(Rigidbody2D)).AddComponent<PatrolCarAI>();
+        car.GetComponent<Rigidbody2D>().drag = 3f;
+        car.Speed = 20f;
+        car.rotateDamping = 8f;
+        car.Init(route);
+        var seen = Visits(car.transform, route, 40f, car.patrolPointRadius);
+        Assert.Equal(new[] { 0, 1, 2, 1, 0 }, seen.Take(5));
+        Assert.DoesNotContain(car.Path, p => Vector3.Distance(p, new Vector3(5, 0)) < 0.5f);
+        Object.Destroy(car.gameObject);
+        Frames(1);
+        NoErrors();
     }
 }
 
@@ -627,5 +725,261 @@ public class EnemiesSceneTests : EngineTest
         Seconds(1f);
         Assert.True(boss.gameObject.activeSelf);
         NoErrors();
+    }
+
+    [Fact]
+    public void BarrierHurtsTheHeroInsideItAndFadesAwayWhenDeactivated()
+    {
+        Bank();
+        var barrier = Make("Barrier", Vector3.zero, typeof(BoxCollider2D), typeof(SpriteRenderer));
+        barrier.GetComponent<BoxCollider2D>().isTrigger = true;
+        var eb = barrier.AddComponent<EnemyBarier>();
+        eb.damage = 1;
+        eb.OnDeactivate = new UnityEngine.Events.UnityEvent();
+        int deactivated = 0;
+        eb.OnDeactivate.AddListener(() => deactivated++);
+        var hp = GameManager.instance.GetHeroAttribute(ERPGAttributeType.HP);
+        Seconds(0.2f);
+        Assert.InRange(hp.BaseValue - hp.CurValue, 8f, 12f);
+        eb.secBeforeDissapear = 0.1f;
+        eb.dissapearDuration = 0.2f;
+        eb.Deactivate();
+        Assert.Equal(1, deactivated);
+        Seconds(0.2f);
+        Assert.InRange(barrier.GetComponent<SpriteRenderer>().color.a, 0.2f, 0.8f);
+        Seconds(0.2f);
+        Assert.True(barrier == null);
+        NoErrors();
+    }
+
+    [Fact]
+    public void RouterFillsEachEmptyRouteWithTheEnemiesOfTheAnarchyLevel()
+    {
+        Random.InitState(2);
+        Bank();
+        var cop = Foe("PatrolCop");
+        cop.gameObject.AddComponent<PatrolCar>();
+        var route = EnemiesTests.Route(Enumerable.Range(0, 8).Select(i => new Vector2(10 + i, i % 2 * 3)).ToArray());
+        route.routeId = 7;
+        var map = Asset<RouteMap>(m => m.maps = new[] { new RouteData { routeId = 7, patrolEnemyInfo = new[] {
+            new PatrolEnemyInfo { anarchyLevel = 0, spawnInfo = new[] { new EnemySpawnInfo { enemyPrefab = cop.gameObject } } },
+            new PatrolEnemyInfo { anarchyLevel = 1, spawnInfo = new[] { new EnemySpawnInfo { enemyPrefab = cop.gameObject }, new EnemySpawnInfo { enemyPrefab = cop.gameObject } } } } } });
+        var router = Build<Router>("Router", r => { r.normalRouteMap = r.hardcoreRouteMap = map; r.routs = new[] { route }; });
+        GamerController.Session.LifeLevels.SetNewCurrentLevel(1);
+        router.SendMessage("Init");
+        Seconds(0.9f);
+        Assert.Empty(Object.FindObjectsOfType<PatrolCar>());
+        Seconds(0.2f);
+        var cars = Object.FindObjectsOfType<PatrolCar>();
+        Assert.Equal(2, cars.Length); // level 1's entry, on two consecutive points
+        Assert.All(cars, c => Assert.Same(route, c.patrolRoute));
+        Assert.All(cars, c => Assert.Contains(route.patrolPoints, p => Vector3.Distance(p.position, c.transform.position) < 0.5f));
+        Seconds(4f);
+        Assert.Equal(cars.Length, Object.FindObjectsOfType<PatrolCar>().Length);
+        foreach (var c in cars) c.GetComponent<Enemy>().makeDamage(10, hero, hero.transform.position);
+        Seconds(5f);
+        Assert.NotEmpty(Object.FindObjectsOfType<PatrolCar>());
+        NoErrors();
+    }
+
+    [Fact]
+    public void PatrolFlyerFliesItsRoutePointsInOrder()
+    {
+        Bank();
+        var route = EnemiesTests.Route(new Vector2(6, 0), new Vector2(6, 6), new Vector2(-6, 6), new Vector2(-6, 0));
+        GameManager.instance.patrolRouts = new[] { EnemiesTests.Route(Vector2.zero), route };
+        var ufo = Build<PatrolFlyer>("UFO", f => { f.patrolRouteId = 1; f.moveType = PatrolFlyer.MoveType.MOVE_TOWARDS; f.speed = 8; }, new Vector3(0, -3));
+        var seen = EnemiesTests.Visits(ufo.transform, route, 9f, ufo.pointRadius);
+        Assert.Equal(new[] { 0, 1, 2, 3, 0 }, seen.Take(5));
+        NoErrors();
+    }
+
+    [Fact]
+    public void RandomMoveWandersNearItsStartAndFacesWhereItGoes()
+    {
+        Random.InitState(4);
+        Bank();
+        var rm = Build<RandomMove>("Mob", r => { r.actorSprite = Child(r.gameObject, "Sprite", typeof(SpriteRenderer)); r.stayAtPointMinTime = 0.1f; r.stayAtPointMaxTime = 0.2f; }, new Vector3(3, 3));
+        GameObject mob = rm.gameObject, sprite = rm.actorSprite;
+        var spots = new HashSet<Vector3>();
+        bool flippedLeft = false;
+        for (int i = 0; i < 300; i++)
+        {
+            Frames(1);
+            Assert.True(Vector3.Distance(mob.transform.position, new Vector3(3, 3)) <= 3.01f);
+            spots.Add(mob.transform.position);
+            flippedLeft |= sprite.transform.localScale.x < 0;
+            Assert.Equal(rm.facingRight, sprite.transform.localScale.x > 0);
+        }
+        Assert.True(spots.Count > 30);
+        Assert.True(flippedLeft);
+        NoErrors();
+    }
+
+    // A flying enemy as the pool hands it out: made ahead (first enable), then spawned (re-enabled).
+    T Flyer<T>(Vector3 at, System.Action<T> setup) where T : MonoBehaviour
+    {
+        var prefab = Foe("Heli", 100);
+        prefab.attackRange = 0;
+        prefab.GetComponent<Rigidbody2D>().drag = 0;
+        setup(prefab.gameObject.AddComponent<T>());
+        return TrashMan.SafeSpawn(prefab.gameObject, at, Quaternion.identity, 1).GetComponent<T>();
+    }
+
+    [Fact]
+    public void AircraftChargesTheHeroOvershootsThenCurvesBack()
+    {
+        Bank();
+        var jet = Flyer<AircraftAI>(new Vector3(8, 0), a => { a.Speed = 6; a.turnDist = 4; a.rotateDamping = 4; });
+        var states = new List<AircraftAI.FlyState> { jet.flyState };
+        for (int i = 0; i < 360; i++)
+        {
+            Frames(1);
+            if (states[^1] != jet.flyState) states.Add(jet.flyState);
+        }
+        Assert.Equal(new[] { AircraftAI.FlyState.FLY_TOPLAYER, AircraftAI.FlyState.FLAY_FORWARD, AircraftAI.FlyState.FLAY_TURN, AircraftAI.FlyState.FLY_TOPLAYER }, states.Take(4));
+        NoErrors();
+    }
+
+    [Fact]
+    public void AircraftPlacedInTheSceneWaitsForItsFirstSpawn()
+    {
+        Bank();
+        var prefab = Foe("Jet", 100);
+        prefab.gameObject.AddComponent<AircraftAI>();
+        var jet = Object.Instantiate(prefab.gameObject, new Vector3(5, 0), Quaternion.identity);
+        Seconds(1f);
+        Assert.Equal(new Vector3(5, 0), jet.transform.position);
+    }
+
+    [Fact]
+    public void SupermanChasesTheHeroAfterItsSpawnRun()
+    {
+        Bank();
+        var hero0 = hero.transform.position;
+        var sm = Flyer<SupermanAI>(new Vector3(0, 10), s => { s.Speed = 2; s.rotateDamping = 10; });
+        Seconds(2f);
+        Assert.Equal(6f, Vector3.Distance(sm.transform.position, hero0), 1);
+        Assert.True(Vector3.Angle(sm.transform.right, Vector3.down) < 5f);
+        Seconds(2f);
+        Assert.Equal(SupermanAI.States.EXIT_AFTERSPAWN, sm.curstate);
+        Assert.Equal(2f, Vector3.Distance(sm.transform.position, hero0), 1);
+        NoErrors();
+    }
+
+    [Fact]
+    public void TurnerHomesOnTheHero()
+    {
+        Bank();
+        var t = Make("Missile", new Vector3(6, 0), typeof(Rigidbody2D)).AddComponent<Turner>();
+        t.transform.rotation = Quaternion.Euler(0, 0, 90);
+        t.speed = 3;
+        Seconds(0.5f);
+        Assert.Equal(3f, t.GetComponent<Rigidbody2D>().velocity.magnitude, 2);
+        Assert.True(Vector3.Angle(t.transform.right, hero.transform.position - t.transform.position) < 20f);
+        Seconds(1f);
+        Assert.True(Vector3.Distance(t.transform.position, hero.transform.position) < 4f);
+        NoErrors();
+    }
+
+    [Fact]
+    public void DistanceTriggerGathersItsAreaAndSwitchesItByTheHero()
+    {
+        Bank();
+        var area = Make("Area1");
+        var props = Make("Props");
+        var tree = Child(props, "Tree1"); tree.transform.position = new Vector3(10, 1);
+        var far = Child(props, "Tree2"); far.transform.position = new Vector3(30, 0);
+        var car = Child(props, "Car1"); car.transform.position = new Vector3(10, -1);
+        var zone = Make("Zone", new Vector3(10, 0), typeof(BoxCollider2D));
+        zone.layer = 8;
+        zone.GetComponent<BoxCollider2D>().size = new Vector2(6, 6);
+        zone.GetComponent<BoxCollider2D>().isTrigger = true;
+        var dt = zone.AddComponent<DistanceTrigger>();
+        dt.area = area; dt.folders = new[] { props.transform }; dt.nameKeyWords = new[] { "Tree" }; dt.timeSpace = 0.1f;
+        dt.areaLayerMask = 1 << 8;
+        Frames(3);
+        Assert.Same(area.transform, tree.transform.parent);
+        Assert.Same(props.transform, far.transform.parent);
+        Assert.Same(props.transform, car.transform.parent);
+        Seconds(0.3f);
+        Assert.False(tree.activeSelf); // the hero is away and nothing else lies between
+        var between = Make("Area2Zone", new Vector3(4, 0), typeof(BoxCollider2D));
+        between.layer = 8;
+        between.GetComponent<BoxCollider2D>().isTrigger = true;
+        Seconds(0.3f);
+        Assert.True(tree.activeSelf);
+        Object.Destroy(between);
+        Seconds(0.3f);
+        Assert.False(tree.activeSelf);
+        hero.transform.position = new Vector3(9, 0);
+        Seconds(0.3f);
+        Assert.True(tree.activeSelf);
+        NoErrors();
+    }
+
+    [Fact]
+    public void EnemyLeadsItsShotAheadOfTheRunningHero()
+    {
+        Bank();
+        var enemy = TrashMan.SafeSpawn(Foe("RiotCop", 50).gameObject, new Vector3(3, 0), Quaternion.Euler(0, 0, 180), 0).GetComponent<Enemy>();
+        Input.SetAxis("Vertical", 1);
+        Bullet shot = null;
+        for (int i = 0; i < 60 && shot == null; i++) { Frames(1); shot = Object.FindObjectsOfType<Bullet>().FirstOrDefault(); }
+        Vector2 heroPos = hero.transform.position, heroVel = hero.GetComponent<Rigidbody2D>().velocity;
+        Assert.True(heroVel.y > 1f);
+        var lead = heroPos + heroVel * (Vector2.Distance(heroPos, enemy.transform.position) / enemy.weapon.CurrentWeapon.speed);
+        Assert.True(Vector2.Distance(lead, enemy.weapon.smartPos) < 0.01f);
+        var v = shot.GetComponent<Rigidbody2D>().velocity;
+        Assert.True(Vector2.Angle(v, lead - (Vector2)enemy.transform.position) < 1f);
+        NoErrors();
+    }
+
+    [Fact]
+    public void HoverShipStopsMeetingAnObjectMarkedToIgnoreIt()
+    {
+        var s = new HeroScene(controller: typeof(HoverHeroController), heroSetup: h =>
+        {
+            h.GetComponent<SpaceHeroController>().weapon1 = h.GetComponent<SpaceHeroController>().weapon2 = HeroScene.Gun(1);
+            h.GetComponent<HoverHeroController>().taranIgnoreNames = new string[0];
+        });
+        var car = new GameObject("EmptyCar", typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(EmptyCar));
+        car.tag = "EmptyCar";
+        s.hc.CheckEnterCar(car);
+        GameObject Wall(string name, float x, bool marked)
+        {
+            var w = Make(name, new Vector3(x, 0), typeof(BoxCollider2D));
+            w.AddComponent<EnemyBarier>().damage = 5;
+            if (marked) w.AddComponent<IgnoreCollisionFor>().forHoverHero = true;
+            return w;
+        }
+        Wall("Plain", 3, false);
+        Wall("Marked", -3, true);
+        var carHp = s.Attr(ERPGAttributeType.CAR_HP);
+        float Bump(float x)
+        {
+            float before = carHp.CurValue;
+            s.hero.transform.position = new Vector3(x, 0); Frames(2);
+            s.hero.transform.position = Vector3.zero; Frames(2);
+            return before - carHp.CurValue;
+        }
+        Frames(2);
+        Assert.Equal((5f, 5f), (Bump(2.5f), Bump(-2.5f)));
+        Assert.Equal((5f, 0f), (Bump(2.5f), Bump(-2.5f)));
+        NoErrors();
+    }
+
+    [Fact]
+    public void GeneratorSpawnsNothingWhileTheNoEnemiesCheatIsOn()
+    {
+        var riot = Foe("RiotCop");
+        Bank(Level(3, 0.1f, riot), eg => { eg.enemySpawnHorDistMin = 6; eg.enemySpawnHorDistMax = 8; });
+        Pool(riot);
+        Singleton<GameSettings>.Instance.cheat_codes.easy_enemies = GameSettings.CheatCodes.EasyEnemyType.NO;
+        Seconds(1f);
+        Assert.Empty(Active<Enemy>());
+        Singleton<GameSettings>.Instance.cheat_codes.easy_enemies = GameSettings.CheatCodes.EasyEnemyType.OFF;
+        Seconds(1f);
+        Assert.Equal(3, Active<Enemy>().Length);
     }
 }

@@ -1,21 +1,22 @@
 // The playing scene, built as the real one is: GameSettings with its GlobalParams, the HUD prefab with
-// the children the game looks up, the hero, the level prefab and the scene's collections. Shared by the tests.
+// the children the game looks up, the hero, the level prefab and the scene's collections. Shared by the start and the tests.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using RenleTra;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-internal static class GameScene
+public static class GameScene
 {
     public const string Map = "GlobalMap";
 
-    internal static void Set(object o, string field, object value) =>
+    public static void Set(object o, string field, object value) =>
         o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
 
-    internal static T Asset<T>(Action<T> setup = null) where T : ScriptableObject
+    public static T Asset<T>(Action<T> setup = null) where T : ScriptableObject
     {
         var a = ScriptableObject.CreateInstance<T>();
         a.name = typeof(T).Name;
@@ -23,7 +24,7 @@ internal static class GameScene
         return a;
     }
 
-    static GameObject Node(Transform parent, string path, params Type[] components)
+    public static GameObject Node(Transform parent, string path, params Type[] components)
     {
         Transform t = parent;
         foreach (var part in path.Split('/'))
@@ -86,16 +87,29 @@ internal static class GameScene
         return hud.AddComponent<HUD>();
     }
 
-    static WeaponClass Gun(string name, int popupId) => Asset<WeaponClass>(w =>
+    public static GameObject BulletPrefab()
+    {
+        var b = EngineLoop.NewPrefab("Bullet");
+        b.AddComponent<SpriteRenderer>();
+        b.AddComponent<Rigidbody2D>();
+        b.AddComponent<CircleCollider2D>().isTrigger = true;
+        b.AddComponent<Bullet>();
+        return b;
+    }
+
+    public static WeaponClass Gun(string name, int popupId, GameObject bullet) => Asset<WeaponClass>(w =>
     {
         w.name = name; w.heropopup_id = popupId; w.walkSpeed = 3f; w.damage = 10f; w.fireRate = 4f; w.ammoCount = 12; w.speed = 10f; w.pathLength = 8f;
+        w.bulletPrefab = bullet;
     });
+
+    static WeaponChance[] Chance(params WeaponClass[] guns) => Array.ConvertAll(guns, g => new WeaponChance { prefab = g });
 
     static RPGAttributeTable Table(float start) => Asset<RPGAttributeTable>(t => { Set(t, "startValue", start); Set(t, "stepValue", 0f); });
 
-    static LifeLevels LevelsPrefab()
+    public static LifeLevels LevelsPrefab(string name = "GlobalMapEasyLevels")
     {
-        var go = EngineLoop.NewPrefab("GlobalMapEasyLevels");
+        var go = EngineLoop.NewPrefab(name);
         var l = go.AddComponent<LifeLevels>();
         l.levels = new List<LifeLevel>();
         for (int i = 0; i < 2; i++)
@@ -107,7 +121,7 @@ internal static class GameScene
         return l;
     }
 
-    static T PrefabWith<T>(string name) where T : Component => EngineLoop.NewPrefab(name).AddComponent<T>();
+    public static T PrefabWith<T>(string name) where T : Component => EngineLoop.NewPrefab(name).AddComponent<T>();
 
     static BonusCanvasManager BonusCanvasPrefab()
     {
@@ -136,7 +150,10 @@ internal static class GameScene
     {
         var debug = Asset<DebugInfo>(d => d.debugLines = new List<DebugInfo.DebugLine>());
         var upgrades = PrefabWith<HeroWeaponUpgradeManager>("HeroWeaponUpgradeManager");
-        upgrades.upgradeSequence = new List<WeaponClass> { Gun("Pistol", 0), Gun("Uzi", 1) };
+        var bullet = BulletPrefab();
+        var pistol = Gun("Pistol", 0, bullet);
+        upgrades.upgradeSequence = new List<WeaponClass> { pistol, Gun("Uzi", 1, bullet) };
+        var startGun = new StagesDataV2.StageData.HeroWeapon { baseStartWeapons = Chance(pistol), altStartWeapons = Chance(), baseDropWeapons = Chance(), altDropWeapons = Chance() };
         return Asset<GlobalParams>(g =>
         {
             g.newHudPrefab = HudPrefab();
@@ -147,14 +164,15 @@ internal static class GameScene
             g.GlobalMapEasyPrefab = g.GlobalMapHardPrefab = LevelsPrefab();
             g.scenesData = Asset<ScenesData>(s => s.scenes = new[] { new ScenesData.SceneData { s_name = Map, s_type = ScenesData.SceneData.SceneType.GLOBAL_MAP } });
             g.stagesDataV2 = Asset<StagesDataV2>(s => s.stages = new[] {
-                new StagesDataV2.StageData { stageName = "First", location = Map, enableRage = true },
-                new StagesDataV2.StageData { stageName = "Second", location = "Bank" } });
+                new StagesDataV2.StageData { stageName = "First", location = Map, enableRage = true, heroWeapon = startGun },
+                new StagesDataV2.StageData { stageName = "Second", location = "Bank", heroWeapon = startGun } });
             g.normalDifficultyOptions = Asset<DifficultyOptions>();
             g.hardcoreDifficultyOptions = Asset<DifficultyOptions>();
             g.hpTable = Table(100); g.speedTable = Table(4); g.carHpTable = Table(50);
             g.easyXpTable = g.hardXpTable = Asset<LevelUpTable>(t => Set(t, "table", new[] { 0, 100, 200, 300, 400 }));
-            g.talentsData2 = Asset<TalentsData2>(d => { d.pointLevels = new[] { 2, 3 }; d.talents = new BaseTalent[0]; });
-            g.weaponModsData = Asset<WeaponMods>(m => m.mods = new WeaponMods.WeaponMod[0]);
+            g.talentsData2 = Asset<TalentsData2>(d => { d.pointLevels = new[] { 2, 3 }; d.talents = new BaseTalent[] { Asset<KarateTalent>() }; });
+            g.weaponModsData = Asset<WeaponMods>(m => m.mods = new[] {
+                new WeaponMods.WeaponMod { modType = WeaponMods.ModType.CRIT, modName_id = "mod_crit", baseCost = 100, costStep = 50, levelValue = 5, modValue1 = 2 } });
             g.rageLevels = Asset<RageLevels>(r => r.levels = new RageLevels.RageLevel[0]);
             g.aimCursor = new Texture2D(32, 32);
             g.enemyDmgEffect = new GlobalParams.DamageHealEffect(); g.heroDmgEffect = new GlobalParams.DamageHealEffect(); g.heroHealEffect = new GlobalParams.DamageHealEffect();
@@ -229,15 +247,9 @@ internal static class GameScene
         return hero;
     }
 
-    /// <summary>
-    /// Loads <see cref="Map"/> and builds its objects: camera, settings, sound, collections, the hero
-    /// and the GameManager, whose Awake runs as the scene loads. Statics of earlier runs are reset.
-    /// </summary>
-    public static GameManager Build(Action<GlobalParams> tune = null, Action<GameManager> setup = null, Type heroController = null, Action<GameObject> heroSetup = null)
+    /// <summary>A new run's statics, as the start menu leaves them: settings reset, a fresh session on stage 0.</summary>
+    public static void NewRun(GlobalParams gp)
     {
-        SceneManager.LoadScene(Map);
-        var gp = Params();
-        tune?.Invoke(gp);
         GameSettings.gameStatus = GameStatus.BEFORE;
         GameSettings.PrevGameStatus = GameStatus.BEFORE;
         var gs = Singleton<GameSettings>.Instance;
@@ -252,7 +264,14 @@ internal static class GameScene
         TalentsManager2.Instance().ResetData();
         WeaponModsManager.Instance().ResetData(false);
         Singleton<RageManager>.Instance.Reset();
+    }
 
+    /// <summary>
+    /// The objects of a playing scene (the global map or a bank): camera, sound, collections, path grid,
+    /// the hero, the GameManager (whose Awake runs as the scene loads) and the pool of the levels' enemies.
+    /// </summary>
+    public static GameManager Objects(GlobalParams gp, GameManager.SceneType type = GameManager.SceneType.GLOBAL_MAP, Action<GameManager> setup = null, Type heroController = null, Action<GameObject> heroSetup = null)
+    {
         var cam = new GameObject("Main Camera");
         cam.tag = "MainCamera";
         cam.transform.position = new Vector3(0, 0, -10);
@@ -262,18 +281,40 @@ internal static class GameScene
         new GameObject("SoundManager").AddComponent<SoundManager>();
         foreach (var name in new[] { "BulletCollection", "EnemyCollection", "PickupCollection", "DespawnerCollection" })
             new GameObject(name);
-        new GameObject("TrashMan").AddComponent<TrashMan>();
         var eg = new GameObject("EnemyGenerator");
         eg.AddComponent<EnemyGenerator>();
+        var grid = new GameObject("Pathfinder", typeof(Pathfinder2D), typeof(PathAdapter));
+        grid.GetComponent<PathAdapter>().pathfinder = grid.GetComponent<Pathfinder2D>();
         Hero(gp, heroController, heroSetup);
 
         var go = new GameObject("GameManager");
         go.SetActive(false);
         var gm = go.AddComponent<GameManager>();
+        gm.sceneType = type;
+        gm.debugInfoType = type == GameManager.SceneType.BANK ? GameManager.DebugInfoType.BANK_INFO : GameManager.DebugInfoType.GLOBAL_MAP_INFO;
         gm.musicsHolders = new GameObject[0];
         setup?.Invoke(gm);
         go.SetActive(true);
+
+        // The pool holds a bin for each enemy the scene's levels spawn by name.
+        var tm = new GameObject("TrashMan");
+        tm.SetActive(false);
+        var levels = type == GameManager.SceneType.BANK ? new[] { gp.BankEasyPrefab, gp.BankHardPrefab } : new[] { gp.GlobalMapEasyPrefab, gp.GlobalMapHardPrefab };
+        var pool = tm.AddComponent<TrashMan>();
+        foreach (var enemy in levels.Where(l => l != null).SelectMany(l => l.levels).SelectMany(l => l.enemyInfos).Select(i => i.enemyPrefab).Distinct())
+            pool.recycleBinCollection.Add(new TrashManRecycleBin { prefab = enemy, instancesToPreallocate = 2 });
+        tm.SetActive(true);
         return gm;
+    }
+
+    /// <summary>Loads <see cref="Map"/> and builds its objects; statics of earlier runs are reset.</summary>
+    public static GameManager Build(Action<GlobalParams> tune = null, Action<GameManager> setup = null, Type heroController = null, Action<GameObject> heroSetup = null)
+    {
+        SceneManager.LoadScene(Map);
+        var gp = Params();
+        tune?.Invoke(gp);
+        NewRun(gp);
+        return Objects(gp, GameManager.SceneType.GLOBAL_MAP, setup, heroController, heroSetup);
     }
 
     /// <summary>Steps frames until GameManager is inited (Start1 waits 0.2 s), then one more.</summary>
