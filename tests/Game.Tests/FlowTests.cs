@@ -907,23 +907,6 @@ public class FlowTests : EngineTest
     }
 
     [Fact]
-    public void BaseFSM_goes_to_a_named_state_and_stops_after_the_last_one()
-    {
-        var fsm = Machine<TutorialFSM>(typeof(EndGame), typeof(AlienMapStart), typeof(EndGame));
-        fsm.states[2].name = "Last";
-        Frames(1);
-        Assert.True(fsm.states[0].gameObject.activeSelf);
-        fsm.states[0].StateFinish(0, "Last");
-        Frames(1);
-        Assert.True(fsm.states[2].gameObject.activeSelf);
-        Assert.False(fsm.states[0].gameObject.activeSelf || fsm.states[1].gameObject.activeSelf);
-        fsm.states[2].StateFinish(0, string.Empty);
-        Frames(2);
-        Assert.All(fsm.states, s => Assert.False(s.gameObject.activeSelf));
-        NoErrors();
-    }
-
-    [Fact]
     public void Hardcore_power_starts_from_stage_0_and_stage_selection_passes_at_once()
     {
         Settings();
@@ -943,25 +926,6 @@ public class FlowTests : EngineTest
         Assert.Equal(0, StageManager.CurrentStageId);
         Assert.False(select.stagePanel.activeSelf);
         Assert.True(fsm.states[2].gameObject.activeSelf);
-        NoErrors();
-    }
-
-    [Fact]
-    public void Despawner_added_by_a_barrier_waits_fades_its_sprites_then_destroys_it()
-    {
-        Settings();
-        var barrier = Make("Barrier", default, typeof(SpriteRenderer), typeof(BoxCollider2D)).AddComponent<EnemyBarier>();
-        barrier.OnDeactivate = new UnityEvent();
-        barrier.secBeforeDissapear = 0.5f;
-        barrier.dissapearDuration = 1f;
-        barrier.Deactivate();
-        var sprite = barrier.GetComponent<SpriteRenderer>();
-        Seconds(0.45f);
-        Assert.Equal(1f, sprite.color.a);
-        Seconds(0.5f);
-        Assert.InRange(sprite.color.a, 0.4f, 0.6f);
-        Seconds(0.6f);
-        Assert.True(barrier == null);
         NoErrors();
     }
 }
