@@ -166,11 +166,12 @@ public static class GameScene
             g.stagesDataV2 = Asset<StagesDataV2>(s => s.stages = new[] {
                 new StagesDataV2.StageData { stageName = "First", location = Map, enableRage = true, heroWeapon = startGun },
                 new StagesDataV2.StageData { stageName = "Second", location = "Bank", heroWeapon = startGun } });
+            g.easyLevelKoefs = g.hardcoreLevelKoefs = new GlobalParams.LevelKoef { maxEnemiesKoef = 1, respTimeKoef = 1, idleTimeKoef = 1, durationKoef = 1, hpKoef = 1, damageKoef = 1, enemyDamageKoef = 1, enemyFireRateKoef = 1 };
             g.normalDifficultyOptions = Asset<DifficultyOptions>();
             g.hardcoreDifficultyOptions = Asset<DifficultyOptions>();
             g.hpTable = Table(100); g.speedTable = Table(4); g.carHpTable = Table(50);
             g.easyXpTable = g.hardXpTable = Asset<LevelUpTable>(t => Set(t, "table", new[] { 0, 100, 200, 300, 400 }));
-            g.talentsData2 = Asset<TalentsData2>(d => { d.pointLevels = new[] { 2, 3 }; d.talents = new BaseTalent[] { Asset<KarateTalent>() }; });
+            g.talentsData2 = Asset<TalentsData2>(d => { d.pointLevels = new[] { 2, 3 }; d.talents = new BaseTalent[] { Asset<KarateTalent>(k => k.enemyFilter = new string[0]) }; });
             g.weaponModsData = Asset<WeaponMods>(m => m.mods = new[] {
                 new WeaponMods.WeaponMod { modType = WeaponMods.ModType.CRIT, modName_id = "mod_crit", baseCost = 100, costStep = 50, levelValue = 5, modValue1 = 2 } });
             g.rageLevels = Asset<RageLevels>(r => r.levels = new RageLevels.RageLevel[0]);

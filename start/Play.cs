@@ -49,7 +49,6 @@ public class Play : IDisposable
             new ScenesData.SceneData { s_name = GameScene.Map, s_type = ScenesData.SceneData.SceneType.GLOBAL_MAP },
             new ScenesData.SceneData { s_name = Bank, s_type = ScenesData.SceneData.SceneType.BANK } };
         gp.soundManagerPrefab = GameScene.PrefabWith<SoundManager>("SoundManager");
-        gp.easyLevelKoefs = gp.hardcoreLevelKoefs = new GlobalParams.LevelKoef { maxEnemiesKoef = 1, respTimeKoef = 1, idleTimeKoef = 1, durationKoef = 1, hpKoef = 1, damageKoef = 1, enemyDamageKoef = 1, enemyFireRateKoef = 1 };
         gp.stagesDataV2.stages[1].location = GameScene.Map;
         gp.BankEasyPrefab = gp.BankHardPrefab = GameScene.LevelsPrefab("BankEasyLevels");
         var cop = EnemyPrefab("RiotCop", GameScene.Gun("Baton", 0, GameScene.BulletPrefab()));

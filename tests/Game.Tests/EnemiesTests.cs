@@ -223,24 +223,18 @@ public class EnemiesSceneTests : EngineTest
 
     static T Asset<T>(System.Action<T> setup = null) where T : ScriptableObject => GameScene.Asset(setup);
 
-    // The playing scene (GameScene) with what enemies also meet there: the talents' karate filter,
-    // the pool's hole bins, the path grid, and the enemy generator's settings.
+    // The playing scene (GameScene) with what enemies also meet there: the pool's hole bins,
+    // the enemy collection and the enemy generator's settings.
     GameManager Bank(System.Action<GlobalParams> tune = null, System.Action<EnemyGenerator> generator = null)
     {
         var gm = GameScene.Build(g =>
         {
-            g.talentsData2.talents = new BaseTalent[] { Asset<KarateTalent>(k => k.enemyFilter = new string[0]) };
-            g.easyLevelKoefs = g.hardcoreLevelKoefs = new GlobalParams.LevelKoef { maxEnemiesKoef = 1, respTimeKoef = 1, idleTimeKoef = 1, durationKoef = 1, hpKoef = 1, damageKoef = 1, enemyDamageKoef = 1, enemyFireRateKoef = 1 };
             tune?.Invoke(g);
         });
         gp = Singleton<GameSettings>.Instance.GlobalParams;
         hero = GameObject.Find(gp.heroObjName);
         foreach (var hole in new[] { "BulletHole", "SplashHole" })
             Object.FindObjectOfType<TrashMan>().recycleBinCollection.Add(new TrashManRecycleBin { prefab = EngineLoop.NewPrefab(hole) });
-        var grid = Make("Pathfinder", default, typeof(Pathfinder2D), typeof(PathAdapter));
-        grid.GetComponent<Pathfinder2D>().MapStartPosition = new Vector2(-30, -30);
-        grid.GetComponent<Pathfinder2D>().MapEndPosition = new Vector2(30, 30);
-        grid.GetComponent<PathAdapter>().pathfinder = grid.GetComponent<Pathfinder2D>();
         GameObject.Find("EnemyCollection").AddComponent<EnemyCollection>();
         generator?.Invoke(Object.FindObjectOfType<EnemyGenerator>());
         return GameScene.Start(gm);
@@ -262,16 +256,7 @@ public class EnemiesSceneTests : EngineTest
     static T[] Active<T>() where T : Component =>
         GameManager.instance.enemyCollection.GetComponentsInChildren<T>().Where(e => e.gameObject.activeInHierarchy).ToArray();
 
-    static GameObject BulletPrefab()
-    {
-        var b = EngineLoop.NewPrefab("Bullet");
-        b.AddComponent<Rigidbody2D>();
-        b.AddComponent<CircleCollider2D>().isTrigger = true;
-        b.AddComponent<Bullet>();
-        return b;
-    }
-
-    static WeaponClass Gun(float fireRate = 2f) => Asset<WeaponClass>(w => { w.bulletPrefab = BulletPrefab(); w.fireRate = fireRate; w.speed = 10; w.damage = 3; });
+    static WeaponClass Gun(float fireRate = 2f) => Asset<WeaponClass>(w => { w.bulletPrefab = GameScene.BulletPrefab(); w.fireRate = fireRate; w.speed = 10; w.damage = 3; });
 
     // A dead body prefab whose LootTable drops the given pickups (chance %).
     static GameObject Body(string name, params (GameObject pickup, float chance)[] loot)
@@ -433,7 +418,7 @@ public class EnemiesSceneTests : EngineTest
     public void ObjectWithHPDetonatesAndIsReleasedWhenItsHPRunsOut()
     {
         Bank();
-        var blast = BulletPrefab().GetComponent<Bullet>();
+        var blast = GameScene.BulletPrefab().GetComponent<Bullet>();
         var prefab = Crate("GasTank", 4);
         prefab.useDetonateBulletPrefab = true;
         prefab.detonateBulletPrefab = blast;

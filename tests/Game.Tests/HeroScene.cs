@@ -52,7 +52,6 @@ public class HeroScene
             Node(g.heroDataPrefab, "CarRigidbody", typeof(Rigidbody2D)).GetComponent<Rigidbody2D>().mass = 3f;
             g.emptyCarPlan.profile = new[] { new EmptyCarProfile { levelAppearence = 1, hp = 40 } };
             g.weaponModsData.mods = new[] { new WeaponMods.WeaponMod { modType = WeaponMods.ModType.CRIT, modValue1 = 2, modValue2 = 1 } };
-            g.easyLevelKoefs = new GlobalParams.LevelKoef { maxEnemiesKoef = 1, enemyDamageKoef = 1, enemyFireRateKoef = 1 };
             g.HeroCarTirePrefab = EngineLoop.NewPrefab("Tire");
             g.HeroCarTirePrefab.AddComponent<SpriteRenderer>();
             settings?.Invoke(g);
