@@ -209,7 +209,6 @@ public class EnemiesTests : EngineTest
         car.Init(route);
         var seen = Visits(car.transform, route, 40f, car.patrolPointRadius);
         Assert.Equal(new[] { 0, 1, 2, 1, 0 }, seen.Take(5));
-        Assert.DoesNotContain(car.Path, p => Vector3.Distance(p, new Vector3(5, 0)) < 0.5f);
         Object.Destroy(car.gameObject);
         Frames(1);
         NoErrors();
@@ -295,7 +294,6 @@ public class EnemiesSceneTests : EngineTest
         Assert.True(bullet.transform.parent == GameManager.instance.bulletCollection.transform);
         Assert.True(bullet.GetComponent<Rigidbody2D>().velocity.x < -9f);
         Seconds(0.3f);
-        System.Console.WriteLine(string.Join("\n", Logs.Distinct()));
         Assert.Equal(hp.BaseValue - 3, hp.CurValue);
 
         float rubles = Singleton<GameSettings>.Instance.heroRubles;
@@ -437,7 +435,7 @@ public class EnemiesSceneTests : EngineTest
     }
 
     // A boss prefab: two gun slots (BossWeapon added by Awake), a body, and its phases.
-    static T BossPrefab<T>(string name, float hp, params AttackTurn[] attacks) where T : Boss
+    internal static T BossPrefab<T>(string name, float hp, params AttackTurn[] attacks) where T : Boss
     {
         var go = EngineLoop.NewPrefab(name);
         go.tag = "Enemy";

@@ -502,26 +502,12 @@ public class FlowTests : EngineTest
         NoErrors();
     }
 
-    // A boss prefab: two gun slots, no attack phases, a dead body prefab, turned to the hero.
+    // The enemies' boss prefab (no attack phases, 50 HP), turned to the hero.
     static T BossPrefab<T>(string name) where T : Boss
     {
-        var go = EngineLoop.NewPrefab(name);
-        go.AddComponent<TurnToTarget>();
-        var b = go.AddComponent<T>();
-        b.gun1 = Child(go, "Gun1").transform;
-        b.gun2 = Child(go, "Gun2").transform;
-        b.attacks = new List<AttackTurn>();
-        b.lootInfos = new List<LootInfo>();
-        b.baseHealth = 50f;
-        b.deadBodyPrefab = EngineLoop.NewPrefab(name + "Body");
+        var b = EnemiesSceneTests.BossPrefab<T>(name, 50);
+        b.gameObject.AddComponent<TurnToTarget>();
         return b;
-    }
-
-    // The scene's path grid (kept small) and its spawn check.
-    static void Grid()
-    {
-        var grid = Build<Pathfinder2D>("Pathfinder", p => { p.MapStartPosition = new Vector2(-15, -15); p.MapEndPosition = new Vector2(15, 15); });
-        Build<PathAdapter>("PathAdapter", a => a.pathfinder = grid);
     }
 
     [Fact]
@@ -710,7 +696,6 @@ public class FlowTests : EngineTest
     public void TutorLevelEnd_runs_the_victory_scene_counts_the_stats_and_Continue_finishes()
     {
         var gm = Playing();
-        Grid();
         var bankomat = Make("Bankomat", new Vector3(3, 0, 0), typeof(BoxCollider2D), typeof(SpriteRenderer));
         for (int i = 0; i < 5; i++) GamerController.Statistics.AddDead(KillsType.ENEMY);
         Singleton<GameSettings>.Instance.heroDollars = 12f;
@@ -770,7 +755,6 @@ public class FlowTests : EngineTest
     public void WinBossGame_freezes_the_hero_drops_the_boss_loot_and_sets_off_explosions()
     {
         var gm = Playing();
-        Grid();
         BossLootTable.deadBodyBoss = null;
         var prefab = BossPrefab<Boss>("Boss");
         var table = prefab.deadBodyPrefab.AddComponent<BossLootTable>();
@@ -799,7 +783,6 @@ public class FlowTests : EngineTest
     public void SpaceMapBossGame_spawns_the_boss_tracks_it_and_finishes_on_its_death()
     {
         var gm = Playing(gp => gp.spaceArrowPrefab = EngineLoop.NewPrefab("Arrow"));
-        Grid();
         var spawner = Build<BossSpawner>("BossSpawner", b => { b.bossPrefab = BossPrefab<Boss>("SpaceBoss"); b.availableEnemies = new List<BaseEnemy>(); }, new Vector3(12, 0, 0));
         var fsm = Machine<TutorialFSM>(typeof(SpaceMapBossGame), typeof(EndGame));
         State<SpaceMapBossGame>(fsm).bossSpawner = spawner.gameObject;
