@@ -68,6 +68,11 @@ public class FlowTests : EngineTest
 
     static Image UiImage(string name) => Make<Image>(name);
 
+    // The choice states' panels, hidden until the state shows them.
+    static GameObject Panel(string name) { var p = UiImage(name).gameObject; p.SetActive(false); return p; }
+    static SelectGamePower Power(BaseFSM fsm, float fade) { var p = State<SelectGamePower>(fsm); p.powerPanel = Panel("PowerPanel"); p.fadeInTime = p.fadeOutTime = fade; return p; }
+    static SelectStage Stages(BaseFSM fsm) { var s = State<SelectStage>(fsm); s.stagePanel = Panel("StagePanel"); return s; }
+
     // The title screen's parts, wired into the state as the inspector would.
     static void Title(StartGameState s)
     {
@@ -140,10 +145,7 @@ public class FlowTests : EngineTest
         var fsm = Machine<StartGameFSM>(typeof(StartGameState), typeof(SelectGamePower), typeof(EndGame));
         var title = State<StartGameState>(fsm);
         Title(title);
-        var power = State<SelectGamePower>(fsm);
-        power.powerPanel = UiImage("PowerPanel").gameObject;
-        power.powerPanel.SetActive(false);
-        power.fadeInTime = power.fadeOutTime = 0.5f;
+        var power = Power(fsm, 0.5f);
         Seconds(1.1f);
         title.Begin();
         Seconds(1.1f);
@@ -172,9 +174,7 @@ public class FlowTests : EngineTest
         Settings();
         Manager();
         var fsm = Machine<StartGameFSM>(typeof(AlienMapStart), typeof(SelectStage), typeof(EndGame));
-        var select = State<SelectStage>(fsm);
-        select.stagePanel = UiImage("StagePanel").gameObject;
-        select.stagePanel.SetActive(false);
+        var select = Stages(fsm);
         Frames(2);
         Assert.True(select.gameObject.activeSelf && select.stagePanel.activeSelf);
         // Back returns to the previous state (which finishes at once, so the choice shows again).
@@ -896,12 +896,8 @@ public class FlowTests : EngineTest
         Manager();
         StageManager.SetCurrentStageId(3);
         var fsm = Machine<StartGameFSM>(typeof(SelectGamePower), typeof(SelectStage), typeof(EndGame));
-        var power = State<SelectGamePower>(fsm);
-        power.powerPanel = UiImage("PowerPanel").gameObject;
-        power.fadeOutTime = 0.2f;
-        var select = State<SelectStage>(fsm);
-        select.stagePanel = UiImage("StagePanel").gameObject;
-        select.stagePanel.SetActive(false);
+        var power = Power(fsm, 0.2f);
+        var select = Stages(fsm);
         Frames(1);
         power.Power02();
         Seconds(0.3f);
