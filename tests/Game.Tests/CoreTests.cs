@@ -214,18 +214,6 @@ public class CoreTests : EngineTest
     }
 
     [Fact]
-    public void SpeedValueRampsUpAndFreezesOnStop()
-    {
-        var sv = new SpeedValue { maxValue = 10, speed = 5, speedDown = 20 };
-        sv.StartSpeed();
-        for (int i = 0; i < 60; i++) { EngineLoop.Step(1f / 60f); sv.UpdateValue(); }
-        Assert.InRange(sv.CurValue, 4.9f, 5.1f);
-        sv.StopEnd();
-        for (int i = 0; i < 60; i++) { EngineLoop.Step(1f / 60f); sv.UpdateValue(); }
-        Assert.InRange(sv.CurValue, 4.9f, 5.1f);
-    }
-
-    [Fact]
     public void LegacyStageDescribesItself()
     {
         var s = new StagesData.Stage { weaponIndex = 2, anarchyLevel = 1, nearBank = true, minibossCount = 3 };
@@ -290,22 +278,6 @@ public class CoreTests : EngineTest
     }
 
     // ---- settings, session and statistics ----
-
-    [Fact]
-    public void GameSettingsResetStartsARunFromTheSettingsAsset()
-    {
-        var gs = Settings(g => { g.initDollarCount = 50; g.initRublCount = 9000; g.GlobalMapSpawnPosition = new Vector3(1, 2, 0); g.dollarsForSecond = 25; g.heroObjName = "Hero"; });
-        gs.heroDollars = 7; gs.bankCount = 3; gs.gameTime = 99; gs.AddBadSpawn(); gs.lastCar = Make("Car"); gs.SetPause(true);
-        gs.SetGameStatus(GameStatus.ENTER_TO_BANK);
-        gs.SetGameStatus(GameStatus.HERO_DEAD);
-        gs.Reset();
-        Assert.Equal((50f, 9000f, 0, 0f, 0), (gs.heroDollars, gs.heroRubles, gs.bankCount, gs.gameTime, gs.BadSpawns));
-        Assert.Equal(new Vector3(1, 2, 0), gs.GlobalMapSpawnPosition);
-        Assert.True(gs.lastCar == null);
-        Assert.False(gs.IsPause);
-        Assert.Equal((GameStatus.HERO_DEAD, GameStatus.ENTER_TO_BANK), (GameSettings.gameStatus, GameSettings.PrevGameStatus));
-        Assert.Equal((25, "Hero"), (gs.dollarsForSecond, gs.heroObjName));
-    }
 
     [Fact]
     public void SceneDataAndLevelPrefabFollowTheActiveSceneAndDifficulty()

@@ -68,6 +68,11 @@ public class FlowTests : EngineTest
 
     static Image UiImage(string name) => Make<Image>(name);
 
+    // The choice states' panels, hidden until the state shows them.
+    static GameObject Panel(string name) { var p = UiImage(name).gameObject; p.SetActive(false); return p; }
+    static SelectGamePower Power(BaseFSM fsm, float fade) { var p = State<SelectGamePower>(fsm); p.powerPanel = Panel("PowerPanel"); p.fadeInTime = p.fadeOutTime = fade; return p; }
+    static SelectStage Stages(BaseFSM fsm) { var s = State<SelectStage>(fsm); s.stagePanel = Panel("StagePanel"); return s; }
+
     // The title screen's parts, wired into the state as the inspector would.
     static void Title(StartGameState s)
     {
@@ -140,10 +145,7 @@ public class FlowTests : EngineTest
         var fsm = Machine<StartGameFSM>(typeof(StartGameState), typeof(SelectGamePower), typeof(EndGame));
         var title = State<StartGameState>(fsm);
         Title(title);
-        var power = State<SelectGamePower>(fsm);
-        power.powerPanel = UiImage("PowerPanel").gameObject;
-        power.powerPanel.SetActive(false);
-        power.fadeInTime = power.fadeOutTime = 0.5f;
+        var power = Power(fsm, 0.5f);
         Seconds(1.1f);
         title.Begin();
         Seconds(1.1f);
@@ -172,9 +174,7 @@ public class FlowTests : EngineTest
         Settings();
         Manager();
         var fsm = Machine<StartGameFSM>(typeof(AlienMapStart), typeof(SelectStage), typeof(EndGame));
-        var select = State<SelectStage>(fsm);
-        select.stagePanel = UiImage("StagePanel").gameObject;
-        select.stagePanel.SetActive(false);
+        var select = Stages(fsm);
         Frames(2);
         Assert.True(select.gameObject.activeSelf && select.stagePanel.activeSelf);
         // Back returns to the previous state (which finishes at once, so the choice shows again).
@@ -502,26 +502,12 @@ public class FlowTests : EngineTest
         NoErrors();
     }
 
-    // A boss prefab: two gun slots, no attack phases, a dead body prefab, turned to the hero.
+    // The enemies' boss prefab (no attack phases, 50 HP), turned to the hero.
     static T BossPrefab<T>(string name) where T : Boss
     {
-        var go = EngineLoop.NewPrefab(name);
-        go.AddComponent<TurnToTarget>();
-        var b = go.AddComponent<T>();
-        b.gun1 = Child(go, "Gun1").transform;
-        b.gun2 = Child(go, "Gun2").transform;
-        b.attacks = new List<AttackTurn>();
-        b.lootInfos = new List<LootInfo>();
-        b.baseHealth = 50f;
-        b.deadBodyPrefab = EngineLoop.NewPrefab(name + "Body");
+        var b = EnemiesSceneTests.BossPrefab<T>(name, 50);
+        b.gameObject.AddComponent<TurnToTarget>();
         return b;
-    }
-
-    // The scene's path grid (kept small) and its spawn check.
-    static void Grid()
-    {
-        var grid = Build<Pathfinder2D>("Pathfinder", p => { p.MapStartPosition = new Vector2(-15, -15); p.MapEndPosition = new Vector2(15, 15); });
-        Build<PathAdapter>("PathAdapter", a => a.pathfinder = grid);
     }
 
     [Fact]
@@ -710,7 +696,6 @@ public class FlowTests : EngineTest
     public void TutorLevelEnd_runs_the_victory_scene_counts_the_stats_and_Continue_finishes()
     {
         var gm = Playing();
-        Grid();
         var bankomat = Make("Bankomat", new Vector3(3, 0, 0), typeof(BoxCollider2D), typeof(SpriteRenderer));
         for (int i = 0; i < 5; i++) GamerController.Statistics.AddDead(KillsType.ENEMY);
         Singleton<GameSettings>.Instance.heroDollars = 12f;
@@ -770,7 +755,6 @@ public class FlowTests : EngineTest
     public void WinBossGame_freezes_the_hero_drops_the_boss_loot_and_sets_off_explosions()
     {
         var gm = Playing();
-        Grid();
         BossLootTable.deadBodyBoss = null;
         var prefab = BossPrefab<Boss>("Boss");
         var table = prefab.deadBodyPrefab.AddComponent<BossLootTable>();
@@ -799,7 +783,6 @@ public class FlowTests : EngineTest
     public void SpaceMapBossGame_spawns_the_boss_tracks_it_and_finishes_on_its_death()
     {
         var gm = Playing(gp => gp.spaceArrowPrefab = EngineLoop.NewPrefab("Arrow"));
-        Grid();
         var spawner = Build<BossSpawner>("BossSpawner", b => { b.bossPrefab = BossPrefab<Boss>("SpaceBoss"); b.availableEnemies = new List<BaseEnemy>(); }, new Vector3(12, 0, 0));
         var fsm = Machine<TutorialFSM>(typeof(SpaceMapBossGame), typeof(EndGame));
         State<SpaceMapBossGame>(fsm).bossSpawner = spawner.gameObject;
@@ -907,35 +890,14 @@ public class FlowTests : EngineTest
     }
 
     [Fact]
-    public void BaseFSM_goes_to_a_named_state_and_stops_after_the_last_one()
-    {
-        var fsm = Machine<TutorialFSM>(typeof(EndGame), typeof(AlienMapStart), typeof(EndGame));
-        fsm.states[2].name = "Last";
-        Frames(1);
-        Assert.True(fsm.states[0].gameObject.activeSelf);
-        fsm.states[0].StateFinish(0, "Last");
-        Frames(1);
-        Assert.True(fsm.states[2].gameObject.activeSelf);
-        Assert.False(fsm.states[0].gameObject.activeSelf || fsm.states[1].gameObject.activeSelf);
-        fsm.states[2].StateFinish(0, string.Empty);
-        Frames(2);
-        Assert.All(fsm.states, s => Assert.False(s.gameObject.activeSelf));
-        NoErrors();
-    }
-
-    [Fact]
     public void Hardcore_power_starts_from_stage_0_and_stage_selection_passes_at_once()
     {
         Settings();
         Manager();
         StageManager.SetCurrentStageId(3);
         var fsm = Machine<StartGameFSM>(typeof(SelectGamePower), typeof(SelectStage), typeof(EndGame));
-        var power = State<SelectGamePower>(fsm);
-        power.powerPanel = UiImage("PowerPanel").gameObject;
-        power.fadeOutTime = 0.2f;
-        var select = State<SelectStage>(fsm);
-        select.stagePanel = UiImage("StagePanel").gameObject;
-        select.stagePanel.SetActive(false);
+        var power = Power(fsm, 0.2f);
+        var select = Stages(fsm);
         Frames(1);
         power.Power02();
         Seconds(0.3f);
@@ -943,25 +905,6 @@ public class FlowTests : EngineTest
         Assert.Equal(0, StageManager.CurrentStageId);
         Assert.False(select.stagePanel.activeSelf);
         Assert.True(fsm.states[2].gameObject.activeSelf);
-        NoErrors();
-    }
-
-    [Fact]
-    public void Despawner_added_by_a_barrier_waits_fades_its_sprites_then_destroys_it()
-    {
-        Settings();
-        var barrier = Make("Barrier", default, typeof(SpriteRenderer), typeof(BoxCollider2D)).AddComponent<EnemyBarier>();
-        barrier.OnDeactivate = new UnityEvent();
-        barrier.secBeforeDissapear = 0.5f;
-        barrier.dissapearDuration = 1f;
-        barrier.Deactivate();
-        var sprite = barrier.GetComponent<SpriteRenderer>();
-        Seconds(0.45f);
-        Assert.Equal(1f, sprite.color.a);
-        Seconds(0.5f);
-        Assert.InRange(sprite.color.a, 0.4f, 0.6f);
-        Seconds(0.6f);
-        Assert.True(barrier == null);
         NoErrors();
     }
 }

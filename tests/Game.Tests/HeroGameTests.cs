@@ -1,11 +1,37 @@
 using System.Linq;
+using CommonTests;
 using RenleTra;
 using UnityEngine;
 using Xunit;
 
-// Hero jobs in the game scene (HeroScene): the real GameManager, HUD and hero.
+// Hero jobs: the weapon table and the test player alone, the rest in the game scene (HeroScene): the real GameManager, HUD and hero.
 public class HeroGameTests : EngineTest
 {
+    [Fact]
+    public void WeaponManager_table_gives_each_type_its_stats_and_the_best_affordable_type()
+    {
+        Assert.Equal(7, WeaponManager.getAmmoCount(WeaponManager.WeaponType.PISTOL));
+        Assert.Equal(0.12f, WeaponManager.getFireRate(WeaponManager.WeaponType.AK47));
+        Assert.Equal(9, WeaponManager.getPathLenght(WeaponManager.WeaponType.AK47));
+        Assert.Equal(WeaponManager.WeaponType.AK47, WeaponManager.getAvailableWeapon(1200));
+        Assert.Equal(WeaponManager.WeaponType.PISTOL, WeaponManager.getAvailableWeapon(-5));
+    }
+
+    [Fact]
+    public void TestPlayer_points_its_up_axis_at_the_mouse_and_thrusts_along_it()
+    {
+        Make<Camera>("Main Camera", new Vector3(0, 0, -10)).tag = "MainCamera";
+        var player = Build<TestPlayer>("Player", p => p.speed = 10);
+        var rb = player.gameObject.AddComponent<Rigidbody2D>();
+        // Mouse straight to the right of the player, on screen.
+        Input.SetMousePosition(new Vector3(Screen.width, Screen.height / 2f, 0));
+        Input.SetAxis("Vertical", 1);
+        Frames(3);
+        Assert.Equal(270f, player.transform.eulerAngles.z, 1);
+        Assert.True(rb.velocity.x > 0.1f && Mathf.Abs(rb.velocity.y) < 0.01f, rb.velocity.ToString());
+        NoErrors();
+    }
+
     static string Fire => JoystickManager.fireButtonName;
 
     static ObjectWithHP Target(Vector3 pos, float hp, string name = "Barrel")
@@ -80,12 +106,16 @@ public class HeroGameTests : EngineTest
     [Fact]
     public void Hero_gets_into_the_nearest_empty_car_and_out_beside_it()
     {
-        var s = new HeroScene(g => g.enterCarCooldown = 0.5f);
+        var s = new HeroScene(g => { g.enterCarCooldown = 0.5f; g.scenesData.scenes[0].checkCarPivot = true; });
         s.Map();
+        s.hc.carCamera = GameScene.Asset<CameraData>(c => { c.size = 8; c.m_marginX = 3; });
+        s.hc.cameraPivot = Child(s.hero, "Pivot");
+        s.cam.GetComponent<APCamera>().player = s.hero.transform;
         var car = EmptyCarAt(new Vector3(1, 0, 0));
         Frames(2);
         Press(JoystickManager.submitButtonName);
         Assert.True(s.hc.IsInCar);
+        Assert.Equal((8f, 3f), (s.cam.orthographicSize, s.cam.GetComponent<APCamera>().m_marginX));
         Assert.True(car == null);
         Assert.Equal(new Vector3(1, 0, 0), s.hero.transform.position);
         Assert.True(s.hc.CarSprite.activeSelf && !s.hc.HeroSprite.activeSelf);
@@ -96,6 +126,7 @@ public class HeroGameTests : EngineTest
         Seconds(0.6f);
         Press(JoystickManager.submitButtonName);
         Assert.False(s.hc.IsInCar);
+        Assert.Equal((5f, 1f), (s.cam.orthographicSize, s.cam.GetComponent<APCamera>().m_marginX));
         Assert.Equal(1f, Vector2.Distance(s.hero.transform.position, new Vector2(1, 0)), 2);
         Assert.Equal(1f, s.hero.GetComponent<Rigidbody2D>().mass);
         var left = GameObject.FindGameObjectsWithTag("EmptyCar").Single();
@@ -124,11 +155,11 @@ public class HeroGameTests : EngineTest
         Assert.Equal(10, GamerController.Session.Exp);
 
         var cash = Make<Pickup>("Cash", new Vector3(9, 9, 0));
-        cash.attributeType = Pickup.AttributeType.CURRENCY_1;
+        cash.attributeType = Pickup.AttributeType.CURRENCY_2;
         cash.minValue = cash.maxValue = 100;
-        float before = Singleton<GameSettings>.Instance.heroDollars;
+        float before = Singleton<GameSettings>.Instance.heroRubles;
         s.hc.ApplyPickup(cash);
-        Assert.Equal(before + 100, Singleton<GameSettings>.Instance.heroDollars);
+        Assert.Equal(before + 100, Singleton<GameSettings>.Instance.heroRubles);
         Frames(1);
         Assert.True(medkit == null || !medkit.gameObject.activeSelf);
         NoErrors();

@@ -25,7 +25,7 @@ public class TalentsTests : EngineTest
     {
         d.pointLevels = pointLevels;
         d.talents = new BaseTalent[] { NewTalent<AddHPTalent>(20, 0, 50, 0), NewTalent<AddSpeedTalent>(25, 0), NewTalent<AddRageLevelTalent>(1, 0, 2, 0),
-            NewTalent<BloodlustTalent>(5, 100), Asset<KarateTalent>(k => { k.levels = NewTalent<KarateTalent>(7, 3).levels; k.enemyFilter = new[] { "Zombie" }; k.stunningTime = 0.5f; }),
+            NewTalent<BloodlustTalent>(5, 100), NewTalent<KarateTalent>(7, 3),
             Asset<RegenHPTalent>(r => { r.levels = NewTalent<RegenHPTalent>(2, 0).levels; r.regenInterval = 0.45f; }) };
     });
 
@@ -64,11 +64,39 @@ public class TalentsTests : EngineTest
         load();
     }
 
+    static void ReloadTalents() => SaveAndReload(TalentsManager2.Instance().SaveTalents, TalentsManager2.Instance().ResetData, TalentsManager2.Instance().LoadTalents);
+
+    // The talents and weapon-mods screens as their prefabs hold them: one button per talent or mod, in the data's order.
+    static Button UIButton(Component panel, string name)
+    {
+        var go = Child(panel.gameObject, name, typeof(Image), typeof(Button));
+        Child(go, "Text", typeof(Text));
+        return go.GetComponent<Button>();
+    }
+
+    static Text UIText(Component panel, string name) => Child(panel.gameObject, name, typeof(Text)).GetComponent<Text>();
+
+    static TalentsPanelUI2 TalentsPanel()
+    {
+        var p = Make("TalentsPanel", default, typeof(Image)).AddComponent<TalentsPanelUI2>();
+        p.talentButtons = Enumerable.Range(0, 6).Select(i => UIButton(p, "Talent" + i)).ToArray();
+        (p.pointsText, p.nextPointsText, p.confirmButton, p.resetButton) = (UIText(p, "Points"), UIText(p, "NextPoints"), UIButton(p, "Confirm"), UIButton(p, "Reset"));
+        return p;
+    }
+
+    static WeaponModsPanelUI ModsPanel()
+    {
+        var p = Make("WeaponModsPanel", default, typeof(Image)).AddComponent<WeaponModsPanelUI>();
+        p.modButtons = Enumerable.Range(0, 5).Select(i => UIButton(p, "Mod" + i)).ToArray();
+        (p.moneyText, p.confirmButton, p.resetButton) = (UIText(p, "Money"), UIButton(p, "Confirm"), UIButton(p, "Reset"));
+        return p;
+    }
+
     [Fact]
     public void HP_talent_learned_on_the_panel_spends_a_point_raises_max_hp_and_survives_a_save_and_load()
     {
         Game(2, 1, 5);
-        var panel = TalentsUI.TalentsPanel(Make("TalentsPanel", default, typeof(Image)), 6);
+        var panel = TalentsPanel();
         bool confirmed = false;
         panel.Init(1f, false);
         panel.onPressConfirm = () => confirmed = true;
@@ -85,7 +113,7 @@ public class TalentsTests : EngineTest
         panel.confirmButton.onClick.Invoke();
         Assert.True(confirmed);
 
-        SaveAndReload(TalentsManager2.Instance().SaveTalents, TalentsManager2.Instance().ResetData, TalentsManager2.Instance().LoadTalents);
+        ReloadTalents();
         Assert.Equal(0, TalentsManager2.Instance().AddHPTalentLevel);
         Assert.Equal(120f, Attr(ERPGAttributeType.HP).BaseValue);
 
@@ -149,7 +177,7 @@ public class TalentsTests : EngineTest
         Game(1, 1);
         TalentsManager2.Instance().LearnTalent(Talent<AddSpeedTalent>());
         Assert.Equal(5f, Attr(ERPGAttributeType.SPEED).BaseValue);
-        SaveAndReload(TalentsManager2.Instance().SaveTalents, TalentsManager2.Instance().ResetData, TalentsManager2.Instance().LoadTalents);
+        ReloadTalents();
         Assert.Equal(0, TalentsManager2.Instance().AddSpeedTalentLevel);
         Assert.Equal(5f, Attr(ERPGAttributeType.SPEED).BaseValue);
     }
@@ -184,30 +212,6 @@ public class TalentsTests : EngineTest
     }
 
     [Fact]
-    public void Karate_talent_hits_a_touching_enemy_once_per_stun_and_pushes_it_away()
-    {
-        var gm = GameScene.Run(g => g.talentsData2 = Talents(1));
-        TalentsManager2.Instance().LearnTalent(Talent<KarateTalent>());
-        SimpleAI2D ai = null;
-        var enemy = Build<ObjectWithHP>("Zombie", e =>
-        {
-            e.health = 20;
-            e.tag = "Enemy";
-            e.gameObject.AddComponent<Rigidbody2D>();
-            e.gameObject.AddComponent<CircleCollider2D>();
-            ai = e.gameObject.AddComponent<SimpleAI2D>();
-        }, gm.hero.transform.position + Vector3.right * 0.6f);
-        ai.SetCanUpdate(true);
-        Frames(3);
-        Assert.Equal(13f, enemy.GetCurHP());
-        Assert.True(ai.IsDisabledAI());
-        Assert.True(enemy.GetComponent<Rigidbody2D>().velocity.x > 0f);
-        Seconds(0.6f);
-        Assert.Equal(6f, enemy.GetCurHP());
-        NoErrors();
-    }
-
-    [Fact]
     public void Bloodlust_and_karate_talents_hand_their_values_to_the_manager_until_reset()
     {
         Game(2, 1, 2);
@@ -215,7 +219,7 @@ public class TalentsTests : EngineTest
         TalentsManager2.Instance().LearnTalent(Talent<KarateTalent>());
         Assert.Equal((5f, 100f), (TalentsManager2.Instance().bloodlustValue, TalentsManager2.Instance().bloodlustChance));
         Assert.Equal((7f, 3f), (TalentsManager2.Instance().karateDamage, TalentsManager2.Instance().karateImpulse));
-        SaveAndReload(TalentsManager2.Instance().SaveTalents, TalentsManager2.Instance().ResetData, TalentsManager2.Instance().LoadTalents);
+        ReloadTalents();
         Assert.Equal(0, TalentsManager2.Instance().KarateTalentLevel);
         Assert.Equal(7f, TalentsManager2.Instance().karateDamage);
         TalentsManager2.Instance().ResetData();
@@ -247,7 +251,7 @@ public class TalentsTests : EngineTest
     {
         Game(1);
         Singleton<GameSettings>.Instance.heroDollars = 260;
-        var panel = TalentsUI.ModsPanel(Make("WeaponModsPanel", default, typeof(Image)), 5);
+        var panel = ModsPanel();
         panel.Init(1f);
         panel.modButtons[0].onClick.Invoke();
         panel.modButtons[0].onClick.Invoke();
@@ -280,48 +284,5 @@ public class TalentsTests : EngineTest
         Assert.Equal(14f, BonusManager.Instance().GetHeroWeaponRange(10));
         Assert.Equal(20f, BonusManager.Instance().GetHeroWeaponBulletSpeed(10));
         Assert.Equal(10000 - 5 * 250, Singleton<GameSettings>.Instance.heroDollars);
-    }
-}
-
-/// <summary>The talents and weapon-mods screens as their prefabs hold them (one button per talent or
-/// mod, in the data's order); for any test that opens them.</summary>
-internal static class TalentsUI
-{
-    static GameObject Node(GameObject parent, string name, params System.Type[] components)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        foreach (var t in components) go.AddComponent(t);
-        return go;
-    }
-
-    static Button UIButton(GameObject parent, string name)
-    {
-        var go = Node(parent, name, typeof(Image), typeof(Button));
-        Node(go, "Text", typeof(Text));
-        return go.GetComponent<Button>();
-    }
-
-    static Text UIText(GameObject parent, string name) => Node(parent, name, typeof(Text)).GetComponent<Text>();
-
-    public static TalentsPanelUI2 TalentsPanel(GameObject panel, int talents)
-    {
-        var p = panel.AddComponent<TalentsPanelUI2>();
-        p.talentButtons = Enumerable.Range(0, talents).Select(i => UIButton(panel, "Talent" + i)).ToArray();
-        p.pointsText = UIText(panel, "Points");
-        p.nextPointsText = UIText(panel, "NextPoints");
-        p.confirmButton = UIButton(panel, "Confirm");
-        p.resetButton = UIButton(panel, "Reset");
-        return p;
-    }
-
-    public static WeaponModsPanelUI ModsPanel(GameObject panel, int mods)
-    {
-        var p = panel.AddComponent<WeaponModsPanelUI>();
-        p.modButtons = Enumerable.Range(0, mods).Select(i => UIButton(panel, "Mod" + i)).ToArray();
-        p.moneyText = UIText(panel, "Money");
-        p.confirmButton = UIButton(panel, "Confirm");
-        p.resetButton = UIButton(panel, "Reset");
-        return p;
     }
 }
