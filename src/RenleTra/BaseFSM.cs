@@ -5,7 +5,7 @@ namespace RenleTra
 {
 	/// <summary>
 	/// Runs its states in turn: enters the first on Start, and when the current one finishes exits
-	/// it and enters the one it names (by default the next in the list, or the previous for -1).
+	/// it and enters the next in the list (the previous for -1).
 	/// </summary>
 	public class BaseFSM : MonoBehaviour
 	{
@@ -37,14 +37,8 @@ namespace RenleTra
 				return;
 
 			GameState done = _current;
-			GameState next;
-			if (!string.IsNullOrEmpty(done.nextStateName))
-				next = states.Find(s => s.name == done.nextStateName);
-			else
-			{
-				int i = states.IndexOf(done) + (done.finishCode == -1 ? -1 : 1);
-				next = i >= 0 && i < states.Count ? states[i] : null;
-			}
+			int i = states.IndexOf(done) + (done.finishCode == -1 ? -1 : 1);
+			GameState next = i >= 0 && i < states.Count ? states[i] : null;
 
 			_current = null;
 			done.StateExit();

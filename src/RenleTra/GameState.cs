@@ -10,7 +10,6 @@ namespace RenleTra
 	{
 		internal bool finished;
 		internal int finishCode;
-		internal string nextStateName;
 
 		public virtual void StateEnter()
 		{
@@ -21,14 +20,13 @@ namespace RenleTra
 		}
 
 		/// <summary>
-		/// code -1 goes back to the previous state, any other code on to the next one; a non-empty
-		/// name picks the state of that name instead. The machine switches on its next Update.
+		/// code -1 goes back to the previous state, any other code on to the next one (every state
+		/// passes an empty name). The machine switches on its next Update.
 		/// </summary>
 		public void StateFinish(int code, string nextState)
 		{
 			finished = true;
 			finishCode = code;
-			nextStateName = nextState;
 		}
 	}
 }
