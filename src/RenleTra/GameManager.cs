@@ -1090,9 +1090,8 @@ namespace RenleTra
 
 		public void ShowDiePanel(bool show)
 		{
-			// This is set even when hiding, so after the first death UpdatePanel always shows the
-			// die panel again, and the talent and mod screens then stay paused on close.
-			wasdiePanel = true;
+			// Remembered so that UpdatePanel shows the die panel again only while it is up.
+			wasdiePanel = show;
 			// p and m are computed here, but hud.ShowDiePanel gets CanBuyAnyMod called again.
 			var p = TalentsManager2.Instance().GetFreePoints() > 0;
 			var m = WeaponModsManager.Instance().CanBuyAnyMod();

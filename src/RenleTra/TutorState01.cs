@@ -114,6 +114,7 @@ namespace RenleTra
             hero = GameManager.instance.GetHeroController();
 
             canUpdate = true;
+            arrow.SetActive(true);
 
             Invoke("HintPopup", hintDelay);
 

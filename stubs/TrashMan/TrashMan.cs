@@ -11,7 +11,7 @@ public class TrashMan : MonoBehaviour
     void Awake()
     {
         instance = this;
-        foreach (var bin in recycleBinCollection) Preallocate(bin);
+        foreach (var bin in recycleBinCollection) Preallocate(bin, bin.instancesToPreallocate);
     }
 
     static TrashMan Instance
@@ -49,7 +49,7 @@ public class TrashMan : MonoBehaviour
         {
             bin = new TrashManRecycleBin { prefab = prefab, instancesToPreallocate = instancesToPreallocate };
             tm.recycleBinCollection.Add(bin);
-            tm.Preallocate(bin);
+            tm.Preallocate(bin, instancesToPreallocate);
         }
         return tm.Take(bin, position, rotation);
     }
@@ -69,10 +69,10 @@ public class TrashMan : MonoBehaviour
         bin.available.Push(go);
     }
 
-    void Preallocate(TrashManRecycleBin bin)
+    void Preallocate(TrashManRecycleBin bin, int count)
     {
         TrashManRecycleBin.Allocated = true;
-        for (int i = 0; i < bin.instancesToPreallocate; i++)
+        for (int i = 0; i < count; i++)
         {
             var go = Instantiate(bin.prefab);
             go.SetActive(false);
@@ -85,18 +85,17 @@ public class TrashMan : MonoBehaviour
 
     GameObject Take(TrashManRecycleBin bin, Vector3 position, Quaternion rotation)
     {
-        while (bin.available.Count > 0)
+        GameObject go = null;
+        while (go == null)
         {
-            var go = bin.available.Pop();
-            if (go == null) continue;
-            go.transform.SetParent(null, true);
-            go.transform.position = position;
-            go.transform.rotation = rotation;
-            go.SetActive(true);
-            return go;
+            // An empty bin makes one more copy the way copies are made ahead.
+            if (bin.available.Count == 0) Preallocate(bin, 1);
+            go = bin.available.Pop();
         }
-        var made = Instantiate(bin.prefab, position, rotation);
-        pooled[made] = bin;
-        return made;
+        go.transform.SetParent(null, true);
+        go.transform.position = position;
+        go.transform.rotation = rotation;
+        go.SetActive(true);
+        return go;
     }
 }

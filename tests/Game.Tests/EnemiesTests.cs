@@ -799,14 +799,14 @@ public class EnemiesSceneTests : EngineTest
         NoErrors();
     }
 
-    // A flying enemy as the pool hands it out: made ahead (first enable), then spawned (re-enabled).
+    // A flying enemy as the pool hands it out past the copies made ahead: made (first enable), then spawned (re-enabled).
     T Flyer<T>(Vector3 at, System.Action<T> setup) where T : MonoBehaviour
     {
         var prefab = Foe("Heli", 100);
         prefab.attackRange = 0;
         prefab.GetComponent<Rigidbody2D>().drag = 0;
         setup(prefab.gameObject.AddComponent<T>());
-        return TrashMan.SafeSpawn(prefab.gameObject, at, Quaternion.identity, 1).GetComponent<T>();
+        return TrashMan.SafeSpawn(prefab.gameObject, at, Quaternion.identity, 0).GetComponent<T>();
     }
 
     [Fact]

@@ -873,13 +873,14 @@ public class FlowTests : EngineTest
         var state = State<TutorState01>(fsm);
         state.arrow = Make("Arrow");
         Seconds(0.5f);
-        Assert.False(state.arrow.activeSelf);
+        Assert.True(state.arrow.activeSelf);
         Assert.Equal(new Vector3(0, -2, 0), state.arrow.transform.position);
         Seconds(0.6f);
         Assert.True(Shown("I need a car!"));
 
         gm.GetHeroController().CheckEnterCar(car);
         Frames(2);
+        Assert.False(state.arrow.activeSelf);
         Assert.True(fsm.states[1].gameObject.activeSelf);
 
         // Once per run: entered again, the step finishes at once.

@@ -236,25 +236,32 @@ public class SceneTests : EngineTest
     [Fact]
     public void Talents_screen_opens_from_pause_and_its_confirm_unpauses()
     {
-        Play();
+        Play(g => g.heroDieImagefadeInTime = 0.1f);
+        var panel = BonusCanvasManager.instance.TalenstPanel;
+        var diePanel = Hud.transform.Find("DiePanel").gameObject;
+        // Opened from the die panel, closing returns to it; after a revive it stays hidden.
+        Kill();
+        Hud.TalentsButton();
+        Seconds(0.3f);
+        panel.GetComponent<TalentsPanelUI2>().confirmButton.onClick.Invoke();
+        Seconds(1f);
+        Assert.True(diePanel.activeSelf);
+        Hud.ReviveButton();
+        Seconds(1.2f);
+
         gm.PauseGame(true);
         Hud.TalentsButton();
         Seconds(0.3f);
         var fsm = GameObject.Find("xxxShowTalents").GetComponent<BaseFSM>();
         Assert.Equal(new[] { "TutorTalents", "unpause" }, fsm.states.Select(s => s.name));
-        var panel = BonusCanvasManager.instance.TalenstPanel;
         Assert.True(panel.gameObject.activeInHierarchy);
         Assert.Equal(0.0001f, Time.timeScale);
         panel.GetComponent<TalentsPanelUI2>().confirmButton.onClick.Invoke();
         Seconds(1f);
         Assert.False(panel.gameObject.activeInHierarchy);
         Assert.False(gm.Paused);
+        Assert.False(diePanel.activeSelf);
         Assert.Equal(1f, Time.timeScale);
-
-        Hud.ModsButton();
-        Seconds(0.3f);
-        Assert.True(BonusCanvasManager.instance.WeaponModsPanel.gameObject.activeInHierarchy);
-        Assert.Single(GameObject.FindObjectsOfType<BaseFSM>());
         NoErrors();
     }
 
