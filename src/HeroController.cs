@@ -323,7 +323,7 @@ public class HeroController : MonoBehaviour, IWoundAble
     private IEnumerator CanEntercolldown()
     {
         // Entry stays blocked for enterCarCooldown seconds. StopAllCoroutines in OnDisable can
-        // leave it blocked, but OnEnable does not reset it.
+        // stop it early, so OnEnable resets it.
         _canEnterCar = false;
         yield return new WaitForSeconds(GameSettings.Instance.enterCarCooldown);
         _canEnterCar = true;
@@ -342,9 +342,10 @@ public class HeroController : MonoBehaviour, IWoundAble
     void OnEnable()
     {
         _slowMove = false;
-        // Ramming cooldown is cleared on enable, because disabling stops the coroutine that would
-        // reset it.
+        // Ramming and car-entry cooldowns are cleared on enable, because disabling stops the
+        // coroutines that would reset them.
         _canPress = true;
+        _canEnterCar = true;
         StartCoroutine(ChekMarkTires());
         GameEvents.onHeroShoot += OnHeroShoot;
         GameEvents.onHeroEquip += OnHeroEquip;

@@ -67,9 +67,12 @@ namespace RenleTra
 			return result;
 		}
 
+		/// <summary>
+		/// Base seconds between shots of the current weapon, with no bonuses.
+		/// </summary>
 		public float GetNoramlCurWeaponFireRate()
 		{
-			return 0f;
+			return 1f / currentWeapon.fireRate;
 		}
 
 		public override float GetTimeRecharge()

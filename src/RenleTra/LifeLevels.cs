@@ -553,6 +553,7 @@ namespace RenleTra
 			{
 				currentLevel--;
 				if (currentLevel < 0) currentLevel = 0;
+				levels[currentLevel].levelTime = 0;
 				Singleton<GameSettings>.Instance.cheat_codes.prev_anarchy_level = false;
 			}
 			// The last level never ends, so currentLevel never goes past the final index.

@@ -711,6 +711,11 @@ public class CoreTests : EngineTest
         Assert.False(first.CheckMaxEnemies(4));
         Seconds(1.05f);
         Assert.Equal(1, ll.GetCurrentLevelData().level);
+        Seconds(1f);
+        Assert.Equal(2, ll.GetCurrentLevelData().level);
+        gs.cheat_codes.prev_anarchy_level = true;
+        Seconds(0.5f);
+        Assert.Equal(1, ll.GetCurrentLevelData().level);
         gs.cheat_codes.next_anarchy_level = true;
         Frames(1);
         Assert.True(ll.GetCurrentLevelData().IsLastLevel());

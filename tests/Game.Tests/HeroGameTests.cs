@@ -133,7 +133,10 @@ public class HeroGameTests : EngineTest
         Assert.Equal(new Vector3(1, 0, 0), left.transform.position);
         Assert.Equal(30f, left.GetComponent<EmptyCar>().hp);
 
-        // The same car again keeps its damage.
+        // The same car again keeps its damage, after a pause inside the cool-down.
+        s.gm.PauseGame(true);
+        Frames(1);
+        s.gm.PauseGame(false);
         Seconds(0.6f);
         s.hc.CheckEnterCar(left);
         Assert.True(s.hc.IsInCar);

@@ -160,11 +160,11 @@ public class SceneTests : EngineTest
         Play(g =>
         {
             g.showDebugPanel = true;
-            g.gmDebugInfo.debugLines = new[] { DebugInfo.DebugInfoType.HERO_LEVEL, DebugInfo.DebugInfoType.STAGE_NAME }
+            g.gmDebugInfo.debugLines = new[] { DebugInfo.DebugInfoType.HERO_LEVEL, DebugInfo.DebugInfoType.FIRE_RATE, DebugInfo.DebugInfoType.STAGE_NAME }
                 .Select((t, i) => new DebugInfo.DebugLine { infoType = t, line = i, formatTxt = string.Empty }).ToList();
         });
-        Frames(1);
-        Assert.Equal("Hero level:\t0\nStage:\tFirst (1)\n", Hud.transform.Find("DebugPanel/Text").GetComponent<Text>().text);
+        Seconds(0.3f);
+        Assert.Equal("Hero level:\t0\nFirePerSec:\t4.004.00\nStage:\tFirst (1)\n", Hud.transform.Find("DebugPanel/Text").GetComponent<Text>().text);
         NoErrors();
     }
 
@@ -495,7 +495,7 @@ public class SceneTests : EngineTest
         Assert.True(rage.RageIsActivated);
         Assert.Equal(Color.red, gm.GetHeroSpriteColor());
         Assert.Equal(8f, BonusManager.Instance().GetHeroRealSpeed(4f));
-        Assert.Equal((4f, 0.25f), (gm.GetHeroRealSpeed(2f), gm.GetHeroRealFireSpace(0.5f)));
+        Assert.Equal((4f, 0.25f, 0.125f), (gm.GetHeroRealSpeed(2f), gm.GetHeroRealFireSpace(0.5f), gm.GetHeroRealFireSpace()));
         Seconds(2.1f);
         Assert.False(rage.RageIsActivated);
         Assert.Equal(Color.white, gm.GetHeroSpriteColor());
