@@ -58,7 +58,10 @@ namespace RenleTra
 
 		public void CheckUpgradeWeapon_2(float delay)
 		{
-			// Skips the cost and last-weapon checks.
+			// Skips the cost check; the last weapon stays.
+			if (currentIndex + 1 >= upgradeSequence.Count)
+				return;
+
 			StartCoroutine(UpgradeWeapon(currentIndex + 1, delay, true));
 		}
 

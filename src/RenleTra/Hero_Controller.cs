@@ -16,7 +16,7 @@ namespace RenleTra
         private Motor _currentMotor;
         private Transform gunTransform;
         private bool _isDead;
-        private bool _canEnterCar;
+        private bool _canEnterCar = true;
 
         /// <summary>
         /// Reads _inCar, so callers set it first. Stopping before starting leaves only one motor's
@@ -128,6 +128,9 @@ namespace RenleTra
             // Requires the EmptyCar tag, the hero on foot and the one-second cooldown over.
             if(car.tag == "EmptyCar" && !_inCar && _canEnterCar)
             {
+                _inCar = true;
+                ChangeMotor();
+                Destroy(car);
             }
             
         }

@@ -442,6 +442,15 @@ public class HeroGameTests : EngineTest
         Assert.Equal(1, Singleton<GameSettings>.Instance.currentWeaponIndex);
         Assert.Equal(5f, s.hc.WalkSpeed);
         Assert.Same(icon, s.gm.hud.transform.Find("HUDpanel/GunImage").GetComponent<UnityEngine.UI.Image>().overrideSprite);
+
+        // With the last weapon a box changes nothing.
+        Seconds(3);
+        drop = Make<Pickup>("WeaponDrop", new Vector3(9, 9, 0));
+        drop.attributeType = Pickup.AttributeType.WEAPON;
+        s.hc.ApplyPickup(drop);
+        Seconds(0.3f);
+        Assert.Same(upgrades.upgradeSequence[1], s.weapon.CurrentWeapon);
+        Assert.Equal(1, Singleton<GameSettings>.Instance.currentWeaponIndex);
         NoErrors();
     }
 
@@ -527,6 +536,22 @@ public class HeroGameTests : EngineTest
         Press("Fire1");
         Seconds(0.5f);
         Assert.Equal(6f, barrel.GetCurHP());
+
+        // Touching an empty car gets him in; Space leaves one that can be entered after the cool-down.
+        proto.AddComponent<BoxCollider2D>();
+        proto.GetComponent<Rigidbody2D>().velocity = Vector2.zero;   // no key held keeps the walk's velocity
+        var car = Make("Car", proto.transform.position, typeof(BoxCollider2D));
+        car.tag = "EmptyCar";
+        Frames(2);
+        Assert.True(car == null);
+        Assert.True(carMotor.sprite.activeSelf && !heroMotor.sprite.activeSelf);
+        Input.SetKey(KeyCode.Space, true); Frames(1); Input.SetKey(KeyCode.Space, false);
+        Seconds(0.5f);
+        Assert.True(heroMotor.sprite.activeSelf && !carMotor.sprite.activeSelf);
+        Assert.Single(GameObject.FindGameObjectsWithTag("EmptyCar"));
+        Seconds(0.6f);
+        Assert.True(carMotor.sprite.activeSelf);
+        Assert.Empty(GameObject.FindGameObjectsWithTag("EmptyCar"));
         NoErrors();
     }
 
