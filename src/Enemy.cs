@@ -115,7 +115,7 @@ public class Enemy : BaseEnemy
             }
 
             initWeapon(weaponType);
-            // Hardcore range is the default; only Easy difficulty switches to attackRange.
+            // Hardcore range is the default; only NORMAL difficulty switches to attackRange.
             _a_range = hardcoreAttackRange;
             if (GamerController.Session.Difficulty == GameSettings.EGameDifficulty.NORMAL)
             {

@@ -83,15 +83,15 @@ public class GameSettings : Singleton<GameSettings>
     public int BadSpawns { get; private set; }
 
     // Settings that come straight from the GlobalParams asset.
-    public int rewardForEnemy => GlobalParams.rewardForEnemy;
-    public float exhangeRate => GlobalParams.exhangeRate;
-    public int dollarsForSecond => GlobalParams.dollarsForSecond;
-    public bool isSpeedDependOfWeapon => GlobalParams.isSpeedDependOfWeapon;
-    public float enterCarCooldown => GlobalParams.enterCarCooldown;
-    public float slowTagValue => GlobalParams.slowTagValue;
-    public float slowTagCarDragValue => GlobalParams.slowTagCarDragValue;
-    public bool ignoreCollidersForLoot => GlobalParams.ignoreCollidersForLoot;
-    public string heroObjName => GlobalParams.heroObjName;
+    public int rewardForEnemy { get { return GlobalParams.rewardForEnemy; } }
+    public float exhangeRate { get { return GlobalParams.exhangeRate; } }
+    public int dollarsForSecond { get { return GlobalParams.dollarsForSecond; } }
+    public bool isSpeedDependOfWeapon { get { return GlobalParams.isSpeedDependOfWeapon; } }
+    public float enterCarCooldown { get { return GlobalParams.enterCarCooldown; } }
+    public float slowTagValue { get { return GlobalParams.slowTagValue; } }
+    public float slowTagCarDragValue { get { return GlobalParams.slowTagCarDragValue; } }
+    public bool ignoreCollidersForLoot { get { return GlobalParams.ignoreCollidersForLoot; } }
+    public string heroObjName { get { return GlobalParams.heroObjName; } }
 
     private ScenePreloader _preloader;
 

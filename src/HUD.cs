@@ -165,8 +165,6 @@ public class HUD : MonoBehaviour
   /// <summary>
   /// Indexes past the last text are ignored; a negative index is not checked.
   /// </summary>
-  public void ShowDebugText(string txt) { ShowDebugText(txt, 0, Color.white); }
-
   public void ShowDebugText(string txt, int index, Color txtColor)
   {
     if (debugTexts != null && index < debugTexts.Length)
@@ -175,6 +173,11 @@ public class HUD : MonoBehaviour
       t.color = txtColor;
       t.text = txt;
     }
+  }
+
+  public void ShowDebugText(string txt)
+  {
+    ShowDebugText(txt, 0, Color.white);
   }
 
   /// <summary>

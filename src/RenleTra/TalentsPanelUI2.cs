@@ -13,9 +13,15 @@ namespace RenleTra
         public Text pointsText;
         public Text nextPointsText;
 
-        protected override Button[] ItemButtons => talentButtons;
+        protected override Button[] ItemButtons
+        {
+            get { return talentButtons; }
+        }
 
-        public void Init(float fadeTime, bool canTooltip) => Open(fadeTime, canTooltip);
+        public void Init(float fadeTime, bool canTooltip)
+        {
+            Open(fadeTime, canTooltip);
+        }
 
         protected override void UpdateView()
         {
@@ -24,7 +30,9 @@ namespace RenleTra
             for (int i = 0; i < talentButtons.Length; i++)
             {
                 var t = talents[i];
-                var shown = t.GetCurTalentLevel() ?? t.GetNextTalentLevel();
+                var shown = t.GetCurTalentLevel();
+                if (shown == null)
+                    shown = t.GetNextTalentLevel();
                 if (shown != null)
                 {
                     talentButtons[i].image.sprite = shown.talentImage;
@@ -52,7 +60,9 @@ namespace RenleTra
             if (!_canTooltip) return;
 
             var t = TalentsManager2.Instance().Talents[id];
-            var level = t.GetNextTalentLevel() ?? t.GetCurTalentLevel();
+            var level = t.GetNextTalentLevel();
+            if (level == null)
+                level = t.GetCurTalentLevel();
             if (level != null)
                 talentButtons[id].GetComponent<TooltipElement>().SetTooltipText(level.Description);
         }

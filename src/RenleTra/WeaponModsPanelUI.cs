@@ -12,9 +12,15 @@ namespace RenleTra
         public Button[] modButtons;
         public Text moneyText;
 
-        protected override Button[] ItemButtons => modButtons;
+        protected override Button[] ItemButtons
+        {
+            get { return modButtons; }
+        }
 
-        public void Init(float fadeTime) => Open(fadeTime, false);
+        public void Init(float fadeTime)
+        {
+            Open(fadeTime, false);
+        }
 
         protected override void UpdateView()
         {
