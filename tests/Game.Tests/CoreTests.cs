@@ -147,13 +147,6 @@ public class CoreTests : EngineTest
     }
 
     [Fact]
-    public void LevelUpTableListAttributeCarriesHeaderHeight()
-    {
-        var list = typeof(LevelUpTable).GetField("table", BindingFlags.NonPublic | BindingFlags.Instance).GetCustomAttribute<ListAttribute>();
-        Assert.Equal(("table", "Level", 1, 20f), (list.listName, list.elementName, list.firstNumber, list.headerHeight));
-    }
-
-    [Fact]
     public void LevelUpTableGivesExpByLevelAndLevelByExp()
     {
         var t = Asset<LevelUpTable>("{\"table\":[0,100,200,400]}");

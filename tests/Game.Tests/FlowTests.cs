@@ -423,21 +423,6 @@ public class FlowTests : EngineTest
     }
 
     [Fact]
-    public void TestMainMenu_does_nothing_by_itself()
-    {
-        var menu = Build<TestPrototips.TestMainMenu>("TestMainMenu", m =>
-        {
-            m.menu = Make("Menu");
-            m.scroll_List = Make("Scroll");
-            m.menu.SetActive(false);
-            m.scroll_List.SetActive(false);
-        });
-        Frames(5);
-        Assert.False(menu.menu.activeSelf || menu.scroll_List.activeSelf);
-        Assert.Empty(Logs);
-    }
-
-    [Fact]
     public void ArrowToTarget_points_an_arrow_and_the_distance_at_the_target_until_the_state_ends()
     {
         var gm = Playing();

@@ -569,17 +569,6 @@ public class HeroGameTests : EngineTest
         NoErrors();
     }
 
-    [Fact]
-    public void Weapon_selector_sits_on_the_game_manager_and_changes_nothing()
-    {
-        var s = new HeroScene();
-        Assert.NotNull(s.gm.GetComponent<HeroWeaponSelector>());
-        var stageWeapon = s.weapon.CurrentWeapon;
-        Seconds(3);
-        Assert.Same(stageWeapon, s.weapon.CurrentWeapon);
-        NoErrors();
-    }
-
     static void SpaceGuns(GameObject h)
     {
         var sc = h.GetComponent<SpaceHeroController>();

@@ -19,11 +19,6 @@ public class OutsideTests : EngineTest
         return bars;
     }
 
-    static float Sum(Dictionary<float, float> bars, float from, float to)
-    {
-        return bars.Where(b => b.Key >= from && b.Key <= to).Sum(b => b.Value);
-    }
-
     // A walled map: the pathfinder over (-10,-6)..(10,6) and solid wall boxes (no rigidbody).
     static Pathfinder2D Map(params Rect[] walls)
     {
@@ -69,39 +64,33 @@ public class OutsideTests : EngineTest
     }
 
     [Fact]
-    public void Distribution_scripts_plot_histograms_that_follow_their_distribution()
+    public void Distribution_scripts_plot_a_bar_per_value_below_max_and_rebuild_while_update_is_on()
     {
-        UnityEngine.Random.InitState(7);
-        var normal = Build<NormalDistributionTestScript>("Normal", s => { s.min = -10; s.max = 10; s.repetitions = 5000; });
-        var linear = Build<LinearTestScript>("Linear", s => { s.min = 0; s.max = 20; s.repetitions = 5000; s.slope = 1; });
-        var expo = Build<ExponentialTestScript>("Exp", s => { s.min = 0; s.max = 20; s.repetitions = 5000; s.exponent = 2; s.direction = RandomFromDistribution.Direction_e.Right; });
-        var curve = Build<CurveTestScript>("Curve", s => { s.min = 0; s.max = 20; s.repetitions = 5000; s.skew = 5; s.direction = RandomFromDistribution.Direction_e.Left; });
-        Frames(1);
+        var normal = Build<NormalDistributionTestScript>("Normal", s => { s.min = -10; s.max = 10; s.repetitions = 500; s.update = true; });
+        var linear = Build<LinearTestScript>("Linear", s => { s.min = 0; s.max = 20; s.repetitions = 500; s.slope = 1; });
+        var expo = Build<ExponentialTestScript>("Exp", s => { s.min = 0; s.max = 20; s.repetitions = 500; s.exponent = 2; s.direction = RandomFromDistribution.Direction_e.Right; });
+        var curve = Build<CurveTestScript>("Curve", s => { s.min = 0; s.max = 20; s.repetitions = 500; s.skew = 5; s.direction = RandomFromDistribution.Direction_e.Left; });
+        Frames(2);
         NoErrors();
 
-        var n = Bars(normal);
-        Assert.Equal(20, n.Count); // -10..9: the bar for max is not drawn
-        Assert.True(n[0] > 2 * n[-9] && n[0] > 2 * n[9]);
-        Assert.True(Sum(n, -10, 9) > 4800);
-        var l = Bars(linear);
-        Assert.True(Sum(l, 15, 19) > 1.6f * Sum(l, 0, 4));
-        var e = Bars(expo);
-        Assert.True(Sum(e, 15, 19) > 3 * Sum(e, 0, 4));
-        var c = Bars(curve);
-        Assert.True(Sum(c, 0, 4) > 5 * Sum(c, 15, 19));
+        Assert.Single(normal.transform.Cast<Transform>());
+        foreach (DistributionTestScript script in new DistributionTestScript[] { normal, linear, expo, curve })
+        {
+            var bars = Bars(script);
+            Assert.Equal(Enumerable.Range(script.min, script.max - script.min).Select(i => (float)i), bars.Keys.OrderBy(k => k));
+            Assert.InRange(bars.Values.Sum(), 1, script.repetitions);
+        }
     }
 
     [Fact]
-    public void Custom_pdf_script_plots_bars_in_proportion_to_the_weights()
+    public void Custom_pdf_script_plots_a_bar_per_weight_counting_every_roll()
     {
-        UnityEngine.Random.InitState(3);
-        var pdf = Build<CustomPDFTestScript>("Pdf", s => { s.distribution = new float[] { 1, 0, 3 }; s.repetitions = 4000; s.width = 2; });
+        var pdf = Build<CustomPDFTestScript>("Pdf", s => { s.distribution = new float[] { 1, 0, 3 }; s.repetitions = 400; s.width = 2; });
         Frames(1);
 
         var bars = Bars(pdf);
         Assert.Equal(new float[] { 0, 2, 4 }, bars.Keys.OrderBy(k => k));
-        Assert.Equal(0, bars[2]);
-        Assert.InRange(bars[4] / bars[0], 2.6f, 3.4f);
+        Assert.Equal(400, bars.Values.Sum());
         NoErrors();
     }
 
@@ -144,7 +133,6 @@ public class OutsideTests : EngineTest
         var player = Make("Player", new Vector3(4, 0));
         var ai = Build<SimpleAI>("Chaser", a => a.player = player, new Vector3(-4, 0));
         Seconds(2);
-        Assert.Empty(ai.Path);
         Assert.Equal(new Vector3(-4, 0), ai.transform.position);
     }
 

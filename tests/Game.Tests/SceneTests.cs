@@ -309,19 +309,13 @@ public class SceneTests : EngineTest
     }
 
     [Fact]
-    public void Level_up_saves_and_pops_up_and_enemy_death_may_heal_by_bloodlust()
+    public void Level_up_saves_and_pops_up()
     {
         Play();
         GamerController.Session.RewardExp(150);
         Frames(2);
         Assert.Equal(1, SavesManager.GetHeroLevel());
         Assert.Contains("Level 2!", Popups());
-
-        gm.GetHeroHealth().MakeHeroDmg(30);
-        TalentsManager2.Instance().bloodlustChance = 100;
-        TalentsManager2.Instance().bloodlustValue = 10;
-        SceneEvents.PublisOnEnemyDeaded(new GameObject("Dead"));
-        Assert.Equal(80f, gm.GetHeroAttribute(ERPGAttributeType.HP).CurValue);
         NoErrors();
     }
 

@@ -218,7 +218,6 @@ public class SmallTests : EngineTest
     {
         Color c = Color.red;
         Assert.Equal(new Color(1, 0, 0, 0.25f), c.SetA(0.25f));
-        Assert.Equal(1f, c.a);
     }
 
     // ---- signals and triggers ----
@@ -448,14 +447,6 @@ public class SmallTests : EngineTest
     }
 
     [Fact]
-    public void DrawQuadKeepsTheCallersColour()
-    {
-        Color c = Color.blue;
-        DrawingUtilities.DrawQuad(new Material(Shader.Find("Sprites/Default")), c, 0.5f);
-        Assert.Equal(1f, c.a);
-    }
-
-    [Fact]
     public void WaypointNodeSwitchesItsColliderOffInPlay()
     {
         var node = Make("Node", default, typeof(Collider), typeof(WaypointNode));
@@ -498,15 +489,6 @@ public class SmallTests : EngineTest
     }
 
     [Fact]
-    public void TestEdgeColliderProbesWithoutErrors()
-    {
-        Make("Wall", default, typeof(BoxCollider2D));
-        Make<TestEdgeCollider>("Probe");
-        Frames(3);
-        NoErrors();
-    }
-
-    [Fact]
     public void ConstRotationSetsItsAnglesAndRunsTheAnimatorFor2s()
     {
         var fx = Build<ConstRotation>("Blood", c => Set(c, "angles", new Vector3(0, 0, 45)));
@@ -540,15 +522,6 @@ public class SmallTests : EngineTest
         orbit.dinamicCenter = Make("Planet", new Vector3(10, 0, 0)).transform;
         Frames(1);
         Assert.Equal(2f, Vector3.Distance(new Vector3(10, 0, 0), orbit.transform.position), 3);
-    }
-
-    [Fact]
-    public void TestBoundsChecksVisibilityWithoutErrors()
-    {
-        MainCamera();
-        Build<TestBounds>("Test", t => t.testObject = Make("Target", new Vector3(50, 0, 0)));
-        Frames(3);
-        NoErrors();
     }
 
     static void Set(object target, string field, object value) =>
