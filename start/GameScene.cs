@@ -161,6 +161,11 @@ public static class GameScene
             g.heroWeaponUpgradeManagerPrefab = upgrades;
             g.BonusCanvasManagerPrefab = BonusCanvasPrefab();
             g.heroDataPrefab = EngineLoop.NewPrefab("HeroData");
+            // The bodies the hero copies when he gets into or out of a car.
+            Node(g.heroDataPrefab.transform, "HeroRigidbody", typeof(Rigidbody2D)).GetComponent<Rigidbody2D>().mass = 1f;
+            Node(g.heroDataPrefab.transform, "CarRigidbody", typeof(Rigidbody2D)).GetComponent<Rigidbody2D>().mass = 3f;
+            g.HeroCarTirePrefab = EngineLoop.NewPrefab("Tire");
+            g.HeroCarTirePrefab.AddComponent<SpriteRenderer>();
             g.GlobalMapEasyPrefab = g.GlobalMapHardPrefab = LevelsPrefab();
             g.scenesData = Asset<ScenesData>(s => s.scenes = new[] { new ScenesData.SceneData { s_name = Map, s_type = ScenesData.SceneData.SceneType.GLOBAL_MAP } });
             g.stagesDataV2 = Asset<StagesDataV2>(s => s.stages = new[] {
@@ -241,8 +246,7 @@ public static class GameScene
         hero.AddComponent<HeroHealth>();
         hero.AddComponent<HeroWeapon>().weaponClass = gp.heroWeaponUpgradeManagerPrefab.upgradeSequence[0];
         hero.AddComponent<HeroPopup>();
-        hero.AddComponent<BaseHeroInputController>();
-        hero.AddComponent<CarVersion7>();
+        hero.AddComponent<CarVersion5>();
         heroSetup?.Invoke(hero);
         hero.SetActive(true);
         return hero;
@@ -294,16 +298,19 @@ public static class GameScene
         gm.sceneType = type;
         gm.debugInfoType = type == GameManager.SceneType.BANK ? GameManager.DebugInfoType.BANK_INFO : GameManager.DebugInfoType.GLOBAL_MAP_INFO;
         gm.musicsHolders = new GameObject[0];
+        Node(go.transform, "EmptyCarHint", typeof(EmptyCarHint));
         setup?.Invoke(gm);
         go.SetActive(true);
 
-        // The pool holds a bin for each enemy the scene's levels spawn by name.
+        // The pool holds a bin for each enemy the scene's levels spawn by name, and the holes bullets leave.
         var tm = new GameObject("TrashMan");
         tm.SetActive(false);
         var levels = type == GameManager.SceneType.BANK ? new[] { gp.BankEasyPrefab, gp.BankHardPrefab } : new[] { gp.GlobalMapEasyPrefab, gp.GlobalMapHardPrefab };
         var pool = tm.AddComponent<TrashMan>();
         foreach (var enemy in levels.Where(l => l != null).SelectMany(l => l.levels).SelectMany(l => l.enemyInfos).Select(i => i.enemyPrefab).Distinct())
             pool.recycleBinCollection.Add(new TrashManRecycleBin { prefab = enemy, instancesToPreallocate = 2 });
+        foreach (var hole in new[] { "BulletHole", "SplashHole" })
+            pool.recycleBinCollection.Add(new TrashManRecycleBin { prefab = EngineLoop.NewPrefab(hole) });
         tm.SetActive(true);
         return gm;
     }

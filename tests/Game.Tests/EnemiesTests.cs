@@ -222,8 +222,8 @@ public class EnemiesSceneTests : EngineTest
 
     static T Asset<T>(System.Action<T> setup = null) where T : ScriptableObject => GameScene.Asset(setup);
 
-    // The playing scene (GameScene) with what enemies also meet there: the pool's hole bins,
-    // the enemy collection and the enemy generator's settings.
+    // The playing scene (GameScene) with what enemies also meet there: the enemy collection and
+    // the enemy generator's settings.
     GameManager Bank(System.Action<GlobalParams> tune = null, System.Action<EnemyGenerator> generator = null)
     {
         var gm = GameScene.Build(g =>
@@ -232,8 +232,6 @@ public class EnemiesSceneTests : EngineTest
         });
         gp = Singleton<GameSettings>.Instance.GlobalParams;
         hero = GameObject.Find(gp.heroObjName);
-        foreach (var hole in new[] { "BulletHole", "SplashHole" })
-            Object.FindObjectOfType<TrashMan>().recycleBinCollection.Add(new TrashManRecycleBin { prefab = EngineLoop.NewPrefab(hole) });
         GameObject.Find("EnemyCollection").AddComponent<EnemyCollection>();
         generator?.Invoke(Object.FindObjectOfType<EnemyGenerator>());
         return GameScene.Start(gm);

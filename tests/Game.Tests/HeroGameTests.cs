@@ -220,14 +220,17 @@ public class HeroGameTests : EngineTest
     }
 
     [Fact]
-    public void Car_leaves_opaque_tire_marks_while_driving_fast()
+    public void Car_drives_and_steers_by_input_leaving_opaque_tire_marks()
     {
         var s = new HeroScene();
         s.hc.CheckEnterCar(EmptyCarAt(Vector3.zero));
         Frames(1);
         Assert.Empty(Live("Tire(Clone)"));
-        var rb = s.hero.GetComponent<Rigidbody2D>();
-        for (int i = 0; i < 30; i++) { rb.velocity = new Vector2(0, 4); Frames(1); }
+        Input.SetAxis("Vertical", 1);
+        Input.SetAxis("Horizontal", 1);
+        Seconds(0.5f);
+        // Throttle with right steering: it turns from heading up to heading right.
+        Assert.True(s.hero.GetComponent<Rigidbody2D>().velocity.x > 5f);
         var tires = Live("Tire(Clone)");
         Assert.InRange(tires.Length, 3, 6);
         Assert.All(tires, t => Assert.Same(s.gm.bulletCollection.transform, t.transform.parent));
@@ -495,8 +498,7 @@ public class HeroGameTests : EngineTest
     [Fact]
     public void Input_controller_drives_the_hero_only_while_it_is_alive()
     {
-        var s = new HeroScene();
-        Assert.NotNull(s.hero.GetComponent<BaseHeroInputController>());
+        var s = new HeroScene(heroSetup: h => h.AddComponent<BaseHeroInputController>());
         Input.SetAxis("Vertical", 1);
         Input.SetButton(Fire, true);
         Frames(2);

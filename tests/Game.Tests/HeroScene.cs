@@ -1,5 +1,5 @@
 // The playing scene (GameScene) as the hero's tests need it: guns with bullet prefabs, the karate
-// talent, rigidbody templates for walking and driving, an empty-car hint, the pool's hole bins.
+// talent, empty cars and mods of known values.
 using System.Collections.Generic;
 using RenleTra;
 using UnityEngine;
@@ -14,14 +14,6 @@ public class HeroScene
     public HeroWeapon weapon;
     public Camera cam;
     public KarateTalent karate;
-
-    static GameObject Node(GameObject parent, string name, params System.Type[] components)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        foreach (var t in components) go.AddComponent(t);
-        return go;
-    }
 
     public static WeaponClass Gun(float damage, float fireRate = 10f, int ammo = 30, float range = 10f, System.Action<Bullet> bulletSetup = null, System.Type bulletType = null)
     {
@@ -48,17 +40,10 @@ public class HeroScene
             g.heroWeaponUpgradeManagerPrefab.upgradeSequence = new List<WeaponClass> { Gun(4f), Gun(8f) };
             karate = GameScene.Asset<KarateTalent>(k => { k.enemyFilter = new[] { "Thug" }; k.stunningTime = 0.5f; k.levels = new[] { new BaseTalent.TalentLevel { baseModValue = 3, modValue2 = 50 } }; });
             g.talentsData2.talents = new BaseTalent[] { karate };
-            Node(g.heroDataPrefab, "HeroRigidbody", typeof(Rigidbody2D)).GetComponent<Rigidbody2D>().mass = 1f;
-            Node(g.heroDataPrefab, "CarRigidbody", typeof(Rigidbody2D)).GetComponent<Rigidbody2D>().mass = 3f;
             g.emptyCarPlan.profile = new[] { new EmptyCarProfile { levelAppearence = 1, hp = 40 } };
             g.weaponModsData.mods = new[] { new WeaponMods.WeaponMod { modType = WeaponMods.ModType.CRIT, modValue1 = 2, modValue2 = 1 } };
-            g.HeroCarTirePrefab = EngineLoop.NewPrefab("Tire");
-            g.HeroCarTirePrefab.AddComponent<SpriteRenderer>();
             settings?.Invoke(g);
-        }, m => Node(m.gameObject, "EmptyCarHint", typeof(EmptyCarHint)), controller, heroSetup);
-        // The pool's own bins: the holes bullets ask for by name.
-        foreach (var hole in new[] { "BulletHole", "SplashHole" })
-            Object.FindObjectOfType<TrashMan>().recycleBinCollection.Add(new TrashManRecycleBin { prefab = EngineLoop.NewPrefab(hole) });
+        }, null, controller, heroSetup);
         GameScene.Start(gm);
         hero = gm.hero;
         hc = hero.GetComponent<HeroController>();

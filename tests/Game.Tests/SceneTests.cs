@@ -634,7 +634,7 @@ public class SceneTests : EngineTest
     {
         Play();
         gm.GetHeroController().enabled = false;
-        var car = Hero.GetComponent<CarVersion7>();
+        var car = Hero.GetComponent<CarVersion5>();
         car.selfRun = true;
         car.maxSpeed = 6;
         Hero.GetComponent<Rigidbody2D>().velocity = new Vector2(0, 3);
