@@ -161,8 +161,8 @@ namespace RenleTra
                 if (trottle == 0)
                 {
                     _idleMoving = true;
-                    // With trottle 0 this adds nothing, so coasting keeps the current speed.
-                    velocity += trottle * idleResist;
+                    // Coasting loses idleResist each step, e.g. speed 2 and idleResist 0.1 give 1.9.
+                    velocity -= idleResist;
                 }
                 else
                 {
@@ -256,7 +256,7 @@ namespace RenleTra
 
         void FixedUpdate()
         {
-            if (selfRun)
+            if (selfRun && _activing)
             {
                 Run();
             }

@@ -57,8 +57,8 @@ namespace RenleTra
                 if (trottle == 0)
                 {
                     _idleMoving = true;
-                    // trottle is 0 here, so coasting holds the current speed.
-                    velocity += trottle * idleResist;
+                    // Coasting loses idleResist each step.
+                    velocity -= idleResist;
                 }
                 else
                 {

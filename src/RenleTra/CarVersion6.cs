@@ -140,11 +140,12 @@ namespace RenleTra
                 if (trottle == 0)
                 {
                     _idleMoving = true;
-                    // Unlike the older cars, coasting adds idleResist whatever the throttle.
+                    // Unlike the older cars, coasting adds idleResist whatever the throttle; with
+                    // forces, the idle curve's force pushes against the motion.
                     velocity += idleResist;
                     if (moveType == MoveType.ADD_RELATIVE_FORCE)
                     {
-                        velocity = idleFromSpeed.Evaluate(velocity);
+                        velocity = -idleFromSpeed.Evaluate(velocity);
                     }
                 }
                 else
@@ -152,7 +153,7 @@ namespace RenleTra
                     velocity += trottle * braking;
                     if (moveType == MoveType.ADD_RELATIVE_FORCE)
                     {
-                        velocity = brakeFromSpeed.Evaluate(velocity);
+                        velocity = -brakeFromSpeed.Evaluate(velocity);
                     }
                     if (!_braking)
                     {

@@ -42,9 +42,8 @@ namespace RenleTra
 			if(_isLerping)
 			{
 				var timeSinceStarted = Time.time - _timeStartedLerping;
-				// A timeToMax of zero divides by zero; the result is infinite, which Lerp clamps
-				// to the end force, and the ramp ends at once.
-				var percentageComplete = timeSinceStarted / timeToMax;
+				// A timeToMax of zero counts as complete, so the ramp ends at once at the end force.
+				var percentageComplete = timeToMax > 0 ? timeSinceStarted / timeToMax : 1f;
 
 				_curForce = Mathf.Lerp(_startForce, _endForce, percentageComplete);
 

@@ -29,7 +29,7 @@ namespace RenleTra
         public void StopEnd()
         {
             // The first call freezes the current value as the new target; a later call reuses that
-            // frozen value until it is reset.
+            // frozen value until StartSpeed resets it.
             if (_endValue == 0)
             {
                 _endValue = _curValue;
@@ -44,6 +44,7 @@ namespace RenleTra
             _start = 0;
             _end = maxValue;
             _speed = speed;
+            _endValue = 0;
             // Ramping down starts from the current value, so a half-built force falls off
             // smoothly.
             if (reverse)

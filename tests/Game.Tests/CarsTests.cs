@@ -103,6 +103,18 @@ public class CarsTests : EngineTest
         Input.SetAxis("Horizontal", 1);
         Frames(3);
         Assert.Equal(-90f, car.GetComponent<Rigidbody2D>().angularVelocity, 0);
+
+        // Straight again, coasting and then back throttle each slow the car.
+        Input.SetAxis("Horizontal", 0);
+        Input.SetAxis("Vertical", 0);
+        Frames(1);
+        float fwd = Forward(car);
+        Frames(10);
+        Assert.True(Forward(car) < fwd);
+        fwd = Forward(car);
+        Input.SetAxis("Vertical", -1);
+        Frames(10);
+        Assert.True(Forward(car) < fwd);
         NoErrors();
     }
 
@@ -123,6 +135,13 @@ public class CarsTests : EngineTest
         Frames(3);
         Assert.Contains("StartBraking02", Logs);
         Assert.True(Source(2).isPlaying);
+
+        // From rest with no ramp time, the force is full at once.
+        car.timeToMax = 0;
+        car.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+        Input.SetAxis("Vertical", 1);
+        Frames(3);
+        Assert.False(float.IsNaN(Forward(car)));
         NoErrors();
     }
 
@@ -149,6 +168,10 @@ public class CarsTests : EngineTest
         Assert.True(Source(1).isPlaying);
 
         Input.SetAxis("Horizontal", 0);
+        Input.SetAxis("Vertical", 0);
+        Frames(2, 0.02f);
+        Assert.Equal(car.maxSpeed - 0.2f, Forward(car), 3);
+
         Input.SetAxis("Vertical", -1);
         Frames(2, 0.02f);
         Assert.Contains("StartBraking02", Logs);
@@ -157,6 +180,10 @@ public class CarsTests : EngineTest
 
         car.StopCar();
         Assert.False(Source(1).isPlaying);
+        float stopped = Forward(car);
+        Frames(2, 0.02f);
+        Assert.False(Source(1).isPlaying);
+        Assert.Equal(stopped, Forward(car));
         NoErrors();
     }
 
@@ -308,6 +335,11 @@ public class CarsTests : EngineTest
         Input.SetAxis("Vertical", 0);
         Seconds(0.5f);
         Assert.Contains("StopTrottle", Logs);
+        Assert.Equal(0f, car.engine.force.CurValue);
+
+        // Still past max speed, a new press holds the new ramp where it starts.
+        Input.SetAxis("Vertical", 1);
+        Seconds(0.5f);
         Assert.Equal(0f, car.engine.force.CurValue);
         NoErrors();
     }
