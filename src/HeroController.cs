@@ -619,10 +619,10 @@ public class HeroController : MonoBehaviour, IWoundAble
     {
         Vector2 rstick = new Vector2(Input.GetAxis(JoystickManager.rhAxesName),
             Input.GetAxis(JoystickManager.rvAxesName));
-        // After Normalize, the magnitude is 1 for any non-zero stick input and 0 for none. Clamp01
-        // keeps it within 0–1 for the dead-zone check.
-        rstick.Normalize();
+        // The stick's own magnitude, clamped to 0–1, is checked against the dead zone before the
+        // direction is normalised.
         float magnitudeSt = Mathf.Clamp01(rstick.magnitude);
+        rstick.Normalize();
 
         if (magnitudeSt > GameSettings.Instance.GlobalParams.joyDeadZone)
         {

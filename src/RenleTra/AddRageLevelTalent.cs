@@ -31,9 +31,9 @@ namespace RenleTra
         public override void ApplyTalent(bool reset = false)
         {
             // The level's baseModValue is a 1-based rage level; for example a value of 2 selects
-            // rageLevels index 1. With nothing bought the value is 0, giving index -1, which
-            // disables rage.
-            RageManager.Instance.RageLevelIndex = (int)GetCurModValue() - 1;
+            // rageLevels index 1. With nothing bought or a reset the value is 0, giving index -1,
+            // which disables rage.
+            RageManager.Instance.RageLevelIndex = (reset ? 0 : (int)GetCurModValue()) - 1;
         }
 
         public override void UpdateRegenTalent()

@@ -31,9 +31,8 @@ namespace RenleTra
         public override void ApplyTalent(bool reset = false)
         {
             var attr = GamerController.Session.AttributeByType(ERPGAttributeType.SPEED);
-            // Unbought or reset gives GetCurModValue 0, so the percent bonus becomes 0 without a
-            // special case.
-            attr.SetModPercent(GetCurModValue(), true);
+            // Unbought gives GetCurModValue 0 and a reset passes 0, so the percent bonus becomes 0.
+            attr.SetModPercent(reset ? 0f : GetCurModValue(), true);
         }
 
         public override void UpdateRegenTalent()

@@ -71,12 +71,18 @@ namespace RenleTra
 
 		void LoadV1F310Win()
 		{
+			fireIsTrigger = false;
 			rhAxesName = "R Axes 4";
 			rvAxesName = "R Axes 5 Invert";
 			fireButtonName = "Fire5_A3";
+			altFireButtonName = "Fire4_A3";
+			fireAxesName = "R Axes 3";
+			altFireAxesName = "R Axes 3";
 			rageButtonName = "Rage4_A3";
 			pauseButtonName = "Cancel";
 			submitButtonName = "Submit";
+			carTrottleButtonName = "R Axes 3";
+			carBreakButtonName = "R Axes 3";
 		}
 
 		void LoadV1CrownMac()

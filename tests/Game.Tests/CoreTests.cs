@@ -855,5 +855,12 @@ public class CoreTests : EngineTest
         Seconds(1.1f);
         Assert.Equal((false, 1, 2), (JoystickManager.Connected, joy, mouse));
         Assert.Equal(("Fire5_A3", "Cancel7"), (JoystickManager.fireButtonName, JoystickManager.pauseButtonName));
+
+        // A V1 pad after a console one keeps nothing of the console layout.
+        gp.joystickDriver = GlobalParams.JButtonsDriver.V2_F310_WIN_CONSOLE;
+        jm.Load();
+        gp.joystickDriver = GlobalParams.JButtonsDriver.V1_F310_WIN;
+        jm.Load();
+        Assert.Equal((false, "R Axes 3"), (JoystickManager.fireIsTrigger, JoystickManager.carTrottleButtonName));
     }
 }

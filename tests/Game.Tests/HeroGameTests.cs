@@ -87,6 +87,14 @@ public class HeroGameTests : EngineTest
         Frames(3);
         Assert.Equal(Vector2.zero, rb.velocity);
         Assert.Equal(180f, s.hero.transform.eulerAngles.z, 1);
+
+        // With a gamepad, right-stick drift inside the dead zone does not turn the hero.
+        Input.SetJoystickNames("Pad");
+        Input.SetAxis(JoystickManager.rvAxesName, -0.005f);
+        Seconds(1.1f);
+        Assert.Equal(90f, s.hero.transform.eulerAngles.z, 1);
+        Input.SetJoystickNames();
+        Seconds(1.1f);
         NoErrors();
     }
 

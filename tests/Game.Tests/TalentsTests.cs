@@ -167,6 +167,9 @@ public class TalentsTests : EngineTest
         TalentsManager2.Instance().LearnTalent(rage);
         TalentsManager2.Instance().LearnTalent(rage);
         Assert.Equal(1, RageManager.Instance.RageLevelIndex);
+        rage.ApplyTalent(true);
+        Assert.Equal(-1, RageManager.Instance.RageLevelIndex);
+        rage.ApplyTalent();
         TalentsManager2.Instance().ResetData();
         Assert.Equal(-1, RageManager.Instance.RageLevelIndex);
     }
@@ -180,6 +183,8 @@ public class TalentsTests : EngineTest
         ReloadTalents();
         Assert.Equal(0, TalentsManager2.Instance().AddSpeedTalentLevel);
         Assert.Equal(5f, Attr(ERPGAttributeType.SPEED).BaseValue);
+        Talent<AddSpeedTalent>().ApplyTalent(true);
+        Assert.Equal(4f, Attr(ERPGAttributeType.SPEED).BaseValue);
     }
 
     [Fact]
