@@ -14,6 +14,8 @@ namespace RenleTra
         void Awake()
         {
             instance = this;
+            // The static active weapon may name the last scene's weapon; the first press equips.
+            _activeWeapon = null;
             hc = GetComponent<HeroController>();
             _weaponController = GetComponent<Weapon>();
         }

@@ -119,7 +119,7 @@ namespace RenleTra
 
 		public void OnHeroRevive()
 		{
-			ShowBar(true);
+			ShowBar(Singleton<GameSettings>.Instance.GlobalParams.showHeroAmmoBar);
 		}
 
 		/// <summary>

@@ -105,7 +105,8 @@ namespace RenleTra
             }
 
 
-            if (_moving)
+            // A trigger entered before the hero is known waits for Init.
+            if (_moving && _hero != null)
             {
 
                 // While paused, the pickup neither moves nor can be collected.

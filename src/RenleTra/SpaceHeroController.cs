@@ -121,12 +121,12 @@ namespace RenleTra
             if (Input.GetButton(JoystickManager.altFireButtonName))
             {
                 baseW = true;
-                _newWeapon = wm1.ActivateWeapon();
+                _newWeapon = wm2.ActivateWeapon();
             }
             else if (Input.GetButton(JoystickManager.fireButtonName))
             {
                 baseW = true;
-                _newWeapon = wm2.ActivateWeapon();
+                _newWeapon = wm1.ActivateWeapon();
             }
 
             bool stick = false;
