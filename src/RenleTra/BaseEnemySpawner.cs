@@ -108,20 +108,24 @@ namespace RenleTra
 
             foreach (T enemy in availableEnemies)
             {
-                hDespawnDist = GetDespawnHDist(enemy);
-                float vDespawnDist = hDespawnDist * mult;
-                vDespawnDist_mult = vDespawnDist;
-
                 if (enemy == null)
                 {
                     _releaseProcess = false;
                     Debug.LogError("availableEnemy error");
+                    // A destroyed enemy is only dropped from the list.
+                    tmp_deactList.Add(enemy);
+                    continue;
                 }
+
+                hDespawnDist = GetDespawnHDist(enemy);
+                float vDespawnDist = hDespawnDist * mult;
+                vDespawnDist_mult = vDespawnDist;
 
                 if (TargetForDespawn == null)
                 {
                     _releaseProcess = false;
                     Debug.LogError("TargetForDespawn error");
+                    return 0;
                 }
                 
                 float hDist = Mathf.Abs(enemy.transform.position.x - TargetForDespawn.position.x);

@@ -115,8 +115,9 @@ namespace RenleTra
                 return;
             }
 
-            // This compares against the sprite captured in Awake, not the sprite currently shown.
-            if (newSprite.name != sprite.name)
+            // This compares against the sprite currently shown, so a rise back to the original
+            // sprite's range shows it again.
+            if (newSprite != spriteRenderer.sprite)
             {
                 spriteRenderer.sprite = newSprite;
             }

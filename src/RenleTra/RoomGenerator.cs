@@ -34,6 +34,7 @@ namespace RenleTra
 		/// <summary>
 		/// One spawn rule. quantityRange and rotationRange hold min and max.
 		/// </summary>
+		[System.Serializable]
 		public class ObjRules
 		{
 

@@ -176,11 +176,17 @@ namespace RenleTra
         {
             PatrolRoute route = FindPatrolRoute(map.routeId);
             if (route == null)
+            {
                 Debug.LogError("route " + map.routeId + " cant find");
+                return;
+            }
 
             PatrolEnemyInfo info = FindInfo(map);
             if (info == null)
+            {
                 Debug.LogError("info " + map.routeId + " cant find");
+                return;
+            }
 
             SpawnEnemies(info, route);
         }

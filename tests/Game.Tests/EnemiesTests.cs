@@ -102,6 +102,10 @@ public class EnemiesTests : EngineTest
     {
         var room = Make("Room", default, typeof(BoxCollider2D), typeof(RoomGenerator));
         Assert.False(room.GetComponent<BoxCollider2D>().enabled);
+        // The spawn rules set on a prefab are kept in its copies.
+        room.GetComponent<RoomGenerator>().rules = new[] { new RoomGenerator.ObjRules { seedType = RoomGenerator.ObjRules.SeedType.CIRCLE, circleRadius = 2 } };
+        var copy = Object.Instantiate(room).GetComponent<RoomGenerator>();
+        Assert.Equal(2f, copy.rules.Single().circleRadius);
     }
 
     [Fact]
@@ -686,6 +690,10 @@ public class EnemiesSceneTests : EngineTest
         Assert.Equal(3, pack.Length);
         Assert.All(pack, e => Assert.InRange(Vector3.Distance(e.transform.position, spawner.transform.position), 1f, 3.8f));
         Assert.Equal(pack.Cast<BaseEnemy>().ToHashSet(), local.availableEnemies.ToHashSet());
+        local.SetTargetForDespawn(null); // no despawn target yet: the pass waits for one
+        Object.Destroy(pack[0].gameObject); // destroyed elsewhere: the pass drops it and goes on
+        Frames(1);
+        local.SetTargetForDespawn(hero.transform);
         hero.transform.position = new Vector3(-8, 2);
         Frames(2);
         Assert.Empty(Active<Enemy>());
@@ -742,7 +750,8 @@ public class EnemiesSceneTests : EngineTest
         cop.gameObject.AddComponent<PatrolCar>();
         var route = EnemiesTests.Route(Enumerable.Range(0, 8).Select(i => new Vector2(10 + i, i % 2 * 3)).ToArray());
         route.routeId = 7;
-        var map = Asset<RouteMap>(m => m.maps = new[] { new RouteData { routeId = 7, patrolEnemyInfo = new[] {
+        // Route 9 has no patrol route in the scene: it is skipped and route 7 still fills.
+        var map = Asset<RouteMap>(m => m.maps = new[] { new RouteData { routeId = 9 }, new RouteData { routeId = 7, patrolEnemyInfo = new[] {
             new PatrolEnemyInfo { anarchyLevel = 0, spawnInfo = new[] { new EnemySpawnInfo { enemyPrefab = cop.gameObject } } },
             new PatrolEnemyInfo { anarchyLevel = 1, spawnInfo = new[] { new EnemySpawnInfo { enemyPrefab = cop.gameObject }, new EnemySpawnInfo { enemyPrefab = cop.gameObject } } } } } });
         var router = Build<Router>("Router", r => { r.normalRouteMap = r.hardcoreRouteMap = map; r.routs = new[] { route }; });

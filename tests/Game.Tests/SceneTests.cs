@@ -732,7 +732,8 @@ public class SceneTests : EngineTest
         d.ChangeHP(50, 100);
         Assert.Equal("dented", d.spriteRenderer.sprite.name);
         d.ChangeHP(90, 100);
-        Assert.Equal("dented", d.spriteRenderer.sprite.name);
+        Assert.Same(full, d.spriteRenderer.sprite);
+        d.ChangeHP(50, 100);
         img.SetActive(false); img.SetActive(true);
         Assert.Same(full, d.spriteRenderer.sprite);
     }
