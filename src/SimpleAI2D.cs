@@ -138,6 +138,7 @@ public class SimpleAI2D : Pathfinding2D
 		}
 		
 		_canMoving = true;
+		_curSpeed = Speed;
 		if (tempDistance < stopDist) {
 			_curSpeed = 0;
 		}
@@ -171,6 +172,9 @@ public class SimpleAI2D : Pathfinding2D
 
             if (!CanSearching) {
                 AnimateMove(0);
+                if (smoothMoving) {
+                    _rigidbody.velocity = Vector2.zero;
+                }
                 return;
             }
 
@@ -213,6 +217,10 @@ public class SimpleAI2D : Pathfinding2D
 					curstate = States.BAD_SEARCH;
 				}
 				AnimateMove (0);
+				// A velocity left from smooth moving would slide the idle enemy on.
+				if (smoothMoving) {
+					_rigidbody.velocity = Vector2.zero;
+				}
 				LookAt (Player.position);
 			}
 
@@ -272,6 +280,9 @@ public class SimpleAI2D : Pathfinding2D
 			}
 		} else {
 			AnimateMove (0);
+			if (smoothMoving) {
+				_rigidbody.velocity = Vector2.zero;
+			}
 		}
 	}
 
@@ -279,7 +290,8 @@ public class SimpleAI2D : Pathfinding2D
     
         _moveTarget = target;
 		// slowMode is set while inside an EnemySlowMove trigger and cleared on enable and disable.
-		float curspeed = slowMode ? Speed*slowCoeff : Speed;
+		// _curSpeed is Speed, or 0 once CheckStop finds the hero within stopDist.
+		float curspeed = slowMode ? _curSpeed*slowCoeff : _curSpeed;
 
 	    if (smoothMoving) {
 		    Vector3 duration = target - _tr.position;

@@ -38,8 +38,7 @@ namespace RenleTra
         public float searchInterval =1.0f;
 
         /// <summary>
-        /// The enterState guard is never cleared in this class, so each enable runs at most one
-        /// state body.
+        /// The enterState guard is held while a state body runs, so one state is entered at a time.
         /// </summary>
         IEnumerator EnterFSM()
         {
@@ -88,6 +87,7 @@ namespace RenleTra
                     break;
 
             }
+            enterState = false;
         }
 
         IEnumerator Idle()
@@ -155,7 +155,10 @@ namespace RenleTra
 
         void OnEnable()
         {
-            // Each enable starts a new loop; OnDisable stops it so that loops do not stack up.
+            // Each enable starts a new loop that enters next_state at once; OnDisable stops it so
+            // that loops do not stack up.
+            enterState = false;
+            exitState = true;
             StartCoroutine(FSM());
         }
 

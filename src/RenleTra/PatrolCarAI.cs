@@ -201,6 +201,9 @@ namespace RenleTra
 					angle=360.0f+angle;
 
 				float deltaA=Mathf.Abs(transform.eulerAngles.z-angle);
+				// The error is taken the short way round, so 359 and 1 are 2 degrees apart.
+				if(deltaA>180.0f)
+					deltaA=360.0f-deltaA;
 
 				Quaternion target1 = Quaternion.AngleAxis(angle, Vector3.forward);
 				transform.rotation = Quaternion.Slerp(transform.rotation,  target1, Time.deltaTime * rotateDamping);

@@ -146,6 +146,10 @@ public class EnemiesTests : EngineTest
     public void EnemyAIStateMachineStaysIdle()
     {
         var ai = Make<EnemyAI>("Drone", new Vector3(1, 2));
+        var entering = typeof(EnemyAI).GetField("enterState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        bool entered = false;
+        for (int i = 0; i < 5; i++) { Frames(1); entered |= (bool)entering.GetValue(ai); }
+        Assert.True(entered); // the machine enters its idle state
         Seconds(2f);
         Assert.Equal(new Vector3(1, 2), ai.transform.position);
         Assert.Empty(ai.Path);
@@ -215,6 +219,23 @@ public class EnemiesTests : EngineTest
         Assert.Equal(new[] { 0, 1, 2, 1, 0 }, seen.Take(5));
         Object.Destroy(car.gameObject);
         Frames(1);
+        NoErrors();
+    }
+
+    [Fact]
+    public void PatrolCarAIPushesOnWhenItsHeadingCrossesNorth()
+    {
+        var grid = Make<Pathfinder2D>("Pathfinder");
+        grid.MapStartPosition = new Vector2(-5, -5);
+        grid.MapEndPosition = new Vector2(15, 15);
+        var car = Make("PatrolCar", default, typeof(Rigidbody2D)).AddComponent<PatrolCarAI>();
+        car.transform.rotation = Quaternion.Euler(0, 0, 10); // a little left of north, the point a little right
+        car.GetComponent<Rigidbody2D>().drag = 3f;
+        car.Speed = 20f;
+        car.rotateDamping = 1f;
+        car.Init(Route(new Vector2(2, 12)));
+        Seconds(0.5f);
+        Assert.True(car.transform.position.magnitude > 0.08f, car.transform.position.ToString()); // it pushes on while it turns
         NoErrors();
     }
 }

@@ -154,6 +154,26 @@ public class OutsideTests : EngineTest
     }
 
     [Fact]
+    public void SimpleAI2D_stops_within_stopDist_of_the_hero_and_halts_when_searching_is_off()
+    {
+        Map();
+        var prefab = Hunter<SimpleAI2D>(new Vector3(4, 0), ai => { ai.Speed = 1; ai.stopDist = 1.5f; ai.smoothMoving = true; });
+        prefab.GetComponent<Rigidbody2D>().drag = 0;
+        var enemy = TrashMan.SafeSpawn(prefab, new Vector3(-4, 0), Quaternion.identity, 1);
+        Seconds(10);
+        Assert.InRange(Vector3.Distance(enemy.transform.position, new Vector3(4, 0)), 1.3f, 1.5f);
+        GameManager.instance.hero.transform.position = new Vector3(4, 5);
+        Seconds(1);
+        Assert.True(enemy.GetComponent<Rigidbody2D>().velocity.magnitude > 0.5f); // it follows again
+        enemy.GetComponent<SimpleAI2D>().DisableSearching();
+        Frames(1);
+        var at = enemy.transform.position;
+        Seconds(1);
+        Assert.Equal(at, enemy.transform.position);
+        NoErrors();
+    }
+
+    [Fact]
     public void SniperAI_paths_to_the_hero_and_stops_in_attack_range()
     {
         Map(new Rect(-0.5f, -2, 1, 4));
