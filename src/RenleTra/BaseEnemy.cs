@@ -366,6 +366,7 @@ namespace RenleTra{
 		}
 
 		void OnEnable () {
+			OnEnabled();
 			EnemyOnEnable();
 		}
 			
@@ -378,6 +379,7 @@ namespace RenleTra{
 			if(_tinted){
 				yield break;
 			}
+			_tinted = true;
 			yield return null;
 			if(IsEnemyDead()){
 				yield break;

@@ -188,7 +188,7 @@ namespace RenleTra
 		/// </summary>
 		public void InitLevel(int l, bool last)
 		{
-			_timeIdle = idle_time;
+			_timeIdle = Idle_time;
 			this.level = l;
 			_lastLevel = last;
 			CheckInfos();
@@ -260,7 +260,7 @@ namespace RenleTra
 
 		/// <summary>
 		/// Without auto intensity, spawning runs in bursts: after MaxEnemies spawns the idle timer
-		/// resets and spawning pauses for idle_time.
+		/// resets and spawning pauses for Idle_time.
 		/// </summary>
 		public bool IsRespawnTime()
 		{
@@ -272,8 +272,8 @@ namespace RenleTra
 
 			_respawn_timer+= Time.deltaTime;
 			_timeIdle+=Time.deltaTime;
-			// Compares against the raw idle_time, not the coefficient-scaled Idle_time.
-			if (_timeIdle < idle_time)
+			// Compares against the coefficient-scaled Idle_time, as GetTimeIdle does.
+			if (_timeIdle < Idle_time)
 			{
 				return false;
 			}

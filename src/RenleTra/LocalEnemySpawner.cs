@@ -173,9 +173,9 @@ namespace RenleTra
                 }
 
                 esi.MuliplyW();
-                // Each later band starts one unit past the previous band's end, so a roll that
-                // falls in that gap matches no entry and gives -1.
-                base_chance = current_chance +1.0f;
+                // Each later band starts where the previous band ends, so no roll falls between
+                // two bands.
+                base_chance = current_chance;
             }
 
             return -1;

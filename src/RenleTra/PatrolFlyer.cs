@@ -162,8 +162,8 @@ namespace RenleTra
 				pointIndex=0;
 
 				// If the wrap would land on point 0, which was just left, point 1 is taken
-				// instead.
-				if(_lastPoint==0)
+				// instead when the route has one.
+				if(_lastPoint==0 && patrolRoute.patrolPoints.Count>1)
 					pointIndex=1;
 			}
 
@@ -260,7 +260,7 @@ namespace RenleTra
 
 		private void OnDrawGizmos()
 		{
-			if(gameObject==null || _tr==null)return;
+			if(gameObject==null || _tr==null || patrolRoute==null)return;
 
 			Gizmos.color = Color.green;
 			Gizmos.DrawWireSphere(_tr.position, searchRadius);
