@@ -1015,8 +1015,9 @@ namespace RenleTra
 			ShowDebugInfo();
 
 			// A garbage collection is forced as pause opens, so its stall happens while play is
-			// frozen.
-			if (Singleton<JoystickManager>.Instance.CheckPressPause())
+			// frozen. While the hero is dead the game stays locked behind the die panel, so pause
+			// and back do nothing.
+			if (!_heroHealth.IsDead && Singleton<JoystickManager>.Instance.CheckPressPause())
 			{
 				if (!_paused)
 				{
@@ -1030,7 +1031,7 @@ namespace RenleTra
 			}
 
 			// Back only closes an open pause; it never opens one.
-			if (Singleton<JoystickManager>.Instance.CheckPressBack() && _paused)
+			if (!_heroHealth.IsDead && Singleton<JoystickManager>.Instance.CheckPressBack() && _paused)
 			{
 				PauseGame(false, true, true);
 			}

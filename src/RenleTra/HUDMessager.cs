@@ -50,11 +50,16 @@ namespace RenleTra
 			// The panel comes from the TrashMan pool, so any size or colour changed here stays on
 			// the pooled instance until it is restored below.
 			var msgPanel = (GameObject)TrashMan.SafeSpawn(msgPanelPrefab, msgPanelPrefab.transform.position, msgPanelPrefab.transform.rotation, 10);
+			if (msgPanel == null)
+			{
+				_colorMsgActive = false;
+				yield break;
+			}
 			msgPanel.transform.SetParent(transform, false);
 			
-			if (msgPanel == null) yield break;
 			var rt = ((RectTransform)msgPanel.transform);
 			var saveWidth = rt.rect.width;
+			var saveHeight = rt.rect.height;
 			// When h is 0 the panel keeps the prefab's own height. Only the width is forced to
 			// 350.
 			if (h == 0f) h = rt.rect.height;	
@@ -72,7 +77,7 @@ namespace RenleTra
 			if (msgPanel != null)
 			{
 				img.color = saveColor;
-				rt.sizeDelta = new Vector2(saveWidth, rt.rect.height);
+				rt.sizeDelta = new Vector2(saveWidth, saveHeight);
 				TrashMan.despawn(msgPanel);
 			}			
 			// The flag is cleared only after the delay, so the next coloured message can start
@@ -117,6 +122,12 @@ namespace RenleTra
 	        // This overload spaces messages ten times wider than the position overload: 0.3 s per
 	        // earlier message, so a third one waits 0.6 s.
 	        yield return new WaitForSeconds(0.3f * (_count - 1));
+	        // A target destroyed during the wait gets no message.
+	        if (tr == null)
+	        {
+		        _count--;
+		        yield break;
+	        }
 	        var msgPanel = (GameObject)TrashMan.SafeSpawn(msgPanelPrefab, msgPanelPrefab.transform.position, msgPanelPrefab.transform.rotation, 10);
 			msgPanel.transform.SetParent(transform, false);			
 			var msgText = FindText(msgPanel.transform);

@@ -96,9 +96,9 @@ namespace RenleTra
               return weapons[j].prefab;
             }
 
-            // Each band starts one above the previous band's end. A roll that falls in the gap
-            // between bands, or past the last band, picks nothing.
-            ch = r + 1;
+            // Each band starts where the previous band ends; a roll on the shared end belongs to
+            // the earlier band.
+            ch = r;
           }
 
           return null;

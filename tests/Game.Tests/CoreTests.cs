@@ -419,6 +419,8 @@ public class CoreTests : EngineTest
         for (int i = 0; i < 400; i++) if (hw.SelectWeapon(new[] { heavy, light }) == a) picksA++;
         Assert.Equal((75f, 25f), (heavy.realChance, light.realChance));
         Assert.InRange(picksA, 260, 340);
+        var thirds = new[] { new WeaponChance { prefab = a }, new WeaponChance { prefab = b }, new WeaponChance { prefab = a } };
+        for (int i = 0; i < 200; i++) Assert.NotNull(hw.SelectWeapon(thirds));
     }
 
     [Fact]

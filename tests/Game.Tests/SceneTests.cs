@@ -187,6 +187,9 @@ public class SceneTests : EngineTest
         Assert.True(gm.Paused);
         Assert.Equal(1f, gm.dieHeroImage.color.a);
         Assert.True(Hud.transform.Find("DiePanel").gameObject.activeSelf);
+        // Pause does not unlock the game behind the die panel.
+        Input.SetButton(JoystickManager.pauseButtonName, true); Frames(1); Input.SetButton(JoystickManager.pauseButtonName, false); Frames(1);
+        Assert.Equal((true, 0f, false), (gm.Paused, Time.timeScale, gm.GetHeroController().enabled));
 
         Hud.ReviveButton();
         Seconds(1.2f);
