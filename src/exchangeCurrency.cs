@@ -62,12 +62,14 @@ public class exchangeCurrency : MonoBehaviour {
 
         float GABHostale = Singleton<GameSettings>.Instance.heroRubles;
         float CostGABHostale = Singleton<GameSettings>.Instance.exhangeRate * Singleton<GameSettings>.Instance.dollarsForSecond;
-        // Conversion only happens when the rubles strictly exceed the cost of one step.
+        // Conversion only happens when the rubles strictly exceed the cost of one step, and only
+        // the steps the rubles pay for are bought; the rest stays in the machine.
         if (GABHostale - CostGABHostale > 0)
         {
+            repeats = Mathf.Min(repeats, (int)(GABHostale / CostGABHostale));
             Singleton<GameSettings>.Instance.heroDollars += Singleton<GameSettings>.Instance.dollarsForSecond*repeats;
             Singleton<GameSettings>.Instance.heroRubles -= CostGABHostale*repeats;
-            Singleton<GameSettings>.Instance.dollarsInBankomat = 0;
+            Singleton<GameSettings>.Instance.dollarsInBankomat -= Singleton<GameSettings>.Instance.dollarsForSecond*repeats;
         }
     }
 

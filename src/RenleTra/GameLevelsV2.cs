@@ -156,7 +156,10 @@ namespace RenleTra
 			
 			foreach(Transform child in buttonsPanel.transform) {
 				child.gameObject.SetActive(false);
-				
+				// The buttons of an earlier page go; the template, if it sits here, stays.
+				if(child != buttonPrefab.transform) {
+					Destroy(child.gameObject);
+				}
 			}
 			
 		}
@@ -169,7 +172,7 @@ namespace RenleTra
 			// Keeps the template hidden and makes clones start inactive.
 			buttonPrefab.gameObject.SetActive(false);
 			
-			// Earlier buttons are only hidden, not destroyed.
+			// Earlier buttons are hidden at once and destroyed at the end of the frame.
 			DeleteButtons();
 			
 			for(int l = startL; l < maxL; ++l) {				

@@ -18,7 +18,7 @@ namespace RenleTra
 
     /// <summary>
     /// Returns the first index where the running total of entries reaches exp. For example, with a
-    /// table of {0,100,200}, exp 150 gives 2. If exp is never reached it returns 0.
+    /// table of {0,100,200}, exp 150 gives 2. If exp is never reached it returns the last index.
     /// </summary>
     public int GetLevelByExp(int exp)
     {
@@ -27,7 +27,7 @@ namespace RenleTra
       for (int i = 0; i < table.Length; i++)
       {
         finalExp += table[i];
-        if (finalExp >= exp)
+        if (finalExp >= exp || i == table.Length - 1)
         {
           level = i;
           break;

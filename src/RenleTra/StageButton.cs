@@ -44,9 +44,8 @@ namespace RenleTra
             string weaponNameStr = (this.stage.weaponIndex + 1).ToString();
             if (this.weaponManager != null)
             {
-                // The last entry of w_names is also treated as out of range, and then no tooltip
-                // is shown.
-                if (this.stage.weaponIndex >= Singleton<GameSettings>.Instance.local.w_names.Length - 1)
+                // An index past the end of w_names is logged, and then no tooltip is shown.
+                if (this.stage.weaponIndex >= Singleton<GameSettings>.Instance.local.w_names.Length)
                 {
                     Debug.LogError("weapon index out of range localization.w_names!");
                     return;

@@ -152,7 +152,7 @@ public class CoreTests : EngineTest
         var t = Asset<LevelUpTable>("{\"table\":[0,100,200,400]}");
         Assert.Equal(200, t.GetExpByLevel(2));
         Assert.Equal(2, t.GetLevelByExp(250));
-        Assert.Equal(0, t.GetLevelByExp(5000));
+        Assert.Equal(3, t.GetLevelByExp(5000));
         Assert.Equal(4, t.LevelsCount);
     }
 
@@ -596,6 +596,9 @@ public class CoreTests : EngineTest
         Assert.Equal("Stage 1\nAnarchy level 2\nWeapon: MP4", msgPanel.GetComponentInChildren<Text>().text);
         btn.OnDeselect(null);
         Assert.False(msgPanel.activeSelf);
+        gs.GlobalParams.stagesDataV2.stages[0].weaponIndex = 2;
+        btn.OnSelect(null);
+        Assert.Equal("Stage 1\nAnarchy level 2\nWeapon: AK47", msgPanel.GetComponentInChildren<Text>().text);
     }
 
     // ---- stage selection ----
@@ -646,6 +649,8 @@ public class CoreTests : EngineTest
         Assert.Equal(new[] { "3", "4" }, Array.ConvertAll(shown, b => b.GetComponentInChildren<Text>().text));
         Assert.True(levels.prevButton.gameObject.activeSelf);
         Assert.False(levels.mainPanel.gameObject.activeSelf);
+        Frames(1);
+        Assert.Equal(2, levels.buttonsPanel.transform.childCount);
     }
 
     [Fact]

@@ -618,6 +618,17 @@ public class SceneTests : EngineTest
     }
 
     [Fact]
+    public void ATM_sells_only_the_steps_the_rubles_pay_for()
+    {
+        Play();
+        Atm(150);
+        GS.heroRubles = 1000;
+        Seconds(1f);
+        Assert.Equal((50f, 250f, 100), (GS.heroDollars, GS.heroRubles, GS.dollarsInBankomat));
+        NoErrors();
+    }
+
+    [Fact]
     public void Leaving_the_ATM_early_restores_the_balances()
     {
         Play();
