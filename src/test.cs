@@ -254,13 +254,14 @@ public class Banks : MonoBehaviour
 		if (this._banksLocations.Count < num)
 		{
 			Debug.LogError("SearchIndex3: count of bans less " + num);
+			num = this._banksLocations.Count;
 		}
 		// Chooses among the farthest num distances. For the first three banks it is replaced by
 		// one of the two nearest.
 		int num2 = UnityEngine.Random.Range(array.Length - num, array.Length);
 		if (Singleton<GameSettings>.Instance.bankCount < 3)
 		{
-			num2 = UnityEngine.Random.Range(0, 2);
+			num2 = UnityEngine.Random.Range(0, Mathf.Min(2, array.Length));
 		}
 		for (int k = 0; k < this._banksLocations.Count; k++)
 		{
@@ -291,21 +292,21 @@ public class Banks : MonoBehaviour
 		if (this._banksLocations.Count < num)
 		{
 			Debug.LogError("SearchIndex3: count of bans less " + num);
+			num = this._banksLocations.Count;
 		}
 		int num2 = 0;
 		bool flag = true;
 		// Picks from the num farthest banks, which are the last 3, or the last 2 while bankCount
-		// is below 1. With fewer banks than that, the low bound goes negative and the pick can
-		// fall outside the array.
+		// is below 1. With fewer banks than that, it picks from all of them.
 		num2 = UnityEngine.Random.Range(array.Length - num, array.Length);
 		int num3 = 0;
 		while (flag && num3 < 50)
 		{
 			flag = false;
 			num2 = UnityEngine.Random.Range(array.Length - num, array.Length);
-			// Away from a near-bank stage, the loop retries up to 50 times to avoid a sorted
-			// position used recently.
-			if (!this.NearBank() && this.last_bankLocations.IndexOf(num2) >= 0)
+			// Away from a near-bank stage, the loop retries up to 50 times to avoid a bank
+			// picked recently.
+			if (!this.NearBank() && this.last_bankLocations.IndexOf(array[num2].bankLocationsIndex) >= 0)
 			{
 				flag = true;
 				num3++;
@@ -313,7 +314,7 @@ public class Banks : MonoBehaviour
 		}
 		if (!this.NearBank())
 		{
-			this.last_bankLocations.Add(num2);
+			this.last_bankLocations.Add(array[num2].bankLocationsIndex);
 			if (this.last_bankLocations.Count > 2)
 			{
 				this.last_bankLocations.RemoveAt(0);
@@ -322,9 +323,8 @@ public class Banks : MonoBehaviour
 		if (this.NearBank())
 		{
 			// On a near-bank stage, the pick instead comes from the _maxNearest closest banks.
-			num2 = UnityEngine.Random.Range(0, this._maxNearest);
+			num2 = UnityEngine.Random.Range(0, Mathf.Min(this._maxNearest, array.Length));
 		}
-		this.last_bankLocations.Add(array[num2].bankLocationsIndex);
 		return array[num2].bankLocationsIndex;
 	}
 

@@ -61,8 +61,9 @@ namespace RenleTra
             text03 = BonusCanvasManager.instance.Le_Text03;
             closeButton = BonusCanvasManager.instance.Le_CloseButton;
 
-            // Adds a listener each time the stage enters, so the shared button could call this
-            // handler more than once; _pressing guards against that.
+            // The stage enters more than once, so the listener of an earlier entry is removed
+            // before it is added again; _pressing guards against a second click.
+            closeButton.onClick.RemoveListener(PressContinueButton);
             closeButton.onClick.AddListener(PressContinueButton);
 
             popupCanvas.gameObject.SetActive(false);

@@ -15,6 +15,8 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => (_calls ??= new List<UnityAction>()).Add(call);
 
+        public void RemoveListener(UnityAction call) => _calls?.RemoveAll(c => c == call);
+
         // Calls a snapshot: listeners added during Invoke run next time.
         public void Invoke()
         {

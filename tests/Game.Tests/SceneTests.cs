@@ -540,6 +540,21 @@ public class SceneTests : EngineTest
     }
 
     [Fact]
+    public void Banks_pick_among_fewer_banks_than_the_far_and_near_choices_hold()
+    {
+        Play(g => g.minBankDistToSearch = 10);
+        var banks = With<Banks>(new GameObject("Banks"), b => { b.MinActiveTime = b.MaxActiveTime = 0; });
+        var sites = new[] { new Vector3(50, 0), new Vector3(0, 60) }.Select(p => Bank(banks.transform, p)).ToArray();
+        Seconds(2.1f);
+        Banks.SetActiveArrow(true);
+        Frames(40);
+        StageManager.GetStageByIndex(StageManager.CurrentStageId).nearBank = true;
+        Frames(40);
+        Assert.Equal(1, sites.Count(b => b.IsActive));
+        NoErrors();
+    }
+
+    [Fact]
     public void Active_bank_entered_by_the_hero_loads_its_room()
     {
         Play();
