@@ -187,6 +187,9 @@ public class SceneTests : EngineTest
         Assert.True(gm.Paused);
         Assert.Equal(1f, gm.dieHeroImage.color.a);
         Assert.True(Hud.transform.Find("DiePanel").gameObject.activeSelf);
+        // Pause does not unlock the game behind the die panel.
+        Input.SetButton(JoystickManager.pauseButtonName, true); Frames(1); Input.SetButton(JoystickManager.pauseButtonName, false); Frames(1);
+        Assert.Equal((true, 0f, false), (gm.Paused, Time.timeScale, gm.GetHeroController().enabled));
 
         Hud.ReviveButton();
         Seconds(1.2f);
@@ -537,6 +540,21 @@ public class SceneTests : EngineTest
     }
 
     [Fact]
+    public void Banks_pick_among_fewer_banks_than_the_far_and_near_choices_hold()
+    {
+        Play(g => g.minBankDistToSearch = 10);
+        var banks = With<Banks>(new GameObject("Banks"), b => { b.MinActiveTime = b.MaxActiveTime = 0; });
+        var sites = new[] { new Vector3(50, 0), new Vector3(0, 60) }.Select(p => Bank(banks.transform, p)).ToArray();
+        Seconds(2.1f);
+        Banks.SetActiveArrow(true);
+        Frames(40);
+        StageManager.GetStageByIndex(StageManager.CurrentStageId).nearBank = true;
+        Frames(40);
+        Assert.Equal(1, sites.Count(b => b.IsActive));
+        NoErrors();
+    }
+
+    [Fact]
     public void Active_bank_entered_by_the_hero_loads_its_room()
     {
         Play();
@@ -611,6 +629,17 @@ public class SceneTests : EngineTest
         Assert.Equal(0, GS.dollarsInBankomat);
         Assert.Equal(Color.black, Hud.dollarCount.color);
         Assert.Equal(1, changed);
+        NoErrors();
+    }
+
+    [Fact]
+    public void ATM_sells_only_the_steps_the_rubles_pay_for()
+    {
+        Play();
+        Atm(150);
+        GS.heroRubles = 1000;
+        Seconds(1f);
+        Assert.Equal((50f, 250f, 100), (GS.heroDollars, GS.heroRubles, GS.dollarsInBankomat));
         NoErrors();
     }
 
