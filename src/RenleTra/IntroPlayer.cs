@@ -14,8 +14,8 @@ namespace RenleTra
 		private bool _canSkip = true;
 
 		/// <summary>
-		/// Skipping is checked every frame; a skip press starts LoadLevel alongside FTW, so both
-		/// coroutines can reach the stage teleport.
+		/// Skipping is checked every frame until LoadLevel starts; a skip press stops FTW and starts
+		/// LoadLevel in its place, so the stage teleport happens once.
 		/// </summary>
 		private void Update () {
 			if (!_canSkip)
@@ -39,6 +39,7 @@ namespace RenleTra
 
 		private IEnumerator LoadLevel()
 		{
+			_canSkip = false;
 			Singleton<GameSettings>.Instance.StopCurrentMusic(fadeOutTime);
 			// Yields one frame after starting the music fade-out, before the state finishes and
 			// the scene is left.
@@ -50,6 +51,7 @@ namespace RenleTra
 
 		private void Skip()
 		{
+			StopAllCoroutines ();
 			StartCoroutine (LoadLevel ());
 		}
 

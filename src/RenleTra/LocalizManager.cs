@@ -224,8 +224,7 @@ namespace RenleTra
 
         /// <summary>
         /// Compares by position, not by set, so one inserted key shifts every later pair and each
-        /// shifted pair counts as an error. The loop runs over items' length, so a shorter items2
-        /// throws.
+        /// shifted pair counts as an error. The loop stops at the end of the shorter array.
         /// </summary>
         private static int CheckKeys(LocItem[] items, LocItem[] items2)
         {
@@ -235,7 +234,7 @@ namespace RenleTra
                 Debug.LogWarningFormat("Different counts {0} {1}", items.Length, items2.Length);
                 result++;
             }
-            for (int i = 0; i < items.Length; i++)
+            for (int i = 0; i < items.Length && i < items2.Length; i++)
             {
                 string key1 = items[i].Id_txt;
                 string key2 = items2[i].Id_txt;

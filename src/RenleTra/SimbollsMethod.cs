@@ -15,7 +15,7 @@ namespace RenleTra {
   /// <summary>
   /// BEFORE is -1 so it sits before START_GAME at 0.
   /// </summary>
-  public enum GameStatus { BEFORE = -1, START_GAME = 0, ENTER_TO_BANK, EXIT_FROM_BANK, HERO_SPAWN, HERO_DEAD, RESTART_AFTER_DEAD_INBANK, RESTART_AFTER_DEAD, EXIT_AFTER_DEAD = 6, EXIT_GAME, BANK_BOSS_DEAD }
+  public enum GameStatus { BEFORE = -1, START_GAME = 0, ENTER_TO_BANK, EXIT_FROM_BANK, HERO_SPAWN, HERO_DEAD, RESTART_AFTER_DEAD_INBANK, RESTART_AFTER_DEAD, EXIT_AFTER_DEAD, EXIT_GAME, BANK_BOSS_DEAD }
 
   public interface IWoundAble {
     bool DoWoundEffect { get; }

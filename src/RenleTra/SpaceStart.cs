@@ -28,10 +28,10 @@ namespace RenleTra
             _hc = GameManager.instance.GetHeroController();
             yield return StartCoroutine(WaitInitHero());
 
-            var heroController = GameManager.instance.GetHeroController();
+            _hc = GameManager.instance.GetHeroController();
             // Boarding happens only after the manager is ready, so the hero controller is in
             // place.
-            heroController.CheckEnterCar(starShip);
+            _hc.CheckEnterCar(starShip);
 
             var pp = _hc.GetComponent<HeroPopup>();
             if (pp != null)

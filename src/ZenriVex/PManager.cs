@@ -46,15 +46,14 @@ namespace ZenriVex
             }
             else
             {
-                // A second manager destroys the one that came first, not itself, and instance
-                // still points at the destroyed object afterwards.
-                DestroyImmediate(instance.gameObject);
+                // A second manager destroys itself, so the first one stays registered and kept.
+                DestroyImmediate(gameObject);
             }
 
             if (heroPrefab != null)
             {
                 // The hero is spawned at the world origin once for each manager that wakes,
-                // including the one that replaces an earlier one.
+                // including a second one that has just destroyed itself.
                 _hero = Instantiate(heroPrefab, Vector3.zero, Quaternion.identity);
             }
 

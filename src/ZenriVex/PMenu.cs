@@ -30,7 +30,7 @@ namespace ZenriVex
             }
             /// <summary>
             /// This holds the scene object built for the item, and it stays null until the menu has
-            /// been made.
+            /// been made (and for an item that is left out).
             /// </summary>
             GameObject _go;
             public GameObject Go
@@ -132,6 +132,11 @@ namespace ZenriVex
                     go = tx.gameObject;
                     tx.text = item.item_name;
                     break;
+            }
+            // INPUT_TEXT has no prefab, so such an item is left out of the panel.
+            if (go == null)
+            {
+                return null;
             }
 
             item.SetGO(go);

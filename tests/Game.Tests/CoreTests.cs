@@ -260,6 +260,12 @@ public class CoreTests : EngineTest
         Assert.Equal(-1, loc.GetLocalizedSoundValue("new_weapon1"));
         Assert.Equal("Localized text not found, key: nope", loc.GetLocalizedValue("nope"));
         Assert.Equal(0, LocalizManager.CheckAllKeys(LocalizManager.GetFname()));
+        // A language file one commons entry short counts the mismatch.
+        string root = System.IO.Path.Combine(Application.streamingAssetsPath, "CheckedKeys", "data.json");
+        string shortFile = System.IO.Path.Combine(Application.streamingAssetsPath, "Localization", "short-" + Guid.NewGuid() + ".json");
+        System.IO.File.WriteAllText(shortFile, System.IO.File.ReadAllText(root).Replace(",\n  {\"id_txt\": \"nextLevelModCost\"}", ""));
+        try { Assert.Equal(1, LocalizManager.CheckAllKeys(System.IO.Path.GetFileName(shortFile))); }
+        finally { System.IO.File.Delete(shortFile); }
     }
 
     [Fact]
@@ -387,6 +393,8 @@ public class CoreTests : EngineTest
         Assert.False(new GameRules { rules = new List<Rule> { banks, normal } }.IsTrueRules());
         Assert.False(new Rule().IsTrue());
         Assert.True(new GameRules { rules = new List<Rule>() }.IsTrueRules());
+        gs.SetGameStatus(GameStatus.RESTART_AFTER_DEAD);
+        Assert.False(new Rule { ruleType = Rule.RuleType.GAME_STATUS, operation = Rule.OperationType.EQUAL, gameStatusValue = GameStatus.EXIT_AFTER_DEAD }.IsTrue());
     }
 
     [Fact]

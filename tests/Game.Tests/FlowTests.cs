@@ -217,6 +217,26 @@ public class FlowTests : EngineTest
     }
 
     [Fact]
+    public void IntroPlayer_skip_pressed_as_the_music_ends_leaves_the_scene_once()
+    {
+        var gs = Settings();
+        Manager();
+        var intro = State<IntroPlayer>(Machine<StartGameFSM>(typeof(IntroPlayer)));
+        intro.loadingImage = Make("Loading");
+        intro.intro = Make("Intro", default, typeof(AudioSource));
+        intro.intro.GetComponent<AudioSource>().clip = Clip(0.05f);
+        int left = 0;
+        gs.OnLeaveScene = id => left++;
+        Frames(3);
+        Input.SetKey(KeyCode.Space, true);
+        Frames(1);
+        Input.SetKey(KeyCode.Space, false);
+        Frames(3);
+        Assert.Equal(1, left);
+        NoErrors();
+    }
+
+    [Fact]
     public void StartGame_power_choice_plays_the_intro_then_loads_the_global_map()
     {
         var gs = Settings();

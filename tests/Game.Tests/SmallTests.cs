@@ -96,6 +96,8 @@ public class SmallTests : EngineTest
             item.recivers.AddListener(() => ran.Add(n));
             pm.menu_items.Add(item);
         }
+        // An input item has no prefab here: it is left out and the rest is built.
+        pm.menu_items.Add(new PMenu.MenuItem { item_type = PMenu.MenuItem.ItemType.INPUT_TEXT, item_name = "Name" });
         int pressed = 0;
         pm.ShowMenu("Main", t => pressed = t);
         Frames(1);
@@ -138,6 +140,10 @@ public class SmallTests : EngineTest
         UnityEngine.SceneManagement.SceneManager.LoadScene("Next");
         Frames(1);
         Assert.True(pm != null);
+        // The next scene's own manager is the duplicate that goes.
+        var second = Build<PManager>("GameSetting", m => m.canvas = Make<Canvas>("Canvas2"));
+        Assert.True(pm != null && second == null);
+        Assert.Same(pm, PManager.instance);
         NoErrors();
     }
 
