@@ -46,7 +46,7 @@ abstract public class DistributionTestScript : MonoBehaviour {
 		g.transform.parent = this.transform;
 		g.transform.localPosition = new Vector3 (0, 0, 0);
 
-		for (int i = min; i < max; i ++) {
+		for (int i = min; i <= max; i ++) {
 			// The +1 gives empty buckets a visible bar of height 1.
 			float num_occurences = occurences[i - min] + 1;
 			GameObject p = GameObject.CreatePrimitive (PrimitiveType.Cube);

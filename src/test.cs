@@ -447,9 +447,8 @@ public class EndComics : MonoBehaviour
 
 	private void Update()
 	{
-		// Escape and space trigger only on the frame they are pressed. The enter keys are checked
-		// as held, so skip can fire on several frames.
-		if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown("space") || Input.GetKey(KeyCode.KeypadEnter) || Input.GetKey("enter") || Input.GetKey(KeyCode.Return))
+		// Each key triggers only on the frame it is pressed, so holding one skips once.
+		if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown("space") || Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown("enter") || Input.GetKeyDown(KeyCode.Return))
 		{
 			this.skip();
 		}

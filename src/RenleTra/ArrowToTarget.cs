@@ -39,6 +39,11 @@ namespace RenleTra
         {
             base.StateExit();
             Destroy(arrow);
+            _canUpdate = false;
+            if (distText != null)
+            {
+                distText.gameObject.SetActive(false);
+            }
         }
 
         void DrawArrow()

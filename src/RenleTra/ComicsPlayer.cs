@@ -42,13 +42,12 @@ namespace RenleTra
 
         void Update()
         {
-            // Escape and Space count only on the frame they are pressed; the Enter keys count on
-            // every frame they are held.
+            // Each key counts only on the frame it is pressed, so holding one skips once.
             if (Input.GetKeyDown(KeyCode.Escape) ||
                  Input.GetKeyDown(KeyCode.Space) ||
-                 Input.GetKey(KeyCode.KeypadEnter) ||
-                 Input.GetKey("enter") ||
-                 Input.GetKey(KeyCode.Return)
+                 Input.GetKeyDown(KeyCode.KeypadEnter) ||
+                 Input.GetKeyDown("enter") ||
+                 Input.GetKeyDown(KeyCode.Return)
                 )
                 skip();
         }
@@ -56,7 +55,7 @@ namespace RenleTra
         void skip()
         {
             Singleton<GameSettings>.Instance.OnLeaveScene(10);
-            SceneManager.LoadScene("StartScene");
+            SceneManager.LoadScene(startScene);
         }
     }
 }

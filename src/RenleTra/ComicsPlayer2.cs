@@ -69,10 +69,12 @@ namespace RenleTra
     }
 
     /// <summary>
-    /// Skip state is reset on every enable so a replay does not start already skipped.
+    /// Skip and playing state are reset on every enable so a replay does not start already
+    /// skipped or refused.
     /// </summary>
     void OnEnable()
     {
+      _plaing = false;
       _pressSkip = false;
       _canSkip = true;
 
@@ -172,7 +174,7 @@ namespace RenleTra
         yield break;
       }
 
-      _plaing = false;
+      _plaing = true;
       
       int i = 0;
       foreach(var slide in slides)

@@ -154,10 +154,7 @@ namespace RenleTra
       float startTime = Time.time;
       float progress = 0;
 
-      // Only the clip is swapped here; the fade always runs from volume 1 to 0 whatever the
-      // starting volume.
-      musicSource.clip = playSound;
-
+      // The fade always runs from volume 1 to 0 whatever the starting volume.
       while(progress <= 1)
       {
         progress = (Time.time - startTime) / fadeOutTime;
@@ -166,6 +163,8 @@ namespace RenleTra
       }
 
       musicSource.volume = 0;
+      // The clip is swapped only once the fade is over, which stops the faded music.
+      musicSource.clip = playSound;
     }
 
     /// <summary>

@@ -55,8 +55,8 @@ namespace RenleTra
         private bool isReady;
 
         /// <summary>
-        /// These getters cache the first lookup. A later reload of another language does not
-        /// refresh them, and a missing key caches the "not found" message.
+        /// These getters cache the first lookup until the next LoadLocalizedText, and a missing key
+        /// caches the "not found" message.
         /// </summary>
         public string HeroHp
         {
@@ -289,14 +289,15 @@ namespace RenleTra
             return result;
         }
         /// <summary>
-        /// This replaces both dictionaries before reading. A missing file therefore leaves them
-        /// empty but still sets isReady, and every lookup afterwards returns the not-found text or
-        /// -1.
+        /// This replaces both dictionaries and clears the cached getters before reading. A missing
+        /// file therefore leaves them empty but still sets isReady, and every lookup afterwards
+        /// returns the not-found text or -1.
         /// </summary>
         public void LoadLocalizedText(string fileName)
         {
             localizedText = new Dictionary<string, string>();
             localizedSound = new Dictionary<string, int>();
+            heroHp = shortHeroHp = heroLevel = shortheroLevel = heroKills = shortheroKill = anarchyLevel = shortAnarchyLevel = null;
             string path = Path.Combine(Application.streamingAssetsPath, "Localization");
             string filePath = Path.Combine(path, fileName);
 

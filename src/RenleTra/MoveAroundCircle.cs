@@ -48,7 +48,7 @@ namespace RenleTra
 	        // The phase starts from the current position, so the object does not jump on the first
 	        // frame.
 	        timer = CommonFuncs.GetAngle2D(center, _tr.position); 
-	        timer *= Mathf.Deg2Rad;
+	        timer *= Mathf.Deg2Rad / coef;
 	    }
 	
 	    void Update()

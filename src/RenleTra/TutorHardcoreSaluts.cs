@@ -70,6 +70,11 @@ namespace RenleTra
 
         public void PressContinueButton()
         {
+            // A press while the fade-out is already running changes nothing.
+            if (IsInvoking("PopupOff"))
+            {
+                return;
+            }
         	CommonFuncs.CrossFadeAlphaImages(popupImage,1f,0f,fadeOutTime);
             // Finishing waits for the fade out to end.
             Invoke("PopupOff", fadeOutTime);

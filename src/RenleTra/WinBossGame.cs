@@ -114,9 +114,8 @@ namespace RenleTra
             while (deadGo == null && timer < 6f)
             {
                 yield return new WaitForSeconds(0.03f);
-                // Counts frame time rather than the 0.03 second wait, so the limit depends on
-                // frame rate.
-                timer += Time.deltaTime;
+                // Counts the 0.03 second wait, not one frame's time.
+                timer += 0.03f;
                 if (timer > 5f)
                 {
                     Debug.LogError("deadGo is not founded!");

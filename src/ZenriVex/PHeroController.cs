@@ -39,9 +39,9 @@ namespace ZenriVex
             else if (aPSpeed.magnitude > 0.001)
             {
                 Vector3 ns = Vector3.Normalize(aPSpeed);
-                // The input is not normalized, so a diagonal press moves faster than a straight
-                // one, for example 1.41 times heroSpeed with both axes at 1.
-                aPSpeed = aPSpeed * speed;
+                // The normalized input is used, so a diagonal press moves no faster than a
+                // straight one.
+                aPSpeed = ns * speed;
                 GetComponent<Rigidbody2D>().velocity = aPSpeed;
             }
 

@@ -240,6 +240,8 @@ namespace UnityEngine
             s_timers.Add(new Timer { owner = owner, name = name, due = Time.time + Math.Max(0f, time) });
         }
 
+        internal static bool IsInvoking(MonoBehaviour owner, string name) => s_timers.Exists(t => ReferenceEquals(t.owner, owner) && t.name == name);
+
         internal static void CancelInvokes(MonoBehaviour owner) => s_timers.RemoveAll(t => ReferenceEquals(t.owner, owner));
 
         // The timers due by now call their method (even on a disabled behaviour, as in Unity).

@@ -101,6 +101,8 @@ namespace UnityEngine
         // ---- invoke ----
 
         public void Invoke(string methodName, float time) => Scheduler.AddInvoke(this, methodName, time);
+
+        public bool IsInvoking(string methodName) => Scheduler.IsInvoking(this, methodName);
     }
 
     // Finds and calls messages (Awake, Update, SendMessage targets...) by name on the game's classes, with the lookups cached per type.

@@ -361,6 +361,23 @@ public class FlowTests : EngineTest
     }
 
     [Fact]
+    public void ComicsSlide_fading_stop_music_fades_the_playing_music_out_then_stops_it()
+    {
+        var music = Make<AudioSource>("Music");
+        music.clip = Clip(5f);
+        music.Play();
+        var slide = Make("Slide", default, typeof(SpriteRenderer), typeof(global::RenleTra.ComicsSlide)).GetComponent<global::RenleTra.ComicsSlide>();
+        slide.playType = global::RenleTra.ComicsSlide.PlayType.FADING_STOP_MUSIC;
+        slide.musicSource = music;
+        slide.StartCoroutine(slide.Play());
+        Seconds(0.5f);
+        Assert.True(music.isPlaying && music.volume > 0.3f && music.volume < 0.7f);
+        Seconds(0.6f);
+        Assert.False(music.isPlaying);
+        NoErrors();
+    }
+
+    [Fact]
     public void ComicsPlayer2_builds_and_plays_its_slides_and_a_skip_fades_to_the_screen()
     {
         Settings();
@@ -749,6 +766,7 @@ public class FlowTests : EngineTest
         Assert.True(salut.gameObject.activeSelf);
 
         salut.PressContinueButton();
+        salut.PressContinueButton();   // a second press during the fade changes nothing
         Seconds(0.6f);
         Assert.Equal(0f, salut.popupImage.color.a);
         Assert.Equal(1, StageManager.CurrentStageId);

@@ -64,7 +64,7 @@ public class OutsideTests : EngineTest
     }
 
     [Fact]
-    public void Distribution_scripts_plot_a_bar_per_value_below_max_and_rebuild_while_update_is_on()
+    public void Distribution_scripts_plot_a_bar_per_value_from_min_to_max_and_rebuild_while_update_is_on()
     {
         var normal = Build<NormalDistributionTestScript>("Normal", s => { s.min = -10; s.max = 10; s.repetitions = 500; s.update = true; });
         var linear = Build<LinearTestScript>("Linear", s => { s.min = 0; s.max = 20; s.repetitions = 500; s.slope = 1; });
@@ -77,8 +77,8 @@ public class OutsideTests : EngineTest
         foreach (DistributionTestScript script in new DistributionTestScript[] { normal, linear, expo, curve })
         {
             var bars = Bars(script);
-            Assert.Equal(Enumerable.Range(script.min, script.max - script.min).Select(i => (float)i), bars.Keys.OrderBy(k => k));
-            Assert.InRange(bars.Values.Sum(), 1, script.repetitions);
+            Assert.Equal(Enumerable.Range(script.min, script.max - script.min + 1).Select(i => (float)i), bars.Keys.OrderBy(k => k));
+            Assert.Equal(script.repetitions, bars.Values.Sum());
         }
     }
 

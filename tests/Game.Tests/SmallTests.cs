@@ -212,7 +212,8 @@ public class SmallTests : EngineTest
         Input.SetAxis("Horizontal", 1);
         Input.SetAxis("Vertical", 1);
         Frames(1);
-        Assert.Equal(new Vector2(2, 2), rb.velocity);
+        Assert.Equal(2f, rb.velocity.magnitude, 3);
+        Assert.Equal(rb.velocity.x, rb.velocity.y);
         Input.SetAxis("Horizontal", 0);
         Input.SetAxis("Vertical", 0);
         Frames(1);
