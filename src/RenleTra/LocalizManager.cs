@@ -55,8 +55,8 @@ namespace RenleTra
         private bool isReady;
 
         /// <summary>
-        /// These getters cache the first lookup. A later reload of another language does not
-        /// refresh them, and a missing key caches the "not found" message.
+        /// These getters cache the first lookup until the next LoadLocalizedText, and a missing key
+        /// caches the "not found" message.
         /// </summary>
         public string HeroHp
         {
@@ -224,8 +224,7 @@ namespace RenleTra
 
         /// <summary>
         /// Compares by position, not by set, so one inserted key shifts every later pair and each
-        /// shifted pair counts as an error. The loop runs over items' length, so a shorter items2
-        /// throws.
+        /// shifted pair counts as an error. The loop stops at the end of the shorter array.
         /// </summary>
         private static int CheckKeys(LocItem[] items, LocItem[] items2)
         {
@@ -235,7 +234,7 @@ namespace RenleTra
                 Debug.LogWarningFormat("Different counts {0} {1}", items.Length, items2.Length);
                 result++;
             }
-            for (int i = 0; i < items.Length; i++)
+            for (int i = 0; i < items.Length && i < items2.Length; i++)
             {
                 string key1 = items[i].Id_txt;
                 string key2 = items2[i].Id_txt;
@@ -290,14 +289,15 @@ namespace RenleTra
             return result;
         }
         /// <summary>
-        /// This replaces both dictionaries before reading. A missing file therefore leaves them
-        /// empty but still sets isReady, and every lookup afterwards returns the not-found text or
-        /// -1.
+        /// This replaces both dictionaries and clears the cached getters before reading. A missing
+        /// file therefore leaves them empty but still sets isReady, and every lookup afterwards
+        /// returns the not-found text or -1.
         /// </summary>
         public void LoadLocalizedText(string fileName)
         {
             localizedText = new Dictionary<string, string>();
             localizedSound = new Dictionary<string, int>();
+            heroHp = shortHeroHp = heroLevel = shortheroLevel = heroKills = shortheroKill = anarchyLevel = shortAnarchyLevel = null;
             string path = Path.Combine(Application.streamingAssetsPath, "Localization");
             string filePath = Path.Combine(path, fileName);
 

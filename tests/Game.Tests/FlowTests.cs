@@ -217,6 +217,26 @@ public class FlowTests : EngineTest
     }
 
     [Fact]
+    public void IntroPlayer_skip_pressed_as_the_music_ends_leaves_the_scene_once()
+    {
+        var gs = Settings();
+        Manager();
+        var intro = State<IntroPlayer>(Machine<StartGameFSM>(typeof(IntroPlayer)));
+        intro.loadingImage = Make("Loading");
+        intro.intro = Make("Intro", default, typeof(AudioSource));
+        intro.intro.GetComponent<AudioSource>().clip = Clip(0.05f);
+        int left = 0;
+        gs.OnLeaveScene = id => left++;
+        Frames(3);
+        Input.SetKey(KeyCode.Space, true);
+        Frames(1);
+        Input.SetKey(KeyCode.Space, false);
+        Frames(3);
+        Assert.Equal(1, left);
+        NoErrors();
+    }
+
+    [Fact]
     public void StartGame_power_choice_plays_the_intro_then_loads_the_global_map()
     {
         var gs = Settings();
@@ -337,6 +357,23 @@ public class FlowTests : EngineTest
         Seconds(0.6f);
         Assert.Equal(9, left);
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+        NoErrors();
+    }
+
+    [Fact]
+    public void ComicsSlide_fading_stop_music_fades_the_playing_music_out_then_stops_it()
+    {
+        var music = Make<AudioSource>("Music");
+        music.clip = Clip(5f);
+        music.Play();
+        var slide = Make("Slide", default, typeof(SpriteRenderer), typeof(global::RenleTra.ComicsSlide)).GetComponent<global::RenleTra.ComicsSlide>();
+        slide.playType = global::RenleTra.ComicsSlide.PlayType.FADING_STOP_MUSIC;
+        slide.musicSource = music;
+        slide.StartCoroutine(slide.Play());
+        Seconds(0.5f);
+        Assert.True(music.isPlaying && music.volume > 0.3f && music.volume < 0.7f);
+        Seconds(0.6f);
+        Assert.False(music.isPlaying);
         NoErrors();
     }
 
@@ -729,6 +766,7 @@ public class FlowTests : EngineTest
         Assert.True(salut.gameObject.activeSelf);
 
         salut.PressContinueButton();
+        salut.PressContinueButton();   // a second press during the fade changes nothing
         Seconds(0.6f);
         Assert.Equal(0f, salut.popupImage.color.a);
         Assert.Equal(1, StageManager.CurrentStageId);
