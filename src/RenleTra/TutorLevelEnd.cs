@@ -84,9 +84,9 @@ namespace RenleTra
 			text03 = BonusCanvasManager.instance.Le_Text03;
 
 			closeButton = BonusCanvasManager.instance.Le_CloseButton;
-			// Adds a listener on every call, and StateEnter and the cut scene both call this, so
-			// one click reaches PressContinueButton twice; the _pressing guard absorbs the second
-			// call.
+			// StateEnter and the cut scene both call this, so the listener of an earlier call is
+			// removed before it is added again; the _pressing guard absorbs a second click.
+			closeButton.onClick.RemoveListener(PressContinueButton);
 			closeButton.onClick.AddListener(PressContinueButton);
 
 			popupCanvas.gameObject.SetActive(activate);
