@@ -341,6 +341,14 @@ public class CarsTests : EngineTest
         Input.SetAxis("Vertical", 1);
         Seconds(0.5f);
         Assert.Equal(0f, car.engine.force.CurValue);
+
+        // Released, then back throttle held from forward speed brakes, then reverses.
+        Input.SetAxis("Vertical", 0);
+        Seconds(0.5f);
+        Input.SetAxis("Vertical", -1);
+        Seconds(3f);
+        Assert.True(car.engine.force.CurValue > 5f);
+        Assert.True(Forward(car) < -car.engine.maxReverseSpeed);
         NoErrors();
     }
 
