@@ -81,29 +81,29 @@ namespace RenleTra
 				return DeltaTime() < audioClip.length;
 			}
 
-			public void Init(float aVolume, int num)
+			public void Init(float aVolume, int index)
 			{
 				// Example: manager volume 0.8 with volumeCoef 0.5 gives a stored volume of 0.4.
 				volume = aVolume * volumeCoef;
 
 				if(createSource)
-					CreateSource(num);
+					CreateSource(index);
 			}
 
-			private void CreateSource(int num)
+			private void CreateSource(int index)
 			{
-				string tmp = soundName;
+				string clipName = soundName;
 				// When soundName is empty the clip name is used, so audioClip must be set in that
 				// case.
-				if(string.IsNullOrEmpty(tmp)) // for old level files.
+				if(string.IsNullOrEmpty(clipName)) // for old level files.
 				{
-					tmp = audioClip.name;
+					clipName = audioClip.name;
 				}
 
-				string name = string.Format("AudioSource_{0}_{1}", num, tmp);
-				GameObject obj = new GameObject(name);
+				string name = string.Format("AudioSource_{0}_{1}", index, clipName);
+				GameObject sourceObject = new GameObject(name);
 
-				source = obj.AddComponent<AudioSource>();
+				source = sourceObject.AddComponent<AudioSource>();
 				// Requires SoundManager.instance to be set already, which Awake does before Start
 				// calls Init.
 				source.transform.parent = SoundManager.instance.transform;
@@ -199,11 +199,11 @@ namespace RenleTra
 			{
 				SoundGroup s = sound_List[i];
 
-				float _volume = volume;
+				float groupVolume = volume;
 				if (s.isMusic)
-					_volume = musicVolume;					
+					groupVolume = musicVolume;					
 
-				s.Init(_volume, i);
+				s.Init(groupVolume, i);
 
 			} //	for i
 
@@ -269,7 +269,7 @@ namespace RenleTra
 			// Marked before playing so the rate limit and TotalPlay count this play.
 			s.MarkTime();
 
-			AudioSource.PlayClipAtPoint((AudioClip)s.audioClip, pos, s.Volume);
+			AudioSource.PlayClipAtPoint(s.audioClip, pos, s.Volume);
 			s.AddPlayTimes();
 
 		}
@@ -304,7 +304,7 @@ namespace RenleTra
 			if (s == null || s.audioClip == null)
 				return;
 
-			AudioSource.PlayClipAtPoint((AudioClip)s.audioClip, pos, s.Volume);
+			AudioSource.PlayClipAtPoint(s.audioClip, pos, s.Volume);
 			s.AddPlayTimes();
 		}
 
@@ -367,8 +367,8 @@ namespace RenleTra
 				// The camera depth is matched to the object so only the distance in the x-y plane
 				// counts against maxSoundRadius.
 				cam.z = go.transform.position.z;
-				float diff = (cam - pos).magnitude;				
-				if(diff > maxSoundRadius)
+				float distToCamera = (cam - pos).magnitude;				
+				if(distToCamera > maxSoundRadius)
 				{					
 					return 0;
 				}
