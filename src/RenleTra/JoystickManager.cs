@@ -216,13 +216,13 @@ namespace RenleTra
 			{
 				// Without a trigger layout throttle and brake read the same shared axis, negative
 				// meaning throttle and positive meaning brake.
-				float axes = Input.GetAxis(carTrottleButtonName);
-				if (axes < 0f)
+				float axisValue = Input.GetAxis(carTrottleButtonName);
+				if (axisValue < 0f)
 				{
 					return 1f;
 				}
-				axes = Input.GetAxis(carBreakButtonName);
-				if (axes > 0f)
+				axisValue = Input.GetAxis(carBreakButtonName);
+				if (axisValue > 0f)
 				{
 					return -1f;
 				}
@@ -365,15 +365,15 @@ namespace RenleTra
 		/// </summary>
 		public bool CheckUseJoystick()
 		{
-			Array arr = Enum.GetValues(typeof (KeyCode));
+			Array keyCodes = Enum.GetValues(typeof (KeyCode));
 
-			for (int i = 0; i < arr.Length; i++)
+			for (int i = 0; i < keyCodes.Length; i++)
 			{
-				if (Input.GetKey((KeyCode) arr.GetValue(i)))
+				if (Input.GetKey((KeyCode) keyCodes.GetValue(i)))
 				{
-					string str = arr.GetValue(i).ToString();
+					string keyName = keyCodes.GetValue(i).ToString();
 
-					if (str.Contains("Joystick"))
+					if (keyName.Contains("Joystick"))
 					{
 						return true;
 					}
@@ -407,9 +407,9 @@ namespace RenleTra
 		/// <summary>
 		/// 0.1 is a dead zone so stick drift does not switch modes.
 		/// </summary>
-		bool CheckAxes(string axes)
+		bool CheckAxes(string axisName)
 		{
-			float axis = Input.GetAxis(axes);
+			float axis = Input.GetAxis(axisName);
 
 			if (Mathf.Abs(axis) > 0.1f)
 			{
@@ -448,28 +448,28 @@ namespace RenleTra
 		/// </summary>
 		public void ClearPointerMess()
 		{
-			PointerEventData _ped = new PointerEventData(EventSystem.current);
-			_ped.position = Input.mousePosition;
-			List<RaycastResult> _rrs = new List<RaycastResult>();
-			EventSystem.current.RaycastAll(_ped, _rrs);
-			if (_rrs.Count > 0)
+			PointerEventData pointerData = new PointerEventData(EventSystem.current);
+			pointerData.position = Input.mousePosition;
+			List<RaycastResult> hits = new List<RaycastResult>();
+			EventSystem.current.RaycastAll(pointerData, hits);
+			if (hits.Count > 0)
 			{
-				foreach (var r in _rrs)
+				foreach (var hit in hits)
 				{
-					GameObject go = r.gameObject;
-					Button b = go.GetComponent<Button>();
-					if (b)
+					GameObject go = hit.gameObject;
+					Button button = go.GetComponent<Button>();
+					if (button)
 					{
-						b.OnPointerExit(_ped);
+						button.OnPointerExit(pointerData);
 					}
 					else
 					{
 						// Assumes every hit object without a Button has a parent transform.
 						go = go.transform.parent.gameObject;
-						b = go.GetComponent<Button>();
-						if (b)
+						button = go.GetComponent<Button>();
+						if (button)
 						{
-							b.OnPointerExit(_ped);
+							button.OnPointerExit(pointerData);
 						}
 					}
 				}
@@ -501,9 +501,9 @@ namespace RenleTra
 		/// Stores the window and its default button statically; the selection is applied at once
 		/// only while the gamepad is active.
 		/// </summary>
-		public void RegisterUIWindow(GameObject w, Button selectedButton)
+		public void RegisterUIWindow(GameObject window, Button selectedButton)
 		{
-			_activeUI = w;
+			_activeUI = window;
 			_selectedButton = selectedButton;
 			if (actived)
 			{

@@ -13,9 +13,9 @@ namespace RenleTra
 
 		private string _pressedButton;
 
-		public void ButtonClick(int bIndex)
+		public void ButtonClick(int buttonIndex)
 		{
-			activeButton = buttons [bIndex];
+			activeButton = buttons [buttonIndex];
 
 		}
 
@@ -25,10 +25,10 @@ namespace RenleTra
 		/// </summary>
 		public bool CheckUseJoystick()
 		{
-			var array = System.Enum.GetValues(typeof(KeyCode));
-			for (int i = 0; i < array.Length; i++) {
-				if (Input.GetKey((KeyCode)array.GetValue(i))) {
-					this._pressedButton = array.GetValue (i).ToString ();
+			var keyCodes = System.Enum.GetValues(typeof(KeyCode));
+			for (int i = 0; i < keyCodes.Length; i++) {
+				if (Input.GetKey((KeyCode)keyCodes.GetValue(i))) {
+					this._pressedButton = keyCodes.GetValue (i).ToString ();
 					if (this._pressedButton.Contains ("Joystick")) {
 						return true;
 					}

@@ -72,11 +72,11 @@ namespace RenleTra
 
 
 	
-		void CheckAxes(string axes)
+		void CheckAxes(string axisName)
 		{
-			float f = Input.GetAxis (axes);
+			float axisValue = Input.GetAxis (axisName);
 			// Dead zone of 0.1.
-			if (Mathf.Abs(f) > 0.1f)
+			if (Mathf.Abs(axisValue) > 0.1f)
 			{
 			}
 		}
@@ -94,8 +94,8 @@ namespace RenleTra
 		{
 			// The panel is kept only while its Toggle is on. Otherwise SetButtonInfo does nothing.
 			_pressedPanel = btnPanels [buttonId];
-			var tog = _pressedPanel.GetComponentInChildren <Toggle> ();
-			if (!tog.isOn) 
+			var toggle = _pressedPanel.GetComponentInChildren <Toggle> ();
+			if (!toggle.isOn) 
 			{
 				_pressedPanel = null;
 			}
@@ -144,21 +144,21 @@ namespace RenleTra
 
 		void Update () {
 		
-			float h0 = Input.GetAxis ("R Axes 3");
-			if (h0 != 0) 
+			float axisValue = Input.GetAxis ("R Axes 3");
+			if (axisValue != 0) 
 			{
-				Debug.Log ("R Axes 3"+h0);
+				Debug.Log ("R Axes 3"+axisValue);
 			}
-			h0 = Input.GetAxis ("R Axes 4");
-			if (h0 != 0) 
+			axisValue = Input.GetAxis ("R Axes 4");
+			if (axisValue != 0) 
 			{
-				Debug.Log ("R Axes 4" +h0);
+				Debug.Log ("R Axes 4" +axisValue);
 			}
 
-			h0 = Input.GetAxis ("R Axes 5");
-			if (h0 != 0) 
+			axisValue = Input.GetAxis ("R Axes 5");
+			if (axisValue != 0) 
 			{
-				Debug.Log ("R Axes 5" +h0);
+				Debug.Log ("R Axes 5" +axisValue);
 			}
 			Vector2 inputDir = new Vector2 (Input.GetAxis (JoystickManager.rhAxesName), Input.GetAxis (JoystickManager.rvAxesName));
 			if (inputDir != Vector2.zero) 
@@ -197,9 +197,9 @@ namespace RenleTra
 					}
 				case RotateType.TRANSFORM:
 					{
-						float sp = 0;
+						float speed = 0;
 						float dir = 0;
-						ComputeSpeedDirection (transform, ref sp, ref dir);
+						ComputeSpeedDirection (transform, ref speed, ref dir);
 
 						// dir is assigned as the absolute z angle, not added to the current one.
 						transform.rotation = Quaternion.Euler (new Vector3 (0, 0,  dir));
@@ -223,10 +223,10 @@ namespace RenleTra
 			// Cleared every frame, so SetButtonInfo only sees keys pressed this frame.
 			_pressedButton = string.Empty;
 
-			var array = System.Enum.GetValues(typeof(KeyCode));
-			for (int i = 0; i < array.Length; i++) {
-				if (Input.GetKeyDown((KeyCode)array.GetValue(i))) {
-					this._pressedButton = array.GetValue (i).ToString ();
+			var keyCodes = System.Enum.GetValues(typeof(KeyCode));
+			for (int i = 0; i < keyCodes.Length; i++) {
+				if (Input.GetKeyDown((KeyCode)keyCodes.GetValue(i))) {
+					this._pressedButton = keyCodes.GetValue (i).ToString ();
 					// Keys are scanned in enum order. The last joystick key pressed wins, and a
 					// later non-joystick key clears it.
 					if (!this._pressedButton.Contains ("Joystick")) {
@@ -241,10 +241,10 @@ namespace RenleTra
 				SetButtonInfo (_pressedButton);
 			}
 
-			float throt = Input.GetAxis (JoystickManager.carTrottleButtonName);
-			if (throt != 0)
+			float throttle = Input.GetAxis (JoystickManager.carTrottleButtonName);
+			if (throttle != 0)
 			{
-				Debug.Log (throt);
+				Debug.Log (throttle);
 			}
 
 
