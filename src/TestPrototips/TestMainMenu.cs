@@ -25,15 +25,15 @@ namespace TestPrototips {
     /// or the text access fails.
     /// </summary>
     private void TestLog() {
-      PMenu.MenuItem m_i = game_log.menu_items[0];
-      Text t_go = m_i.Go.GetComponent<Text>();
+      PMenu.MenuItem item = game_log.menu_items[0];
+      Text itemText = item.Go.GetComponent<Text>();
       // Each call grows the first item by one line height, e.g. 15 to 30 with the default
       // log_line_h.
-      m_i.item_bounds = new Vector2(m_i.item_bounds.x, m_i.item_bounds.y + log_line_h);
-      RectTransform rt = (RectTransform)m_i.Go.transform;
-      rt.sizeDelta = m_i.item_bounds;
+      item.item_bounds = new Vector2(item.item_bounds.x, item.item_bounds.y + log_line_h);
+      RectTransform rt = (RectTransform)item.Go.transform;
+      rt.sizeDelta = item.item_bounds;
       // The appended number is the text length before this line is added.
-      t_go.text += "\ntest log <color=green>" + t_go.text.Length + "</color>";
+      itemText.text += "\ntest log <color=green>" + itemText.text.Length + "</color>";
       // Called after the item is resized so the scroll size reflects the new height.
       game_log.RecalScrollSize();
     }

@@ -22,12 +22,12 @@ namespace ZenriVex
 
         void HeroMotorV2(float speed)
         {
-            Vector3 aPSpeed = Vector3.zero;
+            Vector3 velocity = Vector3.zero;
 
             float yMov = Input.GetAxis("Vertical");
-            aPSpeed += new Vector3 { y = yMov };
+            velocity += new Vector3 { y = yMov };
             float xMov = Input.GetAxis("Horizontal");
-            aPSpeed += new Vector3 { x = xMov };
+            velocity += new Vector3 { x = xMov };
 
             // Raw axes are checked here because smoothed axes fade out slowly, so the hero stops
             // the same frame the keys are released.
@@ -36,21 +36,21 @@ namespace ZenriVex
             {
                 StopMoveHero();
             }
-            else if (aPSpeed.magnitude > 0.001)
+            else if (velocity.magnitude > 0.001)
             {
-                Vector3 ns = Vector3.Normalize(aPSpeed);
+                Vector3 moveDir = Vector3.Normalize(velocity);
                 // The normalized input is used, so a diagonal press moves no faster than a
                 // straight one.
-                aPSpeed = ns * speed;
-                GetComponent<Rigidbody2D>().velocity = aPSpeed;
+                velocity = moveDir * speed;
+                GetComponent<Rigidbody2D>().velocity = velocity;
             }
 
             // Turn hero
             Vector3 dir = Input.mousePosition;
-            Vector3 itemScreenPos = Camera.main.WorldToScreenPoint(transform.position);
+            Vector3 heroScreenPos = Camera.main.WorldToScreenPoint(transform.position);
 
-            dir.x -= itemScreenPos.x;
-            dir.y -= itemScreenPos.y;
+            dir.x -= heroScreenPos.x;
+            dir.y -= heroScreenPos.y;
 
             // Atan2 gives the angle from the screen x axis to the pointer, and 90 degrees is added
             // so the hero's art faces the mouse.

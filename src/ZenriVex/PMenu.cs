@@ -108,7 +108,7 @@ namespace ZenriVex
             }
         }
 
-        GameObject MakeItem(MenuItem item, int k, float startY, GameObject panel)
+        GameObject MakeItem(MenuItem item, int item_index, float startY, GameObject panel)
         {
             GameObject go = null;
             switch (item.item_type)
@@ -157,14 +157,14 @@ namespace ZenriVex
 
             // The offset is negated because anchored y grows upward while items are stacked
             // downward from the top.
-            float y = -GetH(startY, k);
+            float y = -GetH(startY, item_index);
             btn_rtr.anchoredPosition = new Vector2(0, y);
 
             if (tooltipObjectPrefab != null)
             {
-                PTooltipComponent ttp = go.GetComponent<PTooltipComponent>();
-                if (ttp != null)
-                    ttp.SetMsgText(item.tooltip_txt, tooltipObject, tooltipText);
+                PTooltipComponent tooltip = go.GetComponent<PTooltipComponent>();
+                if (tooltip != null)
+                    tooltip.SetMsgText(item.tooltip_txt, tooltipObject, tooltipText);
             }
             return go;
         }
@@ -196,9 +196,9 @@ namespace ZenriVex
         }
 
        
-        void InitButton(MenuItem item, int k, float startY, GameObject panel)
+        void InitButton(MenuItem item, int item_index, float startY, GameObject panel)
         {
-            MakeItem(item, k, startY, panel);
+            MakeItem(item, item_index, startY, panel);
         }
 
         public IEnumerator Close(int item_tag)
@@ -370,8 +370,8 @@ namespace ZenriVex
         /// </summary>
         public void RecalScrollSize()
         {
-            Vector2 r = GetSVImageAutoBounds();
-            PUtils.SetImageSize(scrollViewImage.transform, r);
+            Vector2 imageBounds = GetSVImageAutoBounds();
+            PUtils.SetImageSize(scrollViewImage.transform, imageBounds);
         }
         /// <summary>
         /// Подбираем размеры панели автоматически. Опрос элементов панели.

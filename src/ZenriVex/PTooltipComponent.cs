@@ -11,13 +11,13 @@ namespace ZenriVex
         IPointerDownHandler, IPointerEnterHandler, IPointerExitHandler
     {
 
-        GameObject toltipObject;
+        GameObject tooltipObject;
         Text tooltipText;
         string _msg;
-        public void SetMsgText(string m, GameObject atoltipObject, Text atooltipText)
+        public void SetMsgText(string msg, GameObject atooltipObject, Text atooltipText)
         {
-            _msg = m;
-            toltipObject = atoltipObject;
+            _msg = msg;
+            tooltipObject = atooltipObject;
             tooltipText = atooltipText;
         }
         public void OnPointerEnter(PointerEventData data)
@@ -28,16 +28,16 @@ namespace ZenriVex
                 return;
 
             // A component that never received SetMsgText has no tooltip object and does nothing.
-            if (toltipObject == null)
+            if (tooltipObject == null)
                 return;
             tooltipText.text = _msg;
-            toltipObject.SetActive(true);
+            tooltipObject.SetActive(true);
         }
         public void OnPointerExit(PointerEventData data)
         {
-            if (toltipObject == null)
+            if (tooltipObject == null)
                 return;
-            toltipObject.SetActive(false);
+            tooltipObject.SetActive(false);
 
         }
 
