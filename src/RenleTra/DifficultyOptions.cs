@@ -38,17 +38,17 @@ namespace RenleTra
 		public int				heroXPValue;
 		public int				currentStageId;
 		//----------------------
-		private bool IsTrueOper(int val1, int val2)
+		private bool IsTrueOper(int currentValue, int ruleValue)
 		{
 			bool	result = false;
 			switch (operation)
             {
                 // The configured value is always the right operand, so LESS reads as "current <
                 // value".
-                case OperationType.EQUAL: result = (val1 == val2); break;
-                case OperationType.GREATER: result = (val1 > val2); break;
-                case OperationType.LESS: result = (val1 < val2); break;
-                case OperationType.NOT_EQUAL: result = (val1 != val2); break;
+                case OperationType.EQUAL: result = (currentValue == ruleValue); break;
+                case OperationType.GREATER: result = (currentValue > ruleValue); break;
+                case OperationType.LESS: result = (currentValue < ruleValue); break;
+                case OperationType.NOT_EQUAL: result = (currentValue != ruleValue); break;
             }
 			return result;
 		}

@@ -62,56 +62,56 @@ namespace RenleTra
         {
             get
             {
-                return GetValueFromCashVar(HERO_HP, ref heroHp);
+                return GetCachedValue(HERO_HP, ref heroHp);
             }
         }
         public string ShortHeroHp
         {
             get
             {
-                return GetValueFromCashVar(SHORT_HERO_HP, ref shortHeroHp);
+                return GetCachedValue(SHORT_HERO_HP, ref shortHeroHp);
             }
         }
         public string HeroLevel
         {
             get
             {
-                return GetValueFromCashVar(HERO_LEVEL, ref heroLevel);
+                return GetCachedValue(HERO_LEVEL, ref heroLevel);
             }
         }
         public string ShortheroLevel
         {
             get
             {
-                return GetValueFromCashVar(SHORT_HERO_LEVEL, ref shortheroLevel);
+                return GetCachedValue(SHORT_HERO_LEVEL, ref shortheroLevel);
             }
         }
         public string HeroKills
         {
             get
             {
-                return GetValueFromCashVar(HERO_KILLS, ref heroKills);
+                return GetCachedValue(HERO_KILLS, ref heroKills);
             }
         }
         public string ShortheroKills
         {
             get
             {
-                return GetValueFromCashVar(SHORT_HERO_KILL, ref shortheroKill);
+                return GetCachedValue(SHORT_HERO_KILL, ref shortheroKill);
             }
         }
         public string AnarchyLevel
         {
             get
             {
-                return GetValueFromCashVar(ANARCHY_LEVEL, ref anarchyLevel);
+                return GetCachedValue(ANARCHY_LEVEL, ref anarchyLevel);
             }
         }
         public string ShortAnarchyLevel
         {
             get
             {
-                return GetValueFromCashVar(SHORT_ANARCHY_LEVEL, ref shortAnarchyLevel);
+                return GetCachedValue(SHORT_ANARCHY_LEVEL, ref shortAnarchyLevel);
             }
         }
 
@@ -120,14 +120,14 @@ namespace RenleTra
         /// Only a null or empty cached value causes a lookup, so a key whose translation is empty
         /// is looked up again on every read.
         /// </summary>
-        private string GetValueFromCashVar(string key, ref string var)
+        private string GetCachedValue(string key, ref string cachedValue)
         {
-            if (!string.IsNullOrEmpty(var))
+            if (!string.IsNullOrEmpty(cachedValue))
             {
-                return var;
+                return cachedValue;
             }
-            var = GetLocalizedValue(key);
-            return var;
+            cachedValue = GetLocalizedValue(key);
+            return cachedValue;
         }
 
         /// <summary>

@@ -124,8 +124,8 @@ namespace RenleTra
             {
                 return;
             }
-            string v = PlayerPrefs.GetString(VERSION, "0");
-            if (v != version_id)
+            string savedVersion = PlayerPrefs.GetString(VERSION, "0");
+            if (savedVersion != version_id)
             {
                 Debug.LogWarning("version error");
             }
