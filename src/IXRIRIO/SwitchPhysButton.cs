@@ -56,15 +56,15 @@ namespace IXRIRIO
 			{
 				time += Time.deltaTime;
 				
-				Vector2 tmp = offObject.transform.position;
+				Vector2 pos = offObject.transform.position;
 				
 				// Each frame moves dist * timeMaxAnimation * deltaTime. Over timeMaxAnimation
 				// seconds this totals about dist * timeMaxAnimation², which is dist at 1 s.
-				tmp.x = Mathf.Lerp(tmp.x, tmp.x + dist.x, timeMaxAnimation * Time.deltaTime); 
+				pos.x = Mathf.Lerp(pos.x, pos.x + dist.x, timeMaxAnimation * Time.deltaTime); 
 					
-				tmp.y = Mathf.Lerp(tmp.y, tmp.y + dist.y, timeMaxAnimation * Time.deltaTime); 
+				pos.y = Mathf.Lerp(pos.y, pos.y + dist.y, timeMaxAnimation * Time.deltaTime); 
 				
-				offObject.transform.position = new Vector3(tmp.x, tmp.y, offObject.transform.position.z);
+				offObject.transform.position = new Vector3(pos.x, pos.y, offObject.transform.position.z);
 			}
 		}
 		

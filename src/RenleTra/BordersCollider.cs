@@ -7,18 +7,18 @@ namespace RenleTra
 		[ContextMenu("Remove Colliders")]
 		void RemoveColliders()
 		{
-			PolygonCollider2D myCollider = GetComponent<PolygonCollider2D>() as PolygonCollider2D;
+			PolygonCollider2D myCollider = GetComponent<PolygonCollider2D>();
 			
-			Collider2D[] ColliderList = (Collider2D[])FindObjectsOfType(typeof(Collider2D));
-			foreach (Collider2D c in ColliderList)
+			Collider2D[] colliders = (Collider2D[])FindObjectsOfType(typeof(Collider2D));
+			foreach (Collider2D c in colliders)
 			{
 				if (c == myCollider)continue;
 				
 				if (myCollider.bounds.Intersects(c.bounds)) //if the two zones intesect
 				{
 					
-					Rigidbody2D r = c.GetComponent<Rigidbody2D>() as Rigidbody2D;
-					DestroyImmediate(r);
+					Rigidbody2D body = c.GetComponent<Rigidbody2D>();
+					DestroyImmediate(body);
 					
 					DestroyImmediate(c);
 				}
