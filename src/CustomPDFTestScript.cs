@@ -42,23 +42,23 @@ public class CustomPDFTestScript : MonoBehaviour {
             occurences[Mathf.RoundToInt(val)]++;
 		}
 
-		GameObject g = new GameObject ("Graph");
-		g.transform.parent = this.transform;
-		g.transform.localPosition = new Vector3 (0, 0, 0);
+		GameObject graphRoot = new GameObject ("Graph");
+		graphRoot.transform.parent = this.transform;
+		graphRoot.transform.localPosition = new Vector3 (0, 0, 0);
 
         for (int i = 0; i < distribution.Length; i++)
         {
             // The +1 gives empty buckets a visible bar of height 1.
             float num_occurences = occurences[i] + 1;
-            GameObject p = GameObject.CreatePrimitive(PrimitiveType.Cube);
-            p.transform.parent = g.transform;
+            GameObject bar = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            bar.transform.parent = graphRoot.transform;
             // Bars are spaced width apart. Each is raised by half its height so its base sits at y
             // 0.
-            p.transform.localPosition = new Vector3(i * width, num_occurences / 2.0f, 0);
-            p.transform.localScale = new Vector3(width, num_occurences, 1);
+            bar.transform.localPosition = new Vector3(i * width, num_occurences / 2.0f, 0);
+            bar.transform.localScale = new Vector3(width, num_occurences, 1);
         }
 
-		return g;
+		return graphRoot;
 	}
 
     protected float GetRandomNumber()

@@ -42,21 +42,21 @@ abstract public class DistributionTestScript : MonoBehaviour {
 			occurences[Mathf.RoundToInt(val) - min] ++;
 		}
 		
-		GameObject g = new GameObject ("Graph");
-		g.transform.parent = this.transform;
-		g.transform.localPosition = new Vector3 (0, 0, 0);
+		GameObject graphRoot = new GameObject ("Graph");
+		graphRoot.transform.parent = this.transform;
+		graphRoot.transform.localPosition = new Vector3 (0, 0, 0);
 
 		for (int i = min; i <= max; i ++) {
 			// The +1 gives empty buckets a visible bar of height 1.
 			float num_occurences = occurences[i - min] + 1;
-			GameObject p = GameObject.CreatePrimitive (PrimitiveType.Cube);
-			p.transform.parent = g.transform;
+			GameObject bar = GameObject.CreatePrimitive (PrimitiveType.Cube);
+			bar.transform.parent = graphRoot.transform;
 			// The bar's x position is the integer value itself, not the bucket index.
-			p.transform.localPosition = new Vector3 (i, num_occurences / 2.0f, 0);
-			p.transform.localScale = new Vector3 (1, num_occurences, 1);
+			bar.transform.localPosition = new Vector3 (i, num_occurences / 2.0f, 0);
+			bar.transform.localScale = new Vector3 (1, num_occurences, 1);
 		}
 
-		return g;
+		return graphRoot;
 	}
 
 	/// <summary>

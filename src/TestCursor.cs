@@ -22,7 +22,7 @@ public class TestCursor : MonoBehaviour
 
     public TestType testType;
 
-    private Texture2D _text;
+    private Texture2D _texture;
 
     /// <summary>
     /// MY_AUTO has no case of its own and gets CursorMode.Auto.
@@ -68,17 +68,17 @@ public class TestCursor : MonoBehaviour
 	    {
 	        case CursorTexture.TEXTURE_1:
 	        {
-	            _text = cursorTexture;
+	            _texture = cursorTexture;
 	            break;
 	        }
             case CursorTexture.TEXTURE_2:
 	        {
-	            _text = cursorTexture2;
+	            _texture = cursorTexture2;
 	            break;
 	        }
 	    }
         // Applied once in Awake, so changing the fields later has no effect.
-        SetCursor(_text, true);
+        SetCursor(_texture, true);
 	}
 
 	// Update is called once per frame

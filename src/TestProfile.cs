@@ -13,8 +13,8 @@ public class TestProfile : MonoBehaviour {
 	void Start () {
 		Profile.StartProfile("Start");
 		
-		int a = 2 + 2;
-		print("2 + 2 = " + a);
+		int sum = 2 + 2;
+		print("2 + 2 = " + sum);
 		Profile.EndProfile("Start");
 	}
 

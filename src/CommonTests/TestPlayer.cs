@@ -17,8 +17,8 @@ namespace CommonTests
             GetComponent<Rigidbody2D>().angularVelocity = 0f;
 
             // The Vertical axis, −1 to 1, scales the thrust along transform.up.
-            float aceleration = Input.GetAxis("Vertical");
-            GetComponent<Rigidbody2D>().AddForce(gameObject.transform.up * speed * aceleration);
+            float acceleration = Input.GetAxis("Vertical");
+            GetComponent<Rigidbody2D>().AddForce(gameObject.transform.up * speed * acceleration);
         }
 
 
@@ -28,7 +28,7 @@ namespace CommonTests
             float angle = Mathf.Atan2(player.transform.position.y - transform.position.y, player.transform.position.x - transform.position.x) * Mathf.Rad2Deg - 90;
             transform.eulerAngles = new Vector3(0, 0, angle);
 
-            // speed aceleration
+            // speed acceleration
             GetComponent<Rigidbody2D>().AddForce(gameObject.transform.up * speed);
         }
     }
