@@ -11,8 +11,8 @@ public class UseActions : MonoBehaviour {
         // The 0.1 s delay lets TestActions.Start assign sayHello first. This then replaces it, so
         // TestActions' later calls log "Hello from use".
         yield return new WaitForSeconds(0.1f);
-        var ta = testActionsObject.GetComponent<TestActions>();
-        ta.sayHello = () => {
+        var testActions = testActionsObject.GetComponent<TestActions>();
+        testActions.sayHello = () => {
             Debug.Log("Hello from use");
             UseTest();
         };

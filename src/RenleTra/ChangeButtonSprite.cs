@@ -34,8 +34,8 @@ namespace RenleTra
         void Start()
         {
 
-            var im = gameObject.GetComponent<Image>();
-            im.sprite = Singleton<GameSettings>.Instance.GlobalParams.button_image;
+            var image = gameObject.GetComponent<Image>();
+            image.sprite = Singleton<GameSettings>.Instance.GlobalParams.button_image;
             
             // Requires a child named Text with a Text component, otherwise this throws.
             var txt = transform.FindChild("Text").GetComponent<Text>();

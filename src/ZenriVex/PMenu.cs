@@ -119,8 +119,8 @@ namespace ZenriVex
                     go = btn.gameObject;
                     // The button prefab must have a child named Text with a Text component,
                     // otherwise this throws.
-                    Transform tr = go.transform.FindChild("Text");
-                    Text txt = tr.GetComponent<Text>();
+                    Transform textChild = go.transform.FindChild("Text");
+                    Text txt = textChild.GetComponent<Text>();
                     txt.text = item.item_name;
                     break;
                 case MenuItem.ItemType.IMAGE:
@@ -259,13 +259,13 @@ namespace ZenriVex
                 tooltipObject.transform.SetParent(canvas.transform, false);
                 tooltipObject.name = "Tooltip";
 
-                Transform tr = tooltipObject.transform.FindChild("Text");
+                Transform textChild = tooltipObject.transform.FindChild("Text");
                 // The error is only logged, and the next line still throws when the Text child is
                 // missing.
-                if (tr == null)
+                if (textChild == null)
                     Debug.LogError("tooltipText not found");
 
-                tooltipText = tr.GetComponent<Text>();
+                tooltipText = textChild.GetComponent<Text>();
             }
         }
 

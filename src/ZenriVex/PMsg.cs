@@ -40,10 +40,10 @@ namespace ZenriVex
 
             // The text goes to a direct child named Text, and with no such child the message is
             // stored but not shown.
-            Transform tr = transform.FindChild("Text");
-            if (tr != null)
+            Transform textChild = transform.FindChild("Text");
+            if (textChild != null)
             {
-                Text txt = tr.GetComponent<Text>();
+                Text txt = textChild.GetComponent<Text>();
                 txt.text = msg;
             }
         }
