@@ -20,8 +20,8 @@ namespace RenleTra
 
         private void Init()
         {
-            var tr = GameManager.instance.hud.FindPanel("ToBankDistText");
-            distText = tr.GetComponent<Text>();
+            var distPanel = GameManager.instance.hud.FindPanel("ToBankDistText");
+            distText = distPanel.GetComponent<Text>();
             _hero = GameManager.instance.hero;
             _canUpdate = true;
         }
@@ -56,9 +56,9 @@ namespace RenleTra
                 var bounds = Camera.main.OrthographicBounds();
                 // Flattening the camera box to z 0 keeps the box distance purely 2D.
                 bounds.center = new Vector3(bounds.center.x, bounds.center.y, 0);
-                var targetAmmoDispenserPos = Target.position;
+                var targetPos = Target.position;
 
-                var boxDistanceSquared = bounds.SqrDistance(targetAmmoDispenserPos);
+                var boxDistanceSquared = bounds.SqrDistance(targetPos);
                 var dist = Mathf.Sqrt(boxDistanceSquared);
                 // The arrow sits past the screen edge by the gap to the target plus a fixed 1.44
                 // margin; a target 3 units outside the view with the default 1 gives 5.44.

@@ -26,14 +26,14 @@ namespace RenleTra
         void HideBullets()
         {
             // Clears enemy bullets so none still in flight can hit the hero after the fight ends.
-            var res = FindObjectsOfType<Bullet>();
+            var bullets = FindObjectsOfType<Bullet>();
             int counts = 0;
-            foreach (var b in res)
+            foreach (var bullet in bullets)
             {
-                if (b.gameObject.activeSelf)
-                if(b.IsEnemyBullet)
+                if (bullet.gameObject.activeSelf)
+                if(bullet.IsEnemyBullet)
                 {
-                        TrashMan.despawn(b.gameObject);
+                        TrashMan.despawn(bullet.gameObject);
                         counts++;
                 }
             }
@@ -81,18 +81,18 @@ namespace RenleTra
             bossSpawner.SetActive(false);
         }
 
-        void FindBar(string b_name)
+        void FindBar(string barName)
         {
             if (hpBar == null)
-                hpBar = GameManager.instance.FindHudSlider(b_name);
+                hpBar = GameManager.instance.FindHudSlider(barName);
         }
 
         void FindBoss()
         {
-            BossSpawner b_spn = bossSpawner.GetComponent<BossSpawner>();
+            BossSpawner spawner = bossSpawner.GetComponent<BossSpawner>();
 
             // The first configured enemy of the spawner is taken as the boss.
-            _boss = (Boss)b_spn.availableEnemies[0];
+            _boss = (Boss)spawner.availableEnemies[0];
 
             if (_boss == null) Debug.LogError("not FindBoss!");
         }
@@ -119,8 +119,8 @@ namespace RenleTra
             _hero = GameManager.instance.hero;
             FindBar(Singleton<GameSettings>.Instance.GlobalParams.miniBossHealthBar);
 
-            var tr = GameManager.instance.hud.FindPanel("ToBankDistText");
-            distText = tr.GetComponent<Text>();
+            var distPanel = GameManager.instance.hud.FindPanel("ToBankDistText");
+            distText = distPanel.GetComponent<Text>();
 
             bossSpawner.SetActive(true);
             // Short waits give the spawner a frame to activate and then to create the boss before
@@ -178,9 +178,9 @@ namespace RenleTra
             {
                 var bounds = Camera.main.OrthographicBounds();
                 bounds.center = new Vector3(bounds.center.x, bounds.center.y, 0);
-                var targetAmmoDispenserPos = _boss.transform.position;
+                var bossPos = _boss.transform.position;
 
-                var boxDistanceSquared = bounds.SqrDistance(targetAmmoDispenserPos);
+                var boxDistanceSquared = bounds.SqrDistance(bossPos);
                 var dist = Mathf.Sqrt(boxDistanceSquared);
                 // Same placement as the target arrow: gap beyond the screen plus the base distance
                 // plus 1.44.

@@ -96,10 +96,10 @@ namespace RenleTra
 		}
 
 
-		void FindBar(string b_name)
+		void FindBar(string barName)
 		{
 			if (hpBar == null)
-				hpBar = GameManager.instance.FindHudSlider(b_name, false);
+				hpBar = GameManager.instance.FindHudSlider(barName, false);
 		}
 
 		
@@ -113,8 +113,8 @@ namespace RenleTra
 
 			FindBar(Singleton<GameSettings>.Instance.GlobalParams.miniBossHealthBar);
 
-			Transform ufoDist = GameManager.instance.hud.FindPanel("ToBankDistText");
-			distText = ufoDist.GetComponent<Text>();
+			Transform distPanel = GameManager.instance.hud.FindPanel("ToBankDistText");
+			distText = distPanel.GetComponent<Text>();
 			_hero = GameManager.instance.hero;
 
 			float delay = delaySound - 0.3f;
