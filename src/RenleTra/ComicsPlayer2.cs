@@ -23,7 +23,7 @@ namespace RenleTra
     private Slide _lastMusicSlide;
     
     private bool autoPlay = true;
-    private bool _plaing;
+    private bool _playing;
     private bool _pressSkip;
     private bool _canSkip = true;
 
@@ -74,7 +74,7 @@ namespace RenleTra
     /// </summary>
     void OnEnable()
     {
-      _plaing = false;
+      _playing = false;
       _pressSkip = false;
       _canSkip = true;
 
@@ -169,12 +169,12 @@ namespace RenleTra
     /// </summary>
     public IEnumerator Play()
     {
-      if(_plaing)
+      if(_playing)
       {
         yield break;
       }
 
-      _plaing = true;
+      _playing = true;
       
       int i = 0;
       foreach(var slide in slides)

@@ -49,9 +49,9 @@ namespace RenleTra
         {
           // LONG_EFFECT does not wait for each clip's length, so those clips overlap, spaced only
           // by effectsDelay.
-          float elen = PlaySound(effect);
+          float effectLength = PlaySound(effect);
           if(playType != PlayType.LONG_EFFECT)
-            yield return new WaitForSeconds(elen);
+            yield return new WaitForSeconds(effectLength);
 
           yield return new WaitForSeconds(effectsDelay);
         }
@@ -90,11 +90,11 @@ namespace RenleTra
     /// </summary>
     IEnumerator PlayThisSound(AudioClip clip)
     {
-      float end = clip.length;
+      float clipLength = clip.length;
 
       GetComponent<AudioSource>().PlayClip(playSound);
 
-      yield return new WaitForSeconds(end / 3f);
+      yield return new WaitForSeconds(clipLength / 3f);
 
       float startTime = Time.time;
       float progress = 0;
