@@ -30,7 +30,7 @@ namespace RenleTra
                 minDist = amindist;
             }
 
-            public void DrawMarker2(GameObject hero, GameObject target, string fmt)
+            public void Draw(GameObject hero, GameObject target, string fmt)
             {
                 CommonFuncs.DrawMarker(hero, target, txt, image, fmt, minDist,textDist, true, 90f);
             }
@@ -52,7 +52,7 @@ namespace RenleTra
         Marker[] markers;
 
         private Text distText;
-        private int _destroyeds;
+        private int _destroyedCount;
 
         private GameObject _hero;
         private bool _canUpdate;
@@ -63,8 +63,8 @@ namespace RenleTra
             base.StateEnter();
 
             _hero = GameManager.instance.hero;
-            var tr = GameManager.instance.hud.FindPanel("ToBankDistText");
-            distText = tr.GetComponent<Text>();
+            var distPanel = GameManager.instance.hud.FindPanel("ToBankDistText");
+            distText = distPanel.GetComponent<Text>();
 
             markers = new Marker[generators.Length];
             for (int gen = 0; gen < generators.Length; gen++)
@@ -79,15 +79,15 @@ namespace RenleTra
 
         void DrawMarker(int genIndex)
         {
-            var go = generators[genIndex];
+            var generator = generators[genIndex];
             // Destroyed generators are nulled, so their slot is skipped from then on.
-            if (go == null) return;
+            if (generator == null) return;
 
             Marker mark = markers[genIndex];
 
             if (mark != null && _hero != null)
             {
-                mark.DrawMarker2(_hero, go, markerTextFmt);
+                mark.Draw(_hero, generator, markerTextFmt);
                 return;
             }
         }
@@ -98,7 +98,7 @@ namespace RenleTra
         /// </summary>
         public void OnGeneratorDestroy(int index)
         {
-            _destroyeds++;
+            _destroyedCount++;
             generators[index] = null;
 
             markers[index].DestroyMarker();
@@ -106,7 +106,7 @@ namespace RenleTra
 
             // Finishes when the destroy count reaches the array length, so an empty array only
             // finishes through this call.
-            if (_destroyeds >= generators.Length)
+            if (_destroyedCount >= generators.Length)
             {
                 _canUpdate = false;
                 StateFinish(0, string.Empty);
