@@ -235,23 +235,23 @@ namespace RenleTra
         }
 
         /// <summary>
-        /// Picks a random point on an ellipse around the target: vertical offset in [hMin, hMax],
-        /// horizontal in the same range times displaySizeCoef. The result is then passed through
+        /// Picks a random point on an ellipse around the target: horizontal radius in [hMin, hMax],
+        /// vertical in the same range times displaySizeCoef. The result is then passed through
         /// the pathfinder's NormalizeXY.
         /// </summary>
         Vector2 CalcBoomPos(Vector3 targetPosition, float hMin, float hMax, float displaySizeCoef = 1)
         {
-            float hMin_c = hMin * displaySizeCoef;
-            float hMax_c = hMax * displaySizeCoef;
+            float yMin = hMin * displaySizeCoef;
+            float yMax = hMax * displaySizeCoef;
             // Whole degrees from 0 to 359, since the int overload of Random.Range excludes the
             // upper bound.
-            float rndgrad = UnityEngine.Random.Range(0, 360);
-            float rndvert = UnityEngine.Random.Range(hMin, hMax);
-            float rndhoriz = UnityEngine.Random.Range(hMin_c, hMax_c);
-            float distortV = rndhoriz * Mathf.Cos(rndgrad * Mathf.Deg2Rad);
-            float distortH = rndvert * Mathf.Sin(rndgrad * Mathf.Deg2Rad);
-            float x = targetPosition.x + distortH;
-            float y = targetPosition.y + distortV;
+            float angle = UnityEngine.Random.Range(0, 360);
+            float xRadius = UnityEngine.Random.Range(hMin, hMax);
+            float yRadius = UnityEngine.Random.Range(yMin, yMax);
+            float yOffset = yRadius * Mathf.Cos(angle * Mathf.Deg2Rad);
+            float xOffset = xRadius * Mathf.Sin(angle * Mathf.Deg2Rad);
+            float x = targetPosition.x + xOffset;
+            float y = targetPosition.y + yOffset;
             Vector2 v = new Vector2(x, y);
             v = Pathfinder2D.Instance.NormalizeXY(v);
             return new Vector2(v.x, v.y);

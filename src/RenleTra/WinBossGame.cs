@@ -124,8 +124,8 @@ namespace RenleTra
 
             if (deadGo != null)
             {
-                BossLootTable tb = deadGo.GetComponent<BossLootTable>();
-                yield return StartCoroutine(tb.DropPickups());
+                BossLootTable lootTable = deadGo.GetComponent<BossLootTable>();
+                yield return StartCoroutine(lootTable.DropPickups());
 
                 yield return new WaitForSeconds(boomDelay);
                 for (int i = 0; i < boomCount; i++)
@@ -179,9 +179,9 @@ namespace RenleTra
                 // Check all ignored tags
                 bool isIgnoredTag = false;
 
-                foreach (string splasIgnoreTag in splashIgnoreTags)
+                foreach (string ignoreTag in splashIgnoreTags)
                 {
-                    if (nearbyObject.CompareTag(splasIgnoreTag))
+                    if (nearbyObject.CompareTag(ignoreTag))
                     {
                         isIgnoredTag = true;
                         break;
@@ -204,7 +204,7 @@ namespace RenleTra
                     // If has Rigidbody...
                     if (objectsRigidbody != null)
                     {
-                        // Explosion positon
+                        // Nearby object position
                         Vector2 objectPosition = nearbyObject.transform.position;
 
                         // Distance from Explosion and nearby object.
@@ -222,17 +222,17 @@ namespace RenleTra
         /// </summary>
         Vector2 CalcBoomPos(Vector3 targetPosition, float hMin, float hMax, float displaySizeCoef = 1)
         {
-            var yMinGH = hMin * displaySizeCoef;
-            var yMaxGH = hMax * displaySizeCoef;
+            var yMin = hMin * displaySizeCoef;
+            var yMax = hMax * displaySizeCoef;
 
             float angle = UnityEngine.Random.Range(0, 360);
-            float dist = UnityEngine.Random.Range(hMin, hMax);
+            float xRadius = UnityEngine.Random.Range(hMin, hMax);
 
             // The vertical radius is drawn separately from the horizontal one, so the shape is
             // uneven.
-            float yerror = UnityEngine.Random.Range(yMinGH, yMaxGH);
-            float y = yerror * Mathf.Cos(angle * Mathf.Deg2Rad);
-            float x = dist * Mathf.Sin(angle * Mathf.Deg2Rad);
+            float yRadius = UnityEngine.Random.Range(yMin, yMax);
+            float y = yRadius * Mathf.Cos(angle * Mathf.Deg2Rad);
+            float x = xRadius * Mathf.Sin(angle * Mathf.Deg2Rad);
 
             var xCalc = targetPosition.x + x;
             var yCalc = targetPosition.y + y;
