@@ -47,8 +47,8 @@ namespace RenleTra
             hh.enabled = false;
 
             // Turning off every child collider keeps hits away from the hero during the popup.
-            Collider2D[] collidedObject = hc.transform.GetComponentsInChildren<Collider2D>();
-            foreach (Collider2D col in collidedObject)
+            Collider2D[] colliders = hc.transform.GetComponentsInChildren<Collider2D>();
+            foreach (Collider2D col in colliders)
             {
                 col.enabled = false;
             }

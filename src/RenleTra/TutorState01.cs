@@ -61,7 +61,7 @@ namespace RenleTra
             EmptyCar[] emptyCars = GameObject.FindObjectsOfType<EmptyCar>();
 
             GameObject newCar = null;
-            float shortenstSqrMagnitude = Mathf.Infinity;
+            float shortestSqrMagnitude = Mathf.Infinity;
             Vector3 heroPosition = hero.transform.position;
             foreach (EmptyCar car in emptyCars)
             {
@@ -69,10 +69,10 @@ namespace RenleTra
                 {
                     Vector3 diff = car.transform.position - heroPosition;
                     float curSqrMagnitude = diff.sqrMagnitude;
-                    if ( curSqrMagnitude < shortenstSqrMagnitude )
+                    if ( curSqrMagnitude < shortestSqrMagnitude )
                     {
                         newCar = car.gameObject;
-                        shortenstSqrMagnitude = curSqrMagnitude;
+                        shortestSqrMagnitude = curSqrMagnitude;
                     }
                 }
             }
@@ -145,7 +145,7 @@ namespace RenleTra
                 CommonFuncs.DrawArrow(arrow.transform, hero.transform, lastCar.transform, arrowToCarDistance);
             }
 
-            // hero in truck
+            // hero in a car
             if (hero != null && hero.IsInCar)
             {
                 arrow.SetActive(false);

@@ -41,14 +41,14 @@ public class TutorState03 : GameState
 	{
 		arrow.SetActive(false);
 
-		MiniBossSpawner bmb = GameObject.FindObjectOfType<MiniBossSpawner>();
-		if ( bmb == null )
+		MiniBossSpawner spawner = GameObject.FindObjectOfType<MiniBossSpawner>();
+		if ( spawner == null )
 		{
 			Debug.LogError("MiniBossSpawner cant find");
 		}
 
 		// Throws if no spawner exists, since the null check above only logs.
-		Singleton<GameSettings>.Instance.uniqueDropPosition = bmb.transform.position;
+		Singleton<GameSettings>.Instance.uniqueDropPosition = spawner.transform.position;
 
 		// thats for test scene, if scene is opened not from game 
 		if (Singleton<GameSettings>.Instance.uniqueDropPosition == Vector3.zero )
@@ -116,7 +116,7 @@ public class TutorState03 : GameState
 	void HideBullets()
 	{
 		Bullet[] bullets = GameObject.FindObjectsOfType<Bullet>();
-		int hiden = 0;
+		int hidden = 0;
 		foreach (Bullet bullet in bullets)
 		{
 			if ( bullet.gameObject.activeSelf )
@@ -124,7 +124,7 @@ public class TutorState03 : GameState
 				if (bullet.IsEnemyBullet)
 				{
 					TrashMan.despawn( bullet.gameObject );
-					hiden++;
+					hidden++;
 				}
 			}
 		}
@@ -200,7 +200,7 @@ public class TutorState03 : GameState
 
     void MiniBossUpdate()
     {
-        float finArrowToExitDistance = arrowToKassaDistance;
+        float finArrowToBossDistance = arrowToKassaDistance;
 
         if (arrow != null && hero != null && miniBoss != null)
         {
@@ -210,9 +210,9 @@ public class TutorState03 : GameState
             // near the screen edge when the boss is off screen; it is zero when the boss is in
             // view.
             float finEdge = Mathf.Sqrt(camBounds.SqrDistance(miniBoss.transform.position));
-            finArrowToExitDistance = arrowToKassaDistance + finEdge + 1.44f;
+            finArrowToBossDistance = arrowToKassaDistance + finEdge + 1.44f;
 
-            CommonFuncs.DrawArrow(arrow.transform, hero.transform, miniBoss.transform, finArrowToExitDistance);
+            CommonFuncs.DrawArrow(arrow.transform, hero.transform, miniBoss.transform, finArrowToBossDistance);
         }
     }
 
