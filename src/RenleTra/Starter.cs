@@ -34,7 +34,7 @@ namespace RenleTra
 			SoundManager.instance.musicVolume = Singleton<GameSettings>.Instance.GlobalParams.o_musicVolume;
 		}
 
-		bool IsPrefab(GameObject prefab)
+		bool HasPrefab(GameObject prefab)
 		{
 			// Matches by name, so a scene prefab with the same name as a listed one is not added
 			// twice.
@@ -44,10 +44,10 @@ namespace RenleTra
 		void CheckScenesDataPrefabs()
 		{
 			ScenesData.SceneData data = Singleton<GameSettings>.Instance.GlobalParams.scenesData.FindScene(SceneManager.GetActiveScene().name);
-			foreach (var starter in data.starterPrefabs)
+			foreach (var starterPrefab in data.starterPrefabs)
 			{
-				if (!IsPrefab(starter))
-					prefabs.Add(starter);
+				if (!HasPrefab(starterPrefab))
+					prefabs.Add(starterPrefab);
 			}
 
 		}
@@ -82,10 +82,10 @@ namespace RenleTra
 
 			foreach (var prefab in startPrefabs)
 			{
-				GameObject pref = (GameObject)Instantiate(prefab);
-				pref.transform.SetParent(transform, false);
+				GameObject spawned = Instantiate(prefab);
+				spawned.transform.SetParent(transform, false);
 
-				SoundManager sm = pref.GetComponent<SoundManager>();
+				SoundManager sm = spawned.GetComponent<SoundManager>();
 				if(sm != null)
 				{
 					// Volumes are copied before Init so groups created by SoundManager use the
@@ -94,7 +94,7 @@ namespace RenleTra
 				}
 
 
-				pref.SendMessage("Init", SendMessageOptions.DontRequireReceiver);
+				spawned.SendMessage("Init", SendMessageOptions.DontRequireReceiver);
 			}
 
 			// Start prefabs get a short delay before music starts and the remaining objects spawn.
@@ -105,9 +105,9 @@ namespace RenleTra
 			CheckScenesDataPrefabs();
 			foreach (var prefab in prefabs)
 			{				
-				GameObject pref = (GameObject)Instantiate(prefab);
-				pref.transform.SetParent(transform, false);
-				pref.SendMessage("Init", SendMessageOptions.DontRequireReceiver);
+				GameObject spawned = Instantiate(prefab);
+				spawned.transform.SetParent(transform, false);
+				spawned.SendMessage("Init", SendMessageOptions.DontRequireReceiver);
 			}
 
 			
