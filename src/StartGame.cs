@@ -33,7 +33,7 @@ public class StartGame : MonoBehaviour
     void Update()
     {
 
-        // Skip keys do nothing until a power is chosen and FTW starts.
+        // Skip keys do nothing until a power is chosen and PlayIntro starts.
         if (!_canSkip)
             return;
 
@@ -62,16 +62,16 @@ public class StartGame : MonoBehaviour
 
     public void Power01()
     {
-        StartCoroutine(FTW());
+        StartCoroutine(PlayIntro());
     }
 
 
     public void Power02()
     {
-        StartCoroutine(FTW());
+        StartCoroutine(PlayIntro());
     }
 
-    IEnumerator FTW()
+    IEnumerator PlayIntro()
     {
 
         // Skipping is allowed from here on, including during the loading fade.

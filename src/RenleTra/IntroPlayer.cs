@@ -14,8 +14,8 @@ namespace RenleTra
 		private bool _canSkip = true;
 
 		/// <summary>
-		/// Skipping is checked every frame until LoadLevel starts; a skip press stops FTW and starts
-		/// LoadLevel in its place, so the stage teleport happens once.
+		/// Skipping is checked every frame until LoadLevel starts; a skip press stops
+		/// PlayIntro and starts LoadLevel in its place, so the stage teleport happens once.
 		/// </summary>
 		private void Update () {
 			if (!_canSkip)
@@ -28,7 +28,7 @@ namespace RenleTra
 				Skip ();
 		}
 
-		private IEnumerator FTW() 
+		private IEnumerator PlayIntro() 
 		{
 			_canSkip = true;
 			intro.gameObject.GetComponent<AudioSource>().Play();
@@ -69,7 +69,7 @@ namespace RenleTra
 			loadingImage.SetActive (false);
 			intro.SetActive (true);
 
-			StartCoroutine (FTW ());
+			StartCoroutine (PlayIntro ());
 		}
 	}
 }
