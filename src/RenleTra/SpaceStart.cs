@@ -33,10 +33,10 @@ namespace RenleTra
             // place.
             _hc.CheckEnterCar(starShip);
 
-            var pp = _hc.GetComponent<HeroPopup>();
-            if (pp != null)
+            var heroPopup = _hc.GetComponent<HeroPopup>();
+            if (heroPopup != null)
             {
-                pp.PopupMsg(Singleton<LocalizManager>.Instance.GetLocalizedValue("hintSpecialWeaponKey"),
+                heroPopup.PopupMsg(Singleton<LocalizManager>.Instance.GetLocalizedValue("hintSpecialWeaponKey"),
                     Singleton<GameSettings>.Instance.GlobalParams.heroPopupTime);
             }
 

@@ -37,7 +37,7 @@ namespace RenleTra
 			StateFinish (0, string.Empty);
 		}
 
-		IEnumerator Finish2()
+		IEnumerator FinishMovieTitle()
 		{
 			// The cast yields null if the texture is not a MovieTexture, and the later Stop call
 			// would then throw.
@@ -53,7 +53,7 @@ namespace RenleTra
 			StateFinish (0, string.Empty);
 		}
 
-		IEnumerator Finish3()
+		IEnumerator FinishWithoutFade()
 		{
 			yield return new WaitForSeconds (fadeOutTime);
 			titleImage.gameObject.SetActive (false);
@@ -74,14 +74,14 @@ namespace RenleTra
 			yield return new WaitForSeconds (fadeOutTime);
 		}
 
-		IEnumerator Init2()
+		IEnumerator InitMovieTitle()
 		{
 			BtnStart.SetActive(true);
 			BtnExit.SetActive(true);
 			titleImage.gameObject.SetActive(true);
 			movieTitleImage.gameObject.SetActive (true);
 			var mt = (movieTitleImage.texture as MovieTexture);
-			// The title movie loops until Finish2 stops it.
+			// The title movie loops until FinishMovieTitle stops it.
 			mt.loop = true;
 			mt.Play();
 			if (fadeOutTime > 0)
@@ -89,7 +89,7 @@ namespace RenleTra
 			yield return new WaitForSeconds (fadeOutTime);
 		}
 
-		IEnumerator Init3()
+		IEnumerator InitMovieTitleWithoutFade()
 		{
 			BtnStart.SetActive(true);
 			BtnExit.SetActive(true);
