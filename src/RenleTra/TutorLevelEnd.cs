@@ -301,13 +301,13 @@ namespace RenleTra
 
 				if ( rb != null )
 				{
-					Vector2 explosionPos;
-					explosionPos = col.transform.position;
+					Vector2 colliderPos;
+					colliderPos = col.transform.position;
 					
 					Vector2 forcevector;
 					// The force grows with distance from the blast centre, so distant bodies
 					// inside the radius are pushed harder than close ones.
-					forcevector = explosionPos - explosionPosition;
+					forcevector = colliderPos - explosionPosition;
 
 					rb.AddForce(forcevector * splashPower);
 				}

@@ -34,14 +34,14 @@ public class TutorState03a : GameState
 
 		yield return new WaitForSeconds(0.1f);
 		
-		GameObject go = GameObject.FindGameObjectWithTag(Singleton<GameSettings>.Instance.GlobalParams.tagUniqueDrop);
-		if ( go == null)
+		GameObject drop = GameObject.FindGameObjectWithTag(Singleton<GameSettings>.Instance.GlobalParams.tagUniqueDrop);
+		if ( drop == null)
 		{
 			Debug.LogWarning("object tagged UnigueDrop is no found");
 		} 
 		else
 		{
-			dropTransform = go.transform;
+			dropTransform = drop.transform;
 		}
 
 		// Assignment, not +=, so it replaces any other handler.
