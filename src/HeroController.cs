@@ -249,7 +249,7 @@ public class HeroController : MonoBehaviour, IWoundAble
             var hc = GetComponent<HeroCar>();
             if (hc.ExitCar())
             {
-                StartCoroutine(CanEntercolldown());
+                StartCoroutine(EnterCarCooldown());
                 currentSpeed = 0;
             }
         }
@@ -320,7 +320,7 @@ public class HeroController : MonoBehaviour, IWoundAble
         }
     }
 
-    private IEnumerator CanEntercolldown()
+    private IEnumerator EnterCarCooldown()
     {
         // Entry stays blocked for enterCarCooldown seconds. StopAllCoroutines in OnDisable can
         // stop it early, so OnEnable resets it.
@@ -346,7 +346,7 @@ public class HeroController : MonoBehaviour, IWoundAble
         // coroutines that would reset them.
         _canPress = true;
         _canEnterCar = true;
-        StartCoroutine(ChekMarkTires());
+        StartCoroutine(CheckMarkTires());
         GameEvents.onHeroShoot += OnHeroShoot;
         GameEvents.onHeroEquip += OnHeroEquip;
     }
@@ -401,10 +401,10 @@ public class HeroController : MonoBehaviour, IWoundAble
 
     private GameObject canvas;
 
-    private bool _intited = false;
+    private bool _inited = false;
     public bool IsInited
     {
-        get { return _intited; }
+        get { return _inited; }
     }
 
     /// <summary>
@@ -413,7 +413,7 @@ public class HeroController : MonoBehaviour, IWoundAble
     /// </summary>
     IEnumerator Start()
     {
-        _intited = false;
+        _inited = false;
         yield return StartCoroutine(WaitGameManager());
         canvas = (GameManager.instance.hud).gameObject;
 
@@ -430,7 +430,7 @@ public class HeroController : MonoBehaviour, IWoundAble
 
         ChangeRigidBody(false);
         InitInStart();
-        _intited = true;
+        _inited = true;
     }
 
     private float angle;
@@ -538,14 +538,14 @@ public class HeroController : MonoBehaviour, IWoundAble
     /// Switches back to the walking music and leaves the car. It then starts the cooldown that
     /// blocks entering again.
     /// </summary>
-    public void HeroEnterCar()
+    public void HeroLeaveCar()
     {
         StartWalkMusic();
         EnterCar(false);
-        StartCoroutine(CanEntercolldown());
+        StartCoroutine(EnterCarCooldown());
     }
 
-    public void HeroExitCar()
+    public void HeroEnterNearestCar()
     {
         Transform t = GameManager.instance.gameObject.transform.FindChild("EmptyCarHint");
         if (t == null)
@@ -555,7 +555,7 @@ public class HeroController : MonoBehaviour, IWoundAble
         if (IsInCar)
         {
             ech.ShowHint(false);
-            StartCoroutine(CanEntercolldown());
+            StartCoroutine(EnterCarCooldown());
         }
     }
 
@@ -568,9 +568,9 @@ public class HeroController : MonoBehaviour, IWoundAble
             if (!_canEnterCar)
                 return;
             if (_isInCar)
-                HeroEnterCar();
+                HeroLeaveCar();
             else
-                HeroExitCar();
+                HeroEnterNearestCar();
         }
     }
 
@@ -1122,7 +1122,7 @@ public class HeroController : MonoBehaviour, IWoundAble
     /// one tire mark per HeroCarTireTimeSpace seconds. Reversing counts too, because the speed is
     /// taken as an absolute value.
     /// </summary>
-    private IEnumerator ChekMarkTires()
+    private IEnumerator CheckMarkTires()
     {
         while (true)
         {

@@ -87,7 +87,7 @@ namespace RenleTra
 			{
 				_hc.StopCar();
 				if (!_isDead)
-					_hc.HeroEnterCar();
+					_hc.HeroLeaveCar();
 			}
 		}
 

@@ -96,7 +96,7 @@ namespace RenleTra
                 // spawned.
                 _canEnterCar = false;
 
-                StartCoroutine(CanEntercolldown());
+                StartCoroutine(EnterCarCooldown());
             }
         }
 
@@ -106,7 +106,7 @@ namespace RenleTra
             ChangeMotor();
         }
 
-        IEnumerator CanEntercolldown()
+        IEnumerator EnterCarCooldown()
         {
             yield return new WaitForSeconds(1);
 
