@@ -451,12 +451,12 @@ public class HeroController : MonoBehaviour, IWoundAble
     {
         if (JoystickManager.Actived)
             return angle;
-        float disAll =
+        float cursorDist =
             Vector2.Distance(_tr.position,
                 Camera.main.ScreenToWorldPoint(Input.mousePosition));
-        float dis = Vector2.Distance(_tr.position, fireSpot.position);
+        float fireSpotDist = Vector2.Distance(_tr.position, fireSpot.position);
 
-        if (disAll < 1f || disAll < dis)
+        if (cursorDist < 1f || cursorDist < fireSpotDist)
             return angle;
         return CommonFuncs.GetAngleToPos(fireSpot.position, Input.mousePosition, true, 90f);
     }
@@ -604,13 +604,13 @@ public class HeroController : MonoBehaviour, IWoundAble
             GetComponent<Rigidbody2D>().velocity = velocity;
         }
 
-        Vector3 targetrot = Input.mousePosition;
-        Vector3 mousePos = _cameraMain.WorldToScreenPoint(transform.position);
-        targetrot.x = targetrot.x - mousePos.x;
-        targetrot.y = targetrot.y - mousePos.y;
+        Vector3 toCursor = Input.mousePosition;
+        Vector3 heroScreenPos = _cameraMain.WorldToScreenPoint(transform.position);
+        toCursor.x = toCursor.x - heroScreenPos.x;
+        toCursor.y = toCursor.y - heroScreenPos.y;
         // The stored angle is the screen direction plus 90 degrees. A cursor straight to the right
         // of the hero gives 90.
-        angle = Mathf.Atan2(targetrot.y, targetrot.x) * Mathf.Rad2Deg + 90f;
+        angle = Mathf.Atan2(toCursor.y, toCursor.x) * Mathf.Rad2Deg + 90f;
 
         transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, angle));
     }
@@ -621,10 +621,10 @@ public class HeroController : MonoBehaviour, IWoundAble
             Input.GetAxis(JoystickManager.rvAxesName));
         // The stick's own magnitude, clamped to 0–1, is checked against the dead zone before the
         // direction is normalised.
-        float magnitudeSt = Mathf.Clamp01(rstick.magnitude);
+        float stickMagnitude = Mathf.Clamp01(rstick.magnitude);
         rstick.Normalize();
 
-        if (magnitudeSt > GameSettings.Instance.GlobalParams.joyDeadZone)
+        if (stickMagnitude > GameSettings.Instance.GlobalParams.joyDeadZone)
         {
             // The aim cursor is nudged towards the stick and renormalised, so the hero turns at
             // joyHeroRotateSpeed instead of snapping. The cursor holds its last direction when the
@@ -638,11 +638,11 @@ public class HeroController : MonoBehaviour, IWoundAble
 
     float MouseRotate()
     {
-        Vector3 targetrot = Input.mousePosition;
-        Vector3 mousePos = _cameraMain.WorldToScreenPoint(_tr.position);
-        targetrot.x = targetrot.x - mousePos.x;
-        targetrot.y = targetrot.y - mousePos.y;
-        angle = Mathf.Atan2(targetrot.y, targetrot.x) * Mathf.Rad2Deg + 90f;
+        Vector3 toCursor = Input.mousePosition;
+        Vector3 heroScreenPos = _cameraMain.WorldToScreenPoint(_tr.position);
+        toCursor.x = toCursor.x - heroScreenPos.x;
+        toCursor.y = toCursor.y - heroScreenPos.y;
+        angle = Mathf.Atan2(toCursor.y, toCursor.x) * Mathf.Rad2Deg + 90f;
         return angle;
     }
 
@@ -658,10 +658,10 @@ public class HeroController : MonoBehaviour, IWoundAble
     void HeroMotorV2(float speed)
     {
         Vector3 velocity = new Vector3();
-        float vmoveMM = Input.GetAxis("Vertical");
-        velocity += new Vector3() { y = vmoveMM };
-        float hmoveMM = Input.GetAxis("Horizontal");
-        velocity += new Vector3() { x = hmoveMM };
+        float vertical = Input.GetAxis("Vertical");
+        velocity += new Vector3() { y = vertical };
+        float horizontal = Input.GetAxis("Horizontal");
+        velocity += new Vector3() { x = horizontal };
         // Raw axes are tested so the body stops at once on release, while the smoothed axes may
         // still be decaying.
         if ((Input.GetAxisRaw("Horizontal") == 0) && (Input.GetAxisRaw("Vertical") == 0))
@@ -749,17 +749,15 @@ public class HeroController : MonoBehaviour, IWoundAble
         float a = UnityEngine.Random.Range(0, 360);
         if (angle >= 0)
             a = angle;
-        float r = dist;
-        Vector3 pos = carPos;
-        // The angle is measured from +Y and turns towards +X. With r = 2, a = 0 gives (0, 2)
+        // The angle is measured from +Y and turns towards +X. With dist = 2, a = 0 gives (0, 2)
         // relative to the car and a = 90 gives (2, 0).
-        float dY = r*Mathf.Cos(a*Mathf.Deg2Rad);
-        float dX = r*Mathf.Sin(a*Mathf.Deg2Rad);
-        float pX = pos.x + dX;
-        float pY = pos.y + dY;
+        float dY = dist*Mathf.Cos(a*Mathf.Deg2Rad);
+        float dX = dist*Mathf.Sin(a*Mathf.Deg2Rad);
+        float pX = carPos.x + dX;
+        float pY = carPos.y + dY;
         Vector2 t = new Vector2(pX, pY);
         t = Pathfinder2D.Instance.NormalizeXY(t);
-        return new Vector2(t.x, t.y);
+        return t;
     }
 
     /// <summary>
@@ -774,8 +772,8 @@ public class HeroController : MonoBehaviour, IWoundAble
         for (int i = 0; i < 360; i++)
         {
             Vector2 v = CalcExitCarPos(i, transform.position, dist);
-            bool yy = PathAdapter.Instance.canSpawn(new Vector2(v.x, v.y));
-            if (yy == true)
+            bool canSpawn = PathAdapter.Instance.canSpawn(v);
+            if (canSpawn == true)
             {
                 Node node = Pathfinder2D.Instance.FindClosestNode(new Vector3(v.x, v.y));
                 if (node != null)
@@ -802,9 +800,9 @@ public class HeroController : MonoBehaviour, IWoundAble
         Vector2 rt = Vector2.zero;
         for (int i = 0; i < 10; i++)
         {
-            Vector2 fed = FindExitCarPosAtDist(360, dist);
-            if (fed != Vector2.zero)
-                return fed;
+            Vector2 found = FindExitCarPosAtDist(360, dist);
+            if (found != Vector2.zero)
+                return found;
             dist += delta;
         }
         return rt;
@@ -812,15 +810,15 @@ public class HeroController : MonoBehaviour, IWoundAble
 
     private GameObject CreateEmptyCar(Vector3 pos, Quaternion rot)
     {
-        GameObject go1 = Instantiate(CarSprite, pos, rot) as GameObject;
-        go1.transform.localScale = transform.localScale;
-        go1.transform.parent = transform.parent;
-        go1.SetActive(true);
-        Rigidbody2D rb = go1.AddComponent<Rigidbody2D>();
+        GameObject emptyCar = Instantiate(CarSprite, pos, rot);
+        emptyCar.transform.localScale = transform.localScale;
+        emptyCar.transform.parent = transform.parent;
+        emptyCar.SetActive(true);
+        Rigidbody2D rb = emptyCar.AddComponent<Rigidbody2D>();
         rb.isKinematic = true;
-        go1.AddComponent<BoxCollider2D>();
-        go1.tag = "EmptyCar";
-        return go1;
+        emptyCar.AddComponent<BoxCollider2D>();
+        emptyCar.tag = "EmptyCar";
+        return emptyCar;
     }
 
     /// <summary>
@@ -830,17 +828,17 @@ public class HeroController : MonoBehaviour, IWoundAble
     /// </summary>
     public bool ExitCar()
     {
-        Vector3 cPos = transform.position;
+        Vector3 carPos = transform.position;
         
-        Quaternion cROt = transform.rotation;
-        Vector2 np = FindExitCarPos(GameSettings.Instance.exitCarDist, 0.2f);
+        Quaternion carRot = transform.rotation;
+        Vector2 exitPos = FindExitCarPos(GameSettings.Instance.exitCarDist, 0.2f);
 
-        if (np != Vector2.zero)
+        if (exitPos != Vector2.zero)
         {
-            transform.position = new Vector3(np.x, np.y, transform.position.z);
+            transform.position = new Vector3(exitPos.x, exitPos.y, transform.position.z);
 
-            GameObject _car = CreateEmptyCar(cPos, cROt);
-            GameSettings.Instance.lastCar = _car;
+            GameObject emptyCar = CreateEmptyCar(carPos, carRot);
+            GameSettings.Instance.lastCar = emptyCar;
             GameSettings.Instance.lastCarHP = GameManager.instance.GetHeroAttribute(ERPGAttributeType.CAR_HP).CurValue;
             _canEnterCar = false;
             return true;

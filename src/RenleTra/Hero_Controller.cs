@@ -81,15 +81,15 @@ namespace RenleTra
 
             if (!_inCar)
             {
-                GameObject newObj = Instantiate(carMotor.sprite, this.transform.position, this.transform.rotation) as GameObject;
-                newObj.transform.localScale = this.transform.localScale;
-                newObj.transform.parent = this.transform.parent;
-                newObj.SetActive(true);
-                Rigidbody2D rigidBody = newObj.AddComponent<Rigidbody2D>();
+                GameObject emptyCar = Instantiate(carMotor.sprite, this.transform.position, this.transform.rotation);
+                emptyCar.transform.localScale = this.transform.localScale;
+                emptyCar.transform.parent = this.transform.parent;
+                emptyCar.SetActive(true);
+                Rigidbody2D rigidBody = emptyCar.AddComponent<Rigidbody2D>();
                 rigidBody.isKinematic = true;
-                BoxCollider2D collider = newObj.AddComponent<BoxCollider2D>();
+                BoxCollider2D collider = emptyCar.AddComponent<BoxCollider2D>();
 
-                newObj.tag = "EmptyCar";
+                emptyCar.tag = "EmptyCar";
 
 
                 // Stays false for one second, while the hero is still touching the car it just
