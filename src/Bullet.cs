@@ -297,17 +297,17 @@ public class Bullet : MonoBehaviour
 
         foreach (Collider2D obj in objectsInRange)
         {
-            bool sendGoBack = false;
+            bool ignored = false;
             foreach (string tag in splashIgnoreTags)
             {
                 if (obj.CompareTag(tag))
                 {
-                    sendGoBack = true;
+                    ignored = true;
                     break;
                 }
             }
 
-            if (sendGoBack)
+            if (ignored)
             {
                 continue;
             }
@@ -610,11 +610,11 @@ public class Bullet : MonoBehaviour
     
     private void CheckHitEffect(Collider2D other, float dmg)
     {
-        Component iBulletSpecialHitEffect = GetComponent(typeof(IBulletSpecialHitEffect));
+        Component hitEffect = GetComponent(typeof(IBulletSpecialHitEffect));
 
-        if (iBulletSpecialHitEffect != null)
+        if (hitEffect != null)
         {
-            (iBulletSpecialHitEffect as IBulletSpecialHitEffect).MakeEffect(this, other, 0f);
+            (hitEffect as IBulletSpecialHitEffect).MakeEffect(this, other, 0f);
         }
     }
 

@@ -59,11 +59,11 @@ namespace RenleTra{
 		}
 
 		void Detonate(){
-			Vector2 bombPos = (Vector2)transform.position;
+			Vector2 bombPos = transform.position;
 			Collider2D[] colliders = Physics2D.OverlapCircleAll(bombPos, splashRadius);
 
 			if(splashParticlesPrefab != null){
-				GameObject splash = GameObject.Instantiate(splashParticlesPrefab, bombPos, Quaternion.identity) as GameObject;
+				GameObject splash = GameObject.Instantiate(splashParticlesPrefab, bombPos, Quaternion.identity);
 				splash.SetActive(true);
 				splash.name = splashParticlesPrefab.name;
 			}
@@ -83,7 +83,7 @@ namespace RenleTra{
 				}
 
 				if(rb != null) {
-					Vector2 pos = (Vector2)col.transform.position;
+					Vector2 pos = col.transform.position;
 					var dir = pos - bombPos;
 					// The force is not normalised, so it grows with distance inside the radius.
 					// The hero is only damaged if a rigidbody was found.

@@ -10,7 +10,7 @@ namespace RenleTra
     {
         private KarateTalent karate;
         delegate void Task();
-        SimpleAI2D  restoreGo;
+        SimpleAI2D  stunnedAI;
 
         void Awake()
         {
@@ -50,7 +50,7 @@ namespace RenleTra
                 // is bought.
                 PushEnemy(coll.gameObject, TalentsManager2.Instance().karateImpulse);
 
-                restoreGo = aiScript;
+                stunnedAI = aiScript;
             }
         }
         //-----------------------
@@ -85,8 +85,8 @@ namespace RenleTra
         //-----------------------------
         void RestoreAI()
         {
-            restoreGo.SetCanUpdate(true);
-            restoreGo = null;
+            stunnedAI.SetCanUpdate(true);
+            stunnedAI = null;
         }
         //-----------------------------
         void ApplyEnemyDamage(BaseEnemy enemy, float damage)
@@ -102,14 +102,14 @@ namespace RenleTra
                 return;
 
             var hero = GameManager.instance.hero;
-            var position1 = (Vector2)enemy.transform.position;
-            var position2 = (Vector2)hero.transform.position;
+            var enemyPos = (Vector2)enemy.transform.position;
+            var heroPos = (Vector2)hero.transform.position;
             // The push points directly away from the hero; if both positions are equal the
             // direction is zero and no force is applied.
-            var normalized = (position1 - position2).normalized;
-            var component = enemy.GetComponent<Rigidbody2D>();
-            component.AddTorque(Random.Range(karate.torqueRange.x, karate.torqueRange.y));
-            component.AddForce(normalized * pushImpulse);
+            var pushDir = (enemyPos - heroPos).normalized;
+            var body = enemy.GetComponent<Rigidbody2D>();
+            body.AddTorque(Random.Range(karate.torqueRange.x, karate.torqueRange.y));
+            body.AddForce(pushDir * pushImpulse);
         }
 
     }

@@ -32,10 +32,10 @@ namespace RenleTra
 			if (pushImpulse <= 0)
 				return;
 			
-			GameObject pers = GameManager.instance.hero;
-			Vector2 enemXY = (Vector2)enemy.transform.position;
+			GameObject hero = GameManager.instance.hero;
+			Vector2 enemyPos = enemy.transform.position;
 			
-			Vector2 impulseDir = (enemXY - (Vector2)pers.transform.position).normalized;
+			Vector2 impulseDir = (enemyPos - (Vector2)hero.transform.position).normalized;
 
 			Rigidbody2D rb2d = enemy.GetComponent<Rigidbody2D>();
 			rb2d.AddTorque(Random.Range(torqueRange.x, torqueRange.y));

@@ -117,22 +117,22 @@ namespace RenleTra
 
                 Vector3 directionToHero = _hero.transform.position - _tr.position;
                 directionToHero.z = 0;
-				bool IgnoreColliderCheck = Singleton<GameSettings>.Instance.ignoreCollidersForLoot;
-                if (!IgnoreColliderCheck)
+				bool heroReachable = Singleton<GameSettings>.Instance.ignoreCollidersForLoot;
+                if (!heroReachable)
                 {
                     // Unless colliders are ignored, the pickup moves only if the first collider
                     // within _colliderRadius toward the hero is tagged Player. With no hit, it
                     // stays put.
-                    RaycastHit2D hit = Physics2D.Raycast((Vector2) transform.position, (Vector2) directionToHero.normalized, _colliderRadius);
-                    IgnoreColliderCheck = hit.collider != null && hit.collider.tag == "Player";
+                    RaycastHit2D hit = Physics2D.Raycast(transform.position, directionToHero.normalized, _colliderRadius);
+                    heroReachable = hit.collider != null && hit.collider.tag == "Player";
                 }
-				if (IgnoreColliderCheck)
+				if (heroReachable)
                 {
                     // speed is in units per second: 5 at 60 fps is about 0.083 per frame.
                     // MoveTowards never overshoots the hero.
-                    float mod = speed * Time.deltaTime;
+                    float step = speed * Time.deltaTime;
 
-                    _tr.position = Vector2.MoveTowards(_tr.position, _hero.transform.position, mod);
+                    _tr.position = Vector2.MoveTowards(_tr.position, _hero.transform.position, step);
                 }
 
                 // Uses the distance measured before this frame's move.
