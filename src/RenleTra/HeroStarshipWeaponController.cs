@@ -64,10 +64,10 @@ namespace RenleTra
             bool stick = false;
             if (JoystickManager.Actived)
             {
-                var newPosR = new Vector2(Input.GetAxis(JoystickManager.rhAxesName), Input.GetAxis(JoystickManager.rvAxesName));
+                var rstick = new Vector2(Input.GetAxis(JoystickManager.rhAxesName), Input.GetAxis(JoystickManager.rvAxesName));
                 // The right stick counts as firing only when an axis reads exactly 1 in magnitude,
                 // so a partly tilted stick does not fire.
-                stick = Mathf.Abs(newPosR.x) == 1 || Mathf.Abs(newPosR.y) == 1;
+                stick = Mathf.Abs(rstick.x) == 1 || Mathf.Abs(rstick.y) == 1;
             }
 
             if (Input.GetButton(JoystickManager.fireButtonName) || stick)

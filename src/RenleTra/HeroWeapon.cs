@@ -25,7 +25,7 @@ namespace RenleTra
 		public override float GetCurBulletSpeed()
 		{
 			// The mod bonus is computed from the base speed and then added to it.
-			return currentWeapon.speed + WeaponModsManager.Instance().GetBulletSpeedBonus(currentWeapon.speed);;
+			return currentWeapon.speed + WeaponModsManager.Instance().GetBulletSpeedBonus(currentWeapon.speed);
 		}
 
 		void Awake () 
@@ -88,9 +88,9 @@ namespace RenleTra
 			if (!GameManager.instance.Inited)
 				return 1f;
 
-			float wfrBonus = BonusManager.Instance().GetHeroWeaponFireRate(currentWeapon.fireRate);
+			float fireRate = BonusManager.Instance().GetHeroWeaponFireRate(currentWeapon.fireRate);
 
-			return wfrBonus;
+			return fireRate;
 		}
 
 		public override void PlayEffect(GameObject goPrefab, Transform gun)

@@ -14,8 +14,8 @@ namespace RenleTra
 	    /// </summary>
 	    int GetHeroDefaultWeapon()
 	    {
-			var cur = StageManager.GetStageByIndex (StageManager.CurrentStageId);
-			return cur.weaponIndex;
+			var stage = StageManager.GetStageByIndex (StageManager.CurrentStageId);
+			return stage.weaponIndex;
 	    }
 	        
 	    /// <summary>
@@ -24,11 +24,11 @@ namespace RenleTra
 	    /// </summary>
 	    int FindWeaponIndex(WeaponClass wc)
 	    {
-		    var huMan = GameManager.instance.heroWeaponUpgradeManager;
-		    for (int i = 0; i < huMan.upgradeSequence.Count; i++) 
+		    var upgradeManager = GameManager.instance.heroWeaponUpgradeManager;
+		    for (int i = 0; i < upgradeManager.upgradeSequence.Count; i++) 
 		    {
-			    var nextWC = huMan.upgradeSequence[i];
-    	        if (nextWC.name == wc.name) 
+			    var seqWC = upgradeManager.upgradeSequence[i];
+    	        if (seqWC.name == wc.name) 
     	        {
 	    	        return i;
     	        }

@@ -117,30 +117,30 @@ namespace RenleTra
             if (GameManager.instance.Paused) return;
 
             _newWeapon = false;
-            bool baseW = false;
+            bool firePressed = false;
             if (Input.GetButton(JoystickManager.altFireButtonName))
             {
-                baseW = true;
+                firePressed = true;
                 _newWeapon = wm2.ActivateWeapon();
             }
             else if (Input.GetButton(JoystickManager.fireButtonName))
             {
-                baseW = true;
+                firePressed = true;
                 _newWeapon = wm1.ActivateWeapon();
             }
 
             bool stick = false;
             if (JoystickManager.Actived)
             {
-                var newPosR = new Vector2(Input.GetAxis(JoystickManager.rhAxesName), Input.GetAxis(JoystickManager.rvAxesName));
-                stick = Mathf.Abs(newPosR.x) == 1 || Mathf.Abs(newPosR.y) == 1;
+                var rstick = new Vector2(Input.GetAxis(JoystickManager.rhAxesName), Input.GetAxis(JoystickManager.rvAxesName));
+                stick = Mathf.Abs(rstick.x) == 1 || Mathf.Abs(rstick.y) == 1;
                 if (stick)
                 {
-                    baseW = true;
+                    firePressed = true;
                 }
             }
 
-            if (baseW)
+            if (firePressed)
             {
                 _canFire = true;
                 Fire(weapon);
@@ -172,8 +172,8 @@ namespace RenleTra
             bool stick = false;
             if (JoystickManager.Actived)
             {
-                var newPosR = new Vector2(Input.GetAxis(JoystickManager.rhAxesName), Input.GetAxis(JoystickManager.rvAxesName));
-                stick = Mathf.Abs(newPosR.x) == 1 || Mathf.Abs(newPosR.y) == 1;
+                var rstick = new Vector2(Input.GetAxis(JoystickManager.rhAxesName), Input.GetAxis(JoystickManager.rvAxesName));
+                stick = Mathf.Abs(rstick.x) == 1 || Mathf.Abs(rstick.y) == 1;
             }
 
             if (Input.GetButton(JoystickManager.fireButtonName) ||
@@ -262,8 +262,7 @@ namespace RenleTra
 				this.go = go;
 				// The passed-in weapon is replaced, so each manager owns a new component and the
 				// argument only sets the field briefly.
-				Weapon w = go.AddComponent<HeroWeapon>();
-				this.weapon = w;
+				this.weapon = go.AddComponent<HeroWeapon>();
 			}
 
 			/// <summary>
