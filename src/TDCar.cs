@@ -61,11 +61,11 @@ public class TDCar : MonoBehaviour
     public void StartCar()
     {
 		// Toggling each joint off and on forces the hinge to re-anchor at the current pose.
-		HingeJoint2D[] components = GetComponentsInChildren<HingeJoint2D>();
-		foreach (var comp in components) {
+		HingeJoint2D[] joints = GetComponentsInChildren<HingeJoint2D>();
+		foreach (var joint in joints) {
 		  Debug.Log("HingeJoint2D refresh");
-		  comp.enabled = false;
-		  comp.enabled = true;
+		  joint.enabled = false;
+		  joint.enabled = true;
 		}
     }
     

@@ -75,7 +75,7 @@ namespace RenleTra
                 parameters.input = raw_trottle;
             }
             parameters.raw_input = raw_trottle;
-            // updateEgnine
+            // update engine
             engine.UpdateForce(parameters);
 
             // angle
@@ -87,7 +87,7 @@ namespace RenleTra
                 parameters.input = raw_turn;
             }
             parameters.raw_input = raw_turn;
-            // updateSteered
+            // update steering
             steeringGear.UpdateForce(parameters);
         }
 

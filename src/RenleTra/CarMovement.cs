@@ -297,19 +297,19 @@ namespace RenleTra
 
             // angle
 
-            float rotatedAngle = 1;
+            float steerSign = 1;
 
             // Reversing flips the steering so the car turns the way a real car does backwards.
             if (_currentSpeed < 0)
             {
-                rotatedAngle = -1;
+                steerSign = -1;
             }
 
-            float _angle = transform.localEulerAngles.z - h * steering * rotatedAngle;
+            float newAngle = transform.localEulerAngles.z - h * steering * steerSign;
             // The body is only rotated while it moves, so the car cannot spin in place.
             if (GetComponent<Rigidbody2D>().velocity.magnitude > 0.2f)
             {
-                transform.localEulerAngles = new Vector3(0, 0, _angle);
+                transform.localEulerAngles = new Vector3(0, 0, newAngle);
             }
 
             RotateWheels(h, Input.GetAxisRaw("Horizontal"));

@@ -109,17 +109,17 @@ namespace RenleTra
         {
             base.Run();
 
-            float rotatedAngle = 1;
+            float steerSign = 1;
             if (CurSpeed < 0)
             {
-                rotatedAngle = -1;
+                steerSign = -1;
             }
 
             // Steering is flipped when reversing and applied only while moving above 0.2.
-            float _angle = transform.localEulerAngles.z - H_input * steering * rotatedAngle;
+            float newAngle = transform.localEulerAngles.z - H_input * steering * steerSign;
             if (GetComponent<Rigidbody2D>().velocity.magnitude > 0.2f)
             {
-                transform.localEulerAngles = new Vector3(0, 0, _angle);
+                transform.localEulerAngles = new Vector3(0, 0, newAngle);
             }
 
             float velocity = CalcVelocity(V_input);

@@ -202,10 +202,10 @@ namespace RenleTra
 
         void ApplyAngularVelocity()
         {
-            float rotatedAngle = -1;
+            float steerSign = -1;
             if (CurSpeed < 0)
             {
-                rotatedAngle = 1;
+                steerSign = 1;
             }
 
             // Spin is cleared when throttle is released, then set again whenever the car moves
@@ -216,7 +216,7 @@ namespace RenleTra
             }
             if (Mathf.Abs(CurSpeed) > SmallSpeed)
             {
-                GetComponent<Rigidbody2D>().angularVelocity = H_input * rotatedAngle * steering;
+                GetComponent<Rigidbody2D>().angularVelocity = H_input * steerSign * steering;
             }
         }
 
@@ -224,10 +224,10 @@ namespace RenleTra
         {          
             base.Run();
 
-            float rotatedAngle = 1;
+            float steerSign = 1;
             if (CurSpeed < 0)
             {
-                rotatedAngle = -1;
+                steerSign = -1;
             }
 
             // angle
@@ -240,11 +240,11 @@ namespace RenleTra
                     ApplyAngularVelocity();
                 break;
                 case TurnType.TRANSFORM_LOCAL_ANGLES:
-                    float _angle = transform.localEulerAngles.z - H_input * steering * rotatedAngle;
+                    float newAngle = transform.localEulerAngles.z - H_input * steering * steerSign;
                     // Here the threshold is SmallSpeed rather than a fixed 0.2.
                     if (GetComponent<Rigidbody2D>().velocity.magnitude > SmallSpeed)
                     {
-                        transform.localEulerAngles = new Vector3(0, 0, _angle);
+                        transform.localEulerAngles = new Vector3(0, 0, newAngle);
                     }
                     break;
             }

@@ -31,21 +31,21 @@ namespace RenleTra
         /// Setting _checked stops the Start loop from later overwriting these values with a level
         /// profile.
         /// </summary>
-        public void MakeExitngEmptyCar(float new_hp, int new_la, float pressDmg)
+        public void MakeExitngEmptyCar(float new_hp, int new_levelAppearence, float pressDmg)
         {
             hp = new_hp;
-            levelAppearence = new_la;
+            levelAppearence = new_levelAppearence;
             pressCarDamage = pressDmg;
 
             _checked = true;
 
             GetComponent<Collider2D>().isTrigger = false;
         }
-        public static bool IsCheckLevel(int levelA)
+        public static bool IsCheckLevel(int level)
         {
             // CurrentStageId counts from 0: stage id 0 allows levelAppearence 1, and stage id 2
             // allows up to 3.
-            return StageManager.CurrentStageId + 1 >= levelA;
+            return StageManager.CurrentStageId + 1 >= level;
         }
 
         void CheckLevel()

@@ -71,10 +71,10 @@ namespace RenleTra
             {
                 parameters.body.angularVelocity = 0;
             }
-            float _curSpeed = Mathf.Abs(parameters.curSpeed);
+            float absSpeed = Mathf.Abs(parameters.curSpeed);
             // Near standstill the body cannot turn in place; this overrides the zeroing above
             // either way.
-            if (_curSpeed < parameters.smallSpeed)
+            if (absSpeed < parameters.smallSpeed)
             {
                 parameters.body.angularVelocity = 0;
                 return;
@@ -82,9 +82,9 @@ namespace RenleTra
 
             float angularVelocity = parameters.input * turn.speed;
             // Below speed 1 the turn rate scales with speed, e.g. speed 0.5 halves it.
-            if (_curSpeed < 1)
+            if (absSpeed < 1)
             {
-                angularVelocity *= _curSpeed;
+                angularVelocity *= absSpeed;
             }
             // Negated so a positive (right) input turns clockwise.
             parameters.body.angularVelocity = angularVelocity * -1;
