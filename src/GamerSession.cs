@@ -74,7 +74,7 @@ public class GamerSession {
         IsSessionStarted = true;
     }
         
-    public void StartEnded() {
+    public void EndSession() {
         IsSessionEnded = true;
     }
         

@@ -4,16 +4,16 @@ namespace RenleTra
 {
 	public class BaseHeroInputController : MonoBehaviour
 	{
-		protected HeroController	h_c;
+		protected HeroController	heroController;
 		
 		void Awake()
 		{
-			h_c = GetComponent<HeroController>();
+			heroController = GetComponent<HeroController>();
 		}
 
 		void Update()
 		{
-			if(h_c.enabled == false) return;
+			if(heroController.enabled == false) return;
 			
 			// Input is skipped until the game is inited and while the hero is dead. A missing
 			// health counts as alive.
@@ -27,9 +27,9 @@ namespace RenleTra
 			
 			// Firing is handled here only with the new weapon HUD.
 			if(Singleton<GameSettings>.Instance.useNewWeaponHUD)
-				h_c.CheckFire();
+				heroController.CheckFire();
 			
-			h_c.CheckCar();
+			heroController.CheckCar();
 		}
 
 		
@@ -38,8 +38,8 @@ namespace RenleTra
 		/// </summary>
 		void FixedUpdate ()
 		{
-			if(h_c.enabled == false) return;
-			h_c.UpdateMotor();
+			if(heroController.enabled == false) return;
+			heroController.UpdateMotor();
 		}
 	}
 }
