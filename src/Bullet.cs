@@ -478,7 +478,7 @@ public class Bullet : MonoBehaviour
     /// Turns the collider solid for one physics step so the bullet bounces, then either explodes or
     /// fades after ricochetTime.
     /// </summary>
-    IEnumerator Rikochet()
+    IEnumerator Ricochet()
     {
         col2d.isTrigger = false;
         rb2d.AddTorque(Random.Range(minRicochetTorgue, maxRicochetTorgue));
@@ -631,7 +631,7 @@ public class Bullet : MonoBehaviour
                 || ricochetHero && other.tag.Equals("Player")
             )
             {
-                StartCoroutine(Rikochet());
+                StartCoroutine(Ricochet());
             }
         }
     }

@@ -31,7 +31,7 @@ namespace RenleTra
         /// Setting _checked stops the Start loop from later overwriting these values with a level
         /// profile.
         /// </summary>
-        public void MakeExitngEmptyCar(float new_hp, int new_levelAppearence, float pressDmg)
+        public void MakeExitingEmptyCar(float new_hp, int new_levelAppearence, float pressDmg)
         {
             hp = new_hp;
             levelAppearence = new_levelAppearence;

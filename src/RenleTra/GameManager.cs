@@ -1392,7 +1392,7 @@ namespace RenleTra
 		public float GetHeroRealFireSpace()
 		{
 			HeroWeapon heroWeapon = (HeroWeapon)_heroWeapon;
-			float cur_weapon_fire_rate = heroWeapon.GetNoramlCurWeaponFireRate();
+			float cur_weapon_fire_rate = heroWeapon.GetNormalCurWeaponFireRate();
 			float rage = 1.0f;
 
 			if (Singleton<RageManager>.Instance.RageIsActivated)

@@ -38,7 +38,7 @@ namespace RenleTra
 			GameObject car = Singleton<GameSettings>.Instance.lastCar;
 			EmptyCar ec = car.AddComponent<EmptyCar>();
 			ec.carSpeed = _hc.CarSpeed;
-			ec.MakeExitngEmptyCar(Singleton<GameSettings>.Instance.lastCarHP, _levelAppearence, _hc.PressCarDamage);
+			ec.MakeExitingEmptyCar(Singleton<GameSettings>.Instance.lastCarHP, _levelAppearence, _hc.PressCarDamage);
 			return true;
 		}
 

@@ -70,7 +70,7 @@ namespace RenleTra
 		/// <summary>
 		/// Base seconds between shots of the current weapon, with no bonuses.
 		/// </summary>
-		public float GetNoramlCurWeaponFireRate()
+		public float GetNormalCurWeaponFireRate()
 		{
 			return 1f / currentWeapon.fireRate;
 		}

@@ -41,7 +41,7 @@ namespace RenleTra
         }
 
         /// <summary>
-        /// Both motors are initialised before ChangeMotor, because FixedUpdateRuner does nothing
+        /// Both motors are initialised before ChangeMotor, because FixedUpdateRunner does nothing
         /// until Init has run.
         /// </summary>
         IEnumerator Start()
@@ -66,7 +66,7 @@ namespace RenleTra
             // Stays null until Start has picked a motor, so no physics step runs before then.
             if (_currentMotor != null)
             {
-                _currentMotor.FixedUpdateRuner();
+                _currentMotor.FixedUpdateRunner();
 
             }
         }

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace RenleTra
 {
     /// <summary>
-    /// Subclasses override FixedUpdateRun. FixedUpdateRuner calls it only after Init and between
+    /// Subclasses override FixedUpdateRun. FixedUpdateRunner calls it only after Init and between
     /// StartMotor and StopMotor.
     /// </summary>
     public class Motor : MonoBehaviour
@@ -101,7 +101,7 @@ namespace RenleTra
             }
         }
 
-        public virtual void FixedUpdateRuner()
+        public virtual void FixedUpdateRunner()
         {
 
             if (!bInit)
@@ -125,7 +125,7 @@ namespace RenleTra
 
         }
 
-        public virtual void UpdadeRun()
+        public virtual void UpdateRun()
         {
 
         }
