@@ -312,8 +312,7 @@ public class Bullet : MonoBehaviour
                 continue;
             }
 
-            Rigidbody2D objRigid = null;
-            objRigid = obj.GetComponent<Rigidbody2D>();
+            Rigidbody2D objRigid = obj.GetComponent<Rigidbody2D>();
             // Colliders on child objects fall back to the parent's Rigidbody2D.
             if (objRigid == null && obj.gameObject.transform.parent != null)
             {
@@ -357,7 +356,7 @@ public class Bullet : MonoBehaviour
         bulletHole.transform.parent = GameManager.instance.bulletCollection.transform;
         
         Component holeInfo = bulletHole.GetComponent(typeof(IHoleInfo));
-        if ((holeInfo != null))
+        if (holeInfo != null)
         {
             (holeInfo as IHoleInfo).SetWeaponDamage(damage);
         }

@@ -415,7 +415,7 @@ public class HeroController : MonoBehaviour, IWoundAble
     {
         _inited = false;
         yield return StartCoroutine(WaitGameManager());
-        canvas = (GameManager.instance.hud).gameObject;
+        canvas = GameManager.instance.hud.gameObject;
 
         if (GameSettings.Instance.useNewWeaponHUD) 
         {
@@ -493,7 +493,7 @@ public class HeroController : MonoBehaviour, IWoundAble
                 _dualWieldController.CheckFire();
             return;
         }
-        var _weapon = GameManager.instance.heroWeaponUpgradeManager.CurrentWeapon();
+        var weapon = GameManager.instance.heroWeaponUpgradeManager.CurrentWeapon();
         bool rstickFire = false;
         if (JoystickManager.Actived)
         {
@@ -515,15 +515,15 @@ public class HeroController : MonoBehaviour, IWoundAble
             Transform fsTransform = IsInCar ? carGunTransform : gunTransform;
             if (HeroInCarIsVisible())
                 fsTransform = gunTransform;
-            var _angle = GetFSAngle(fsTransform);
+            var fsAngle = GetFSAngle(fsTransform);
             // Removes the 90-degree offset that the aim angles carry for the sprite rotation.
-            _weapon.Fire(_angle - 90f, fsTransform);
+            weapon.Fire(fsAngle - 90f, fsTransform);
             GameManager.instance.PlayHeroWarCray();
         }
 
         // Releasing the fire button lets the weapon update its firing state.
         if (Input.GetButtonUp(JoystickManager.fireButtonName))
-            _weapon.UpdateFire();
+            weapon.UpdateFire();
     }
 
     #endregion
@@ -797,7 +797,6 @@ public class HeroController : MonoBehaviour, IWoundAble
     private Vector2 FindExitCarPos(float minDist, float delta)
     {
         float dist = minDist;
-        Vector2 rt = Vector2.zero;
         for (int i = 0; i < 10; i++)
         {
             Vector2 found = FindExitCarPosAtDist(360, dist);
@@ -805,7 +804,7 @@ public class HeroController : MonoBehaviour, IWoundAble
                 return found;
             dist += delta;
         }
-        return rt;
+        return Vector2.zero;
     }
 
     private GameObject CreateEmptyCar(Vector3 pos, Quaternion rot)
@@ -992,8 +991,7 @@ public class HeroController : MonoBehaviour, IWoundAble
     /// </summary>
     public void ApplyPickup(Pickup pickup)
     {
-        float val;
-        val = UnityEngine.Random.Range(pickup.minValue, pickup.maxValue);
+        float val = UnityEngine.Random.Range(pickup.minValue, pickup.maxValue);
         val = Mathf.Round(val);
         switch (pickup.attributeType)
         {
@@ -1125,7 +1123,7 @@ public class HeroController : MonoBehaviour, IWoundAble
         while (true)
         {
             float speed = Mathf.Abs(CurrentSpeed);
-            if((IsInCar && speed >= GameSettings.Instance.GlobalParams.minSpeedForTire))
+            if(IsInCar && speed >= GameSettings.Instance.GlobalParams.minSpeedForTire)
             {
                 GameObject tire = TrashMan.SafeSpawn(GameSettings.Instance.GlobalParams.HeroCarTirePrefab, _tireSlot.position, _tireSlot.rotation, 0);
                 tire.transform.parent = GameManager.instance.bulletCollection.transform;

@@ -76,8 +76,7 @@ namespace RenleTra{
 				if(col.CompareTag ("Wall")) continue;
 				if(col.CompareTag ("Bullet")) continue;
 				
-				Rigidbody2D rb = null;
-				rb = col.GetComponent<Rigidbody2D>();
+				Rigidbody2D rb = col.GetComponent<Rigidbody2D>();
 				if(rb == null && col.gameObject.transform.parent != null) {
 					rb = col.gameObject.transform.parent.GetComponent<Rigidbody2D>();
 				}

@@ -48,12 +48,12 @@ namespace RenleTra
                 // Above the speed limit the force stops growing and holds at its current value
                 // instead of dropping to zero. The reverse limit counts only backward travel, so
                 // back throttle from forward speed brakes with the full ramp.
-                if ((sign > 0 && Mathf.Abs(parameters.curSpeed) > maxSpeed))
+                if (sign > 0 && Mathf.Abs(parameters.curSpeed) > maxSpeed)
                 {
                     Debug.Log("StopEnd01");
                     force.StopEnd();
                 }
-                if ((sign < 0 && -parameters.curSpeed > maxReverseSpeed))
+                if (sign < 0 && -parameters.curSpeed > maxReverseSpeed)
                 {
                     Debug.Log("StopEnd02");
                     force.StopEnd();
