@@ -295,12 +295,12 @@ public class Bullet : MonoBehaviour
 
         SoundManager.instance.PlaySelfSound(denotateSound_id, 0f, 0f, gameObject);
 
-        foreach (Collider2D obj in objectsInRange)
+        foreach (Collider2D other in objectsInRange)
         {
             bool ignored = false;
             foreach (string tag in splashIgnoreTags)
             {
-                if (obj.CompareTag(tag))
+                if (other.CompareTag(tag))
                 {
                     ignored = true;
                     break;
@@ -312,25 +312,25 @@ public class Bullet : MonoBehaviour
                 continue;
             }
 
-            Rigidbody2D objRigid = obj.GetComponent<Rigidbody2D>();
+            Rigidbody2D otherBody = other.GetComponent<Rigidbody2D>();
             // Colliders on child objects fall back to the parent's Rigidbody2D.
-            if (objRigid == null && obj.gameObject.transform.parent != null)
+            if (otherBody == null && other.gameObject.transform.parent != null)
             {
-                objRigid = obj.gameObject.transform.parent.GetComponent<Rigidbody2D>();
+                otherBody = other.gameObject.transform.parent.GetComponent<Rigidbody2D>();
             }
 
-            if (objRigid != null)
+            if (otherBody != null)
             {
-                Vector2 objectPos = obj.transform.position;
+                Vector2 otherPos = other.transform.position;
 
-                //Направление от эпицентра взрыва к obj
-                Vector2 direction = objectPos - bulletPos;
+                //Направление от эпицентра взрыва к other
+                Vector2 direction = otherPos - bulletPos;
                 // Force grows with distance from the centre because the direction is not
                 // normalized.
-                objRigid.AddForce(direction * splashPower);
+                otherBody.AddForce(direction * splashPower);
                 // isDetonate makes tags decide who is hurt, so splash from either side can hit
                 // both enemies and the hero.
-                MakeDamage(obj, SplashDamage, false, true);
+                MakeDamage(other, SplashDamage, false, true);
             }
         }
     }
