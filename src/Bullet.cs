@@ -295,43 +295,42 @@ public class Bullet : MonoBehaviour
 
         SoundManager.instance.PlaySelfSound(denotateSound_id, 0f, 0f, gameObject);
 
-        foreach (Collider2D obj in objectsInRange)
+        foreach (Collider2D other in objectsInRange)
         {
-            bool sendGoBack = false;
+            bool ignored = false;
             foreach (string tag in splashIgnoreTags)
             {
-                if (obj.CompareTag(tag))
+                if (other.CompareTag(tag))
                 {
-                    sendGoBack = true;
+                    ignored = true;
                     break;
                 }
             }
 
-            if (sendGoBack)
+            if (ignored)
             {
                 continue;
             }
 
-            Rigidbody2D objRigid = null;
-            objRigid = obj.GetComponent<Rigidbody2D>();
+            Rigidbody2D otherBody = other.GetComponent<Rigidbody2D>();
             // Colliders on child objects fall back to the parent's Rigidbody2D.
-            if (objRigid == null && obj.gameObject.transform.parent != null)
+            if (otherBody == null && other.gameObject.transform.parent != null)
             {
-                objRigid = obj.gameObject.transform.parent.GetComponent<Rigidbody2D>();
+                otherBody = other.gameObject.transform.parent.GetComponent<Rigidbody2D>();
             }
 
-            if (objRigid != null)
+            if (otherBody != null)
             {
-                Vector2 objectPos = obj.transform.position;
+                Vector2 otherPos = other.transform.position;
 
-                //Направление от эпицентра взрыва к obj
-                Vector2 direction = objectPos - bulletPos;
+                //Направление от эпицентра взрыва к other
+                Vector2 direction = otherPos - bulletPos;
                 // Force grows with distance from the centre because the direction is not
                 // normalized.
-                objRigid.AddForce(direction * splashPower);
+                otherBody.AddForce(direction * splashPower);
                 // isDetonate makes tags decide who is hurt, so splash from either side can hit
                 // both enemies and the hero.
-                MakeDamage(obj, SplashDamage, false, true);
+                MakeDamage(other, SplashDamage, false, true);
             }
         }
     }
@@ -357,7 +356,7 @@ public class Bullet : MonoBehaviour
         bulletHole.transform.parent = GameManager.instance.bulletCollection.transform;
         
         Component holeInfo = bulletHole.GetComponent(typeof(IHoleInfo));
-        if ((holeInfo != null))
+        if (holeInfo != null)
         {
             (holeInfo as IHoleInfo).SetWeaponDamage(damage);
         }
@@ -478,7 +477,7 @@ public class Bullet : MonoBehaviour
     /// Turns the collider solid for one physics step so the bullet bounces, then either explodes or
     /// fades after ricochetTime.
     /// </summary>
-    IEnumerator Rikochet()
+    IEnumerator Ricochet()
     {
         col2d.isTrigger = false;
         rb2d.AddTorque(Random.Range(minRicochetTorgue, maxRicochetTorgue));
@@ -610,11 +609,11 @@ public class Bullet : MonoBehaviour
     
     private void CheckHitEffect(Collider2D other, float dmg)
     {
-        Component iBulletSpecialHitEffect = GetComponent(typeof(IBulletSpecialHitEffect));
+        Component hitEffect = GetComponent(typeof(IBulletSpecialHitEffect));
 
-        if (iBulletSpecialHitEffect != null)
+        if (hitEffect != null)
         {
-            (iBulletSpecialHitEffect as IBulletSpecialHitEffect).MakeEffect(this, other, 0f);
+            (hitEffect as IBulletSpecialHitEffect).MakeEffect(this, other, 0f);
         }
     }
 
@@ -631,7 +630,7 @@ public class Bullet : MonoBehaviour
                 || ricochetHero && other.tag.Equals("Player")
             )
             {
-                StartCoroutine(Rikochet());
+                StartCoroutine(Ricochet());
             }
         }
     }

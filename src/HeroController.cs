@@ -249,7 +249,7 @@ public class HeroController : MonoBehaviour, IWoundAble
             var hc = GetComponent<HeroCar>();
             if (hc.ExitCar())
             {
-                StartCoroutine(CanEntercolldown());
+                StartCoroutine(EnterCarCooldown());
                 currentSpeed = 0;
             }
         }
@@ -320,7 +320,7 @@ public class HeroController : MonoBehaviour, IWoundAble
         }
     }
 
-    private IEnumerator CanEntercolldown()
+    private IEnumerator EnterCarCooldown()
     {
         // Entry stays blocked for enterCarCooldown seconds. StopAllCoroutines in OnDisable can
         // stop it early, so OnEnable resets it.
@@ -346,7 +346,7 @@ public class HeroController : MonoBehaviour, IWoundAble
         // coroutines that would reset them.
         _canPress = true;
         _canEnterCar = true;
-        StartCoroutine(ChekMarkTires());
+        StartCoroutine(CheckMarkTires());
         GameEvents.onHeroShoot += OnHeroShoot;
         GameEvents.onHeroEquip += OnHeroEquip;
     }
@@ -401,10 +401,10 @@ public class HeroController : MonoBehaviour, IWoundAble
 
     private GameObject canvas;
 
-    private bool _intited = false;
+    private bool _inited = false;
     public bool IsInited
     {
-        get { return _intited; }
+        get { return _inited; }
     }
 
     /// <summary>
@@ -413,9 +413,9 @@ public class HeroController : MonoBehaviour, IWoundAble
     /// </summary>
     IEnumerator Start()
     {
-        _intited = false;
+        _inited = false;
         yield return StartCoroutine(WaitGameManager());
-        canvas = (GameManager.instance.hud).gameObject;
+        canvas = GameManager.instance.hud.gameObject;
 
         if (GameSettings.Instance.useNewWeaponHUD) 
         {
@@ -430,7 +430,7 @@ public class HeroController : MonoBehaviour, IWoundAble
 
         ChangeRigidBody(false);
         InitInStart();
-        _intited = true;
+        _inited = true;
     }
 
     private float angle;
@@ -451,12 +451,12 @@ public class HeroController : MonoBehaviour, IWoundAble
     {
         if (JoystickManager.Actived)
             return angle;
-        float disAll =
+        float cursorDist =
             Vector2.Distance(_tr.position,
                 Camera.main.ScreenToWorldPoint(Input.mousePosition));
-        float dis = Vector2.Distance(_tr.position, fireSpot.position);
+        float fireSpotDist = Vector2.Distance(_tr.position, fireSpot.position);
 
-        if (disAll < 1f || disAll < dis)
+        if (cursorDist < 1f || cursorDist < fireSpotDist)
             return angle;
         return CommonFuncs.GetAngleToPos(fireSpot.position, Input.mousePosition, true, 90f);
     }
@@ -493,7 +493,7 @@ public class HeroController : MonoBehaviour, IWoundAble
                 _dualWieldController.CheckFire();
             return;
         }
-        var _weapon = GameManager.instance.heroWeaponUpgradeManager.CurrentWeapon();
+        var weapon = GameManager.instance.heroWeaponUpgradeManager.CurrentWeapon();
         bool rstickFire = false;
         if (JoystickManager.Actived)
         {
@@ -515,15 +515,15 @@ public class HeroController : MonoBehaviour, IWoundAble
             Transform fsTransform = IsInCar ? carGunTransform : gunTransform;
             if (HeroInCarIsVisible())
                 fsTransform = gunTransform;
-            var _angle = GetFSAngle(fsTransform);
+            var fsAngle = GetFSAngle(fsTransform);
             // Removes the 90-degree offset that the aim angles carry for the sprite rotation.
-            _weapon.Fire(_angle - 90f, fsTransform);
+            weapon.Fire(fsAngle - 90f, fsTransform);
             GameManager.instance.PlayHeroWarCray();
         }
 
         // Releasing the fire button lets the weapon update its firing state.
         if (Input.GetButtonUp(JoystickManager.fireButtonName))
-            _weapon.UpdateFire();
+            weapon.UpdateFire();
     }
 
     #endregion
@@ -538,14 +538,14 @@ public class HeroController : MonoBehaviour, IWoundAble
     /// Switches back to the walking music and leaves the car. It then starts the cooldown that
     /// blocks entering again.
     /// </summary>
-    public void HeroEnterCar()
+    public void HeroLeaveCar()
     {
         StartWalkMusic();
         EnterCar(false);
-        StartCoroutine(CanEntercolldown());
+        StartCoroutine(EnterCarCooldown());
     }
 
-    public void HeroExitCar()
+    public void HeroEnterNearestCar()
     {
         Transform t = GameManager.instance.gameObject.transform.FindChild("EmptyCarHint");
         if (t == null)
@@ -555,7 +555,7 @@ public class HeroController : MonoBehaviour, IWoundAble
         if (IsInCar)
         {
             ech.ShowHint(false);
-            StartCoroutine(CanEntercolldown());
+            StartCoroutine(EnterCarCooldown());
         }
     }
 
@@ -568,9 +568,9 @@ public class HeroController : MonoBehaviour, IWoundAble
             if (!_canEnterCar)
                 return;
             if (_isInCar)
-                HeroEnterCar();
+                HeroLeaveCar();
             else
-                HeroExitCar();
+                HeroEnterNearestCar();
         }
     }
 
@@ -604,13 +604,13 @@ public class HeroController : MonoBehaviour, IWoundAble
             GetComponent<Rigidbody2D>().velocity = velocity;
         }
 
-        Vector3 targetrot = Input.mousePosition;
-        Vector3 mousePos = _cameraMain.WorldToScreenPoint(transform.position);
-        targetrot.x = targetrot.x - mousePos.x;
-        targetrot.y = targetrot.y - mousePos.y;
+        Vector3 toCursor = Input.mousePosition;
+        Vector3 heroScreenPos = _cameraMain.WorldToScreenPoint(transform.position);
+        toCursor.x = toCursor.x - heroScreenPos.x;
+        toCursor.y = toCursor.y - heroScreenPos.y;
         // The stored angle is the screen direction plus 90 degrees. A cursor straight to the right
         // of the hero gives 90.
-        angle = Mathf.Atan2(targetrot.y, targetrot.x) * Mathf.Rad2Deg + 90f;
+        angle = Mathf.Atan2(toCursor.y, toCursor.x) * Mathf.Rad2Deg + 90f;
 
         transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, angle));
     }
@@ -621,10 +621,10 @@ public class HeroController : MonoBehaviour, IWoundAble
             Input.GetAxis(JoystickManager.rvAxesName));
         // The stick's own magnitude, clamped to 0–1, is checked against the dead zone before the
         // direction is normalised.
-        float magnitudeSt = Mathf.Clamp01(rstick.magnitude);
+        float stickMagnitude = Mathf.Clamp01(rstick.magnitude);
         rstick.Normalize();
 
-        if (magnitudeSt > GameSettings.Instance.GlobalParams.joyDeadZone)
+        if (stickMagnitude > GameSettings.Instance.GlobalParams.joyDeadZone)
         {
             // The aim cursor is nudged towards the stick and renormalised, so the hero turns at
             // joyHeroRotateSpeed instead of snapping. The cursor holds its last direction when the
@@ -638,11 +638,11 @@ public class HeroController : MonoBehaviour, IWoundAble
 
     float MouseRotate()
     {
-        Vector3 targetrot = Input.mousePosition;
-        Vector3 mousePos = _cameraMain.WorldToScreenPoint(_tr.position);
-        targetrot.x = targetrot.x - mousePos.x;
-        targetrot.y = targetrot.y - mousePos.y;
-        angle = Mathf.Atan2(targetrot.y, targetrot.x) * Mathf.Rad2Deg + 90f;
+        Vector3 toCursor = Input.mousePosition;
+        Vector3 heroScreenPos = _cameraMain.WorldToScreenPoint(_tr.position);
+        toCursor.x = toCursor.x - heroScreenPos.x;
+        toCursor.y = toCursor.y - heroScreenPos.y;
+        angle = Mathf.Atan2(toCursor.y, toCursor.x) * Mathf.Rad2Deg + 90f;
         return angle;
     }
 
@@ -658,10 +658,10 @@ public class HeroController : MonoBehaviour, IWoundAble
     void HeroMotorV2(float speed)
     {
         Vector3 velocity = new Vector3();
-        float vmoveMM = Input.GetAxis("Vertical");
-        velocity += new Vector3() { y = vmoveMM };
-        float hmoveMM = Input.GetAxis("Horizontal");
-        velocity += new Vector3() { x = hmoveMM };
+        float vertical = Input.GetAxis("Vertical");
+        velocity += new Vector3() { y = vertical };
+        float horizontal = Input.GetAxis("Horizontal");
+        velocity += new Vector3() { x = horizontal };
         // Raw axes are tested so the body stops at once on release, while the smoothed axes may
         // still be decaying.
         if ((Input.GetAxisRaw("Horizontal") == 0) && (Input.GetAxisRaw("Vertical") == 0))
@@ -749,17 +749,15 @@ public class HeroController : MonoBehaviour, IWoundAble
         float a = UnityEngine.Random.Range(0, 360);
         if (angle >= 0)
             a = angle;
-        float r = dist;
-        Vector3 pos = carPos;
-        // The angle is measured from +Y and turns towards +X. With r = 2, a = 0 gives (0, 2)
+        // The angle is measured from +Y and turns towards +X. With dist = 2, a = 0 gives (0, 2)
         // relative to the car and a = 90 gives (2, 0).
-        float dY = r*Mathf.Cos(a*Mathf.Deg2Rad);
-        float dX = r*Mathf.Sin(a*Mathf.Deg2Rad);
-        float pX = pos.x + dX;
-        float pY = pos.y + dY;
+        float dY = dist*Mathf.Cos(a*Mathf.Deg2Rad);
+        float dX = dist*Mathf.Sin(a*Mathf.Deg2Rad);
+        float pX = carPos.x + dX;
+        float pY = carPos.y + dY;
         Vector2 t = new Vector2(pX, pY);
         t = Pathfinder2D.Instance.NormalizeXY(t);
-        return new Vector2(t.x, t.y);
+        return t;
     }
 
     /// <summary>
@@ -774,8 +772,8 @@ public class HeroController : MonoBehaviour, IWoundAble
         for (int i = 0; i < 360; i++)
         {
             Vector2 v = CalcExitCarPos(i, transform.position, dist);
-            bool yy = PathAdapter.Instance.canSpawn(new Vector2(v.x, v.y));
-            if (yy == true)
+            bool canSpawn = PathAdapter.Instance.canSpawn(v);
+            if (canSpawn == true)
             {
                 Node node = Pathfinder2D.Instance.FindClosestNode(new Vector3(v.x, v.y));
                 if (node != null)
@@ -799,28 +797,27 @@ public class HeroController : MonoBehaviour, IWoundAble
     private Vector2 FindExitCarPos(float minDist, float delta)
     {
         float dist = minDist;
-        Vector2 rt = Vector2.zero;
         for (int i = 0; i < 10; i++)
         {
-            Vector2 fed = FindExitCarPosAtDist(360, dist);
-            if (fed != Vector2.zero)
-                return fed;
+            Vector2 found = FindExitCarPosAtDist(360, dist);
+            if (found != Vector2.zero)
+                return found;
             dist += delta;
         }
-        return rt;
+        return Vector2.zero;
     }
 
     private GameObject CreateEmptyCar(Vector3 pos, Quaternion rot)
     {
-        GameObject go1 = Instantiate(CarSprite, pos, rot) as GameObject;
-        go1.transform.localScale = transform.localScale;
-        go1.transform.parent = transform.parent;
-        go1.SetActive(true);
-        Rigidbody2D rb = go1.AddComponent<Rigidbody2D>();
+        GameObject emptyCar = Instantiate(CarSprite, pos, rot);
+        emptyCar.transform.localScale = transform.localScale;
+        emptyCar.transform.parent = transform.parent;
+        emptyCar.SetActive(true);
+        Rigidbody2D rb = emptyCar.AddComponent<Rigidbody2D>();
         rb.isKinematic = true;
-        go1.AddComponent<BoxCollider2D>();
-        go1.tag = "EmptyCar";
-        return go1;
+        emptyCar.AddComponent<BoxCollider2D>();
+        emptyCar.tag = "EmptyCar";
+        return emptyCar;
     }
 
     /// <summary>
@@ -830,17 +827,17 @@ public class HeroController : MonoBehaviour, IWoundAble
     /// </summary>
     public bool ExitCar()
     {
-        Vector3 cPos = transform.position;
+        Vector3 carPos = transform.position;
         
-        Quaternion cROt = transform.rotation;
-        Vector2 np = FindExitCarPos(GameSettings.Instance.exitCarDist, 0.2f);
+        Quaternion carRot = transform.rotation;
+        Vector2 exitPos = FindExitCarPos(GameSettings.Instance.exitCarDist, 0.2f);
 
-        if (np != Vector2.zero)
+        if (exitPos != Vector2.zero)
         {
-            transform.position = new Vector3(np.x, np.y, transform.position.z);
+            transform.position = new Vector3(exitPos.x, exitPos.y, transform.position.z);
 
-            GameObject _car = CreateEmptyCar(cPos, cROt);
-            GameSettings.Instance.lastCar = _car;
+            GameObject emptyCar = CreateEmptyCar(carPos, carRot);
+            GameSettings.Instance.lastCar = emptyCar;
             GameSettings.Instance.lastCarHP = GameManager.instance.GetHeroAttribute(ERPGAttributeType.CAR_HP).CurValue;
             _canEnterCar = false;
             return true;
@@ -994,8 +991,7 @@ public class HeroController : MonoBehaviour, IWoundAble
     /// </summary>
     public void ApplyPickup(Pickup pickup)
     {
-        float val;
-        val = UnityEngine.Random.Range(pickup.minValue, pickup.maxValue);
+        float val = UnityEngine.Random.Range(pickup.minValue, pickup.maxValue);
         val = Mathf.Round(val);
         switch (pickup.attributeType)
         {
@@ -1122,12 +1118,12 @@ public class HeroController : MonoBehaviour, IWoundAble
     /// one tire mark per HeroCarTireTimeSpace seconds. Reversing counts too, because the speed is
     /// taken as an absolute value.
     /// </summary>
-    private IEnumerator ChekMarkTires()
+    private IEnumerator CheckMarkTires()
     {
         while (true)
         {
             float speed = Mathf.Abs(CurrentSpeed);
-            if((IsInCar && speed >= GameSettings.Instance.GlobalParams.minSpeedForTire))
+            if(IsInCar && speed >= GameSettings.Instance.GlobalParams.minSpeedForTire)
             {
                 GameObject tire = TrashMan.SafeSpawn(GameSettings.Instance.GlobalParams.HeroCarTirePrefab, _tireSlot.position, _tireSlot.rotation, 0);
                 tire.transform.parent = GameManager.instance.bulletCollection.transform;

@@ -59,11 +59,11 @@ namespace RenleTra{
 		}
 
 		void Detonate(){
-			Vector2 bombPos = (Vector2)transform.position;
+			Vector2 bombPos = transform.position;
 			Collider2D[] colliders = Physics2D.OverlapCircleAll(bombPos, splashRadius);
 
 			if(splashParticlesPrefab != null){
-				GameObject splash = GameObject.Instantiate(splashParticlesPrefab, bombPos, Quaternion.identity) as GameObject;
+				GameObject splash = GameObject.Instantiate(splashParticlesPrefab, bombPos, Quaternion.identity);
 				splash.SetActive(true);
 				splash.name = splashParticlesPrefab.name;
 			}
@@ -76,14 +76,13 @@ namespace RenleTra{
 				if(col.CompareTag ("Wall")) continue;
 				if(col.CompareTag ("Bullet")) continue;
 				
-				Rigidbody2D rb = null;
-				rb = col.GetComponent<Rigidbody2D>();
+				Rigidbody2D rb = col.GetComponent<Rigidbody2D>();
 				if(rb == null && col.gameObject.transform.parent != null) {
 					rb = col.gameObject.transform.parent.GetComponent<Rigidbody2D>();
 				}
 
 				if(rb != null) {
-					Vector2 pos = (Vector2)col.transform.position;
+					Vector2 pos = col.transform.position;
 					var dir = pos - bombPos;
 					// The force is not normalised, so it grows with distance inside the radius.
 					// The hero is only damaged if a rigidbody was found.

@@ -41,7 +41,7 @@ namespace RenleTra
         }
 
         /// <summary>
-        /// Both motors are initialised before ChangeMotor, because FixedUpdateRuner does nothing
+        /// Both motors are initialised before ChangeMotor, because FixedUpdateRunner does nothing
         /// until Init has run.
         /// </summary>
         IEnumerator Start()
@@ -66,7 +66,7 @@ namespace RenleTra
             // Stays null until Start has picked a motor, so no physics step runs before then.
             if (_currentMotor != null)
             {
-                _currentMotor.FixedUpdateRuner();
+                _currentMotor.FixedUpdateRunner();
 
             }
         }
@@ -81,22 +81,22 @@ namespace RenleTra
 
             if (!_inCar)
             {
-                GameObject newObj = Instantiate(carMotor.sprite, this.transform.position, this.transform.rotation) as GameObject;
-                newObj.transform.localScale = this.transform.localScale;
-                newObj.transform.parent = this.transform.parent;
-                newObj.SetActive(true);
-                Rigidbody2D rigidBody = newObj.AddComponent<Rigidbody2D>();
+                GameObject emptyCar = Instantiate(carMotor.sprite, this.transform.position, this.transform.rotation);
+                emptyCar.transform.localScale = this.transform.localScale;
+                emptyCar.transform.parent = this.transform.parent;
+                emptyCar.SetActive(true);
+                Rigidbody2D rigidBody = emptyCar.AddComponent<Rigidbody2D>();
                 rigidBody.isKinematic = true;
-                BoxCollider2D collider = newObj.AddComponent<BoxCollider2D>();
+                BoxCollider2D collider = emptyCar.AddComponent<BoxCollider2D>();
 
-                newObj.tag = "EmptyCar";
+                emptyCar.tag = "EmptyCar";
 
 
                 // Stays false for one second, while the hero is still touching the car it just
                 // spawned.
                 _canEnterCar = false;
 
-                StartCoroutine(CanEntercolldown());
+                StartCoroutine(EnterCarCooldown());
             }
         }
 
@@ -106,7 +106,7 @@ namespace RenleTra
             ChangeMotor();
         }
 
-        IEnumerator CanEntercolldown()
+        IEnumerator EnterCarCooldown()
         {
             yield return new WaitForSeconds(1);
 
