@@ -60,7 +60,7 @@ public class WeaponManager : MonoBehaviour {
         }
     }
 
-    public static int getPathLenght(WeaponType type)
+    public static int getPathLength(WeaponType type)
     {
         switch (type)
         {

@@ -12,7 +12,7 @@ public class HeroGameTests : EngineTest
     {
         Assert.Equal(7, WeaponManager.getAmmoCount(WeaponManager.WeaponType.PISTOL));
         Assert.Equal(0.12f, WeaponManager.getFireRate(WeaponManager.WeaponType.AK47));
-        Assert.Equal(9, WeaponManager.getPathLenght(WeaponManager.WeaponType.AK47));
+        Assert.Equal(9, WeaponManager.getPathLength(WeaponManager.WeaponType.AK47));
         Assert.Equal(WeaponManager.WeaponType.AK47, WeaponManager.getAvailableWeapon(1200));
         Assert.Equal(WeaponManager.WeaponType.PISTOL, WeaponManager.getAvailableWeapon(-5));
     }
