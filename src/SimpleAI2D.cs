@@ -368,7 +368,7 @@ public class SimpleAI2D : Pathfinding2D
 	public virtual void LookAt (Vector3 nextPos) {
 		Vector3 vectorToNext = nextPos - _tr.position;
 		// Converts radians to degrees; the sprite's local +X faces the target.
-		float angle = Mathf.Atan2 (vectorToNext.y, vectorToNext.x) * 57.29578f;
+		float angle = Mathf.Atan2 (vectorToNext.y, vectorToNext.x) * Mathf.Rad2Deg;
 		Quaternion quatForeward = Quaternion.AngleAxis (angle, Vector3.forward);
 		_tr.rotation = Quaternion.Slerp (_tr.rotation, quatForeward, Time.deltaTime * rotateDamping);
 	}

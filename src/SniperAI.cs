@@ -353,7 +353,7 @@ public class SniperAI : Pathfinding2D
 	public virtual void LookAt (Vector3 nextPos) {
 		Vector3 vectorToNext = nextPos - _tr.position;
 		// Radians to degrees; the sprite's local +X is taken as its facing.
-		float angle = Mathf.Atan2 (vectorToNext.y, vectorToNext.x) * 57.29578f;
+		float angle = Mathf.Atan2 (vectorToNext.y, vectorToNext.x) * Mathf.Rad2Deg;
 		Quaternion quatForeward = Quaternion.AngleAxis (angle, Vector3.forward);
 		_tr.rotation = Quaternion.Slerp (_tr.rotation, quatForeward, Time.deltaTime * rotateDamping);
 	}

@@ -270,7 +270,7 @@ namespace RenleTra {
         {
             Vector3 vectorToNext = nextPos - _tr.position;
             // Radians to degrees so that local +X points at the target.
-            float angle = Mathf.Atan2(vectorToNext.y, vectorToNext.x) * 57.29578f;
+            float angle = Mathf.Atan2(vectorToNext.y, vectorToNext.x) * Mathf.Rad2Deg;
             Quaternion quatForeward = Quaternion.AngleAxis(angle, Vector3.forward);
             _tr.rotation = Quaternion.Slerp(_tr.rotation, quatForeward, Time.deltaTime * rotateDamping);
         }
