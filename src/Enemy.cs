@@ -36,7 +36,7 @@ public class Enemy : BaseEnemy
     private float maxHP;
     private Vector2 _smartPos;
     protected float _health = 10f;
-    private float _a_range = 4f;
+    private float _attackRange = 4f;
 
     [ContextMenu("Copy Loot From Prefab")]
     void CopyLootFromPrefab()
@@ -116,10 +116,10 @@ public class Enemy : BaseEnemy
 
             initWeapon(weaponType);
             // Hardcore range is the default; only NORMAL difficulty switches to attackRange.
-            _a_range = hardcoreAttackRange;
+            _attackRange = hardcoreAttackRange;
             if (GamerController.Session.Difficulty == GameSettings.EGameDifficulty.NORMAL)
             {
-                _a_range = attackRange;
+                _attackRange = attackRange;
             }
             _wasStart = true;
 
@@ -157,7 +157,7 @@ public class Enemy : BaseEnemy
             IsItAttacking = false;
         }
 
-        if (distance < _a_range)
+        if (distance < _attackRange)
         {
             attack();
         }

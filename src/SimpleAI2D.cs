@@ -294,9 +294,9 @@ public class SimpleAI2D : Pathfinding2D
 		float curspeed = slowMode ? _curSpeed*slowCoeff : _curSpeed;
 
 	    if (smoothMoving) {
-		    Vector3 duration = target - _tr.position;
-		    duration.Normalize ();
-		    _rigidbody.velocity = duration*curspeed;
+		    Vector3 dir = target - _tr.position;
+		    dir.Normalize ();
+		    _rigidbody.velocity = dir*curspeed;
 	    }
 	    else {
 		    // The step is scaled by frame time, so Speed is in units per second.

@@ -101,10 +101,10 @@ public class SniperAI : Pathfinding2D
 	    BaseEnemy enemy = GetComponent<BaseEnemy>();
 	    // Uses the hard mode range unless the session difficulty is 0, in which case it uses the
 	    // normal one.
-	    _a_range = enemy.hardcoreAttackRange;
+	    _attackRange = enemy.hardcoreAttackRange;
         if ((int) GamerController.Session.Difficulty == 0)
         {
-            _a_range = enemy.attackRange;
+            _attackRange = enemy.attackRange;
         }
 	}
 	
@@ -272,14 +272,14 @@ public class SniperAI : Pathfinding2D
 			AnimateMove (0);
 		}
 	}
-    private float _a_range = 0;
+    private float _attackRange = 0;
     
 	public virtual void MoveTo (Vector3 target) {
         
         var distance = Vector3.Distance(Player.position, _tr.position);
 	    // Within attack range the enemy stops advancing; the animation speed is set from the
 	    // actual velocity only once the enemy has nearly halted.
-	    if (distance < _a_range)
+	    if (distance < _attackRange)
 	    {
 	        if (GetComponent<Rigidbody2D>().velocity.magnitude < 0.5f)
 	        {
@@ -289,17 +289,17 @@ public class SniperAI : Pathfinding2D
 	    }
 
         _moveTarget = target;
-		var _newPos = target - _tr.position;
-		_newPos.Normalize ();
+		var dir = target - _tr.position;
+		dir.Normalize ();
         switch (moveType)
 		{
 			case MoveType.VELOCITY:
                 // VELOCITY sets speed directly; ADD_FORCE builds speed up over time with no cap
                 // here.
-                _rb2D.velocity = _newPos * Speed;
+                _rb2D.velocity = dir * Speed;
 				break;
 			case MoveType.ADD_FORCE:
-                _rb2D.AddForce (_newPos * Speed);
+                _rb2D.AddForce (dir * Speed);
 				break;
             case MoveType.MOVE_TOWARDS:
                 _tr.position = Vector3.MoveTowards(_tr.position, target, Time.deltaTime * Speed);

@@ -284,8 +284,8 @@ namespace RenleTra
 
     public virtual void LookAt(Vector3 nextPos)
     {
-      Vector3 dV = nextPos - _tr.position;
-      float angle = Mathf.Atan2(dV.y, dV.x) * Mathf.Rad2Deg;
+      Vector3 dir = nextPos - _tr.position;
+      float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
       Quaternion rotation = Quaternion.AngleAxis(angle, Vector3.forward);
 
       // Turns toward the target over time by deltaTime times rotateDamping each call, rather than

@@ -189,12 +189,12 @@ namespace RenleTra {
             // Only HELICOPTER applies force; AIRCRAFT in smooth mode does not move the body here.
             if (smoothMoving)
             {
-                var newPos = target - _tr.position;
-                newPos.Normalize();
+                var dir = target - _tr.position;
+                dir.Normalize();
 				switch (moveType)
 				{
 					case MoveType.HELICOPTER:
-						_rb2D.AddForce(newPos * Speed);
+						_rb2D.AddForce(dir * Speed);
 						var speed = Vector3.Magnitude(_rb2D.velocity);
 						// A MaxSpeed of 0.01 or below means no cap; otherwise velocity is scaled
 						// back, e.g. at speed 15 with MaxSpeed 10 it is divided by 1.5.
