@@ -204,14 +204,13 @@ public class Enemy : BaseEnemy
             Vector3 dir = (Vector3) _smartPos - _transform.position;
             // World angle from +X for Fire, e.g. dir (1,1) gives 45.
             float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
-            var angle_1 = Vector3.Angle(_transform.right, dir);
+            var angleFromFacing = Vector3.Angle(_transform.right, dir);
 
-            cur_angle = angle_1;
-            var attackAngle = maxAttackAngle;
+            cur_angle = angleFromFacing;
 
             // Fires only when the aim point lies within maxAttackAngle of where the enemy faces
             // (transform.right).
-            if (angle_1 < attackAngle)
+            if (angleFromFacing < maxAttackAngle)
             {
                 weapon.smartPos = _smartPos;
                 weapon.Fire(angle, gunTransform);
@@ -235,7 +234,7 @@ public class Enemy : BaseEnemy
 
     public void RotateToHero()
     {
-        Vector3 dir = target.position - transform.transform.position;
+        Vector3 dir = target.position - transform.position;
         float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
         // Snaps at once so transform.right points at the target.
         _transform.rotation = Quaternion.Euler(new Vector3(0, 0, angle));

@@ -99,10 +99,10 @@ public class SniperAI : Pathfinding2D
 		_oldSelfPos = transform.position;
 
 	    BaseEnemy enemy = GetComponent<BaseEnemy>();
-	    // Uses the hard mode range unless the session difficulty is 0, in which case it uses the
-	    // normal one.
+	    // Uses the hard mode range unless the session difficulty is NORMAL, in which case it uses
+	    // the normal one.
 	    _attackRange = enemy.hardcoreAttackRange;
-        if ((int) GamerController.Session.Difficulty == 0)
+        if (GamerController.Session.Difficulty == GameSettings.EGameDifficulty.NORMAL)
         {
             _attackRange = enemy.attackRange;
         }
