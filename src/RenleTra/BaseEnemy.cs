@@ -101,11 +101,11 @@ namespace RenleTra{
 		/// The first argument is the list that gets cleared and refilled. Entries are rebuilt as
 		/// new LootInfo objects so the two lists never share instances.
 		/// </summary>
-		protected void CopyLootInfos(List<LootInfo> lootsource, List<LootInfo> lootdest){
-			lootsource.Clear();
-			foreach(LootInfo li in lootdest){
+		protected void CopyLootInfos(List<LootInfo> lootDest, List<LootInfo> lootSource){
+			lootDest.Clear();
+			foreach(LootInfo li in lootSource){
 				var new_li = new LootInfo(li.pickupPrefab, li.pickupChance);
-				lootsource.Add(new_li);
+				lootDest.Add(new_li);
 			}
 		}
 
@@ -294,7 +294,7 @@ namespace RenleTra{
 		/// </summary>
 		protected Vector2 MagicPos(float bulletSpeed){
 			if(!useSmartShoot){
-				return (Vector2)target.position;
+				return target.position;
 			}
 
 			Vector3 dist = target.position - _transform.position;
