@@ -81,7 +81,7 @@ public class EnemyGenerator : BaseEnemySpawner<BaseEnemy>
 		if (GamerController.Session.LifeLevels.Stopped) {
 			return;
 		}
-		GenerateEnemy3();
+		GenerateEnemy();
 
 		if (despawnFarEnemies) {
 			// The running-refill flag is passed through so release can take it into account while
@@ -132,7 +132,7 @@ public class EnemyGenerator : BaseEnemySpawner<BaseEnemy>
 		SpawnEnemy(entityName, pos);
 	}
 	
-	private void GenerateEnemy3()
+	private void GenerateEnemy()
 	{
 		if (GamerController.Session.LifeLevels == null) {
 			return;
@@ -185,7 +185,7 @@ public class EnemyGenerator : BaseEnemySpawner<BaseEnemy>
 				continue;
 			}
 
-			bool canSpawn = PathAdapter.Instance.canSpawn(new Vector2(pos.x, pos.y));
+			bool canSpawn = PathAdapter.Instance.canSpawn(pos);
 			if (canSpawn) {
 				Node node = Pathfinder2D.Instance.FindClosestNode(new Vector3(pos.x, pos.y));
 				if (node != null && node.walkable) {

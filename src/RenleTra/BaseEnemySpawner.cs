@@ -25,7 +25,7 @@ namespace RenleTra
 
         public  Transform TargetForDespawn { get { return targetForDespawn; } }
 
-        private Vector2 curspawnwh;
+        private Vector2 spawnAreaSize;
 
         public   void SetTarget(Transform tar)
         {
@@ -54,7 +54,7 @@ namespace RenleTra
 
         protected Vector2 CalcEnemyPos(float hMin, float hMax)
         {
-            return GameManager.instance.CalcMobPos(hMin, hMax, target.position, out curspawnwh,true);
+            return GameManager.instance.CalcMobPos(hMin, hMax, target.position, out spawnAreaSize,true);
         }
 
         
@@ -64,7 +64,7 @@ namespace RenleTra
             {
                 Vector2 XY = CalcEnemyPos(spawnHorDist.x, spawnHorDist.y);
 
-                bool ok = PathAdapter.Instance.canSpawn(new Vector2(XY.x, XY.y));
+                bool ok = PathAdapter.Instance.canSpawn(XY);
                 if (ok)
                 {
                     var goodnode = Pathfinder2D.Instance.FindClosestNode(new Vector3(XY.x, XY.y));
@@ -201,7 +201,7 @@ namespace RenleTra
                     return;
                 }
 
-                newEnemy.transform.position = new Vector2(XY.x, XY.y);
+                newEnemy.transform.position = XY;
 
                 if (GameManager.instance.enemyCollection != null)
                 {
@@ -237,7 +237,7 @@ namespace RenleTra
                     return;
                 }
 
-                newEnemy.transform.position = new Vector2(XY.x, XY.y);
+                newEnemy.transform.position = XY;
 
                 if (GameManager.instance.enemyCollection != null)
                 {
@@ -272,7 +272,7 @@ namespace RenleTra
                 target = transform;
             }
 
-            Gizmos.DrawWireCube(Target.position, new Vector3(curspawnwh.x, curspawnwh.y, 0));
+            Gizmos.DrawWireCube(Target.position, new Vector3(spawnAreaSize.x, spawnAreaSize.y, 0));
         }
 #endif
 

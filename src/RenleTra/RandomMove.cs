@@ -24,7 +24,7 @@ namespace RenleTra
         float minDist = 0.2f;
         bool _canMove = false;
 
-        Vector2 startPos, curspawnwh, nearPont;
+        Vector2 startPos, spawnAreaSize, nearPoint;
         Transform _tr;
 
         void Awake()
@@ -53,12 +53,12 @@ namespace RenleTra
             if(needDelay) {
                 yield return new WaitForSeconds(Random.Range(stayAtPointMinTime, stayAtPointMaxTime));
             }
-            nearPont = GameManager.instance.CalcMobPos(minRandomPointDist, maxRandomPointDist, startPos, out curspawnwh, false);
+            nearPoint = GameManager.instance.CalcMobPos(minRandomPointDist, maxRandomPointDist, startPos, out spawnAreaSize, false);
             // Flip only when the new point lies on the other side; equal x keeps the current
             // facing.
-            if (_tr.position.x < nearPont.x && !facingRight)
+            if (_tr.position.x < nearPoint.x && !facingRight)
                 facingRight = CommonFuncs.Flip(facingRight, actorSprite, false);
-            else if (_tr.position.x > nearPont.x && facingRight)
+            else if (_tr.position.x > nearPoint.x && facingRight)
                 facingRight = CommonFuncs.Flip(facingRight, actorSprite, false);
             _canMove = true;
         }
@@ -70,10 +70,10 @@ namespace RenleTra
 				return;
 			}
 			
-            _tr.position = Vector2.MoveTowards(_tr.position, nearPont, speed * Time.deltaTime);
+            _tr.position = Vector2.MoveTowards(_tr.position, nearPoint, speed * Time.deltaTime);
             // Once within minDist (0.2) the next point is chosen; clearing _canMove first prevents
             // repeated starts on later frames.
-            if (Vector2.Distance(_tr.position, nearPont) < minDist)
+            if (Vector2.Distance(_tr.position, nearPoint) < minDist)
                 StartCoroutine(NearRandomPoint());
         }
 
@@ -82,7 +82,7 @@ namespace RenleTra
             if (!_canMove)
                 return;
             Move();
-            CommonFuncs.LookAt(_tr, nearPont, turnSpeed, -180f);
+            CommonFuncs.LookAt(_tr, nearPoint, turnSpeed, -180f);
         }
     }
 }
