@@ -50,7 +50,7 @@ namespace RenleTra{
 		protected Weapon _weapon3;
 
 		bool _canUpdate;
-		GameObject gohero;
+		GameObject heroObject;
 
 		Vector2 _smartPos1;
 		Vector2 _smartPos2;
@@ -61,10 +61,10 @@ namespace RenleTra{
 			CopyLootInfosFromPrefab();
 		}
 
-		protected void FindBar(string b_name){
+		protected void FindBar(string barName){
 			if(health.GetValueBar() == null){
-				var bbb = GameManager.instance.FindHudSlider(b_name);
-				health.SetValueBar(bbb);
+				var bar = GameManager.instance.FindHudSlider(barName);
+				health.SetValueBar(bar);
 			}
 		}
 
@@ -131,19 +131,19 @@ namespace RenleTra{
 				return;
 			}
 
-			if(gohero == null){
+			if(heroObject == null){
 				if(GameManager.instance.Inited){
-					gohero = GameManager.instance.hero;
+					heroObject = GameManager.instance.hero;
 				}
 			}
 
-			if(gohero == null){
+			if(heroObject == null){
 				return;
 			}
 				
 			// With smartHPBar on, the bar is hidden while the hero is beyond the set distance. It
 			// is only hidden once, on the change.
-			if(Singleton<GameSettings>.Instance.GlobalParams.smartHPBar && Vector2.Distance(_transform.position, gohero.transform.position) > Singleton<GameSettings>.Instance.GlobalParams.showHPBarAtHeroDist){
+			if(Singleton<GameSettings>.Instance.GlobalParams.smartHPBar && Vector2.Distance(_transform.position, heroObject.transform.position) > Singleton<GameSettings>.Instance.GlobalParams.showHPBarAtHeroDist){
 				if(myBar){
 					health.ShowBar(false, gameObject);
 				}
@@ -167,18 +167,18 @@ namespace RenleTra{
 			Equip (at);
 
 			float time = 0;
-			bool Ok = false;
+			bool phaseOver = false;
 			// The condition is checked before the time is added, and Attack still runs on the
 			// frame the phase ends. HP_LESS_VALUE compares against PercentValue.
-			while(!Ok){
+			while(!phaseOver){
 				switch(at.condition){
 					case AttackTurn.NextAttackConditionType.INFINITY: 
 						break;
 					case AttackTurn.NextAttackConditionType.END_DURATION: 
-						Ok = time > at.conditionValue;
+						phaseOver = time > at.conditionValue;
 						break;
 					case AttackTurn.NextAttackConditionType.HP_LESS_VALUE: 
-						Ok = health.PercentValue < at.conditionValue;
+						phaseOver = health.PercentValue < at.conditionValue;
 						break;
 					default:
 						break;

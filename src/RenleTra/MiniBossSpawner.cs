@@ -15,9 +15,9 @@ namespace RenleTra{
 		public Sprite bankomatRuines;
 		public int destroyedSoundID = -1;
 
-		void FindBar(string b_name){
+		void FindBar(string barName){
 			if(hpBar == null){
-				hpBar = GameManager.instance.FindHudSlider(b_name);
+				hpBar = GameManager.instance.FindHudSlider(barName);
 			}
 		}
 

@@ -27,11 +27,11 @@ namespace RenleTra
             // Until this wait ends, hero stays null and GetCanAttack always returns false.
             yield return new WaitForSeconds(0.2f);            
             hero = GameManager.instance.GetHeroController();
-            var t = GetComponentInChildren<TurnToTarget>();
-            if(t!=null)
+            var turnToTarget = GetComponentInChildren<TurnToTarget>();
+            if(turnToTarget!=null)
             {
                 // Only the first TurnToTarget found in the children is aimed at the hero.
-                t.target = hero.transform;
+                turnToTarget.target = hero.transform;
             }
         }
 
@@ -65,10 +65,10 @@ namespace RenleTra
             // The bar lookup runs 0.3 s after start, and the base Start then runs to its end.
             yield return new WaitForSeconds(.3f);
             FindBar(barName);
-            yield return StartCoroutine(lg());
+            yield return StartCoroutine(BaseStart());
         }
 
-        IEnumerator lg()
+        IEnumerator BaseStart()
         {
             return base.Start();
         }
