@@ -86,7 +86,7 @@ namespace RenleTra
             // of 30 and 100 map 30 to the first one.
             for (int i = 0; i < states.Length; ++i)
             {
-                DamageState statef = states[i];
+                DamageState state = states[i];
                 float left = 0.0f;
                 float right = states[i].hpPercent;
 
@@ -97,7 +97,7 @@ namespace RenleTra
 
                 if (percent >= left && percent <= right)
                 {
-                    return statef.sprite;
+                    return state.sprite;
                 }
             }
             return null;

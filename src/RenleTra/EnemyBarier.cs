@@ -13,30 +13,30 @@ namespace RenleTra{
 
 		public void Deactivate(){
 			OnDeactivate.Invoke();
-			Despawner dspr = gameObject.AddComponent<Despawner>();
-			dspr.secBeforeDissapear = secBeforeDissapear;
-			dspr.dissapearDuration = dissapearDuration;
-			dspr.useObjectPool = false; 
+			Despawner despawner = gameObject.AddComponent<Despawner>();
+			despawner.secBeforeDissapear = secBeforeDissapear;
+			despawner.dissapearDuration = dissapearDuration;
+			despawner.useObjectPool = false; 
 		}
 
 		void DamageHero(){
-			HeroHealth heroh = GameManager.instance.GetHeroHealth();
-			heroh.makeDamage(damage);
+			HeroHealth heroHealth = GameManager.instance.GetHeroHealth();
+			heroHealth.makeDamage(damage);
 		}
 
 		/// <summary>
 		/// Deals damage on every physics step the hero stays inside the trigger.
 		/// </summary>
 		void OnTriggerStay2D(Collider2D other){
-			bool trigger_is_h = other.CompareTag("Player");
-			if(trigger_is_h){
+			bool isHero = other.CompareTag("Player");
+			if(isHero){
 				DamageHero();
 			}
 		}
 
 		void OnCollisionEnter2D(Collision2D coll){
-			bool trigger_is_h = coll.gameObject.CompareTag("Player");
-			if(trigger_is_h){
+			bool isHero = coll.gameObject.CompareTag("Player");
+			if(isHero){
 				DamageHero();
 			} else {
 				// Anything that is not the player stops colliding with the barrier for good, so

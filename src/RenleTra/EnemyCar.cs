@@ -31,20 +31,20 @@ namespace RenleTra
             {
                 Debug.LogError("img is not founded");
             }
-            var imagechild = img.GetComponent<SpriteRenderer>();
-            if (imagechild != null)
+            var imageRenderer = img.GetComponent<SpriteRenderer>();
+            if (imageRenderer != null)
             {
-                origSprite = imagechild.sprite;
+                origSprite = imageRenderer.sprite;
             }
 
         }
 
         void ChangeSprite(Sprite newSprite)
         {
-            var imagechild = img.GetComponent<SpriteRenderer>();
-            if (imagechild != null && newSprite!=null )
+            var imageRenderer = img.GetComponent<SpriteRenderer>();
+            if (imageRenderer != null && newSprite!=null )
             {
-                imagechild.sprite = newSprite;
+                imageRenderer.sprite = newSprite;
             }
         }
 
@@ -68,13 +68,13 @@ namespace RenleTra
 
                 HeroHealth heroHealth = GameManager.instance.GetHeroHealth();
 
-                float currenrDamage = Singleton<GameSettings>.Instance.GlobalParams.enemyCarDamage;
+                float currentDamage = Singleton<GameSettings>.Instance.GlobalParams.enemyCarDamage;
                 // A positive taranDamage overrides the global car damage.
                 if (taranDamage > 0.0f)
                 {
-                    currenrDamage = taranDamage;
+                    currentDamage = taranDamage;
                 }
-                heroHealth.makeDamage(currenrDamage);
+                heroHealth.makeDamage(currentDamage);
             }
         }
 

@@ -20,13 +20,13 @@ namespace RenleTra
 
 		public override float GetCurDamage(ref bool crit, bool useCrit = true)
 		{
-			float d = 0.0f;
+			float damage = 0.0f;
 
 			crit = false;
 
-			d = currentWeapon.damage * LifeLevels.difficultyKoefs.enemyDamageKoef;
+			damage = currentWeapon.damage * LifeLevels.difficultyKoefs.enemyDamageKoef;
 
-			return d;
+			return damage;
 		}
 
 		public override void ChangeCurrentWeaponClass()
