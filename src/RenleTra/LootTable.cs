@@ -50,19 +50,16 @@ namespace RenleTra
             if (angle >= 0)
                 ang = angle;
 
-            float radius = dist; //Radius
-            Vector3 center = origPos;//center of circle
+            float offsetY = dist * Mathf.Cos(ang * Mathf.Deg2Rad);
+            float offsetX = dist * Mathf.Sin(ang * Mathf.Deg2Rad);
 
-            float offsetY = radius * Mathf.Cos(ang * Mathf.Deg2Rad);
-            float offsetX = radius * Mathf.Sin(ang * Mathf.Deg2Rad);
-
-            float rx = center.x + offsetX;
-            float ry = center.y + offsetY;
+            float rx = origPos.x + offsetX;
+            float ry = origPos.y + offsetY;
 
             Vector2 newPos = new Vector2(rx, ry);
             newPos = Pathfinder2D.Instance.NormalizeXY(newPos);
 
-            return new Vector2(newPos.x, newPos.y);
+            return newPos;
         }
 
         /// <summary>
@@ -75,7 +72,7 @@ namespace RenleTra
             {
                 Vector2 posPickup = CalcDropPos(-1, pos, dist);
 
-                bool spawn = PathAdapter.Instance.canSpawn(new Vector2(posPickup.x, posPickup.y));
+                bool spawn = PathAdapter.Instance.canSpawn(posPickup);
                 if (spawn)
                 {
                     Node node = Pathfinder2D.Instance.FindClosestNode(new Vector3(posPickup.x, posPickup.y));
