@@ -79,8 +79,8 @@ namespace RenleTra
         private void CheckPoint()
         {
             _nearPoint = false;
-            Vector3 dirm = patrolRoute.patrolPoints[pointIndex].position - this.transform.position;
-            if (dirm.magnitude < nearRadius)
+            Vector3 toPoint = patrolRoute.patrolPoints[pointIndex].position - this.transform.position;
+            if (toPoint.magnitude < nearRadius)
             {
                 _nearPoint = true;
             }
@@ -89,10 +89,10 @@ namespace RenleTra
             {
                 if (pointIndex > 0)
                 {
-                    Vector3 dirm_prev = patrolRoute.patrolPoints[pointIndex - 1].position - this.transform.position;
+                    Vector3 toPrevPoint = patrolRoute.patrolPoints[pointIndex - 1].position - this.transform.position;
                     // Slowing also applies when the car is still within nearRadius2 of the point
                     // it just passed.
-                    if (dirm_prev.magnitude < nearRadius2)
+                    if (toPrevPoint.magnitude < nearRadius2)
                     {
                         _nearPoint = true;
                     }

@@ -200,19 +200,19 @@ namespace RenleTra
 				if(angle<0.0f)
 					angle=360.0f+angle;
 
-				float deltaA=Mathf.Abs(transform.eulerAngles.z-angle);
+				float headingError=Mathf.Abs(transform.eulerAngles.z-angle);
 				// The error is taken the short way round, so 359 and 1 are 2 degrees apart.
-				if(deltaA>180.0f)
-					deltaA=360.0f-deltaA;
+				if(headingError>180.0f)
+					headingError=360.0f-headingError;
 
-				Quaternion target1 = Quaternion.AngleAxis(angle, Vector3.forward);
-				transform.rotation = Quaternion.Slerp(transform.rotation,  target1, Time.deltaTime * rotateDamping);
+				Quaternion targetRotation = Quaternion.AngleAxis(angle, Vector3.forward);
+				transform.rotation = Quaternion.Slerp(transform.rotation,  targetRotation, Time.deltaTime * rotateDamping);
 				float vel=Speed;
 
 				// Thrust drops with the heading error: 10 degrees off gives Speed/10, so the car
 				// turns before it pushes on.
-				if(deltaA>1)
-					vel=Speed/deltaA;
+				if(headingError>1)
+					vel=Speed/headingError;
 
 				GetComponent<Rigidbody2D>().AddForce(gameObject.transform.up*vel);
 			}

@@ -138,8 +138,8 @@ namespace RenleTra
 				if(i==_lastPoint)
 					continue;
 
-				float m= (patrolRoute.patrolPoints[i].position-_tr.position).magnitude;
-				if(m<=searchRadius)
+				float dist= (patrolRoute.patrolPoints[i].position-_tr.position).magnitude;
+				if(dist<=searchRadius)
 				{
 					_searchList.Add(i);
 				}
@@ -204,8 +204,8 @@ namespace RenleTra
 
 		void CheckPoint()
 		{
-			Vector3 pos= patrolRoute.patrolPoints[pointIndex].position-_tr.position;
-			float dist=pos.magnitude;
+			Vector3 toPoint= patrolRoute.patrolPoints[pointIndex].position-_tr.position;
+			float dist=toPoint.magnitude;
 			// If the distance grows by more than one step's travel, the flyer has overshot, and
 			// the point counts as passed.
 			bool over=dist>_lastDist+DistPerFrame();
