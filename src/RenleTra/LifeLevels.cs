@@ -291,7 +291,7 @@ namespace RenleTra
 			return false;
 		}
 
-		int SearchRandomIndex3()
+		int SearchRandomIndexByChance()
 		{
 			float total = 0;
 			int i;
@@ -307,7 +307,7 @@ namespace RenleTra
 				info.spawnRealChance = (info.spawnChance * 100) / total;
 			}
 			// The Random number is between the sums
-			int realTotal = (int)Random.Range(0, 100);
+			int realTotal = Random.Range(0, 100);
 			// reset current to 0
 			float current = 0;
 			for (i=0;i<enemyInfos.Count;i++)
@@ -329,7 +329,7 @@ namespace RenleTra
 		/// Weighted pick: the chosen type loses weight and every other type gains weight, capped at
 		/// its spawnChance, so repeats become less likely.
 		/// </summary>
-		int SearchRandomIndex4()
+		int SearchRandomIndexByWeight()
 		{
 			GlobalParams gp = Singleton<GameSettings>.Instance.GlobalParams;
 			//попытка реализовать более корректный рандом
@@ -381,7 +381,7 @@ namespace RenleTra
 
 
 
-		int SearchRandomIndex2()
+		int SearchRandomIndexPerEntry()
 		{
 			float minCh = -1;
 			int minChIdx = -1;
@@ -426,7 +426,7 @@ namespace RenleTra
 				return null;
 			}
 			// When no index is found the first type is used.
-			int idx = SearchRandomIndex4();
+			int idx = SearchRandomIndexByWeight();
 			if (idx < 0)
 			{
 				Debug.LogWarning("SearchRandomIndex not founded index");

@@ -47,7 +47,7 @@ namespace RenleTra
             SetTargetForDespawn(player.transform);
         }
 
-        int SearchRandomIndex3()
+        int SearchRandomIndexByChance()
         {
             float maxSpawnChance = 0.0f;
             
@@ -87,7 +87,7 @@ namespace RenleTra
         }
 
 
-        int SearchRandomIndex2()
+        int SearchRandomIndexPerEntry()
         {
             int random = 0;
             float maxSpawnChance = -1.0f;
@@ -122,7 +122,7 @@ namespace RenleTra
             }
             
             // Only the weight-based picker is used.
-            int findex = SearchRandomIndex4();
+            int findex = SearchRandomIndexByWeight();
             if (findex < 0)
             {
                 Debug.LogWarning("SearchRandomIndex not founded index");
@@ -134,7 +134,7 @@ namespace RenleTra
         }
 
 
-        int SearchRandomIndex4()// с учетом весов
+        int SearchRandomIndexByWeight()// с учетом весов
         {
             float maxSpawnChance = 0.0f;
 
