@@ -61,8 +61,8 @@ public class AcidSpot : MonoBehaviour,IHoleInfo
         {
             if (isPlayer)
             {
-                HeroHealth h = GameManager.instance.GetHeroHealth();
-                h.makeDamage(AcidDamage);
+                HeroHealth heroHealth = GameManager.instance.GetHeroHealth();
+                heroHealth.makeDamage(AcidDamage);
             }
         }
         // Player acid damagess enemy
@@ -70,11 +70,11 @@ public class AcidSpot : MonoBehaviour,IHoleInfo
         {
             if (enemy)
             {
-                BaseEnemy en = other.GetComponent<BaseEnemy>();
-                if (en == null)
-                    en = other.gameObject.GetComponentInParent<BaseEnemy>();
+                BaseEnemy hitEnemy = other.GetComponent<BaseEnemy>();
+                if (hitEnemy == null)
+                    hitEnemy = other.gameObject.GetComponentInParent<BaseEnemy>();
 
-                en.makeDamage(AcidDamage, gameObject, transform.position, 0, false);
+                hitEnemy.makeDamage(AcidDamage, gameObject, transform.position, 0, false);
 
             }
         }

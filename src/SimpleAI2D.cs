@@ -94,8 +94,8 @@ public class SimpleAI2D : Pathfinding2D
         startingAnimatorEnabled = (animator != null && animator.enabled);
 	}
 	
-	public void SetCanUpdate(bool canu){
-		_canUpdate = canu;
+	public void SetCanUpdate(bool canUpdate){
+		_canUpdate = canUpdate;
 		if(_canUpdate){
 			// Pushing the timer past any interval makes the very next UpdateSearch run a search at
 			// once.

@@ -354,8 +354,8 @@ namespace RenleTra{
 			SceneEvents.PublishMakeDamage(gameObject, who, damage, crit);
 		}
 
-		public virtual void SetCanAttack(bool canA){
-			_canAttack = canA;
+		public virtual void SetCanAttack(bool canAttack){
+			_canAttack = canAttack;
 		}
 
 		public virtual void initPosition(float[] position){

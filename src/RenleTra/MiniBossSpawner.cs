@@ -55,8 +55,8 @@ namespace RenleTra{
 			mb.health.SetValueBar(hpBar);
 
 			// The spawned prefab must have a TurnToTarget component.
-			var tt = mb.transform.GetComponent<TurnToTarget>();
-			tt.target = GameManager.instance.hero.transform;
+			var turnToTarget = mb.transform.GetComponent<TurnToTarget>();
+			turnToTarget.target = GameManager.instance.hero.transform;
 		}
 
 		IEnumerator Start () {

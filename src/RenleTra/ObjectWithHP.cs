@@ -46,10 +46,10 @@ namespace RenleTra
             GameObject go = TrashMan.SafeSpawn(detonateBulletPrefab.gameObject,
                         _transform.position, _transform.rotation, 0);
 
-            Bullet bl = go.GetComponent<Bullet>();
+            Bullet bullet = go.GetComponent<Bullet>();
 
             // The spawned bullet is set up at this object's position.
-            bl.init(0.0f, this.transform.position, 0, 0, 1.0f);
+            bullet.init(0.0f, this.transform.position, 0, 0, 1.0f);
         }
 
         public override bool IsEnemyDead()
