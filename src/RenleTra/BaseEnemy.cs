@@ -297,8 +297,8 @@ namespace RenleTra{
 				return target.position;
 			}
 
-			Vector3 dist = target.position - _transform.position;
-			float hero_dist = dist.magnitude;
+			Vector3 toTarget = target.position - _transform.position;
+			float targetDist = toTarget.magnitude;
 
 			var magicForce = useLocalMagicAimForce ? localMagicAimForce : Singleton<GameSettings>.Instance.GlobalParams.enemyMagicAimForce;
 			if(magicForce > 2){
@@ -309,13 +309,13 @@ namespace RenleTra{
 			}
 
 			// bulletSpeed must be non-zero, or the lead time becomes infinite.
-			var time = hero_dist / bulletSpeed * magicForce;
-			Vector2 h_pos = target.position;
+			var time = targetDist / bulletSpeed * magicForce;
+			Vector2 targetPos = target.position;
 			// The target needs a Rigidbody2D.
-			Vector2 h_rb_vel = target.GetComponent<Rigidbody2D>().velocity;
+			Vector2 targetVelocity = target.GetComponent<Rigidbody2D>().velocity;
 
-			Vector2 dpos = h_pos + h_rb_vel * time;
-			return dpos;
+			Vector2 leadPos = targetPos + targetVelocity * time;
+			return leadPos;
 		}
 
 		public virtual bool IsEnemyDead(){
