@@ -94,8 +94,8 @@ public class SimpleAI2D : Pathfinding2D
         startingAnimatorEnabled = (animator != null && animator.enabled);
 	}
 	
-	public void SetCanUpdate(bool canu){
-		_canUpdate = canu;
+	public void SetCanUpdate(bool canUpdate){
+		_canUpdate = canUpdate;
 		if(_canUpdate){
 			// Pushing the timer past any interval makes the very next UpdateSearch run a search at
 			// once.
@@ -294,9 +294,9 @@ public class SimpleAI2D : Pathfinding2D
 		float curspeed = slowMode ? _curSpeed*slowCoeff : _curSpeed;
 
 	    if (smoothMoving) {
-		    Vector3 duration = target - _tr.position;
-		    duration.Normalize ();
-		    _rigidbody.velocity = duration*curspeed;
+		    Vector3 dir = target - _tr.position;
+		    dir.Normalize ();
+		    _rigidbody.velocity = dir*curspeed;
 	    }
 	    else {
 		    // The step is scaled by frame time, so Speed is in units per second.
@@ -368,7 +368,7 @@ public class SimpleAI2D : Pathfinding2D
 	public virtual void LookAt (Vector3 nextPos) {
 		Vector3 vectorToNext = nextPos - _tr.position;
 		// Converts radians to degrees; the sprite's local +X faces the target.
-		float angle = Mathf.Atan2 (vectorToNext.y, vectorToNext.x) * 57.29578f;
+		float angle = Mathf.Atan2 (vectorToNext.y, vectorToNext.x) * Mathf.Rad2Deg;
 		Quaternion quatForeward = Quaternion.AngleAxis (angle, Vector3.forward);
 		_tr.rotation = Quaternion.Slerp (_tr.rotation, quatForeward, Time.deltaTime * rotateDamping);
 	}

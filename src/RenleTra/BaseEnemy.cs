@@ -101,11 +101,11 @@ namespace RenleTra{
 		/// The first argument is the list that gets cleared and refilled. Entries are rebuilt as
 		/// new LootInfo objects so the two lists never share instances.
 		/// </summary>
-		protected void CopyLootInfos(List<LootInfo> lootsource, List<LootInfo> lootdest){
-			lootsource.Clear();
-			foreach(LootInfo li in lootdest){
+		protected void CopyLootInfos(List<LootInfo> lootDest, List<LootInfo> lootSource){
+			lootDest.Clear();
+			foreach(LootInfo li in lootSource){
 				var new_li = new LootInfo(li.pickupPrefab, li.pickupChance);
-				lootsource.Add(new_li);
+				lootDest.Add(new_li);
 			}
 		}
 
@@ -294,11 +294,11 @@ namespace RenleTra{
 		/// </summary>
 		protected Vector2 MagicPos(float bulletSpeed){
 			if(!useSmartShoot){
-				return (Vector2)target.position;
+				return target.position;
 			}
 
-			Vector3 dist = target.position - _transform.position;
-			float hero_dist = dist.magnitude;
+			Vector3 toTarget = target.position - _transform.position;
+			float targetDist = toTarget.magnitude;
 
 			var magicForce = useLocalMagicAimForce ? localMagicAimForce : Singleton<GameSettings>.Instance.GlobalParams.enemyMagicAimForce;
 			if(magicForce > 2){
@@ -309,13 +309,13 @@ namespace RenleTra{
 			}
 
 			// bulletSpeed must be non-zero, or the lead time becomes infinite.
-			var time = hero_dist / bulletSpeed * magicForce;
-			Vector2 h_pos = target.position;
+			var time = targetDist / bulletSpeed * magicForce;
+			Vector2 targetPos = target.position;
 			// The target needs a Rigidbody2D.
-			Vector2 h_rb_vel = target.GetComponent<Rigidbody2D>().velocity;
+			Vector2 targetVelocity = target.GetComponent<Rigidbody2D>().velocity;
 
-			Vector2 dpos = h_pos + h_rb_vel * time;
-			return dpos;
+			Vector2 leadPos = targetPos + targetVelocity * time;
+			return leadPos;
 		}
 
 		public virtual bool IsEnemyDead(){
@@ -354,8 +354,8 @@ namespace RenleTra{
 			SceneEvents.PublishMakeDamage(gameObject, who, damage, crit);
 		}
 
-		public virtual void SetCanAttack(bool canA){
-			_canAttack = canA;
+		public virtual void SetCanAttack(bool canAttack){
+			_canAttack = canAttack;
 		}
 
 		public virtual void initPosition(float[] position){

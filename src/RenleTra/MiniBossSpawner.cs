@@ -15,9 +15,9 @@ namespace RenleTra{
 		public Sprite bankomatRuines;
 		public int destroyedSoundID = -1;
 
-		void FindBar(string b_name){
+		void FindBar(string barName){
 			if(hpBar == null){
-				hpBar = GameManager.instance.FindHudSlider(b_name);
+				hpBar = GameManager.instance.FindHudSlider(barName);
 			}
 		}
 
@@ -55,8 +55,8 @@ namespace RenleTra{
 			mb.health.SetValueBar(hpBar);
 
 			// The spawned prefab must have a TurnToTarget component.
-			var tt = mb.transform.GetComponent<TurnToTarget>();
-			tt.target = GameManager.instance.hero.transform;
+			var turnToTarget = mb.transform.GetComponent<TurnToTarget>();
+			turnToTarget.target = GameManager.instance.hero.transform;
 		}
 
 		IEnumerator Start () {

@@ -189,12 +189,12 @@ namespace RenleTra {
             // Only HELICOPTER applies force; AIRCRAFT in smooth mode does not move the body here.
             if (smoothMoving)
             {
-                var newPos = target - _tr.position;
-                newPos.Normalize();
+                var dir = target - _tr.position;
+                dir.Normalize();
 				switch (moveType)
 				{
 					case MoveType.HELICOPTER:
-						_rb2D.AddForce(newPos * Speed);
+						_rb2D.AddForce(dir * Speed);
 						var speed = Vector3.Magnitude(_rb2D.velocity);
 						// A MaxSpeed of 0.01 or below means no cap; otherwise velocity is scaled
 						// back, e.g. at speed 15 with MaxSpeed 10 it is divided by 1.5.
@@ -270,7 +270,7 @@ namespace RenleTra {
         {
             Vector3 vectorToNext = nextPos - _tr.position;
             // Radians to degrees so that local +X points at the target.
-            float angle = Mathf.Atan2(vectorToNext.y, vectorToNext.x) * 57.29578f;
+            float angle = Mathf.Atan2(vectorToNext.y, vectorToNext.x) * Mathf.Rad2Deg;
             Quaternion quatForeward = Quaternion.AngleAxis(angle, Vector3.forward);
             _tr.rotation = Quaternion.Slerp(_tr.rotation, quatForeward, Time.deltaTime * rotateDamping);
         }
