@@ -60,15 +60,15 @@ public class exchangeCurrency : MonoBehaviour {
         // 100 per step gives 2. A dollarsForSecond of 0 throws DivideByZeroException.
         int repeats = Singleton<GameSettings>.Instance.dollarsInBankomat / Singleton<GameSettings>.Instance.dollarsForSecond;
 
-        float GABHostale = Singleton<GameSettings>.Instance.heroRubles;
-        float CostGABHostale = Singleton<GameSettings>.Instance.exhangeRate * Singleton<GameSettings>.Instance.dollarsForSecond;
+        float heroRubles = Singleton<GameSettings>.Instance.heroRubles;
+        float stepCostRubles = Singleton<GameSettings>.Instance.exhangeRate * Singleton<GameSettings>.Instance.dollarsForSecond;
         // Conversion only happens when the rubles strictly exceed the cost of one step, and only
         // the steps the rubles pay for are bought; the rest stays in the machine.
-        if (GABHostale - CostGABHostale > 0)
+        if (heroRubles - stepCostRubles > 0)
         {
-            repeats = Mathf.Min(repeats, (int)(GABHostale / CostGABHostale));
+            repeats = Mathf.Min(repeats, (int)(heroRubles / stepCostRubles));
             Singleton<GameSettings>.Instance.heroDollars += Singleton<GameSettings>.Instance.dollarsForSecond*repeats;
-            Singleton<GameSettings>.Instance.heroRubles -= CostGABHostale*repeats;
+            Singleton<GameSettings>.Instance.heroRubles -= stepCostRubles*repeats;
             Singleton<GameSettings>.Instance.dollarsInBankomat -= Singleton<GameSettings>.Instance.dollarsForSecond*repeats;
         }
     }
@@ -77,22 +77,22 @@ public class exchangeCurrency : MonoBehaviour {
     {
         if(Singleton<GameSettings>.Instance.dollarsInBankomat > 0)
         {
-            float GABHostale = Singleton<GameSettings>.Instance.heroRubles;
-            float CostGABHostale = Singleton<GameSettings>.Instance.exhangeRate * Singleton<GameSettings>.Instance.dollarsForSecond;
-            if (GABHostale - CostGABHostale > 0)
+            float heroRubles = Singleton<GameSettings>.Instance.heroRubles;
+            float stepCostRubles = Singleton<GameSettings>.Instance.exhangeRate * Singleton<GameSettings>.Instance.dollarsForSecond;
+            if (heroRubles - stepCostRubles > 0)
             {
                 Singleton<GameSettings>.Instance.heroDollars += Singleton<GameSettings>.Instance.dollarsForSecond;
-                Singleton<GameSettings>.Instance.heroRubles -= CostGABHostale;
+                Singleton<GameSettings>.Instance.heroRubles -= stepCostRubles;
                 Singleton<GameSettings>.Instance.dollarsInBankomat -= Singleton<GameSettings>.Instance.dollarsForSecond;
 
                 PlaySound(exchangeSound);
                 
             }
-            changeTextSize(Color.green);
+            SetDollarTextColor(Color.green);
         }
         else
         {
-            changeTextSize(Color.black);
+            SetDollarTextColor(Color.black);
         }
     }
 
@@ -105,7 +105,7 @@ public class exchangeCurrency : MonoBehaviour {
         }
 
         _near = true;
-        changeTextSize(Color.green);
+        SetDollarTextColor(Color.green);
         RenleTra.GameManager.instance.hud.ShowExchangePanel(true);
         int repeats = Singleton<GameSettings>.Instance.dollarsInBankomat / Singleton<GameSettings>.Instance.dollarsForSecond;
 
@@ -130,7 +130,7 @@ public class exchangeCurrency : MonoBehaviour {
         RenleTra.GameManager.instance.hud.ShowExchangePanel(false);
         // All balance changes happen here, once, after every step has finished.
         ConvertAllSum();
-        changeTextSize(Color.black);
+        SetDollarTextColor(Color.black);
         GameManager.instance.hud.dollarCount.transform.localScale = Vector3.one;
         GameManager.instance.OnChangeCurrency(0.1f);
 
@@ -141,7 +141,7 @@ public class exchangeCurrency : MonoBehaviour {
         }
     }
 
-    private void changeTextSize(Color col)
+    private void SetDollarTextColor(Color col)
     {
         GameManager.instance.hud.dollarCount.color = col;
     }
