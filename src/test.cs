@@ -17,11 +17,11 @@ public class Banks : MonoBehaviour
 {
 	public class BankInfo
 	{
-		public BankInfo(float d, Transform b, int i)
+		public BankInfo(float dist, Transform bank, int index)
 		{
-			this.dist = d;
-			this.bank = b;
-			this.bankLocationsIndex = i;
+			this.dist = dist;
+			this.bank = bank;
+			this.bankLocationsIndex = index;
 		}
 
 		public float dist;
@@ -90,23 +90,22 @@ public class Banks : MonoBehaviour
 		// Waits 2 seconds before looking up the HUD text and collecting banks. Until then
 		// _canUpdate stays false, so LateUpdate does nothing.
 		yield return new WaitForSeconds(2f);
-		Transform tr = GameManager.instance.hud.FindPanel("ToBankDistText");
-		this.toBankDistText = tr.GetComponent<Text>();
+		Transform distTextPanel = GameManager.instance.hud.FindPanel("ToBankDistText");
+		this.toBankDistText = distTextPanel.GetComponent<Text>();
 		IEnumerator enumerator = base.transform.GetEnumerator();
 		try
 		{
 			while (enumerator.MoveNext())
 			{
-				object obj = enumerator.Current;
-				Transform b = (Transform)obj;
+				Transform child = (Transform)enumerator.Current;
 				// Only children active at this moment become candidate banks. Children enabled
 				// later are never added.
-				if (b.gameObject.activeSelf)
+				if (child.gameObject.activeSelf)
 				{
-					GlobalMapBank component = b.GetComponent<GlobalMapBank>();
-					if (component != null)
+					GlobalMapBank bank = child.GetComponent<GlobalMapBank>();
+					if (bank != null)
 					{
-						this._banksLocations.Add(component);
+						this._banksLocations.Add(bank);
 					}
 				}
 			}
@@ -168,43 +167,43 @@ public class Banks : MonoBehaviour
 		}
 		if (this._activeBankLocation != null)
 		{
-			Vector3 vector = Camera.main.transform.position;
+			Vector3 cameraPos = Camera.main.transform.position;
 			// Flattening z keeps the direction and arrow position in the 2D map plane. The camera
 			// sits at a different depth from the banks.
-			vector.z = 0f;
-			Vector3 vector2 = this._activeBankLocation.position - vector;
+			cameraPos.z = 0f;
+			Vector3 toBank = this._activeBankLocation.position - cameraPos;
 			// Cosine of the angle between the camera-to-bank vector and world up. Acos then gives
 			// 0 to 180 degrees, so a bank straight up gives 0 and straight down gives 180. A bank
 			// at the camera's own position gives a zero magnitude and a NaN angle.
-			float num = vector2.y / vector2.magnitude;
-			float num2 = Mathf.Acos(num);
-			num2 *= 57.29578f;
+			float cosAngle = toBank.y / toBank.magnitude;
+			float angle = Mathf.Acos(cosAngle);
+			angle *= Mathf.Rad2Deg;
 			// Acos cannot tell left from right, so the sign is flipped when the bank lies left of
 			// the camera. For a bank due left, the 90 degrees becomes -90.
-			if (this._activeBankLocation.position.x < vector.x)
+			if (this._activeBankLocation.position.x < cameraPos.x)
 			{
-				num2 *= -1f;
+				angle *= -1f;
 			}
 			// Rotation runs about Vector3.back so that a positive angle turns the arrow clockwise
 			// on screen, matching the sign chosen above.
-			Banks.Arrow.transform.rotation = Quaternion.AngleAxis(num2, Vector3.back);
-			float num3 = Mathf.Abs(Vector2.Distance(this._activeBankLocation.transform.position, GameManager.instance.hero.transform.position));
+			Banks.Arrow.transform.rotation = Quaternion.AngleAxis(angle, Vector3.back);
+			float distToHero = Mathf.Abs(Vector2.Distance(this._activeBankLocation.transform.position, GameManager.instance.hero.transform.position));
 			if (this.toBankDistText != null)
 			{
-				this.toBankDistText.text = num3.ToString("F0") + " m";
+				this.toBankDistText.text = distToHero.ToString("F0") + " m";
 				// The label sits textDist closer to the camera than the arrow does, along the same
 				// direction. With the defaults 1 and 2 that is one unit behind the camera, on the
 				// side away from the bank.
-				Vector3 vector3 = vector + vector2.normalized * (this.ArrowToPlayerDistance - this.textDist);
-				this.toBankDistText.gameObject.transform.position = Camera.main.WorldToScreenPoint(vector3);
+				Vector3 textPos = cameraPos + toBank.normalized * (this.ArrowToPlayerDistance - this.textDist);
+				this.toBankDistText.gameObject.transform.position = Camera.main.WorldToScreenPoint(textPos);
 			}
-			Banks.Arrow.transform.position = vector + vector2.normalized * this.ArrowToPlayerDistance;
-			float num4 = Mathf.Abs(Vector2.Distance(this._activeBankLocation.transform.position, Banks.Arrow.transform.position));
+			Banks.Arrow.transform.position = cameraPos + toBank.normalized * this.ArrowToPlayerDistance;
+			float arrowDistToBank = Mathf.Abs(Vector2.Distance(this._activeBankLocation.transform.position, Banks.Arrow.transform.position));
 			// Keeps the arrow from reaching or overlapping the bank. It is pulled back along the
 			// same direction until it is minArrowDistToBank short of the bank.
-			if (num4 < this.minArrowDistToBank)
+			if (arrowDistToBank < this.minArrowDistToBank)
 			{
-				Banks.Arrow.transform.position = this._activeBankLocation.transform.position - vector2.normalized * this.minArrowDistToBank;
+				Banks.Arrow.transform.position = this._activeBankLocation.transform.position - toBank.normalized * this.minArrowDistToBank;
 			}
 		}
 		this.ShowDebugInfo();
@@ -216,58 +215,58 @@ public class Banks : MonoBehaviour
 	
 	private int SearchIndex2()
 	{
-		float[] array = new float[3];
-		int[] array2 = new int[3];
+		float[] dists = new float[3];
+		int[] indices = new int[3];
 		for (int i = 0; i < 3; i++)
 		{
-			array[i] = 0f;
-			array2[i] = 0;
+			dists[i] = 0f;
+			indices[i] = 0;
 			for (int j = 0; j < this._banksLocations.Count; j++)
 			{
 				GlobalMapBank globalMapBank = this._banksLocations[j];
-				float num = Mathf.Abs(Vector2.Distance(globalMapBank.transform.position, GameManager.instance.hero.transform.position));
-				if (num > array[i] && (i == 0 || num < array[i - 1]))
+				float dist = Mathf.Abs(Vector2.Distance(globalMapBank.transform.position, GameManager.instance.hero.transform.position));
+				if (dist > dists[i] && (i == 0 || dist < dists[i - 1]))
 				{
-					array[i] = num;
-					array2[i] = j;
+					dists[i] = dist;
+					indices[i] = j;
 				}
 			}
 		}
 		// Slot 0 holds the farthest bank, slot 1 the next farther, and slot 2 the third. A slot
 		// that finds nothing stays at index 0.
-		return array2[UnityEngine.Random.Range(0, array.Length)];
+		return indices[UnityEngine.Random.Range(0, dists.Length)];
 	}
 
 	private int SearchIndex3()
 	{
-		float[] array = new float[this._banksLocations.Count];
+		float[] dists = new float[this._banksLocations.Count];
 		for (int i = 0; i < this._banksLocations.Count; i++)
 		{
-			array[i] = this.BankDist(i);
+			dists[i] = this.BankDist(i);
 		}
-		Array.Sort<float>(array);
-		int num = 3;
+		Array.Sort<float>(dists);
+		int pickCount = 3;
 		if (Singleton<GameSettings>.Instance.bankCount < 1)
 		{
-			num = 2;
+			pickCount = 2;
 		}
-		if (this._banksLocations.Count < num)
+		if (this._banksLocations.Count < pickCount)
 		{
-			Debug.LogError("SearchIndex3: count of bans less " + num);
-			num = this._banksLocations.Count;
+			Debug.LogError("SearchIndex3: count of bans less " + pickCount);
+			pickCount = this._banksLocations.Count;
 		}
-		// Chooses among the farthest num distances. For the first three banks it is replaced by
+		// Chooses among the farthest pickCount distances. For the first three banks it is replaced by
 		// one of the two nearest.
-		int num2 = UnityEngine.Random.Range(array.Length - num, array.Length);
+		int pick = UnityEngine.Random.Range(dists.Length - pickCount, dists.Length);
 		if (Singleton<GameSettings>.Instance.bankCount < 3)
 		{
-			num2 = UnityEngine.Random.Range(0, Mathf.Min(2, array.Length));
+			pick = UnityEngine.Random.Range(0, Mathf.Min(2, dists.Length));
 		}
 		for (int k = 0; k < this._banksLocations.Count; k++)
 		{
 			// The pick is mapped back to a bank by comparing distances within 0.1, so two banks at
 			// almost equal distance resolve to the lower index.
-			if (Mathf.Abs(this.BankDist(k) - array[num2]) < 0.1f)
+			if (Mathf.Abs(this.BankDist(k) - dists[pick]) < 0.1f)
 			{
 				return k;
 			}
@@ -277,44 +276,44 @@ public class Banks : MonoBehaviour
 
 	private int SearchIndex4()
 	{
-		Banks.BankInfo[] array = new Banks.BankInfo[this._banksLocations.Count];
+		Banks.BankInfo[] banks = new Banks.BankInfo[this._banksLocations.Count];
 		for (int i = 0; i < this._banksLocations.Count; i++)
 		{
-			array[i] = new Banks.BankInfo(this.BankDist(i), this._banksLocations[i].transform, i);
+			banks[i] = new Banks.BankInfo(this.BankDist(i), this._banksLocations[i].transform, i);
 		}
-		// Sorted nearest first, so the last num entries are the farthest banks.
-		Array.Sort<Banks.BankInfo>(array, (Banks.BankInfo x, Banks.BankInfo y) => x.dist.CompareTo(y.dist));
-		int num = 3;
+		// Sorted nearest first, so the last pickCount entries are the farthest banks.
+		Array.Sort<Banks.BankInfo>(banks, (Banks.BankInfo x, Banks.BankInfo y) => x.dist.CompareTo(y.dist));
+		int pickCount = 3;
 		if (Singleton<GameSettings>.Instance.bankCount < 1)
 		{
-			num = 2;
+			pickCount = 2;
 		}
-		if (this._banksLocations.Count < num)
+		if (this._banksLocations.Count < pickCount)
 		{
-			Debug.LogError("SearchIndex3: count of bans less " + num);
-			num = this._banksLocations.Count;
+			Debug.LogError("SearchIndex3: count of bans less " + pickCount);
+			pickCount = this._banksLocations.Count;
 		}
-		int num2 = 0;
-		bool flag = true;
-		// Picks from the num farthest banks, which are the last 3, or the last 2 while bankCount
+		int pick = 0;
+		bool retry = true;
+		// Picks from the pickCount farthest banks, which are the last 3, or the last 2 while bankCount
 		// is below 1. With fewer banks than that, it picks from all of them.
-		num2 = UnityEngine.Random.Range(array.Length - num, array.Length);
-		int num3 = 0;
-		while (flag && num3 < 50)
+		pick = UnityEngine.Random.Range(banks.Length - pickCount, banks.Length);
+		int tries = 0;
+		while (retry && tries < 50)
 		{
-			flag = false;
-			num2 = UnityEngine.Random.Range(array.Length - num, array.Length);
+			retry = false;
+			pick = UnityEngine.Random.Range(banks.Length - pickCount, banks.Length);
 			// Away from a near-bank stage, the loop retries up to 50 times to avoid a bank
 			// picked recently.
-			if (!this.NearBank() && this.last_bankLocations.IndexOf(array[num2].bankLocationsIndex) >= 0)
+			if (!this.NearBank() && this.last_bankLocations.IndexOf(banks[pick].bankLocationsIndex) >= 0)
 			{
-				flag = true;
-				num3++;
+				retry = true;
+				tries++;
 			}
 		}
 		if (!this.NearBank())
 		{
-			this.last_bankLocations.Add(array[num2].bankLocationsIndex);
+			this.last_bankLocations.Add(banks[pick].bankLocationsIndex);
 			if (this.last_bankLocations.Count > 2)
 			{
 				this.last_bankLocations.RemoveAt(0);
@@ -323,9 +322,9 @@ public class Banks : MonoBehaviour
 		if (this.NearBank())
 		{
 			// On a near-bank stage, the pick instead comes from the _maxNearest closest banks.
-			num2 = UnityEngine.Random.Range(0, Mathf.Min(this._maxNearest, array.Length));
+			pick = UnityEngine.Random.Range(0, Mathf.Min(this._maxNearest, banks.Length));
 		}
-		return array[num2].bankLocationsIndex;
+		return banks[pick].bankLocationsIndex;
 	}
 
 	private int SearchIndex()
@@ -338,14 +337,14 @@ public class Banks : MonoBehaviour
 			Debug.LogWarning("Bank cannot be founded!");
 			return 0;
 		}
-		int num = UnityEngine.Random.Range(0, this._banksLocations.Count);
-		float num2 = Mathf.Abs(Vector2.Distance(this._banksLocations[num].transform.position, GameManager.instance.hero.transform.position));
+		int index = UnityEngine.Random.Range(0, this._banksLocations.Count);
+		float dist = Mathf.Abs(Vector2.Distance(this._banksLocations[index].transform.position, GameManager.instance.hero.transform.position));
 		// Retries by recursion until the distance falls within minDist to maxDist.
-		if (num2 < this.minDist || num2 > this.maxDist)
+		if (dist < this.minDist || dist > this.maxDist)
 		{
-			num = this.SearchIndex();
+			index = this.SearchIndex();
 		}
-		return num;
+		return index;
 	}
 
 	private bool CheckIndex(int index)
@@ -357,23 +356,23 @@ public class Banks : MonoBehaviour
 
 	private void SetNextActiveBank()
 	{
-		int num = 0;
+		int tries = 0;
 		this._activeBankTime = UnityEngine.Random.Range(this.MinActiveTime, this.MaxActiveTime);
 		// Re-activates the previously chosen bank first, so that CheckIndex and SearchIndex4 run
 		// while the last bank is still the one marked active.
 		this._activeBankLocation = this.ActivateBank(Singleton<GameSettings>.Instance.LastGeneratedBankIndex);
-		int num2 = this.SearchIndex4();
-		num++;
+		int index = this.SearchIndex4();
+		tries++;
 		if (this._activeBankLocation != null)
 		{
-			while (!this.CheckIndex(num2))
+			while (!this.CheckIndex(index))
 			{
-				num2 = this.SearchIndex4();
-				num++;
+				index = this.SearchIndex4();
+				tries++;
 				// After the first rejected pick, the near-bank choice widens to the three nearest
 				// banks.
 				this._maxNearest = 3;
-				if (num > 1000)
+				if (tries > 1000)
 				{
 					Debug.LogWarning("Good Bank cannot be founded!");
 					break;
@@ -382,8 +381,8 @@ public class Banks : MonoBehaviour
 		}
 		// The index is stored even when the 1000-try cap breaks the loop. In that case it may
 		// still fail CheckIndex.
-		Singleton<GameSettings>.Instance.LastGeneratedBankIndex = num2;
-		this._activeBankLocation = this.ActivateBank(num2);
+		Singleton<GameSettings>.Instance.LastGeneratedBankIndex = index;
+		this._activeBankLocation = this.ActivateBank(index);
 		Singleton<GameSettings>.Instance.bankCount++;
 	}
 	
