@@ -435,10 +435,9 @@ public class EndComics : MonoBehaviour
 {
 	private void Start()
 	{
-		foreach (object obj in base.transform)
+		foreach (Transform child in base.transform)
 		{
-			Transform transform = (Transform)obj;
-			this._comics.Add(transform.gameObject);
+			this._comics.Add(child.gameObject);
 		}
 		this.drivingSound.GetComponent<AudioSource>().Play();
 		base.StartCoroutine(this.Show());
@@ -453,30 +452,20 @@ public class EndComics : MonoBehaviour
 		}
 	}
 
-	private IEnumerator Slide(GameObject obj)
+	private IEnumerator Slide(GameObject panel)
 	{
 		float startTime = Time.time;
 		float progress = 0f;
-		SpriteRenderer sp = obj.GetComponent<SpriteRenderer>();
+		SpriteRenderer sp = panel.GetComponent<SpriteRenderer>();
 		// Fades alpha from 1 to 0 over SlideTime. The loop runs until progress passes 1, and the
 		// color is then set once more with progress clamped by Lerp, so it ends at 0.
 		while (progress <= 1f)
 		{
 			progress = (Time.time - startTime) / this.SlideTime;
-			SpriteRenderer spriteRenderer = sp;
-			Color color = spriteRenderer.color;
-			float r = color.r;
-			float g = sp.color.g;
-			color = sp.color;
-			spriteRenderer.color = new Color(r, g, color.b, Mathf.Lerp(1f, 0f, progress));
+			sp.color = new Color(sp.color.r, sp.color.g, sp.color.b, Mathf.Lerp(1f, 0f, progress));
 			yield return null;
 		}
-		SpriteRenderer spriteRenderer2 = sp;
-		Color color2 = spriteRenderer2.color;
-		float r2 = color2.r;
-		float g2 = sp.color.g;
-		color2 = sp.color;
-		spriteRenderer2.color = new Color(r2, g2, color2.b, Mathf.Lerp(1f, 0f, progress));
+		sp.color = new Color(sp.color.r, sp.color.g, sp.color.b, Mathf.Lerp(1f, 0f, progress));
 		yield break;
 	}
 
@@ -487,12 +476,11 @@ public class EndComics : MonoBehaviour
 		{
 			while (enumerator.MoveNext())
 			{
-				object obj = enumerator.Current;
-				GameObject obj2 = (GameObject)obj;
+				GameObject panel = (GameObject)enumerator.Current;
 				// Each panel stays fully visible for ShowTime before its fade begins. Panels fade
 				// in child order.
 				yield return new WaitForSeconds(this.ShowTime);
-				yield return base.StartCoroutine(this.Slide(obj2));
+				yield return base.StartCoroutine(this.Slide(panel));
 			}
 		}
 		finally
