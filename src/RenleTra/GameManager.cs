@@ -113,7 +113,7 @@ namespace RenleTra
 			Singleton<SOAStatsAchivesManager>.Instance.OnGameStateChange(SOAStatsAchivesManager.EGameState.k_EGameActive, 0);
 
 			Singleton<JoystickManager>.Instance.Load();
-			Singleton<JoystickManager>.Instance.OnJoystickActivate = OnJoystickActivae;
+			Singleton<JoystickManager>.Instance.OnJoystickActivate = OnJoystickActivate;
 			Singleton<JoystickManager>.Instance.OnMouseActivate = OnMouseActivate;
 
 			foreach (GameObject holder in musicsHolders)
@@ -136,7 +136,7 @@ namespace RenleTra
 			{
 				Debug.LogError("Object newHudPrefab is not founded");
 			}
-			// The HUD is created inactive and Start1 shows it after init; its die image is looked
+			// The HUD is created inactive and DelayedStart shows it after init; its die image is looked
 			// up below only when none was assigned.
 			hud = Instantiate(Singleton<GameSettings>.Instance.GlobalParams.newHudPrefab, Vector3.zero, Quaternion.identity);
 			hud.gameObject.SetActive(false);
@@ -181,17 +181,17 @@ namespace RenleTra
 					break;
 			}
 
-			var l1 = Singleton<GameSettings>.Instance.SelectSceneLifeLevelsPrefab(SceneManager.GetActiveScene().name);
-			if (l1 == null)
+			var levelsPrefab = Singleton<GameSettings>.Instance.SelectSceneLifeLevelsPrefab(SceneManager.GetActiveScene().name);
+			if (levelsPrefab == null)
 			{
 				Debug.LogError("cant find baseLevels for " + SceneManager.GetActiveScene().name);
 				// Without a level prefab Awake stops here, and the collections, hero components
 				// and event subscriptions are never set up.
 				return;
 			}
-			_baseLifeLevels = Instantiate(l1);
+			_baseLifeLevels = Instantiate(levelsPrefab);
 			_baseLifeLevels.transform.SetParent(this.transform, false);
-			_baseLifeLevels.name = l1.name;
+			_baseLifeLevels.name = levelsPrefab.name;
 
 			// reference to BulletCollection object
 			if (bulletCollection == null)
@@ -261,7 +261,7 @@ namespace RenleTra
 			Singleton<RageManager>.Instance.DelayedInit();
 
 			var bcmInstance = Instantiate(Singleton<GameSettings>.Instance.GlobalParams.BonusCanvasManagerPrefab);
-			bcmInstance.transform.transform.SetParent(this.transform);
+			bcmInstance.transform.SetParent(this.transform);
 			bcmInstance.Init();
 
 			// Debug weapon handling runs after a 5 second delay, once the hero's weapon has been
@@ -413,7 +413,7 @@ namespace RenleTra
 		/// Stage, HUD and bars are set up a few frames after Start. _inited stays false until the
 		/// session has started, so Update and LateUpdate do nothing until then.
 		/// </summary>
-		IEnumerator Start1()
+		IEnumerator DelayedStart()
 		{
 			// wait some time "for right render and save position"
 			yield return new WaitForSeconds(0.1f);
@@ -447,7 +447,7 @@ namespace RenleTra
 		void Start()
 		{
 			// Reset here as well as in the restart sequence so per-frame HUD updates stay off
-			// until Start1 finishes.
+			// until DelayedStart finishes.
 			_inited = false;
 			FindHeroData();
 			if (skipAllReferences)
@@ -455,7 +455,7 @@ namespace RenleTra
 
 			FindTrashMan();
 
-			StartCoroutine(Start1());
+			StartCoroutine(DelayedStart());
 		}
 
 		void InitHud()
@@ -537,10 +537,10 @@ namespace RenleTra
 			Sprite preloadImage = null;
 			string hint = string.Empty;
 
-			StagesDataV2.StageData SD = StageManager.GetStageByIndex(StageManager.CurrentStageId);
+			StagesDataV2.StageData stage = StageManager.GetStageByIndex(StageManager.CurrentStageId);
 			// The stage's hint is the default. A non-empty localised hint from the scene data
 			// replaces it.
-			hint = Singleton<LocalizManager>.Instance.GetLocalizedValue(SD.preloadHintId);
+			hint = Singleton<LocalizManager>.Instance.GetLocalizedValue(stage.preloadHintId);
 
 			if (sd != null)
             {
@@ -1093,10 +1093,11 @@ namespace RenleTra
 		{
 			// Remembered so that UpdatePanel shows the die panel again only while it is up.
 			wasdiePanel = show;
-			// p and m are computed here, but hud.ShowDiePanel gets CanBuyAnyMod called again.
-			var p = TalentsManager2.Instance().GetFreePoints() > 0;
-			var m = WeaponModsManager.Instance().CanBuyAnyMod();
-			hud.ShowDiePanel(show, p, WeaponModsManager.Instance().CanBuyAnyMod());
+			// hasFreePoints and canBuyMod are computed here, but hud.ShowDiePanel gets CanBuyAnyMod
+			// called again.
+			var hasFreePoints = TalentsManager2.Instance().GetFreePoints() > 0;
+			var canBuyMod = WeaponModsManager.Instance().CanBuyAnyMod();
+			hud.ShowDiePanel(show, hasFreePoints, WeaponModsManager.Instance().CanBuyAnyMod());
 		}
 
 		public void UpdatePanel()
@@ -1140,17 +1141,17 @@ namespace RenleTra
 
 		public Slider FindHudSlider(string s_name, bool showError=false)
 		{
-			Slider img = null;
+			Slider slider = null;
 			var tr = instance.hud.transform.FindChild(s_name);
 			if (tr != null)
 			{
-				img = tr.GetComponent<Slider>();
+				slider = tr.GetComponent<Slider>();
 			}
-			if(img==null && showError)
+			if(slider==null && showError)
 			{
 				Debug.LogWarning(s_name + " no found Slider!");
 			}
-			return img;
+			return slider;
 		}
 
 		public void FindMessanger()    // startup only
@@ -1317,33 +1318,33 @@ namespace RenleTra
 			int heroLevel, int heroExpToLevel, int maxLevelValue,
 			int kills, int anarchyLevel, int anarchyLevelValue, int maxAnarchyLevel)
 		{
-			var local1 = Singleton<LocalizManager>.Instance.HeroLevel;
+			var levelLabel = Singleton<LocalizManager>.Instance.HeroLevel;
 			// Below screenWidthForShortNames all four labels switch to their short forms.
 			if(Screen.width < Singleton<GameSettings>.Instance.GlobalParams.screenWidthForShortNames)
 			{
-				local1 = Singleton<LocalizManager>.Instance.ShortheroLevel;
+				levelLabel = Singleton<LocalizManager>.Instance.ShortheroLevel;
 			}
 
-			var local2 = Singleton<LocalizManager>.Instance.HeroHp;
+			var hpLabel = Singleton<LocalizManager>.Instance.HeroHp;
 			if (Screen.width < Singleton<GameSettings>.Instance.GlobalParams.screenWidthForShortNames)
 			{
-				local2 = Singleton<LocalizManager>.Instance.ShortHeroHp;
+				hpLabel = Singleton<LocalizManager>.Instance.ShortHeroHp;
 			}
 
-			var local3 = Singleton<LocalizManager>.Instance.HeroKills;
+			var killsLabel = Singleton<LocalizManager>.Instance.HeroKills;
 			if (Screen.width < Singleton<GameSettings>.Instance.GlobalParams.screenWidthForShortNames)
 			{
-				local3 = Singleton<LocalizManager>.Instance.ShortheroKills;
+				killsLabel = Singleton<LocalizManager>.Instance.ShortheroKills;
 			}
 
-			var local4 = Singleton<LocalizManager>.Instance.AnarchyLevel;
+			var anarchyLabel = Singleton<LocalizManager>.Instance.AnarchyLevel;
 			if (Screen.width < Singleton<GameSettings>.Instance.GlobalParams.screenWidthForShortNames)
 			{
-				local4 = Singleton<LocalizManager>.Instance.ShortAnarchyLevel;
+				anarchyLabel = Singleton<LocalizManager>.Instance.ShortAnarchyLevel;
 			}
 
-			string s1 = string.Format(format_s1, heroLevel, heroHealth, heroMaxHealth, local1, local2);
-			string s2 = string.Format(format_s2, kills, anarchyLevel, local3, local4);
+			string s1 = string.Format(format_s1, heroLevel, heroHealth, heroMaxHealth, levelLabel, hpLabel);
+			string s2 = string.Format(format_s2, kills, anarchyLevel, killsLabel, anarchyLabel);
 			hud.SetHUDPanelValues(s1, s2, heroExpToLevel, maxLevelValue, anarchyLevelValue, maxAnarchyLevel);
 		}
 
@@ -1408,12 +1409,12 @@ namespace RenleTra
 		}
 
 		/// <summary>
-		/// Despite the parameter name this scales a speed: base times RageModHeroSpeed while rage
-		/// is active, and otherwise the base unchanged.
+		/// Scales a speed: base times RageModHeroSpeed while rage is active, and otherwise the base
+		/// unchanged.
 		/// </summary>
-		public float GetHeroRealSpeed(float baseFireRate)
+		public float GetHeroRealSpeed(float baseSpeed)
 		{
-			float heroRealSpeed = baseFireRate;
+			float heroRealSpeed = baseSpeed;
 
 			float rageMod = 1.0f;
 			if (Singleton<RageManager>.Instance.RageIsActivated)
@@ -1852,7 +1853,7 @@ namespace RenleTra
 			cur.ShowCursor();
 		}
 
-		private void OnJoystickActivae()
+		private void OnJoystickActivate()
 		{
 			AimCursor cur = Camera.main.GetComponent<AimCursor>();
 			cur.HideCursor();
