@@ -40,9 +40,9 @@ using UnityEngine;
 		 /// </summary>
 		 private float ApplyBonusPercentFireRate(float fireRate, float bonus)
 		 {
-			 float time1 = 1.0f / fireRate;
-			 var bonusTime = time1 * (bonus / 100);
-			 float modTime = time1 + bonusTime;
+			 float shotInterval = 1.0f / fireRate;
+			 var bonusTime = shotInterval * (bonus / 100);
+			 float modTime = shotInterval + bonusTime;
 			 float modFireRate = 1.0f / modTime;
 			 return modFireRate;
 		 }
@@ -94,9 +94,9 @@ using UnityEngine;
          public float GetHeroWeaponDamage(float baseDamage, ref bool crit, bool useCrit = true)
          {
              crit = false;
-			 float se = 1.0f;
+			 float cheatFactor = 1.0f;
 			 if (Singleton<GameSettings>.Instance.cheat_codes.cheatDamage)
-				 se = 100;
+				 cheatFactor = 100;
 			 float baseModDamage = baseDamage + WeaponModsManager.Instance().GetDamageBonus(baseDamage);
 			 if (useCrit)
 			 {
@@ -112,7 +112,7 @@ using UnityEngine;
 			 }
 
 			 // The damage cheat multiplies the final damage, crit included, by 100.
-			 return baseModDamage * se;
+			 return baseModDamage * cheatFactor;
          }
 
 		 public float GetHeroWeaponRange(float baseRange)
@@ -126,19 +126,19 @@ using UnityEngine;
 		 }
 		 public float GetHeroRealSpeed(float curSpeed)
 		 {
-			 float se = 1;
-			 if (Singleton<GameSettings>.Instance.cheat_codes.cheatSpeed) se = 2;
+			 float cheatFactor = 1;
+			 if (Singleton<GameSettings>.Instance.cheat_codes.cheatSpeed) cheatFactor = 2;
 
-			 float f = curSpeed * se;
-			 if (!Singleton<RageManager>.Instance.RageIsActivated) return f;
+			 float speed = curSpeed * cheatFactor;
+			 if (!Singleton<RageManager>.Instance.RageIsActivated) return speed;
 
 			 var curRageLevel = Singleton<RageManager>.Instance.GetCurRageLevel();
-			 if (curRageLevel == null) return f;
+			 if (curRageLevel == null) return speed;
 
-			 float r = curRageLevel.modHeroSpeed;
+			 float rageMod = curRageLevel.modHeroSpeed;
              // Unlike the fire rate, a zero rage speed modifier is not guarded, so the hero stops.
-             f = f * r;
-             return f;
+             speed = speed * rageMod;
+             return speed;
 		 }
 
 		 public void OnEnemyDeaded(GameObject go)
@@ -147,8 +147,8 @@ using UnityEngine;
 			 var healChance = TalentsManager2.Instance().bloodlustChance;
 			 // Float roll from the int overload, so it lies in 0 to 99; a chance of 0 still heals
 			 // 1 time in 100.
-			 float r = UnityEngine.Random.Range(0, 100);
-			 if (r <= healChance)
+			 float roll = UnityEngine.Random.Range(0, 100);
+			 if (roll <= healChance)
 			 {
 				 var hc = GameManager.instance.GetHeroHealth();
 				hc.Heal(heal);
