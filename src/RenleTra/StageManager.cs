@@ -73,17 +73,17 @@ namespace RenleTra
         {
           CalcRealChances(weapons);
 
-          // Range(int, int) is the integer overload, so id is a whole number from 0 to 99.
-          float id = UnityEngine.Random.Range(0, 100);
-          float ch = 0;
+          // Range(int, int) is the integer overload, so roll is a whole number from 0 to 99.
+          float roll = UnityEngine.Random.Range(0, 100);
+          float bandStart = 0;
 
           for(int j = 0; j < weapons.Length; j++)
           {
             WeaponChance curWeapon = weapons[j];
             
-            float r = ch + curWeapon.realChance;
+            float bandEnd = bandStart + curWeapon.realChance;
 
-            if(id >= ch && id <= r)
+            if(roll >= bandStart && roll <= bandEnd)
             {
               if(curWeapon.prefab == null)
               {
@@ -98,7 +98,7 @@ namespace RenleTra
 
             // Each band starts where the previous band ends; a roll on the shared end belongs to
             // the earlier band.
-            ch = r;
+            bandStart = bandEnd;
           }
 
           return null;
