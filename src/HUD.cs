@@ -64,19 +64,19 @@ public class HUD : MonoBehaviour
   {
     Debug.LogFormat("ShowPauseOrDiePanel T:{0} M:{1}", showTBadge, showMBadge);
     panel.gameObject.SetActive(show);
-    Transform tb = FindBadge("TalentsButton", panel);
-    if (tb != null)
+    Transform badge = FindBadge("TalentsButton", panel);
+    if (badge != null)
     {
-      tb.gameObject.SetActive(showTBadge);
+      badge.gameObject.SetActive(showTBadge);
     }
     else
     {
       Debug.LogWarning("Talents Badge not found");
     }
-    tb = FindBadge("ModsButton", panel);
-    if (tb != null)
+    badge = FindBadge("ModsButton", panel);
+    if (badge != null)
     {
-      tb.gameObject.SetActive(showMBadge);
+      badge.gameObject.SetActive(showMBadge);
     }
     else
     {
@@ -300,9 +300,9 @@ public class HUD : MonoBehaviour
     InitBarColors(hudPanel.rightSlider, anarchyLevelColor, frameColor, anarchyLevelBackColor);
     InitBarColors(healthBarSlider, heroHpBarColor, frameColor, heroHpBarBackColor);
 
-    Transform thb = FindPanel("MiniBossHealthBar");
-    Slider mbhps = thb.GetComponent<Slider>();
-    InitBarColors(mbhps, miniBossHeroHpBarColor, frameColor, miniBossHeroHpBarBackColor);
+    Transform miniBossBarPanel = FindPanel("MiniBossHealthBar");
+    Slider miniBossBar = miniBossBarPanel.GetComponent<Slider>();
+    InitBarColors(miniBossBar, miniBossHeroHpBarColor, frameColor, miniBossHeroHpBarBackColor);
   }
 
   IEnumerator Start()
