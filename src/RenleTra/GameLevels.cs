@@ -71,7 +71,7 @@ namespace RenleTra
 			int c = 0;
 			int k = 0;
 			
-			int testi = 0;
+			int buttonIndex = 0;
 			foreach (GameLevel gl in g_levels) {
 				
 				ColorBlock cb = gl.button.colors;
@@ -84,7 +84,7 @@ namespace RenleTra
 				gl.button.colors = cb;
 				
 				// Only the first opens buttons are clickable; later stages stay disabled.
-				gl.button.interactable = testi < opens;
+				gl.button.interactable = buttonIndex < opens;
 				
 				gl.button.image.sprite = btnSprite;
 				
@@ -127,7 +127,7 @@ namespace RenleTra
 				
 				buttonRT.anchoredPosition = new Vector2(currX, buttonRT.anchoredPosition.y);
 
-				ChangeSideIcon(testi);
+				ChangeSideIcon(buttonIndex);
 				
 				
 				// After buttonsInPanel buttons the next row starts; a value of 0 makes the modulo
@@ -137,7 +137,7 @@ namespace RenleTra
 					++k;
 				}
 				
-				++testi;
+				++buttonIndex;
 			}					
 
 			RectTransform mainPanelRT = (RectTransform) mainPanel.transform;

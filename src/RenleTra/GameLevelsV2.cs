@@ -190,7 +190,7 @@ namespace RenleTra
 		public void Init() {
 
 			//size of panel
-			RectTransform panelRT = (RectTransform)buttonsPanel.rectTransform;
+			RectTransform panelRT = buttonsPanel.rectTransform;
 			panelRT.sizeDelta = buttonsPanelSize;
 
 			//setup layout

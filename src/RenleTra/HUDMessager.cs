@@ -49,7 +49,7 @@ namespace RenleTra
 			_colorMsgActive = true;
 			// The panel comes from the TrashMan pool, so any size or colour changed here stays on
 			// the pooled instance until it is restored below.
-			var msgPanel = (GameObject)TrashMan.SafeSpawn(msgPanelPrefab, msgPanelPrefab.transform.position, msgPanelPrefab.transform.rotation, 10);
+			var msgPanel = TrashMan.SafeSpawn(msgPanelPrefab, msgPanelPrefab.transform.position, msgPanelPrefab.transform.rotation, 10);
 			if (msgPanel == null)
 			{
 				_colorMsgActive = false;
@@ -92,7 +92,7 @@ namespace RenleTra
 	        // not appear in the same frame.
 	        _count++;
 	        yield return new WaitForSeconds(0.03f * (_count - 1));
-	        var msgPanel = (GameObject)TrashMan.SafeSpawn(msgPanelPrefab, msgPanelPrefab.transform.position, msgPanelPrefab.transform.rotation, 10);
+	        var msgPanel = TrashMan.SafeSpawn(msgPanelPrefab, msgPanelPrefab.transform.position, msgPanelPrefab.transform.rotation, 10);
 			msgPanel.transform.SetParent(transform, false);			
 			var msgText = FindText(msgPanel.transform);
 			if (msgText != null) msgText.text = msg;
@@ -128,7 +128,7 @@ namespace RenleTra
 		        _count--;
 		        yield break;
 	        }
-	        var msgPanel = (GameObject)TrashMan.SafeSpawn(msgPanelPrefab, msgPanelPrefab.transform.position, msgPanelPrefab.transform.rotation, 10);
+	        var msgPanel = TrashMan.SafeSpawn(msgPanelPrefab, msgPanelPrefab.transform.position, msgPanelPrefab.transform.rotation, 10);
 			msgPanel.transform.SetParent(transform, false);			
 			var msgText = FindText(msgPanel.transform);
 			if (msgText != null) msgText.text = msg;
