@@ -17,7 +17,7 @@ namespace RenleTra
 
         private Canvas popupCanvas;
         private Image popupImage;
-        private Text headerText, text02, text03;
+        private Text headerText, killsText, moneyText;
         private Button closeButton;
 
         private HeroController hc;
@@ -57,8 +57,8 @@ namespace RenleTra
             popupCanvas = BonusCanvasManager.instance.Canvas;
             popupImage = BonusCanvasManager.instance.LevelEndScreen;
             headerText = BonusCanvasManager.instance.Le_Text01;
-            text02 = BonusCanvasManager.instance.Le_Text02;
-            text03 = BonusCanvasManager.instance.Le_Text03;
+            killsText = BonusCanvasManager.instance.Le_Text02;
+            moneyText = BonusCanvasManager.instance.Le_Text03;
             closeButton = BonusCanvasManager.instance.Le_CloseButton;
 
             // The stage enters more than once, so the listener of an earlier entry is removed
@@ -78,8 +78,8 @@ namespace RenleTra
             popupImage.gameObject.SetActive(true);
 
             headerText.text = string.Format(Singleton<LocalizManager>.Instance.GetLocalizedValue("le_headerTxt"), StageManager.CurrentStageId + 1);
-            text02.text = string.Format(Singleton<LocalizManager>.Instance.GetLocalizedValue("le_txt02"), 0);
-            text03.text = string.Format(Singleton<LocalizManager>.Instance.GetLocalizedValue("le_txt03"), 0);
+            killsText.text = string.Format(Singleton<LocalizManager>.Instance.GetLocalizedValue("le_txt02"), 0);
+            moneyText.text = string.Format(Singleton<LocalizManager>.Instance.GetLocalizedValue("le_txt03"), 0);
 
             CommonFuncs.CrossFadeAlphaImages(popupImage, 0f, 1f, fadeInTime);
 
@@ -93,7 +93,7 @@ namespace RenleTra
             // The count runs up to and including the total, so the final figure is always shown.
             for (int i=0;i<=kills; i++)
             {
-                text02.text = string.Format(Singleton<LocalizManager>.Instance.GetLocalizedValue("le_txt02"), i);
+                killsText.text = string.Format(Singleton<LocalizManager>.Instance.GetLocalizedValue("le_txt02"), i);
 
                 if (i % countAnimation == 0)
                     yield return null;
@@ -111,7 +111,7 @@ namespace RenleTra
 
             for (int i = 0; i <= money; i++)
             {
-                text03.text = string.Format(Singleton<LocalizManager>.Instance.GetLocalizedValue("le_txt03"), i);
+                moneyText.text = string.Format(Singleton<LocalizManager>.Instance.GetLocalizedValue("le_txt03"), i);
 
                 if (i % countAnimation == 0)
                     yield return null;
