@@ -53,10 +53,10 @@ namespace RenleTra
                 weaponNameStr = Singleton<GameSettings>.Instance.local.w_names[this.stage.weaponIndex];
             }
 
-            string tmp = Singleton<LocalizManager>.Instance.GetLocalizedValue("st_btn_tooltip");
+            string tooltipFormat = Singleton<LocalizManager>.Instance.GetLocalizedValue("st_btn_tooltip");
             // The localized template receives the one-based stage number, the one-based anarchy
             // level and the weapon name.
-            string msg = string.Format(tmp, this.id + 1, this.stage.anarchyLevel + 1, weaponNameStr);
+            string msg = string.Format(tooltipFormat, this.id + 1, this.stage.anarchyLevel + 1, weaponNameStr);
             this.messanger.SetMsgText(msg);
             this.messanger.SetMsgPos(this.transform.position + this.msgOffset);
             this.messanger.ShowMsg(true);
