@@ -42,7 +42,6 @@ public class HUD : MonoBehaviour
   /// </summary>
   Transform FindBadge(string btn_name, Transform panel)
   {
-    Transform tr = null;
     Transform buttonTransform = panel.Find(btn_name);
     if (buttonTransform == null)
     {
@@ -51,9 +50,7 @@ public class HUD : MonoBehaviour
 
     Debug.Log(buttonTransform.name);
 
-    tr = buttonTransform.Find("Badge");
-
-    return tr;
+    return buttonTransform.Find("Badge");
   }
 
   /// <summary>
