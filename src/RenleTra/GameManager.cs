@@ -400,8 +400,8 @@ namespace RenleTra
 		void InitHeroHPBars()
 		{
 			Slider heroBar_Car = hud.transform.Find("HealthBar").GetComponent<Slider>();
-			var at = GetHeroAttribute(ERPGAttributeType.CAR_HP);
-			at.SetValueBar(heroBar_Car);
+			var carHpAtt = GetHeroAttribute(ERPGAttributeType.CAR_HP);
+			carHpAtt.SetValueBar(heroBar_Car);
 
 			var atHP = GetHeroAttribute(ERPGAttributeType.HP);
 			atHP.SetValueBar(heroBar_Car);
@@ -1606,9 +1606,9 @@ namespace RenleTra
 				yield break;
 			}
 
-			GameObject ninstance = Instantiate(videoPrefab);
-			ComicsPlayer2 cp = ninstance.GetComponent<ComicsPlayer2>();
-			ninstance.transform.position = Vector2.zero;
+			GameObject videoInstance = Instantiate(videoPrefab);
+			ComicsPlayer2 cp = videoInstance.GetComponent<ComicsPlayer2>();
+			videoInstance.transform.position = Vector2.zero;
 
 			if (cp != null)
 			{
