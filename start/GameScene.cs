@@ -325,7 +325,7 @@ public static class GameScene
         return Objects(gp, GameManager.SceneType.GLOBAL_MAP, setup, heroController, heroSetup);
     }
 
-    /// <summary>Steps frames until GameManager is inited (Start1 waits 0.2 s), then one more.</summary>
+    /// <summary>Steps frames until GameManager is inited (DelayedStart waits 0.2 s), then one more.</summary>
     public static GameManager Start(GameManager gm)
     {
         for (int i = 0; i < 120 && !gm.Inited; i++) EngineLoop.Step(1f / 60f);
