@@ -196,49 +196,49 @@ namespace RenleTra
 			// reference to BulletCollection object
 			if (bulletCollection == null)
 			{
-				var eg = GameObject.Find("BulletCollection");
-				if (eg == null)
+				var found = GameObject.Find("BulletCollection");
+				if (found == null)
 				{
 					Debug.LogError("Object BulletCollection is not founded");
 				}
-				bulletCollection = eg;
+				bulletCollection = found;
 			}
 			// reference to EnemyCollection object
 			if (enemyCollection == null)
 			{
-				var eg = GameObject.Find("EnemyCollection");
-				if (eg == null)
+				var found = GameObject.Find("EnemyCollection");
+				if (found == null)
 				{
 					Debug.LogError("Object EnemyCollection is not founded");
 				}
-				enemyCollection = eg;
+				enemyCollection = found;
 			}
 			// reference to PickupCollection object
 			if (pickupCollection == null)
 			{
-				var eg = GameObject.Find("PickupCollection");
-				if (eg == null)
+				var found = GameObject.Find("PickupCollection");
+				if (found == null)
 				{
 					Debug.LogError("Object PickupCollection is not founded");
 				}
-				pickupCollection = eg;
+				pickupCollection = found;
 			}
 
 			if (despawnerCollection == null)
 			{
-				GameObject eg = GameObject.Find("DespawnerCollection");
-				despawnerCollection = eg;
+				GameObject found = GameObject.Find("DespawnerCollection");
+				despawnerCollection = found;
 			}
 
 			if (enemyGenerator == null)
 			{
-				GameObject eg = GameObject.Find("EnemyGenerator");
-				if (eg == null)
+				GameObject found = GameObject.Find("EnemyGenerator");
+				if (found == null)
 				{
 					Debug.LogError("Object EnemyGenerator is not founded");
 				}
 
-				enemyGenerator = eg.GetComponent<EnemyGenerator>();
+				enemyGenerator = found.GetComponent<EnemyGenerator>();
 			}
 			// reference to HeroWeaponUpgradeManager
 			if (Singleton<GameSettings>.Instance.GlobalParams.heroWeaponUpgradeManagerPrefab == null)
@@ -1188,11 +1188,11 @@ namespace RenleTra
 			}
 
 			var bankTutorFSM_Prefab = Singleton<GameSettings>.Instance.GlobalParams.bankTutorFSMPrefab;
-			var bankTutorFSM_prefab = Instantiate(bankTutorFSM_Prefab);
-			bankTutorFSM_prefab.name = bktutor_prefab_name;
-			bankTutorFSM_prefab.SetActive(false);
+			var bankTutorFSM = Instantiate(bankTutorFSM_Prefab);
+			bankTutorFSM.name = bktutor_prefab_name;
+			bankTutorFSM.SetActive(false);
 
-			return bankTutorFSM_prefab;
+			return bankTutorFSM;
 		}
 
 		/// <summary>
