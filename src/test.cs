@@ -92,30 +92,17 @@ public class Banks : MonoBehaviour
 		yield return new WaitForSeconds(2f);
 		Transform distTextPanel = GameManager.instance.hud.FindPanel("ToBankDistText");
 		this.toBankDistText = distTextPanel.GetComponent<Text>();
-		IEnumerator enumerator = base.transform.GetEnumerator();
-		try
+		foreach (Transform child in base.transform)
 		{
-			while (enumerator.MoveNext())
+			// Only children active at this moment become candidate banks. Children enabled
+			// later are never added.
+			if (child.gameObject.activeSelf)
 			{
-				Transform child = (Transform)enumerator.Current;
-				// Only children active at this moment become candidate banks. Children enabled
-				// later are never added.
-				if (child.gameObject.activeSelf)
+				GlobalMapBank bank = child.GetComponent<GlobalMapBank>();
+				if (bank != null)
 				{
-					GlobalMapBank bank = child.GetComponent<GlobalMapBank>();
-					if (bank != null)
-					{
-						this._banksLocations.Add(bank);
-					}
+					this._banksLocations.Add(bank);
 				}
-			}
-		}
-		finally
-		{
-			IDisposable disposable;
-			if ((disposable = (enumerator as IDisposable)) != null)
-			{
-				disposable.Dispose();
 			}
 		}
 		// Keeps at least 5 units between minDist and maxDist for SearchIndex's distance window.
@@ -471,25 +458,12 @@ public class EndComics : MonoBehaviour
 
 	private IEnumerator Show()
 	{
-		IEnumerator enumerator = this._comics.GetEnumerator();
-		try
+		foreach (GameObject panel in this._comics)
 		{
-			while (enumerator.MoveNext())
-			{
-				GameObject panel = (GameObject)enumerator.Current;
-				// Each panel stays fully visible for ShowTime before its fade begins. Panels fade
-				// in child order.
-				yield return new WaitForSeconds(this.ShowTime);
-				yield return base.StartCoroutine(this.Slide(panel));
-			}
-		}
-		finally
-		{
-			IDisposable disposable;
-			if ((disposable = (enumerator as IDisposable)) != null)
-			{
-				disposable.Dispose();
-			}
+			// Each panel stays fully visible for ShowTime before its fade begins. Panels fade
+			// in child order.
+			yield return new WaitForSeconds(this.ShowTime);
+			yield return base.StartCoroutine(this.Slide(panel));
 		}
 		yield return new WaitForSeconds(3f);
 		Singleton<GameSettings>.Instance.OnLeaveScene.Invoke(9);
