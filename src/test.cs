@@ -112,7 +112,6 @@ public class Banks : MonoBehaviour
 			this.maxDist = this.minDist + 5f;
 		}
 		this._canUpdate = true;
-		yield break;
 	}
 
 	private void LateUpdate()
@@ -453,7 +452,6 @@ public class EndComics : MonoBehaviour
 			yield return null;
 		}
 		sp.color = new Color(sp.color.r, sp.color.g, sp.color.b, Mathf.Lerp(1f, 0f, progress));
-		yield break;
 	}
 
 	private IEnumerator Show()
@@ -468,28 +466,24 @@ public class EndComics : MonoBehaviour
 		yield return new WaitForSeconds(3f);
 		Singleton<GameSettings>.Instance.OnLeaveScene.Invoke(9);
 		base.StartCoroutine(GameManager.instance.LoadLevel("StartScene"));
-		yield break;
 	}
 
 	private IEnumerator Shot()
 	{
 		this.shotSound.GetComponent<AudioSource>().Play();
 		yield return null;
-		yield break;
 	}
 
 	private IEnumerator Beep2()
 	{
 		this.beep2Sound.GetComponent<AudioSource>().Play();
 		yield return null;
-		yield break;
 	}
 
 	private IEnumerator Beep1()
 	{
 		this.beep1Sound.GetComponent<AudioSource>().Play();
 		yield return null;
-		yield break;
 	}
 
 	private void skip()
