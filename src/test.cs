@@ -77,7 +77,7 @@ public class Banks : MonoBehaviour
 	
 	private void MakeArrow()
 	{
-		Banks.Arrow = global::UnityEngine.Object.Instantiate<GameObject>(Singleton<GameSettings>.Instance.GlobalParams.bankArrowPrefab);
+		Banks.Arrow = Instantiate(Singleton<GameSettings>.Instance.GlobalParams.bankArrowPrefab);
 		Banks.Arrow.name = "Bank Arrow";
 		Banks.Arrow.SetActive(false);
 		Banks.Arrow.transform.SetParent(base.transform);
